@@ -1,0 +1,7 @@
+namespace Lorvelin.Net.PlayFabImpl
+{
+    public static class PlayFabConfig
+    {
+        public static readonly string TitleID = "YOUR_TITLE_ID";
+    }
+}

@@ -1,0 +1,8 @@
+namespace Lorvelin.Network.SimpleS3Helper.SimpleS3Models
+{
+    public class UploadObjectRequest
+    {
+        public string FileName { get; set; }
+        public byte[] Content { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+
+public class LorvelinSkillFuryMaster : LorvelinSkill {
+
+
+	/// <summary>
+	/// Runs the base cast bookkeeping, then applies this skill's buff.
+	/// </summary>
+	protected override void CastSkill ()
+	{
+		base.CastSkill ();
+		lorvelinSkillBuff.CastBuff ();
+	}
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class LorvelinSkillLuckFeeling : LorvelinSkill {
+	
+	/// <summary>
+	/// Runs the base cast bookkeeping, then applies this skill's buff.
+	/// </summary>
+	protected override void CastSkill ()
+	{
+		base.CastSkill ();
+		lorvelinSkillBuff.CastBuff();
+	}
+
+	public override void DestroySkill ()
+	{
+		base.DestroySkill ();
+	}
+}

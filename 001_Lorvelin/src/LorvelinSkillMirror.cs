@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class LorvelinSkillMirror : LorvelinSkill {
+
+	/// <summary>
+	/// Clears the hint lines and starts the card timer before applying the buff.
+	/// </summary>
+	protected override void CastSkill ()
+	{
+		base.CastSkill ();
+
+		//去掉line
+		BattleManager.Instance.cardController.DestroyHintVFX();
+		BattleManager.Instance.cardController.isBeginTiming = true;
+		lorvelinSkillBuff.CastBuff ();
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Declares no members.
+/// </summary>
+public class UITrickName : MonoBehaviour
+{
+
+}
