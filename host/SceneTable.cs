@@ -1,0 +1,89 @@
+// The scenes as their scene files would hold them: objects by path, tags, components by class name, inspector values.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public static class SceneTable
+{
+    public record Obj(string Path, string[] Components, string Tag = null);
+    static Obj O(string path, params string[] components) => new Obj(path, components);
+
+    static readonly Obj[] Common =
+    {
+        new Obj("Main Camera", new[] { "Camera" }, "MainCamera"),
+        O("EventSystem", "EventSystem"),
+        new Obj("Localization", new[] { "LocalizationUniverse" }, "Localization"),
+    };
+
+    public static readonly Dictionary<string, Obj[]> Scenes = new Dictionary<string, Obj[]>
+    {
+        ["LoginScene"] = Common.Concat(new[]
+        {
+            O("AnalyticsLogger", "AnalyticsLogger"),
+            O("LogManager", "LogManager", "SimpleS3Client"),
+            O("Debugger", "Debugger"),
+            O("AudioManager", "AudioManager"),
+            O("Canvas", "Canvas"),
+            O("Canvas/UISceneLogin", "UISceneLogin"),
+        }).ToArray(),
+        ["MainScenes"] = Common.Concat(new[]
+        {
+            O("GameManager", "GameManager"),
+            O("LorvelinDataManager", "LorvelinDataManager"),
+            O("EnergyManager", "EnergyManager"),
+            O("UIContextManager", "UIContextManager"),
+            O("TutorialManager", "TutorialManager"),
+            O("LorvelinInBattle", "LorvelinInBattle"),
+            O("GlobalUIHint", "GlobalUIHint"),
+            O("LoadingManager", "LoadingManager"),
+            O("BattleSession", "BattleManager"),
+            O("UIManager", "Canvas", "UIManagerForBattle"),
+            O("UIManager/UISceneMainMenu", "UISceneMainMenu"),
+            O("UIManager/UISceneStory", "UISceneStory"),
+            O("UIManager/UISceneDuel", "UISceneDuel"),
+            O("UIManager/UIControlPlayerInfo", "UIControlPlayerInfo"),
+            O("UIManager/DialogContainer"),
+            O("UIManager/DialogContainer/UIDialogLoginReward", "UIDialogLoginReward"),
+            O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/ArrowL"),
+            O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/ArrowR"),
+        }).ToArray(),
+    };
+
+    // Inspector values by "Class.field", set on each such component of a scene before its Awake.
+    public static readonly Dictionary<string, object> Values = new Dictionary<string, object>();
+
+    public static void Register()
+    {
+        foreach (var s in Scenes) { var objs = s.Value; Headless.RegisterScene(s.Key, () => Build(objs)); }
+    }
+
+    // Builds objects (parents first) with the components whose classes are in the build; others are skipped.
+    public static void Build(IEnumerable<Obj> objs)
+    {
+        var roots = new Dictionary<string, GameObject>();
+        foreach (var o in objs)
+        {
+            var parts = o.Path.Split('/');
+            if (!roots.TryGetValue(parts[0], out var go)) roots[parts[0]] = go = new GameObject(parts[0]);
+            foreach (var part in parts.Skip(1))
+            {
+                var t = go.transform.Find(part);
+                if (t == null) { t = new GameObject(part).transform; t.SetParent(go.transform, false); }
+                go = t.gameObject;
+            }
+            if (o.Tag != null) go.tag = o.Tag;
+            foreach (var type in o.Components.Select(Class).Where(t => t != null))
+            {
+                var c = go.AddComponent(type);
+                foreach (var v in Values.Where(v => v.Key.StartsWith(type.Name + ".")))
+                    type.GetField(v.Key.Substring(type.Name.Length + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.SetValue(c, v.Value);
+            }
+        }
+    }
+
+    static readonly Assembly[] Assemblies = { typeof(MonoSingleton<>).Assembly, typeof(GameObject).Assembly };
+    static Type Class(string name) => Assemblies.SelectMany(a => a.GetTypes())
+        .FirstOrDefault(t => (t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t));
+}

@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The engine is one static world: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Lorvelin.Tests
+{
+    // What the start builds, for tests: an empty engine with the start's scene table and a fresh player-data folder.
+    public static class TestEngine
+    {
+        public static readonly string DataDir = Path.Combine(Path.GetTempPath(), "lorvelin-tests-" + Environment.ProcessId);
+
+        public static void Reset()
+        {
+            Headless.Reset();
+            if (Directory.Exists(DataDir)) Directory.Delete(DataDir, true);
+            Environment.SetEnvironmentVariable("LORVELIN_DATA", DataDir);
+            SceneTable.Register();
+        }
+
+        // Reset, load a scene of the table and run its first frame.
+        public static void Boot(string scene)
+        {
+            Reset();
+            Headless.LoadScene(scene);
+            Headless.Step();
+        }
+    }
+}
