@@ -422,7 +422,7 @@ namespace UnityEngine
             return root;
         }
 
-        static bool Serialized(FieldInfo f) => !f.IsStatic && !f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized && !f.Name.Contains('<')
+        static bool Serialized(FieldInfo f) => !f.IsStatic && !f.IsInitOnly && !f.IsLiteral && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.Name.Contains('<')
             && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
 
         static IEnumerable<FieldInfo> Fields(Type t)
@@ -470,7 +470,7 @@ namespace UnityEngine
                 else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component))
                 {
                     if (t.Assembly == engineAsm) v = Child(c, f.Name).AddComponent(t);
-                    else if ((v = Live(t).FirstOrDefault()) == null && depth < MaxFillDepth)
+                    else if ((v = Tree(c.transform.root.gameObject).SelectMany(g => g.comps).Concat(Live(t)).FirstOrDefault(x => t.IsInstanceOfType(x) && x != c)) == null && depth < MaxFillDepth)
                     {
                         var outer = pending; pending = new List<Component>();
                         var n = Child(c, f.Name).AddComponent(t);
