@@ -51,12 +51,20 @@ public static class SceneTable
         }).ToArray(),
     };
 
-    // Inspector values by "Class.field", set on each such component of a scene before its Awake.
+    // Inspector values by "Class.field", set on each such component of a scene before its Awake;
+    // a Func<Component, object> value is called to make the value (e.g. an array of built children).
     public static readonly Dictionary<string, object> Values = new Dictionary<string, object>();
+
+    // What prefab files hold beyond the class their name gives, by Resources path.
+    public static readonly Dictionary<string, Action<GameObject>> Prefabs = new Dictionary<string, Action<GameObject>>
+    {
+        ["Prefabs/symbol"] = g => g.tag = "symbol",
+    };
 
     public static void Register()
     {
         foreach (var s in Scenes) { var objs = s.Value; Headless.RegisterScene(s.Key, () => Build(objs)); }
+        foreach (var p in Prefabs) Headless.RegisterPrefab(p.Key, p.Value);
     }
 
     // Builds objects (parents first) with the components whose classes are in the build; others are skipped.
@@ -78,7 +86,8 @@ public static class SceneTable
             {
                 var c = go.AddComponent(type);
                 foreach (var v in Values.Where(v => v.Key.StartsWith(type.Name + ".")))
-                    type.GetField(v.Key.Substring(type.Name.Length + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.SetValue(c, v.Value);
+                    type.GetField(v.Key.Substring(type.Name.Length + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                        ?.SetValue(c, v.Value is Func<Component, object> make ? make(c) : v.Value);
             }
         }
     }

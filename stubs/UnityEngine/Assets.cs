@@ -54,9 +54,8 @@ namespace UnityEngine
                 }
             if (o == null && (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
             {
-                var g = new GameObject(last) { asset = true };
-                var cls = GameClass(last);
-                if (cls != null) g.AddComponent(cls);
+                var g = Prefab(last, GameClass(last));
+                if (Engine.prefabs.TryGetValue(path, out var setup)) Engine.Call(() => setup(g));
                 o = type == typeof(Object) || type == typeof(GameObject) ? g : (Object)g.GetComponent(type) ?? g.AddComponent(type);
             }
             else if (o == null && type != typeof(TextAsset)) o = Blank(type, last);
@@ -71,6 +70,21 @@ namespace UnityEngine
             var o = typeof(ScriptableObject).IsAssignableFrom(t) ? ScriptableObject.CreateInstance(t) : (Object)Activator.CreateInstance(t, true);
             o.name = name;
             return o;
+        }
+
+        // A prefab: an object outside every scene (it runs no messages) carrying the given class.
+        internal static GameObject Prefab(string name, Type cls)
+        {
+            var g = new GameObject(name) { asset = true };
+            if (cls != null) g.AddComponent(cls);
+            return g;
+        }
+
+        // The class a template field names: "uiLoginRewardItemPrefab" -> UILoginRewardItem, "friendCellPrefab" -> UIControlFriendCell.
+        internal static Type TemplateClass(string field)
+        {
+            var n = System.Text.RegularExpressions.Regex.Replace(field, "prefab", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Trim('_');
+            return n.Length == 0 ? null : GameClass(n) ?? GameClass("UI" + n) ?? GameClass("UIControl" + n);
         }
 
         // The game's MonoBehaviour named as a prefab path's last part, if there is one.

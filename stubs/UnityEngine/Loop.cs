@@ -79,6 +79,8 @@ namespace UnityEngine
         public const float FrameTime = 1f / 30;
         public static bool QuitRequested { get; internal set; }
         public static void RegisterScene(string name, Action build) => Engine.scenes[name] = build;
+        // What a prefab file holds beyond its class (tags, children, values), applied when Resources.Load makes it.
+        public static void RegisterPrefab(string path, Action<GameObject> setup) => Engine.prefabs[path] = setup;
         public static void LoadScene(string name) => Engine.LoadNow(name);
 
         public static void Step()
@@ -207,6 +209,7 @@ namespace UnityEngine
         internal static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
         internal static readonly List<(string, AsyncOperation)> loads = new List<(string, AsyncOperation)>();
         internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
+        internal static readonly Dictionary<string, Action<GameObject>> prefabs = new Dictionary<string, Action<GameObject>>();
         internal static List<Component> pending;
         internal static float fixedTime, levelStart;
         internal static string level = "";
@@ -275,7 +278,7 @@ namespace UnityEngine
         internal static void Added(Component c)
         {
             if (pending != null) { pending.Add(c); return; }
-            Fill(c, 0);
+            Fill(c);
             if (c.go.Live) Wake(c);
         }
 
@@ -284,7 +287,7 @@ namespace UnityEngine
             var outer = pending; var mine = pending = new List<Component>();
             try { Call(build); }
             finally { pending = outer; }
-            if (fill) foreach (var c in mine) Fill(c, 0);
+            if (fill) foreach (var c in mine) Fill(c);
             foreach (var c in mine) if (!c.destroyed && c.go.Live) Wake(c);
         }
 
@@ -453,8 +456,10 @@ namespace UnityEngine
         }
 
         // Stands in for scene and prefab data: null serialized references get fresh objects before Awake.
+        // A field named as a prefab gets a prefab outside the scene, with the game class its name gives.
         const int MaxFillDepth = 3;
-        internal static void Fill(Component c, int depth)
+        static int depth;
+        internal static void Fill(Component c)
         {
             if (c.GetType().Assembly == engineAsm) return;
             foreach (var f in Fields(c.GetType()).Where(Serialized).ToList())
@@ -462,22 +467,22 @@ namespace UnityEngine
                 if (f.GetValue(c) != null) continue;
                 var t = f.FieldType;
                 object v = null;
+                bool prefab = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0, game = t.Assembly != engineAsm;
                 if (t == typeof(string)) v = "";
                 else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
                 else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
-                else if (t == typeof(GameObject)) v = Child(c, f.Name);
-                else if (typeof(Transform).IsAssignableFrom(t)) v = Child(c, f.Name).transform;
-                else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component))
+                else if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component))
                 {
-                    if (t.Assembly == engineAsm) v = Child(c, f.Name).AddComponent(t);
-                    else if ((v = Tree(c.transform.root.gameObject).SelectMany(g => g.comps).Concat(Live(t)).FirstOrDefault(x => t.IsInstanceOfType(x) && x != c)) == null && depth < MaxFillDepth)
+                    if (game && !prefab) v = Tree(c.transform.root.gameObject).SelectMany(g => g.comps).Concat(Live(t)).FirstOrDefault(x => t.IsInstanceOfType(x) && x != c);
+                    if (v == null && (!game && !prefab || depth < MaxFillDepth))
                     {
-                        var outer = pending; pending = new List<Component>();
-                        var n = Child(c, f.Name).AddComponent(t);
-                        var made = pending; pending = outer;
-                        foreach (var k in made) Fill(k, depth + 1);
-                        if (pending != null) pending.AddRange(made); else foreach (var k in made) if (k.go.Live) Wake(k);
-                        v = n;
+                        depth++;
+                        try
+                        {
+                            var g = prefab ? Resources.Prefab(f.Name, t == typeof(GameObject) ? Resources.TemplateClass(f.Name) : null) : Child(c, f.Name);
+                            v = t == typeof(GameObject) ? g : typeof(Transform).IsAssignableFrom(t) ? g.transform : (object)g.GetComponent(t) ?? g.AddComponent(t);
+                        }
+                        finally { depth--; }
                     }
                 }
                 else if (typeof(Object).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(Object)) v = Resources.Blank(t, f.Name);
