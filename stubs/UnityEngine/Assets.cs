@@ -46,12 +46,15 @@ namespace UnityEngine
             if (cache.TryGetValue((path, type), out var hit) && hit) return hit;
             string last = path.Split('/').Last();
             Object o = null;
-            if (type == typeof(Object) || type == typeof(TextAsset))
-                foreach (var ext in new[] { "xml", "txt", "json", "bytes", "csv" })
-                {
-                    var f = Path.Combine(Root(), "001_Lorvelin", "Resources", path + "." + ext);
-                    if (File.Exists(f)) { o = new TextAsset(File.ReadAllBytes(f)) { name = last }; break; }
-                }
+            var dir = Path.Combine(Root(), "001_Lorvelin", "Resources");
+            if ((type == typeof(Object) || type == typeof(TextAsset)) && Directory.Exists(dir))
+            {
+                // Unity matches a Resources path whatever its letter case.
+                var f = Directory.EnumerateFiles(dir, "*", SearchOption.AllDirectories).Where(x => new[] { ".xml", ".txt", ".json", ".bytes", ".csv" }.Contains(Path.GetExtension(x)))
+                    .Where(x => string.Equals(Path.GetRelativePath(dir, x)[..^Path.GetExtension(x).Length].Replace('\\', '/'), path, StringComparison.OrdinalIgnoreCase))
+                    .OrderBy(x => Path.GetRelativePath(dir, x).StartsWith(path, StringComparison.Ordinal) ? 0 : 1).FirstOrDefault();
+                if (f != null) o = new TextAsset(File.ReadAllBytes(f)) { name = last };
+            }
             if (o == null && (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
             {
                 var g = Prefab(last, GameClass(last));

@@ -104,7 +104,7 @@ namespace UnityEngine
             foreach (var t in Engine.invokes.Where(t => t.at <= Time.time).ToList())
             {
                 if (t.rate < 0) Engine.invokes.Remove(t); else t.at += Math.Max(t.rate, 0.0001f);
-                if (!Object.Dead(t.owner)) Engine.Send(t.owner, t.method);
+                if (!Object.Dead(t.owner) && t.owner.go.Live) Engine.Send(t.owner, t.method);
             }
             Engine.RunCoroutines(false);
             Engine.Each("LateUpdate");
@@ -363,8 +363,8 @@ namespace UnityEngine
                 {
                     WaitForEndOfFrame _ => endOfFrame,
                     WaitForSeconds _ => !endOfFrame && Time.time >= c.until,
-                    Coroutine k => k.done,
-                    AsyncOperation a => a.done,
+                    Coroutine k => !endOfFrame && k.done,
+                    AsyncOperation a => !endOfFrame && a.done,
                     _ => !endOfFrame && Time.frameCount > c.frame,
                 };
                 if (ready) Advance(c);
@@ -441,7 +441,7 @@ namespace UnityEngine
             foreach (var f in Fields(s.GetType()))
             {
                 bool engine = f.DeclaringType.Assembly == engineAsm;
-                if (engine ? typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) : !Serialized(f)) continue;
+                if (engine ? f.IsInitOnly || typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) : !Serialized(f)) continue;
                 f.SetValue(d, Map(f.GetValue(s), map));
             }
         }
