@@ -152,7 +152,8 @@ namespace UnityEngine
             return null;
         }
 
-        // Pointer down, up and click on the active object at path, each to the first handler up the hierarchy.
+        // Pointer down, up and click on the active object at path, each to the first handler up the hierarchy;
+        // then OnMouseDown/OnMouseUp on the object itself, as a touch on its collider.
         public static bool Click(string path)
         {
             var go = FindByPath(path);
@@ -161,6 +162,7 @@ namespace UnityEngine
             Engine.Bubble<EventSystems.IPointerDownHandler>(go, h => h.OnPointerDown(e));
             Engine.Bubble<EventSystems.IPointerUpHandler>(go, h => h.OnPointerUp(e));
             Engine.Bubble<EventSystems.IPointerClickHandler>(go, h => h.OnPointerClick(e));
+            foreach (var mb in go.comps.OfType<MonoBehaviour>().Where(m => m.isActiveAndEnabled).ToList()) { Engine.Send(mb, "OnMouseDown"); Engine.Send(mb, "OnMouseUp"); }
             return true;
         }
 
@@ -362,7 +364,7 @@ namespace UnityEngine
                 bool ready = c.wait switch
                 {
                     WaitForEndOfFrame _ => endOfFrame,
-                    WaitForSeconds _ => !endOfFrame && Time.time >= c.until,
+                    WaitForSeconds _ => !endOfFrame && Time.time >= c.until && Time.frameCount > c.frame,
                     Coroutine k => !endOfFrame && k.done,
                     AsyncOperation a => !endOfFrame && a.done,
                     _ => !endOfFrame && Time.frameCount > c.frame,
