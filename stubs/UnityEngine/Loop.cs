@@ -469,7 +469,7 @@ namespace UnityEngine
                 if (f.GetValue(c) != null) continue;
                 var t = f.FieldType;
                 object v = null;
-                bool prefab = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0, game = t.Assembly != engineAsm;
+                bool prefab = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0, game = EngineBase(t) == typeof(MonoBehaviour);
                 if (t == typeof(string)) v = "";
                 else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
                 else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
@@ -491,6 +491,9 @@ namespace UnityEngine
                 if (v != null) f.SetValue(c, v);
             }
         }
+
+        // A game class made straight on MonoBehaviour (not on a UI component such as Text) is a scene's manager or screen.
+        static Type EngineBase(Type t) { while (t != null && t.Assembly != engineAsm) t = t.BaseType; return t; }
 
         static GameObject Child(Component c, string name)
         {
