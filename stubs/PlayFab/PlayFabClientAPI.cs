@@ -41,7 +41,7 @@ namespace PlayFab
         public static string TitleId { get; set; }
         public static WebRequestType RequestType { get; set; }
         public static int RequestTimeout { get; set; }
-        public static string DeviceUniqueIdentifier { get { return Environment.GetEnvironmentVariable("LORVELIN_DEVICE_ID") ?? "device-0001"; } }
+        public static string DeviceUniqueIdentifier { get { return Environment.GetEnvironmentVariable("LORVELIN_DEVICE_ID") ?? "headless-device-0001"; } }
     }
 
     public static class PlayFabClientAPI
@@ -73,8 +73,8 @@ namespace PlayFab
         public static void LoginWithFacebook(LoginWithFacebookRequest r, Action<LoginResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => TitleServer.Login("facebook", r.AccessToken, r.CreateAccount == true, r.InfoRequestParameters), true); }
         public static void RegisterPlayFabUser(RegisterPlayFabUserRequest r, Action<RegisterPlayFabUserResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => TitleServer.Register(r), true); }
 
-        public static void ExecuteCloudScript(ExecuteCloudScriptRequest r, Action<ExecuteCloudScriptResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => new ExecuteCloudScriptResult { FunctionName = r.FunctionName, FunctionResult = CloudScript.Execute(r.FunctionName, r.FunctionParameter) }); }
-        public static void RunCloudScript(RunCloudScriptRequest r, Action<RunCloudScriptResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => new RunCloudScriptResult { ActionId = r.ActionId, Results = CloudScript.Execute(r.ActionId, r.Params) }); }
+        public static void ExecuteCloudScript(ExecuteCloudScriptRequest r, Action<ExecuteCloudScriptResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => CloudScript.Run(r.FunctionName, r.FunctionParameter)); }
+        public static void RunCloudScript(RunCloudScriptRequest r, Action<RunCloudScriptResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => new RunCloudScriptResult { ActionId = r.ActionId, Results = CloudScript.Run(r.ActionId, r.Params).FunctionResult }); }
 
         public static void GetSharedGroupData(GetSharedGroupDataRequest r, Action<GetSharedGroupDataResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => TitleServer.GetSharedGroupData(r)); }
         public static void UpdateSharedGroupData(UpdateSharedGroupDataRequest r, Action<UpdateSharedGroupDataResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => TitleServer.UpdateSharedGroupData(r)); }

@@ -38,7 +38,6 @@ namespace PlayFab.Internal
         public Dictionary<string, CurrencySeed> Currencies;
         public List<CatalogItem> Catalog;
         public Dictionary<string, List<StoreItem>> Stores;
-        public Dictionary<string, JsonElement> Rules;
     }
 
     public static class TitleServer
@@ -55,15 +54,16 @@ namespace PlayFab.Internal
 
         public static string FilePath { get { return path ?? (path = Path.GetFullPath(Environment.GetEnvironmentVariable("LORVELIN_SERVER_FILE") ?? "playfab-server.json")); } }
 
-        public static SeedData Seed
+        static string seedText;
+        public static string SeedText
         {
             get
             {
-                if (seed != null) return seed;
-                using (var s = typeof(TitleServer).Assembly.GetManifestResourceStream("PlayFab.seed.json"))
-                    return seed = JsonSerializer.Deserialize<SeedData>(s, Json);
+                if (seedText != null) return seedText;
+                using (var s = new StreamReader(typeof(TitleServer).Assembly.GetManifestResourceStream("PlayFab.seed.json"))) return seedText = s.ReadToEnd();
             }
         }
+        public static SeedData Seed { get { return seed ?? (seed = JsonSerializer.Deserialize<SeedData>(SeedText, Json)); } }
 
         // Points the server at a fresh state file (tests), forgetting the session and pending replies' owner.
         public static void Reset(string file)
@@ -368,14 +368,13 @@ namespace PlayFab.Internal
             return s;
         }
 
-        // Grants a catalog item: bundled currencies go to the balances, the item itself to the inventory
-        // (a stackable consumable stacks its uses).
+        // Puts an item in the inventory; a stackable one (and any item outside the catalog, such as a card)
+        // stacks its uses on the instance already held.
         public static ItemRecord GrantItem(PlayerRecord p, string itemId, int count = 1)
         {
             var c = CatalogItem(itemId);
-            if (c == null) throw Fail(PlayFabErrorCode.ItemNotFound, "Item not found: " + itemId);
-            uint uses = c.Consumable != null && c.Consumable.UsageCount.HasValue ? c.Consumable.UsageCount.Value : 0;
-            var held = c.IsStackable ? p.Items.FirstOrDefault(i => i.ItemId == itemId) : null;
+            uint uses = c == null ? 1 : c.Consumable != null && c.Consumable.UsageCount.HasValue ? c.Consumable.UsageCount.Value : 0;
+            var held = c == null || c.IsStackable ? p.Items.FirstOrDefault(i => i.ItemId == itemId) : null;
             if (held != null) held.Uses = (held.Uses ?? 0) + (int)uses * count;
             else p.Items.Add(held = new ItemRecord { ItemId = itemId, InstanceId = NewId(), Uses = uses > 0 ? (int?)(uses * count) : null });
             return held;
