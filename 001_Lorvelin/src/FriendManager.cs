@@ -69,7 +69,7 @@ public class FriendManager : MonoSingleton<FriendManager>
             FriendPlayFabId = playfabID
         };
 
-        AddFriendResult result = null;
+        PlayFab.ClientModels.AddFriendResult result = null;
         PlayFab.PlayFabError error = null;
         PlayFabClientAPI.AddFriend(request, r => result = r, e => error = e);
         while (result == null && error == null)
@@ -942,7 +942,7 @@ public class FriendManager : MonoSingleton<FriendManager>
         Debug.Log("search friend");
         var param = new Lorvelin.Net.GetAccountInfoParameter();
         param.nickName = name;
-        var asyncResult = NetworkManager.instance.SendMessage<IGetAccountInfoAPI, GetAccountInfoParameter, Lorvelin.Net.GetAccountInfoResult>(param, null, null, true, 0, false, (e) =>
+        var asyncResult = NetworkManager.instance.SendMessage<IGetAccountInfoAPI, GetAccountInfoParameter, global::GetAccountInfoResult>(param, null, null, true, 0, false, (e) =>
         {
             return e.code != ErrorCode.AccountNotFound;
         });

@@ -595,7 +595,7 @@ public class IAPManager : MonoSingleton<IAPManager>,IStoreListener
 		// Consumes the whole stack at once, for example a count of 2 consumes both.
 		ciParam.count = targetItem.count;
 		
-		AsyncResult<ConsumeItemParameter, ConsumeItemResult, NetError> ciResult = ciApi.Execute(ciParam);
+		AsyncResult<ConsumeItemParameter, Lorvelin.Net.ConsumeItemResult, NetError> ciResult = ciApi.Execute(ciParam);
 		yield return StartCoroutine(ciResult);
 
 		if(ciResult.hasError)

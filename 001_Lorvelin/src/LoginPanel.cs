@@ -157,7 +157,7 @@ public class LoginPanel : MonoBehaviour
         loginParam.password = password;
 
         var loginResult = MonoSingleton<NetworkManager>.instance.SendMessage
-            <ILoginAPI, LoginParameter, LoginResult>(loginParam);
+            <ILoginAPI, LoginParameter, Lorvelin.Net.LoginResult>(loginParam);
         yield return StartCoroutine(loginResult);
 
         if (loginResult.hasError)
@@ -510,7 +510,7 @@ public class LoginPanel : MonoBehaviour
         string password = deviceId;
 
         var loginResult = MonoSingleton<NetworkManager>.instance.SendMessage
-            <ILoginWithDeviceIdAPI, LoginWithDeviceIdParameter, LoginResult>(loginParam);
+            <ILoginWithDeviceIdAPI, LoginWithDeviceIdParameter, Lorvelin.Net.LoginResult>(loginParam);
         yield return StartCoroutine(loginResult);
 
         if (loginResult.hasError)

@@ -185,7 +185,7 @@ public class UIDialogEditPlayerInfo : UIViewControlBase
                 && e.code != Lorvelin.Net.ErrorCode.ProfaneDisplayName
                 && e.code != Lorvelin.Net.ErrorCode.InvalidPartnerResponse;
         };
-        var upAsync = MonoSingleton<Lorvelin.Net.NetworkManager>.instance.SendMessage<Lorvelin.Net.IUploadTitleDisplayName, Lorvelin.Net.UploadTitleDisplayNameParameter, Lorvelin.Net.UploadTitleDisplayNameResult>(param, errorCallBackHandler: errorHandler);
+        var upAsync = MonoSingleton<Lorvelin.Net.NetworkManager>.instance.SendMessage<Lorvelin.Net.IUploadTitleDisplayName, Lorvelin.Net.UploadTitleDisplayNameParameter, Lorvelin.Net.UploadTitleDisplayNameResult>(param, customHandler: errorHandler);
         yield return StartCoroutine(upAsync); ;
         if (upAsync.hasError)
         {

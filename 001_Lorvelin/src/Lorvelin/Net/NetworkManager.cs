@@ -86,7 +86,7 @@ namespace Lorvelin.Net
 				
 				// On a network error with checkOffline set, the user can only retry: the loop
 				// repeats with no limit, and num is never used.
-				if (checkOffline && asyncResult.error.code == PlayFab.ErrorCode.NetworkError && IsEnableToOffline())
+				if (checkOffline && asyncResult.error.code == ErrorCode.NetworkError && IsEnableToOffline())
 				{
 					Debugger.Log(@"time out");
 					

@@ -920,7 +920,7 @@ namespace Lorvelin.WelviNor
             form.AddField("grant_type", "password");
             form.AddField("client_id", CLIENT_ID);
             form.AddField("client_secret", CLIENT_SECRET);
-            form.AddField("username", param.userName);
+            form.AddField("username", param.username);
             form.AddField("password", param.password);
 
             var request = new HTTP.Request("post" , url , form);

@@ -4,7 +4,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Lorvelin.Net;
-using Lorvelin.Net.Game;
 using LitJson;
 
 namespace Lorvelin.Net.PlayFabImpl {

@@ -1,4 +1,3 @@
-using Lorvelin.Net.PlayFab.Friend;
 using LitJson;
 using System.Collections;
 using System.Collections.Generic;

@@ -26,7 +26,7 @@ namespace Lorvelin.Net.PlayFabImpl.Game {
             _result.parameter = param;
             _result.finished = false;
             ExecuteCloudScriptRequest pfRequest = new ExecuteCloudScriptRequest();
-            Dictionary<string,string> para = ParameterHelper.ToParamData<AddFriendRequestParameter>(param);
+            Dictionary<string,string> para = ParameterHelper.ToParamData(param);
             pfRequest.FunctionName = "AddFriendRequest";
             // Parameters are wrapped under a "data" key; the cloud script must read them from
             // there.

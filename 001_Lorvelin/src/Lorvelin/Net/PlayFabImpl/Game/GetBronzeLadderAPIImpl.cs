@@ -53,7 +53,7 @@ namespace Lorvelin.Net.PlayFabImpl.Game
                 // than the requested count.
                 if (entry.StatValue > 0)
                 {
-                    Lorvelin.Net.UserLadderInfo item = new Lorvelin.Net.UserLadderInfo();
+                    UserLadderInfo item = new UserLadderInfo();
                     item.duelPoint = entry.StatValue;
                     item.userId = entry.PlayFabId;
                     item.nickName = entry.DisplayName;

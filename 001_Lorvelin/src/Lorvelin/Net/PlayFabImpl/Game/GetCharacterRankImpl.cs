@@ -50,7 +50,7 @@ namespace Lorvelin.Net.PlayFabImpl.Game
             for (int i = 0; i < result.Leaderboard.Count; i++)
             {
                 PlayFab.ClientModels.PlayerLeaderboardEntry entry = result.Leaderboard[i];
-                Lorvelin.Net.UserLadderInfo info = new Lorvelin.Net.UserLadderInfo();
+                UserLadderInfo info = new UserLadderInfo();
                 info.duelPoint = entry.StatValue;
                 info.userId = entry.PlayFabId;
                 info.nickName = entry.DisplayName;

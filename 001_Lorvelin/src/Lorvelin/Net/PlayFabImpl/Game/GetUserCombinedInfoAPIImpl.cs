@@ -35,7 +35,7 @@ namespace Lorvelin.Net.PlayFabImpl.Game
 			return _asyncResult;
 		}
 
-		void OnGetUserCombinedInfoResult(GetUserCombinedInfoResult result)
+		void OnGetUserCombinedInfoResult(PlayFab.ClientModels.GetUserCombinedInfoResult result)
 		{
 			GetUserCombinedInfoResult ret = new GetUserCombinedInfoResult();
 			// Currency is read only when user data is present.

@@ -5,8 +5,6 @@ namespace Lorvelin.Net.PlayFabImpl.Game
     using LitJson;
     using System.Collections;
     using System.Collections.Generic;
-    using Lorvelin.Net.PlayFabImpl.Data;
-    using Lorvelin.Net.Common;
 
     public class OpenBoxAPIImpl : IOpenBoxAPI
     {

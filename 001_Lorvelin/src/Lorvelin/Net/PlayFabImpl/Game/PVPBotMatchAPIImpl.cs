@@ -1,6 +1,5 @@
 namespace Lorvelin.Net.PlayFabImpl.Game
 {
-    using Lorvelin.Net.PlayFabImpl.Data;
     using PlayFab;
     using PlayFab.ClientModels;
     using LitJson;
