@@ -100,6 +100,17 @@ public class PVEChapterRewardRecordInfo
 	public List<BoxRewardInfo> boxRewardList = new List<BoxRewardInfo>();
 }
 
+/// <summary>
+/// battle_type of a PVP battle record, as the server stores it.
+/// </summary>
+public enum PVPBattleType
+{
+	NormalBattle = 0,
+	FriendBattle = 1,
+	RepeatBattle = 2,
+	ExpireReward = 3,
+}
+
 public class LoginRewardInfo
 {
 	public int		dayIndex;

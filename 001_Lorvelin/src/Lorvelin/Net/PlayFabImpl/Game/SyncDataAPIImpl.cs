@@ -30,7 +30,7 @@ namespace Lorvelin.Net.PlayFabImpl.Game
             request.FunctionParameter = paramData;
             // A timing event is logged here and again when the reply arrives. Both use the same
             // names.
-            MonoSingleton<AnalyticsLogger>.instance.LogTimingEventEnd("SyncData", "SyncData");
+            MonoSingleton<AnalyticsLogger>.instance.LogTimingEventEnd("SyncData", "SyncData", "SyncData");
 
             PlayFabClientAPI.ExecuteCloudScript(request, OnResult, OnError);
             return _result;    
@@ -39,7 +39,7 @@ namespace Lorvelin.Net.PlayFabImpl.Game
         private void OnResult(ExecuteCloudScriptResult result) 
         {
             // Logged before the reply is checked, so failures are timed as well.
-            MonoSingleton<AnalyticsLogger>.instance.LogTimingEventEnd("SyncData", "SyncData");
+            MonoSingleton<AnalyticsLogger>.instance.LogTimingEventEnd("SyncData", "SyncData", "SyncData");
             NetError error = null;
             JsonData data = ErrorHelper.ParseCustomResponse(result, out error);
             // An empty payload is treated as an error even when ParseCustomResponse reports none.
