@@ -90,7 +90,7 @@ public class PurchaseManager : MonoSingleton<PurchaseManager>
         PurchaseItemParameter ipParam = new PurchaseItemParameter();
         if (shopItem.costType == ShopItem.ECostType.GEM)
         {
-            ipParam.currency = Lorvelin.Net.ItemType.Gem;
+            ipParam.currency = ItemType.Gem;
         }
         ipParam.itemId = shopItem.id;
         // costNum is parsed as float and truncated here, so a cost of 9.99 is sent as 9.
@@ -219,7 +219,7 @@ public class PurchaseManager : MonoSingleton<PurchaseManager>
         PurchaseItemParameter ipParam = new PurchaseItemParameter();
         if (shopItem.costType == ShopItem.ECostType.GEM)
         {
-            ipParam.currency = Lorvelin.Net.ItemType.Gem;
+            ipParam.currency = ItemType.Gem;
         }
         ipParam.itemId = shopItem.id;
         ipParam.price = (int)shopItem.costNum;
@@ -289,7 +289,7 @@ public class PurchaseManager : MonoSingleton<PurchaseManager>
         int goldnum = 0;
         foreach (var item in gmaResult.result.items)
         {
-            if (item.type == Lorvelin.Net.ItemType.Gold)
+            if (item.type == ItemType.Gold)
             {
                 goldnum = item.count - UserProfile.current.gameInfo.gold;
             }

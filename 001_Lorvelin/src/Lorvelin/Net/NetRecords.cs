@@ -1,9 +1,27 @@
 using System.Collections.Generic;
 
+public enum ItemType
+{
+	Unknown,
+	Default,
+	Gold,
+	Gem,
+	Energy,
+	OnlineEnergy,
+	Experience,
+	DuelPoint,
+	Lorvelin,
+	LorvelinCard,
+	Power,
+	PowerCard,
+	Symbol,
+	Box,
+}
+
 public class ItemInfo
 {
 	public string		id;
-	public Lorvelin.Net.ItemType type;
+	public ItemType	type;
 	public int			count;
 	public string		name;
 }
@@ -140,24 +158,6 @@ public delegate void Callback<T, U, V, W, X>(T arg1, U arg2, V arg3, W arg4, X a
 
 namespace Lorvelin.Net
 {
-	public enum ItemType
-	{
-		Unknown,
-		Default,
-		Gold,
-		Gem,
-		Energy,
-		OnlineEnergy,
-		Experience,
-		DuelPoint,
-		Lorvelin,
-		LorvelinCard,
-		Power,
-		PowerCard,
-		Symbol,
-		Box,
-	}
-
 	public class AccountInfo
 	{
 		public string	userId;
