@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-using Lorvelin.TeldaTia.Timing;
 
 namespace Lorvelin.WelviNor.UI
 {
