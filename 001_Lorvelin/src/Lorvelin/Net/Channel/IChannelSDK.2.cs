@@ -32,7 +32,7 @@ namespace Lorvelin.Net.Channel
 		bool		isLogin   { get; }
 	
 		void	Login(Callback<User> successHandle, Callback cancelHandle, Callback<Error> errorHandle);
-		void	Logout(Callback successHandle, Callback cancelHandle, Callback<Error> errorHandle);
+		void	Logout(Callback successHandle, Callback cancelHandle = null, Callback<Error> errorHandle = null);
 
 		void	GetFriendList(Callback<List<Friend>> friends, Callback<Error> errorHandle);
 	}
