@@ -1,0 +1,82 @@
+// Stand-in for the Facebook SDK's FB, AccessToken and login result: no sign-in service; Init and LogInWithReadPermissions answer on a later frame and log in one local test user.
+using System;
+using System.Collections.Generic;
+
+namespace Facebook.Unity
+{
+    public interface IFacebookCallbackHandler
+    {
+    }
+
+    public interface IFacebookResultHandler
+    {
+    }
+
+    public class ResultContainer
+    {
+    }
+
+    public class AccessToken
+    {
+        public static AccessToken CurrentAccessToken { get; internal set; }
+        public string TokenString { get; }
+        public string UserId { get; }
+
+        internal AccessToken(string tokenString, string userId)
+        {
+            TokenString = tokenString;
+            UserId = userId;
+        }
+
+        public override string ToString() => "UserId: " + UserId;
+    }
+
+    internal class LoginResult : ILoginResult
+    {
+        public AccessToken AccessToken { get; set; }
+        public string Error { get; set; }
+        public IDictionary<string, object> ResultDictionary { get; set; }
+        public string RawResult { get; set; }
+        public bool Cancelled { get; set; }
+    }
+
+    public static class FB
+    {
+        // The local test user every login signs in as.
+        public const string TestUserId = "100000000000001";
+
+        public static bool IsInitialized { get; private set; }
+        public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
+
+        public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+        {
+            StubLoop.Later(() =>
+            {
+                IsInitialized = true;
+                if (onInitComplete != null) onInitComplete();
+            });
+        }
+
+        public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+        {
+            StubLoop.Later(() =>
+            {
+                var result = new LoginResult();
+                if (!IsInitialized)
+                    result.Error = "FB.Init has not been called";
+                else
+                {
+                    result.AccessToken = AccessToken.CurrentAccessToken = new AccessToken("local-test-token-" + TestUserId, TestUserId);
+                    result.ResultDictionary = new Dictionary<string, object> { ["user_id"] = TestUserId, ["access_token"] = result.AccessToken.TokenString };
+                    result.RawResult = JSON.JsonEncode(result.ResultDictionary);
+                }
+                if (callback != null) callback(result);
+            });
+        }
+
+        public static void LogOut()
+        {
+            AccessToken.CurrentAccessToken = null;
+        }
+    }
+}
