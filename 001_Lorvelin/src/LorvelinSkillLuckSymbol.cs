@@ -16,7 +16,7 @@ public class LorvelinSkillLuckSymbol : LorvelinSkill {
 	/// </summary>
 	protected override void BlockConditionTest ()
 	{
-		if(MonoSingleton<GlobleStateController>.instance.currentState==GlobleStateController.GameStates.PLAYING)
+		if(MonoSingleton<GlobleStateController>.instance.currentState==GlobleStateController.GameStates.ENABLE_INPUT)
 		{
 			OnBlockConditionReached();
 		}

@@ -255,7 +255,7 @@ public class TrickManager : MonoBehaviour
 			// only while the global state is battle; otherwise the trick keeps running past its
 			// length.
 			if (runingTime <= Time.deltaTime &&
-				MonoSingleton<GlobleStateController>.instance.currentState == GlobleStateController.State.BattleState)
+				MonoSingleton<GlobleStateController>.instance.currentState == GlobleStateController.GameStates.ENABLE_INPUT)
 			{
 				StopTrick();
 			}
@@ -287,7 +287,7 @@ public class TrickManager : MonoBehaviour
 				// other tricks cast right away.
 				if (currentTrick is TrickColorFilter)
 				{
-					if (MonoSingleton<GlobleStateController>.instance.currentState == GlobleStateController.State.BattleState)
+					if (MonoSingleton<GlobleStateController>.instance.currentState == GlobleStateController.GameStates.ENABLE_INPUT)
 					{
 						// CastTrick switches to RUNING, so the decrement below starts counting
 						// down trickLength in the same frame.

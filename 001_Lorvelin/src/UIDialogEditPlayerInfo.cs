@@ -200,7 +200,7 @@ public class UIDialogEditPlayerInfo : UIViewControlBase
                 || upAsync.error.code == Lorvelin.Net.ErrorCode.InvalidPartnerResponse)
             {
                 MessageBox.Show(LocalizationManager.Get("LOC_SYSTEM_MSG_INFO_TITLE"),
-                    upAsync.error.message, MessageBox.EType.OK, LocalizationManager.Get("LOC_OK"));
+                    upAsync.error.message, MBButtonStyle.OneButton, LocalizationManager.Get("LOC_OK"));
             }
             Debug.Log(string.Format("<color=red>up displayname failed!</color>"));
             yield break;

@@ -105,9 +105,9 @@ public class UIRefreshCardBut : MonoBehaviour {
   }
 
   private IEnumerator DelayedRefresh() {
-    // A refresh happens only while the global state is IDLE. Otherwise the click is dropped
+    // A refresh happens only while the global state enables input. Otherwise the click is dropped
     // without using a refresh.
-    if (remainingRefreshTimes > 0 && MonoSingleton<GlobleStateController>.instance.currentState == EGlobleStates.IDLE) {
+    if (remainingRefreshTimes > 0 && MonoSingleton<GlobleStateController>.instance.currentState == GlobleStateController.GameStates.ENABLE_INPUT) {
       // The count is reduced before the delay, so a second path cannot spend the same refresh
       // during the wait.
       remainingRefreshTimes -= 1;

@@ -1057,7 +1057,7 @@ public class UISceneLogin : MonoBehaviour
 
 		if(AppVersionUtils.Lower(Application.version, gsResult.result.appVersion))
 		{
-			MessageBox mb = MessageBox.Show(LocalizationManager.Get(LOC_UPDATEVERSION_TITLE), LocalizationManager.Get(LOC_UPDATEVERSION), MessageBox.MessageBoxModes.ONE_OPTION_MESSAGE,
+			MessageBox mb = MessageBox.Show(LocalizationManager.Get(LOC_UPDATEVERSION_TITLE), LocalizationManager.Get(LOC_UPDATEVERSION), MBButtonStyle.OneButton,
 				LocalizationManager.Get(LOC_UPDATEVERSION_BUTTON));
 			mb.onResult = new Callback<MessageBox, MBButton>((MessageBox m, MBButton btnId) =>
 	            {

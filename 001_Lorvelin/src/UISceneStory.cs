@@ -171,7 +171,7 @@ public class UISceneStory : UIViewControlBase
             // Only a network error offers a retry; other errors end silently.
             if (gecResult.error.code == ErrorCode.NetworkError)
             {
-                var mb = MessageBox.Show(LocalizationManager.Get("LOC_ERRMES_TITLE"), LocalizationManager.Get("LOC_SYSTEM_MSG_NOCONNECTION_RETRYONLY"), MessageBoxType.RetryOnly, LocalizationManager.Get("LOC_RETRY"));
+                var mb = MessageBox.Show(LocalizationManager.Get("LOC_ERRMES_TITLE"), LocalizationManager.Get("LOC_SYSTEM_MSG_NOCONNECTION_RETRYONLY"), MBButtonStyle.OneButton, LocalizationManager.Get("LOC_RETRY"));
                 mb.onResult = (box, btnId) =>
                 {
                     // The retry invokes the three-argument overload, the request routine itself,
