@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using MemoryDispatcher;
+using Lorvelin.Net;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Lorvelin.Tests
+{
+    public class FrameProfileTests
+    {
+        private static UserProfile NewCurrentProfile(string id)
+        {
+            UserProfileManager.instance.Initialize("FrameTests-" + Guid.NewGuid().ToString("N"));
+            UserProfile.current = UserProfileManager.instance.CreateDefaultProfile();
+            UserProfile.current.account.id = id;
+            return UserProfile.current;
+        }
+
+        [Fact]
+        public void ProfileSavedIsLoadedBackByItsId()
+        {
+            UserProfile profile = NewCurrentProfile("player-1");
+            profile.userInfo.nickname = "Ann";
+            profile.gameInfo.gold = 1234;
+            profile.gameInfo.lastEnergyRechargeTime = 99L;
+            profile.gameInfo.pveProgressInfos[1001] = new PVEProgressInfo { chapter = 1, level = 1, missionId = 1001, star = 3, locked = false };
+            profile.gameInfo.lorvelinInfos["Lorvelin_1"] = new LorvelinInfo("Lorvelin_1", 2);
+            profile.gameInfo.powerInfos["Power_1"] = new PowerInfo("Power_1", 3);
+            profile.gameInfo.powerEquipedInfos.powers[0] = 7;
+            UserProfileManager.instance.Save();
+
+            UserProfile loaded = UserProfileManager.instance.Load("player-1");
+
+            Assert.NotSame(profile, loaded);
+            Assert.Equal("Ann", loaded.userInfo.nickname);
+            Assert.Equal(1234, loaded.gameInfo.gold);
+            Assert.Equal(99L, loaded.gameInfo.lastEnergyRechargeTime);
+            Assert.Equal(3, loaded.gameInfo.pveProgressInfos[1001].star);
+            Assert.Equal(2, loaded.gameInfo.lorvelinInfos["Lorvelin_1"].level);
+            Assert.Equal(3, loaded.gameInfo.powerInfos["Power_1"].level);
+            Assert.Equal(7, loaded.gameInfo.powerEquipedInfos.powers[0]);
+            Assert.Null(UserProfileManager.instance.Load("nobody"));
+        }
+
+        [Fact]
+        public void ServerItemsSetTotalsLocalItemsAddAndANewLorvelinIsUnlockedOnce()
+        {
+            GameInfo info = NewCurrentProfile("player-2").gameInfo;
+            info.gold = 100;
+            var unlocked = new List<object>();
+            EventDispatcher.EventCallback onUnlock = e => unlocked.Add(e.eventValue);
+            EventDispatcher.Instance.RegistEventListener("LorvelinUnlocked", onUnlock);
+            try
+            {
+                var lorvelin = new ItemInfo { id = "Lorvelin_9", type = ItemType.Lorvelin, count = 1 };
+                UserProfileManager.instance.UpdateItems(new List<ItemInfo> { new ItemInfo { id = "SC", type = ItemType.Gold, count = 500 }, lorvelin });
+                UserProfileManager.instance.ModifyItems(new List<ItemInfo> { new ItemInfo { id = "SC", type = ItemType.Gold, count = 20 }, lorvelin });
+                EventDispatcher.Instance.OnTick();
+            }
+            finally
+            {
+                EventDispatcher.Instance.RemoveEventListener("LorvelinUnlocked", onUnlock);
+            }
+
+            Assert.Equal(520, info.gold);
+            Assert.Equal(1, info.lorvelinInfos["Lorvelin_9"].level);
+            Assert.True(info.hasNewLorvelin);
+            Assert.Equal(new object[] { "Lorvelin_9" }, unlocked);
+        }
+
+        [Fact]
+        public void InventoryEntryWithNoCountLeft_IsRemoved()
+        {
+            GameInfo info = NewCurrentProfile("player-3").gameInfo;
+            UserProfileManager.instance.UpdateInventory(new List<InventoryItem> { new InventoryItem { uid = "u1", id = "Card_1", count = 2 } });
+            Assert.Equal(2, info.inventoryItems["u1"].count);
+
+            UserProfileManager.instance.UpdateInventory(new List<InventoryItem> { new InventoryItem { uid = "u1", id = "Card_1", count = 0 } });
+            Assert.False(info.inventoryItems.ContainsKey("u1"));
+        }
+
+        [Fact]
+        public void LoginRecordIsKeptUntilDeleted()
+        {
+            LoginRecordManager.instance.Save(new LoginRecord { channel = "device", internalId = "player-4" });
+            Assert.Equal("player-4", LoginRecordManager.instance.Load().internalId);
+
+            LoginRecordManager.instance.Delete();
+            Assert.Null(LoginRecordManager.instance.Load());
+        }
+
+        [Fact]
+        public void MessageBoxButtonClickAnswersTheWaitingResultAndClosesTheBox()
+        {
+            var result = new AsyncDialogResult();
+            MessageBox box = MessageBox.Show("Title", "Leave?", MBButtonStyle.Ok_Cancel, "OK", "Cancel");
+            box.onResult = (b, button) => result.clicked = button;
+            Assert.True(result.MoveNext());
+
+            Transform cancel = box.transform.Find("Option2");
+            Assert.Equal("Cancel", cancel.GetComponentInChildren<Text>().text);
+            cancel.GetComponent<Button>().onClick.Invoke();
+
+            Assert.False(result.MoveNext());
+            Assert.Equal(MBButton.Option2, result.clicked);
+        }
+
+        [Fact]
+        public void ScreenStackPopReturnsToTheScreenBelowAndToTheMainMenuAtTheBottom()
+        {
+            UIContextManager stack = new GameObject("ContextManager").AddComponent<UIContextManager>();
+            GameObject shop = new GameObject("Shop");
+            GameObject energy = new GameObject("Energy");
+            stack.Push(shop, AnalyticsLogger.EScreenType.SHOP);
+            stack.Push(energy, AnalyticsLogger.EScreenType.DIALOG_BUY_ENERGY);
+            Assert.True(stack.HasScreenInStack(AnalyticsLogger.EScreenType.SHOP));
+
+            stack.Pop();
+            Assert.False(energy.activeSelf);
+            Assert.Equal(AnalyticsLogger.EScreenType.SHOP, stack.TopScreenType);
+            stack.Pop();
+            Assert.Equal(AnalyticsLogger.EScreenType.MAIN_MENU, stack.TopScreenType);
+            Assert.False(stack.HasScreenInStack(AnalyticsLogger.EScreenType.SHOP));
+        }
+    }
+}
