@@ -1,2 +1,2 @@
-// The loading state of a data manager: the same states as LorvelinDataManager's.
-global using EDataState = LorvelinDataManager.ELorvelinDataState;
+// The loading state of a data manager: the states of StoryDataManager's (and LorvelinDataManager's).
+global using EDataState = StoryDataManager.EStoryDataState;
