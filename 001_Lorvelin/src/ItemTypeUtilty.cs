@@ -1,4 +1,3 @@
-using Lorvelin.Net;
 
 /// <summary>
 /// The type of an item from its id: the currencies SC (gold), HC (gems), AP (energy) and OE

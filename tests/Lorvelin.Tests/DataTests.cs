@@ -51,10 +51,10 @@ namespace Lorvelin.Tests
             foreach (var box in new[] { "Bx_Store_Silver", "Bx_Store_Gold", "Bx_PVP_S", "Bx_PVP_M", "Bx_PVP_L", "Bx_Event_M", "Bx_Event_L" })
                 Assert.Equal(box, data.rewardBoxInfos[ShopDataManager.instance.GetBoxID(box)].id);
             foreach (var item in PVEDataManager.instance.missionRewardInfos.Values.SelectMany(r => r.Keys).Distinct())
-                Assert.NotEqual(Lorvelin.Net.ItemType.Unknown, ItemTypeUtilty.GetType(item));
-            Assert.Equal(Lorvelin.Net.ItemType.LorvelinCard, ItemTypeUtilty.GetType("LorvelinCard_2"));
-            Assert.Equal(Lorvelin.Net.ItemType.Power, ItemTypeUtilty.GetType("Power_1"));
-            Assert.Equal(Lorvelin.Net.ItemType.Default, ItemTypeUtilty.GetType("gacha_gold_1"));
+                Assert.NotEqual(ItemType.Unknown, ItemTypeUtilty.GetType(item));
+            Assert.Equal(ItemType.LorvelinCard, ItemTypeUtilty.GetType("LorvelinCard_2"));
+            Assert.Equal(ItemType.Power, ItemTypeUtilty.GetType("Power_1"));
+            Assert.Equal(ItemType.Default, ItemTypeUtilty.GetType("gacha_gold_1"));
         }
 
         [Fact]
