@@ -1,4 +1,3 @@
-
 /// <summary>
 /// The type of an item from its id: the currencies SC (gold), HC (gems), AP (energy) and OE
 /// (online energy), DuelPoint, Experience, boxes Bx_*, cards LorvelinCard_n / PowerCard_n,
