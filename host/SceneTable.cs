@@ -39,6 +39,8 @@ public static class SceneTable
             O("GlobalUIHint", "GlobalUIHint"),
             O("LoadingManager", "LoadingManager"),
             O("BattleSession", "BattleManager"),
+            O("BattleSession/CardContainer"),
+            O("BattleSession/LorvelinCharacterBattleContainer", "UILorvelinCharacterInBattle"),
             O("UIManager", "Canvas", "UIManagerForBattle"),
             O("UIManager/UISceneMainMenu", "UISceneMainMenu"),
             O("UIManager/UISceneStory", "UISceneStory"),

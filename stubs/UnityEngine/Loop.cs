@@ -128,7 +128,7 @@ namespace UnityEngine
         {
             foreach (var g in Engine.objects.Where(g => g.transform.p == null).ToList()) Engine.DestroyNow(g);
             Engine.objects.Clear(); Engine.behaviours.Clear(); Engine.coroutines.Clear(); Engine.invokes.Clear();
-            Engine.destroyQueue.Clear(); Engine.loads.Clear(); Engine.pending = null; Resources.cache.Clear(); PlayerPrefs.prefs = null;
+            Engine.destroyQueue.Clear(); Engine.loads.Clear(); Engine.pending = null; Engine.depthOf.Clear(); Resources.cache.Clear(); PlayerPrefs.prefs = null;
             Time.time = Time.unscaledTime = Time.realtimeSinceStartup = Engine.fixedTime = Engine.levelStart = 0;
             Time.frameCount = 0; Time.timeScale = 1; Engine.level = ""; QuitRequested = false;
             EventSystems.EventSystem.current = null;
@@ -279,17 +279,17 @@ namespace UnityEngine
         // A new component: filled and woken at once, or at the end of the scene build / clone that made it.
         internal static void Added(Component c)
         {
-            if (pending != null) { pending.Add(c); return; }
+            if (pending != null) { pending.Add(c); if (depth > 0) depthOf[c] = depth; return; }
             Fill(c);
             if (c.go.Live) Wake(c);
         }
 
+        // Builds, then fills references (the objects this makes are filled in turn), then wakes all in order.
         internal static void Batch(Action build, bool fill)
         {
             var outer = pending; var mine = pending = new List<Component>();
-            try { Call(build); }
+            try { Call(build); if (fill) for (int i = 0; i < mine.Count; i++) Fill(mine[i]); }
             finally { pending = outer; }
-            if (fill) foreach (var c in mine) Fill(c);
             foreach (var c in mine) if (!c.destroyed && c.go.Live) Wake(c);
         }
 
@@ -461,7 +461,15 @@ namespace UnityEngine
         // A field named as a prefab gets a prefab outside the scene, with the game class its name gives.
         const int MaxFillDepth = 3;
         static int depth;
+        internal static readonly Dictionary<Component, int> depthOf = new Dictionary<Component, int>(ReferenceEqualityComparer.Instance);
         internal static void Fill(Component c)
+        {
+            int saved = depth;
+            if (depthOf.Remove(c, out var d)) depth = d;
+            try { FillFields(c); } finally { depth = saved; }
+        }
+
+        static void FillFields(Component c)
         {
             if (c.GetType().Assembly == engineAsm) return;
             foreach (var f in Fields(c.GetType()).Where(Serialized).ToList())
