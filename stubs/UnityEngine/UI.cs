@@ -63,7 +63,7 @@ namespace UnityEngine.EventSystems
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) => currentSelectedGameObject = selected;
         public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
         void OnEnable() => current = this;
-        void OnDisable() { if (current == this) current = (EventSystem)FindObjectOfType(typeof(EventSystem)); }
+        void OnDisable() { if (current == this) current = FindObjectsOfType<EventSystem>().FirstOrDefault(e => e != this && e.enabled); }
     }
 
     public interface IEventSystemHandler { }
