@@ -78,7 +78,7 @@ namespace UnityEngine
         // A prefab: an object outside every scene (it runs no messages) carrying the given class.
         internal static GameObject Prefab(string name, Type cls)
         {
-            var g = new GameObject(name) { asset = true };
+            var g = new GameObject(name) { asset = true, made = true };
             if (cls != null) g.AddComponent(cls);
             return g;
         }

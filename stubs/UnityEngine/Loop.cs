@@ -213,6 +213,7 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         internal static readonly Dictionary<string, Action<GameObject>> prefabs = new Dictionary<string, Action<GameObject>>();
         internal static List<Component> pending;
+        internal static bool building;
         internal static float fixedTime, levelStart;
         internal static string level = "";
         static readonly Dictionary<(Type, string), MethodInfo> msgs = new Dictionary<(Type, string), MethodInfo>();
@@ -352,7 +353,8 @@ namespace UnityEngine
             if (!scenes.TryGetValue(name, out var build)) { Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings"); return; }
             foreach (var g in Scene().Where(g => !g.keep)) DestroyNow(g);
             level = name; levelStart = Time.time;
-            Batch(build, true);
+            building = true;
+            Batch(() => { try { build(); } finally { building = false; } }, true);
         }
 
         // ---- coroutines ----
@@ -410,7 +412,7 @@ namespace UnityEngine
                 GameObject Make(GameObject s, Transform parent)
                 {
                     var d = new GameObject(s.name) { tag = s.tag, layer = s.layer };
-                    d.self = s.self;
+                    d.self = s.self; d.made = s.made;
                     var st = (RectTransform)s.transform; var dt = (RectTransform)d.transform;
                     dt.localPosition = st.localPosition; dt.localScale = st.localScale; dt.localRotation = st.localRotation;
                     dt.anchoredPosition = st.anchoredPosition; dt.sizeDelta = st.sizeDelta; dt.pivot = st.pivot;
@@ -505,7 +507,7 @@ namespace UnityEngine
 
         static GameObject Child(Component c, string name)
         {
-            var g = new GameObject(name);
+            var g = new GameObject(name) { made = true };
             g.transform.SetParent(c.transform, false);
             return g;
         }

@@ -38,7 +38,8 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> comps = new List<Component>();
-        internal bool self = true, keep, asset;
+        // made: scene or prefab data made by the engine (scene table, filled references, prefabs, their clones).
+        internal bool self = true, keep, asset, made = Engine.building;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public GameObject() : this("New Game Object") { }
@@ -63,8 +64,10 @@ namespace UnityEngine
             self = value;
             if (was != Live) Engine.Activation(this, !was);
         }
-        public T GetComponent<T>() => comps.OfType<T>().FirstOrDefault();
-        public Component GetComponent(Type type) => comps.FirstOrDefault(type.IsInstanceOfType);
+        public T GetComponent<T>() => comps.OfType<T>().FirstOrDefault() ?? (T)(object)Supply(typeof(T));
+        public Component GetComponent(Type type) => comps.FirstOrDefault(type.IsInstanceOfType) ?? Supply(type);
+        // The scene and prefab files are not written: a component asked of an object made from them is taken to be there.
+        Component Supply(Type t) => made && !destroyed && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) ? AddComponent(t) : null;
         public Component GetComponent(string type) => comps.FirstOrDefault(c => c.GetType().Name == type);
         public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
