@@ -55,7 +55,21 @@ public static class SceneTable
 
     // Inspector values by "Class.field", set on each such component of a scene before its Awake;
     // a Func<Component, object> value is called to make the value (e.g. an array of built children).
-    public static readonly Dictionary<string, object> Values = new Dictionary<string, object>();
+    public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
+    {
+        // Main menu buttons whose flash animators Update picks by index (0..4).
+        ["UISceneMainMenu.buttonFlashAnimators"] = Kids<Animator>(5, "ButtonFlash"),
+        // The seven day slots: each reward list's parent holds Day, ImgTitle and SunShineMask.
+        ["UIDialogLoginReward.rewardLists"] = (Func<Component, object>)(c => Enumerable.Range(1, 7).Select(i =>
+        {
+            var day = Kid(c.transform, "Day" + i);
+            foreach (var n in new[] { "Day", "ImgTitle", "SunShineMask" }) Kid(day.transform, n);
+            return Kid(day.transform, "Rewards").transform;
+        }).ToArray()),
+    };
+
+    static GameObject Kid(Transform parent, string name) { var g = new GameObject(name); g.transform.SetParent(parent, false); return g; }
+    static Func<Component, object> Kids<T>(int n, string name) where T : Component => c => Enumerable.Range(0, n).Select(i => Kid(c.transform, name + i).GetComponent<T>()).ToArray();
 
     // What prefab files hold beyond the class their name gives, by Resources path.
     public static readonly Dictionary<string, Action<GameObject>> Prefabs = new Dictionary<string, Action<GameObject>>
