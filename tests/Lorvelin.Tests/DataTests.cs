@@ -101,6 +101,7 @@ namespace Lorvelin.Tests
             Assert.True(BattleConfigs.LoadXml());
             Assert.True(SymbolColorConfigs.LoadXml());
             Assert.True(LoginRewardDataManager.LoadXml());
+            Assert.True(new UnityEngine.GameObject("Audio").AddComponent<AudioManager>().LoadXml());
             Assert.Equal(300, GameConfig.GetValue<int>("EnergyRechargeRate"));
             Assert.Contains(30, BattleConfigs.symbolIDList);
             Assert.Equal(ESymbolColor.BLUE, SymbolColorConfigs.symbolColorMatchDic["SymbolTheme1"][2]);
