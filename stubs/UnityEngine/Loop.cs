@@ -99,7 +99,7 @@ namespace UnityEngine
             }
             Time.time = now; Time.deltaTime = FrameTime * Time.timeScale;
             foreach (var mb in Engine.Running())
-                if (!mb.started && mb.go.Live && mb.on) { mb.started = true; if (Engine.Send(mb, "Start") is IEnumerator e) mb.StartCoroutine(e); }
+                if (!mb.started && !mb.destroyed && mb.go.Live && mb.on) { mb.started = true; if (Engine.Send(mb, "Start") is IEnumerator e) mb.StartCoroutine(e); }
             Engine.Each("Update");
             foreach (var t in Engine.invokes.Where(t => t.at <= Time.time).ToList())
             {
@@ -127,6 +127,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var g in Engine.objects.Where(g => g.transform.p == null).ToList()) Engine.DestroyNow(g);
+            foreach (var g in Engine.objects) { g.destroyed = true; foreach (var c in g.comps) c.destroyed = true; }
             Engine.objects.Clear(); Engine.behaviours.Clear(); Engine.coroutines.Clear(); Engine.invokes.Clear();
             Engine.destroyQueue.Clear(); Engine.loads.Clear(); Engine.pending = null; Engine.depthOf.Clear(); Resources.cache.Clear(); PlayerPrefs.prefs = null;
             Time.time = Time.unscaledTime = Time.realtimeSinceStartup = Engine.fixedTime = Engine.levelStart = 0;
@@ -168,7 +169,7 @@ namespace UnityEngine
 
         public static bool Type(string path, string text)
         {
-            var f = FindByPath(path)?.GetComponent<UI.InputField>();
+            var f = FindByPath(path)?.comps.OfType<UI.InputField>().FirstOrDefault();
             if (f == null || !f.isActiveAndEnabled) { Debug.LogWarning("type: no active InputField at " + path); return false; }
             Engine.Call(() => { f.text = text; f.onEndEdit.Invoke(text); });
             return true;
@@ -238,7 +239,7 @@ namespace UnityEngine
             }
         }
         internal static List<MonoBehaviour> Running() => behaviours.Where(b => !b.destroyed && b.awoken).ToList();
-        internal static void Each(string message) { foreach (var mb in Running()) if (mb.on && mb.started && mb.go.Live) Send(mb, message); }
+        internal static void Each(string message) { foreach (var mb in Running()) if (mb.on && mb.started && !mb.destroyed && mb.go.Live) Send(mb, message); }
 
         internal static MethodInfo Msg(Type t, string name)
         {
