@@ -157,8 +157,8 @@ namespace UnityEngine
         // then OnMouseDown/OnMouseUp on the object itself, as a touch on its collider.
         public static bool Click(string path)
         {
-            var go = FindByPath(path);
-            if (go == null || !go.activeInHierarchy) { Debug.LogWarning("click: no active object at " + path); return false; }
+            var go = FindByPath(path, true);
+            if (go == null) { Debug.LogWarning("click: no active object at " + path); return false; }
             var e = new EventSystems.PointerEventData(EventSystems.EventSystem.current) { pointerPress = go };
             Engine.Bubble<EventSystems.IPointerDownHandler>(go, h => h.OnPointerDown(e));
             Engine.Bubble<EventSystems.IPointerUpHandler>(go, h => h.OnPointerUp(e));
@@ -169,7 +169,7 @@ namespace UnityEngine
 
         public static bool Type(string path, string text)
         {
-            var f = FindByPath(path)?.comps.OfType<UI.InputField>().FirstOrDefault();
+            var f = FindByPath(path, true)?.comps.OfType<UI.InputField>().FirstOrDefault();
             if (f == null || !f.isActiveAndEnabled) { Debug.LogWarning("type: no active InputField at " + path); return false; }
             Engine.Call(() => { f.text = text; f.onEndEdit.Invoke(text); });
             return true;
@@ -197,7 +197,7 @@ namespace UnityEngine
                 foreach (var k in g.transform.kids) Line(k.gameObject, depth + 1);
             }
             if (path == null) foreach (var r in Engine.Scene()) Line(r, 0);
-            else { var g = FindByPath(path); if (g == null) return "no object at " + path + "\n"; Line(g, 0); }
+            else { var g = FindByPath(path, true) ?? FindByPath(path); if (g == null) return "no object at " + path + "\n"; Line(g, 0); }
             return sb.ToString();
         }
     }
