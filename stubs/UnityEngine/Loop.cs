@@ -142,15 +142,10 @@ namespace UnityEngine
         public static GameObject FindByPath(string path, bool activeOnly = false)
         {
             if (string.IsNullOrEmpty(path)) return null;
-            var parts = path.TrimStart('/').Split(new[] { '/' }, 2);
-            if (!path.Contains('/')) return Engine.Live(typeof(GameObject)).Cast<GameObject>().FirstOrDefault(g => g.name == path)
-                ?? (activeOnly ? null : Engine.Scene().SelectMany(Engine.Tree).FirstOrDefault(g => g.name == path));
-            foreach (var r in Engine.Scene().Where(g => g.name == parts[0] && (!activeOnly || g.activeInHierarchy)))
-            {
-                var t = parts.Length == 1 ? r.transform : r.transform.Find(parts[1]);
-                if (t != null && (!activeOnly || t.gameObject.activeInHierarchy)) return t.gameObject;
-            }
-            return null;
+            var parts = path.TrimStart('/').Split('/');
+            var gs = (path.Contains('/') ? Engine.Scene() : Engine.Scene().SelectMany(Engine.Tree)).Where(g => g.name == parts[0]);
+            foreach (var part in parts.Skip(1)) gs = gs.SelectMany(g => g.transform.kids).Select(k => k.gameObject).Where(g => g.name == part);
+            return gs.FirstOrDefault(g => !activeOnly || g.activeInHierarchy);
         }
 
         // Pointer down, up and click on the active object at path, each to the first handler up the hierarchy;
