@@ -33,5 +33,18 @@ namespace Lorvelin.Tests
             Assert.Same(single, MonoSingleton<GlobleStateController>.instance);
             Assert.True(single != null);
         }
+
+        [Fact]
+        public void TheStartsScenesHoldWhatTheManagersLookUpByNameAndTag()
+        {
+            TestEngine.Boot("LoginScene");
+            Assert.Contains("Canvas\n  UISceneLogin\n", Headless.Show());
+            Headless.LoadScene("MainScenes");
+            Assert.Null(Headless.FindByPath("Canvas"));
+            Assert.NotNull(GameObject.FindGameObjectWithTag("Localization"));
+            Assert.NotNull(GameObject.Find("EventSystem"));
+            foreach (var path in new[] { "UIManager/DialogContainer", "BattleSession", "UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/ArrowL" })
+                Assert.NotNull(Headless.FindByPath(path));
+        }
     }
 }
