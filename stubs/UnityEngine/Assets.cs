@@ -11,14 +11,9 @@ namespace UnityEngine
     {
         static void Write(string level, object m) => Console.Out.WriteLine(level + (m?.ToString() ?? "Null").Replace("\r", "").Replace("\n", " | "));
         public static void Log(object message) => Write("", message);
-        public static void Log(object message, Object context) => Write("", message);
         public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
         public static void LogWarning(object message) => Write("Warning: ", message);
-        public static void LogWarning(object message, Object context) => Write("Warning: ", message);
-        public static void LogWarningFormat(string format, params object[] args) => Write("Warning: ", string.Format(format, args));
         public static void LogError(object message) => Write("Error: ", message);
-        public static void LogError(object message, Object context) => Write("Error: ", message);
-        public static void LogErrorFormat(string format, params object[] args) => Write("Error: ", string.Format(format, args));
         public static void LogException(Exception e) => Write("Exception: ", e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n').FirstOrDefault()?.Trim());
     }
 
@@ -122,17 +117,12 @@ namespace UnityEngine
         static void Set(string key, object v) { P()[key] = v; Save(); }
         static T Get<T>(string key, T def) => P().TryGetValue(key, out var v) && v is T t ? t : def;
         public static void SetInt(string key, int value) => Set(key, value);
-        public static int GetInt(string key) => Get(key, 0);
         public static int GetInt(string key, int defaultValue) => Get(key, defaultValue);
         public static void SetFloat(string key, float value) => Set(key, value);
         public static float GetFloat(string key) => Get(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => Get(key, defaultValue);
         public static void SetString(string key, string value) => Set(key, value ?? "");
         public static string GetString(string key) => Get(key, "");
-        public static string GetString(string key, string defaultValue) => Get(key, defaultValue);
         public static bool HasKey(string key) => P().ContainsKey(key);
-        public static void DeleteKey(string key) { P().Remove(key); Save(); }
-        public static void DeleteAll() { P().Clear(); Save(); }
         public static void Save() => File.WriteAllLines(file ?? Path.Combine(Engine.DataDir(), "PlayerPrefs.txt"), P().Select(kv =>
             (kv.Value is int ? "i" : kv.Value is float ? "f" : "s") + "\t" + Uri.EscapeDataString(kv.Key) + "\t" +
             Uri.EscapeDataString(kv.Value is float fl ? fl.ToString("R", System.Globalization.CultureInfo.InvariantCulture) : kv.Value.ToString())));
@@ -149,7 +139,6 @@ namespace UnityEngine
     {
         public static string deviceUniqueIdentifier => Environment.GetEnvironmentVariable("LORVELIN_DEVICE_ID") ?? "headless-device-0001";
         public static string deviceModel => "Headless Phone";
-        public static string deviceName => "headless";
         public static DeviceType deviceType => DeviceType.Handheld;
         public static string operatingSystem => "Android OS 9 / API-28";
     }
@@ -173,23 +162,20 @@ namespace UnityEngine
     {
         public Rect rect { get; private set; }
         public Rect textureRect => rect;
-        public Texture2D texture { get; private set; }
         public Vector2[] uv { get; } = { new Vector2(0, 1), new Vector2(1, 1), new Vector2(1, 0), new Vector2(0, 0) };
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { rect = rect, texture = texture, name = texture?.name };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { rect = rect, name = texture?.name };
     }
 
-    public class Texture : Object { public int width { get; set; } public int height { get; set; } }
-    public sealed class Texture2D : Texture { public Texture2D() { } public Texture2D(int width, int height) { this.width = width; this.height = height; } }
+    public class Texture : Object { }
+    public sealed class Texture2D : Texture { }
     public sealed class Font : Object { }
 
     public class Material : Object
     {
         readonly Dictionary<string, object> props = new Dictionary<string, object>();
         public Material() { }
-        public Material(Material source) { name = source?.name; mainTextureOffset = source?.mainTextureOffset ?? default; }
         public Vector2 mainTextureOffset { get; set; }
         public void SetFloat(string name, float value) => props[name] = value;
-        public float GetFloat(string name) => props.TryGetValue(name, out var v) && v is float f ? f : 0;
         public void SetVector(string name, Vector4 v) => props[name] = v;
     }
 
@@ -199,27 +185,20 @@ namespace UnityEngine
         // How a request is answered: set by an in-process server stand-in; without one the request fails (no network here).
         public static Func<string, byte[], Dictionary<string, string>, string> Transport;
         readonly int ready;
-        public WWW(string url) : this(url, null, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url; ready = Time.frameCount + 1;
-            if (Transport == null) error = "Cannot resolve destination host";
-            else try { text = Transport(url, postData, headers) ?? ""; } catch (Exception e) { error = e.Message; }
+            ready = Time.frameCount + 1;
+            if (Transport == null) Debug.LogWarning("WWW: no network here for " + url);
+            else try { text = Transport(url, postData, headers) ?? ""; } catch (Exception e) { Debug.LogWarning("WWW: " + e.Message); }
         }
-        public string url { get; }
         public string text { get; } = "";
-        public string error { get; }
-        public byte[] bytes => Encoding.UTF8.GetBytes(text);
-        public bool isDone => Time.frameCount >= ready;
-        public override bool keepWaiting => !isDone;
+        public override bool keepWaiting => Time.frameCount < ready;
     }
 
     public class WWWForm
     {
         readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
-        public Dictionary<string, string> headers => new Dictionary<string, string> { ["Content-Type"] = "application/x-www-form-urlencoded" };
         public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value ?? ""))));
     }
 }

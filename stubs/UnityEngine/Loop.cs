@@ -35,9 +35,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal bool done;
-        public bool isDone => done;
-        public float progress => done ? 1 : 0;
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public class Time
@@ -49,7 +46,6 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1;
         public static float realtimeSinceStartup { get; internal set; }
-        public static float timeSinceLevelLoad => time - Engine.levelStart;
         public static int frameCount { get; internal set; }
     }
 
@@ -60,7 +56,6 @@ namespace UnityEngine
         public static string version => "1.0.0";
         public static string productName => "Lorvelin";
         public static int targetFrameRate { get; set; }
-        public static bool isPlaying => true;
         public static void Quit() => Headless.QuitRequested = true;
         public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
         [Obsolete("Use SceneManager.LoadScene")]
@@ -130,7 +125,7 @@ namespace UnityEngine
             foreach (var g in Engine.objects) { g.destroyed = true; foreach (var c in g.comps) c.destroyed = true; }
             Engine.objects.Clear(); Engine.behaviours.Clear(); Engine.coroutines.Clear(); Engine.invokes.Clear();
             Engine.destroyQueue.Clear(); Engine.loads.Clear(); Engine.pending = null; Engine.depthOf.Clear(); Resources.cache.Clear(); PlayerPrefs.prefs = null;
-            Time.time = Time.unscaledTime = Time.realtimeSinceStartup = Engine.fixedTime = Engine.levelStart = 0;
+            Time.time = Time.unscaledTime = Time.realtimeSinceStartup = Engine.fixedTime = 0;
             Time.frameCount = 0; Time.timeScale = 1; Engine.level = ""; QuitRequested = false;
             EventSystems.EventSystem.current = null;
         }
@@ -210,7 +205,7 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Action<GameObject>> prefabs = new Dictionary<string, Action<GameObject>>();
         internal static List<Component> pending;
         internal static bool building;
-        internal static float fixedTime, levelStart;
+        internal static float fixedTime;
         internal static string level = "";
         static readonly Dictionary<(Type, string), MethodInfo> msgs = new Dictionary<(Type, string), MethodInfo>();
         internal static readonly Assembly engineAsm = typeof(Object).Assembly;
@@ -348,7 +343,7 @@ namespace UnityEngine
         {
             if (!scenes.TryGetValue(name, out var build)) { Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings"); return; }
             foreach (var g in Scene().Where(g => !g.keep)) DestroyNow(g);
-            level = name; levelStart = Time.time;
+            level = name;
             building = true;
             Batch(() => { try { build(); } finally { building = false; } }, true);
         }
@@ -411,7 +406,7 @@ namespace UnityEngine
                     d.self = s.self; d.made = s.made;
                     var st = (RectTransform)s.transform; var dt = (RectTransform)d.transform;
                     dt.localPosition = st.localPosition; dt.localScale = st.localScale; dt.localRotation = st.localRotation;
-                    dt.anchoredPosition = st.anchoredPosition; dt.sizeDelta = st.sizeDelta; dt.pivot = st.pivot;
+                    dt.anchoredPosition = st.anchoredPosition; dt.sizeDelta = st.sizeDelta;
                     if (parent != null) { dt.p = parent; parent.kids.Add(dt); }
                     m[s] = d; m[st] = dt;
                     foreach (var c in s.comps.Skip(1)) m[c] = d.AddComponent(c.GetType());

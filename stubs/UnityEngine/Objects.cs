@@ -56,7 +56,6 @@ namespace UnityEngine
         public bool activeInHierarchy => self && !destroyed && (transform.p == null || transform.p.gameObject.activeInHierarchy);
         // Active in a scene: prefab assets from Resources are outside every scene and run no messages.
         internal bool Live => activeInHierarchy && !transform.root.gameObject.asset;
-        public bool CompareTag(string t) => tag == t;
         public void SetActive(bool value)
         {
             if (self == value) return;
@@ -69,11 +68,8 @@ namespace UnityEngine
         // The scene and prefab files are not written: a component asked of an object made from them is taken to be there.
         Component Supply(Type t) => made && !destroyed && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) ? AddComponent(t) : null;
         public Component GetComponent(string type) => comps.FirstOrDefault(c => c.GetType().Name == type);
-        public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => Engine.Tree(this).Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.comps.OfType<T>()).ToArray();
-        public T GetComponentInParent<T>() { for (var t = transform; t != null; t = t.p) { var c = t.gameObject.comps.OfType<T>().FirstOrDefault(); if (c != null) return c; } return default; }
+        public T[] GetComponentsInChildren<T>() => Engine.Tree(this).Where(g => g.activeInHierarchy).SelectMany(g => g.comps.OfType<T>()).ToArray();
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
@@ -85,7 +81,6 @@ namespace UnityEngine
             Engine.Added(c);
             return c;
         }
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
@@ -96,7 +91,6 @@ namespace UnityEngine
             if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
         public static GameObject Find(string name) => Headless.FindByPath(name, true);
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
         public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.Live(typeof(GameObject)).Cast<GameObject>().Where(g => g.tag == tag).ToArray();
     }
@@ -108,16 +102,9 @@ namespace UnityEngine
         internal override void SetName(string v) => go.name = v;
         public Transform transform => go.transform;
         public GameObject gameObject => go;
-        public string tag { get => go.tag; set => go.tag = value; }
-        public bool CompareTag(string t) => go.tag == t;
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => go.SendMessage(methodName, value, options);
         public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
         {
             bool any = false;
@@ -158,16 +145,11 @@ namespace UnityEngine
             return c;
         }
         public void StopCoroutine(IEnumerator routine) { foreach (var c in Engine.coroutines) if (c.owner == (object)this && c.root == routine) c.done = true; }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
         // StartCoroutine(string) is never used, so the string form finds nothing to stop (as in Unity).
         public void StopCoroutine(string methodName) { }
         public void StopAllCoroutines() { foreach (var c in Engine.coroutines) if (c.owner == (object)this) c.done = true; }
         public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Timer { owner = this, method = methodName, at = Time.time + time, rate = -1 });
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.invokes.Add(new Engine.Timer { owner = this, method = methodName, at = Time.time + time, rate = repeatRate });
-        public void CancelInvoke() => Engine.invokes.RemoveAll(t => t.owner == this);
-        public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(t => t.owner == this && t.method == methodName);
-        public bool IsInvoking(string methodName) => Engine.invokes.Any(t => t.owner == this && t.method == methodName);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object
@@ -221,8 +203,6 @@ namespace UnityEngine
         }
         [Obsolete("FindChild has been deprecated. Use Find instead (UnityUpgradable) -> Find([mscorlib] System.String)", false)]
         public Transform FindChild(string name) => Find(name);
-        public bool IsChildOf(Transform parent) { for (var t = this; t != null; t = t.p) if (t == parent) return true; return false; }
-        public int GetSiblingIndex() => p?.kids.IndexOf(this) ?? 0;
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         public void SetSiblingIndex(int index)
@@ -241,8 +221,6 @@ namespace UnityEngine
     {
         public Vector2 anchoredPosition { get; set; }
         public Vector2 sizeDelta { get; set; }
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
         public void SetSizeWithCurrentAnchors(Axis axis, float size) => sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
         public enum Axis { Horizontal, Vertical }
     }

@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         Material mat;
         public Material material { get => mat ?? (mat = new Material { name = name }); set => mat = value; }
-        public Material sharedMaterial { get => material; set => mat = value; }
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
@@ -24,7 +23,6 @@ namespace UnityEngine
 
     public sealed class TrailRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
-    public class MeshRenderer : Renderer { }
 
     public sealed class ParticleSystemRenderer : Renderer
     {
@@ -107,25 +105,22 @@ namespace UnityEngine
 
     public sealed class Camera : Behaviour
     {
-        public static Camera main => Engine.Live(typeof(Camera)).Cast<Camera>().FirstOrDefault(c => c.tag == "MainCamera");
+        public static Camera main => Engine.Live(typeof(Camera)).Cast<Camera>().FirstOrDefault(c => c.gameObject.tag == "MainCamera");
         public float orthographicSize { get; set; } = 5;
     }
 
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 
     public sealed class CanvasRenderer : Component { }
-    public sealed class Canvas : Behaviour { public int sortingOrder { get; set; } }
+    public sealed class Canvas : Behaviour { }
 
     public sealed class GUISkin : ScriptableObject
     {
         public GUIStyle button { get; set; } = new GUIStyle();
         public GUIStyle box { get; set; } = new GUIStyle();
-        public GUIStyle label { get; set; } = new GUIStyle();
     }
 
     public sealed class GUIStyle

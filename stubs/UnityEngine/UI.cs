@@ -18,7 +18,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void Invoke() { foreach (UnityAction c in calls.ToList()) c(); }
     }
 
@@ -26,7 +25,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in calls.ToList()) c(arg0); }
     }
 }
@@ -43,7 +41,6 @@ namespace UnityEngine.EventSystems
     public class BaseEventData : AbstractEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
-        public GameObject selectedObject { get; set; }
     }
 
     public class PointerEventData : BaseEventData
@@ -61,7 +58,6 @@ namespace UnityEngine.EventSystems
         public GameObject currentSelectedGameObject { get; private set; }
         public int pixelDragThreshold { get; set; } = 10;
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) => currentSelectedGameObject = selected;
-        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
         void OnEnable() => current = this;
         void OnDisable() { if (current == this) current = FindObjectsOfType<EventSystem>().FirstOrDefault(e => e != this && e.enabled); }
     }
@@ -95,7 +91,6 @@ namespace UnityEngine.UI
         public virtual string text { get; set; } = "";
         public Font font { get; set; } = new Font { name = "Arial" };
         public int fontSize { get; set; } = 14;
-        public TextAnchor alignment { get; set; }
     }
 
     public class Image : MaskableGraphic
@@ -134,34 +129,24 @@ namespace UnityEngine.UI
     public class Slider : Selectable
     {
         float v, max = 1;
-        public float minValue { get; set; }
         public float maxValue { get => max; set { max = value; this.value = v; } }
-        public float value { get => v; set { var n = Mathf.Clamp(value, minValue, max); if (n == v) return; v = n; onValueChanged.Invoke(n); } }
-        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-        [Serializable]
-        public class SliderEvent : UnityEvent<float> { }
+        public float value { get => v; set => v = Mathf.Clamp(value, 0, max); }
     }
 
     public class InputField : Selectable, IPointerClickHandler
     {
         string t = "";
-        public string text { get => t; set { value = value ?? ""; if (t == value) return; t = value; onValueChanged.Invoke(value); } }
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public string text { get => t; set => t = value ?? ""; }
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public bool isFocused => EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject;
-        public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) EventSystem.current?.SetSelectedGameObject(gameObject); }
+        public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) EventSystem.current?.SetSelectedGameObject(gameObject, null); }
         [Serializable]
         public class SubmitEvent : UnityEvent<string> { }
-        [Serializable]
-        public class OnChangeEvent : UnityEvent<string> { }
     }
 
     public class ScrollRect : UIBehaviour
     {
-        public RectTransform content { get; set; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
-        public float horizontalNormalizedPosition { get; set; }
         public float verticalNormalizedPosition { get; set; }
         public Vector2 velocity { get; set; }
     }
@@ -170,5 +155,4 @@ namespace UnityEngine.UI
     public abstract class LayoutGroup : UIBehaviour { }
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup { public float spacing { get; set; } }
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 }
