@@ -41,7 +41,7 @@ namespace PlayFab
         public static string TitleId { get; set; }
         public static WebRequestType RequestType { get; set; }
         public static int RequestTimeout { get; set; }
-        public static string DeviceUniqueIdentifier { get { return Environment.GetEnvironmentVariable("LORVELIN_DEVICE_ID") ?? "headless-device-0001"; } }
+        public static string DeviceUniqueIdentifier { get { return SystemInfo.deviceUniqueIdentifier; } }
     }
 
     public static class PlayFabClientAPI
@@ -121,28 +121,29 @@ namespace PlayFab.Internal
         public PlayFabException(PlayFabErrorCode code, string message) : base(message) { Code = code; }
     }
 
-    // Delivers queued replies from Update, as the SDK's HTTP layer does: never inside the call.
+    // Delivers queued replies from Update on a frame after the call's, as the SDK's HTTP layer does.
     public class PlayFabPump : MonoBehaviour
     {
         static PlayFabPump instance;
-        static readonly Queue<Action> queue = new Queue<Action>();
+        static readonly Queue<KeyValuePair<int, Action>> queue = new Queue<KeyValuePair<int, Action>>();
 
         public static void Post(Action reply)
         {
-            queue.Enqueue(reply);
             if (instance == null)
             {
+                queue.Clear(); // replies of a world the engine has reset
                 var go = new GameObject("PlayFabPump");
                 DontDestroyOnLoad(go);
                 instance = go.AddComponent<PlayFabPump>();
             }
+            queue.Enqueue(new KeyValuePair<int, Action>(Time.frameCount, reply));
         }
 
         void Update()
         {
-            for (int n = queue.Count; n > 0 && queue.Count > 0; n--)
+            while (queue.Count > 0 && queue.Peek().Key < Time.frameCount)
             {
-                try { queue.Dequeue()(); }
+                try { queue.Dequeue().Value(); }
                 catch (Exception e) { Debug.LogError(e); }
             }
         }

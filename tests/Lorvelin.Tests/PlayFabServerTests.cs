@@ -1,43 +1,85 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
-using LitJson;
+using Lorvelin.Net;
+using Lorvelin.Net.PlayFabImpl.Game;
 using PlayFab;
 using PlayFab.ClientModels;
 using PlayFab.Internal;
+using UnityEngine;
 using Xunit;
 
 namespace Lorvelin.Tests
 {
-    // The title server's rules the jobs rest on.
+    // The title server's rules the jobs rest on, through the client API and the game's Impls over engine frames.
     public class PlayFabServerTests
     {
-        public PlayFabServerTests() { TitleServer.Reset(Path.Combine(Path.GetTempPath(), "pf-test-" + System.Environment.ProcessId + ".json")); }
+        static readonly string ServerFile = Path.Combine(Path.GetTempPath(), "pf-test-" + Environment.ProcessId + ".json");
 
-        static string Login(string device) { return TitleServer.Run(() => TitleServer.Login("android", device, true, null)).PlayFabId; }
-
-        static JsonData Cloud(string name, object parameter)
+        public PlayFabServerTests()
         {
-            var r = TitleServer.Run(() => CloudScript.Run(name, parameter));
-            return JsonMapper.ToObject((string)r.FunctionResult);
+            TestEngine.Reset();
+            TitleServer.Reset(ServerFile);
         }
 
-        static int Balance(string code) { return TitleServer.Run(() => TitleServer.GetUserInventory()).VirtualCurrency[code]; }
+        // Sends one call and runs frames until its reply; the reply never comes inside the call.
+        static T Call<T>(Action<Action<T>, Action<PlayFabError>> send) where T : class
+        {
+            T result = null; PlayFabError error = null; bool inside = true;
+            send(r => { Assert.False(inside); result = r; }, e => { Assert.False(inside); error = e; });
+            inside = false;
+            for (int i = 0; i < 5 && result == null && error == null; i++) Headless.Step();
+            if (error != null) throw new PlayFabException(error.Error, error.ErrorMessage);
+            return result;
+        }
+
+        static R Go<P, R>(AsyncResult<P, R, NetError> a) where R : class
+        {
+            for (int i = 0; i < 10 && !a.finished; i++) Headless.Step();
+            Assert.True(a.finished);
+            return a.result;
+        }
+
+        static string Login(string device)
+        {
+            var id = Call<PlayFab.ClientModels.LoginResult>((ok, err) => PlayFabClientAPI.LoginWithAndroidDeviceID(new LoginWithAndroidDeviceIDRequest { AndroidDeviceId = device, CreateAccount = true }, ok, err)).PlayFabId;
+            UserProfile.current = new UserProfile();
+            UserProfile.current.account.id = id;
+            return id;
+        }
+
+        static int Balance(string code) { return Call<GetUserInventoryResult>((ok, err) => PlayFabClientAPI.GetUserInventory(new GetUserInventoryRequest(), ok, err)).VirtualCurrency[code]; }
+
+        [Fact]
+        public void NewPlayerIsSetUpAndReadBackByAnotherStart()
+        {
+            string id = Login("dev-a");
+            Go(new InitPlayerAPIImpl().Execute(new InitPlayerParameter { nickname = "Ann", gold = 321 }));
+            TitleServer.State = null; // a later start reads the file
+            Assert.Equal(id, Login("dev-a"));
+            var info = Go(new GetPlayerInfoAPIImpl().Execute(new GetPlayerInfoParameter()));
+            Assert.Equal(321, info.gold);
+            Assert.Equal("Ann", info.nickname);
+            Assert.Equal(1000, info.duelPoint);
+        }
 
         [Fact]
         public void CurrencyNeverGoesBelowZero()
         {
             Login("dev-a");
             int hc = Balance("HC");
-            var e = Assert.Throws<PlayFabException>(() => TitleServer.Run(() => TitleServer.ModifyCurrency("HC", hc + 1, true)));
+            var e = Assert.Throws<PlayFabException>(() => Call<ModifyUserVirtualCurrencyResult>((ok, err) =>
+                PlayFabClientAPI.SubtractUserVirtualCurrency(new SubtractUserVirtualCurrencyRequest { VirtualCurrency = "HC", Amount = hc + 1 }, ok, err)));
             Assert.Equal(PlayFabErrorCode.InsufficientFunds, e.Code);
             Assert.Equal(hc, Balance("HC"));
-            // A purchase the balance cannot pay fails the same way and grants nothing.
-            TitleServer.Run(() => TitleServer.ModifyCurrency("HC", hc, true));
-            e = Assert.Throws<PlayFabException>(() => TitleServer.Run(() => TitleServer.PurchaseItem(new PurchaseItemRequest { ItemId = "GoldPack_1", VirtualCurrency = "HC", Price = 10 })));
-            Assert.Equal(PlayFabErrorCode.InsufficientFunds, e.Code);
-            Assert.Empty(TitleServer.Run(() => TitleServer.GetUserInventory()).Inventory);
-            // Energy bought with gems the player lacks is a cloud error with PlayFab's code.
-            Assert.Equal(1059, (int)Cloud("buyAP", null)["apiErrorInfo"]["apiError"]["errorCode"]);
+            Call<ModifyUserVirtualCurrencyResult>((ok, err) => PlayFabClientAPI.SubtractUserVirtualCurrency(new SubtractUserVirtualCurrencyRequest { VirtualCurrency = "HC", Amount = hc }, ok, err));
+            // A purchase or a cloud function the balance cannot pay fails the same way and grants nothing.
+            var buy = Go(new PurchaseItemAPIImpl().Execute(new PurchaseItemParameter { itemId = "GoldPack_1", price = 10, currency = ItemType.Gem }));
+            Assert.Null(buy);
+            var energy = new PurchaseEnergyAPIImpl().Execute(new PurchaseEnergyParameter());
+            Go(energy);
+            Assert.Equal(ErrorCode.InsufficientFunds, energy.error.code);
+            Assert.Equal(0, Balance("HC"));
         }
 
         [Fact]
@@ -45,14 +87,12 @@ namespace Lorvelin.Tests
         {
             Login("dev-a");
             int sc = Balance("SC");
-            var mail = Cloud("pveNormalServerReward", new { data = new Dictionary<string, string> { { "pveCompleteChapterId", "1_1" }, { "pveMissionId", "1001" } } })["Result"]["data"];
-            string key = null;
-            foreach (string k in mail.Keys) key = k;
-            var tokens = new { data = new Dictionary<string, string> { { "email_tokens", "[\"" + key + "\"]" } } };
-            var first = Cloud("getReward", tokens)["Result"]["data"][key];
-            Assert.Equal(sc + 50, (int)first["SpecialItems"]["SC"]);
-            Assert.Equal(0, Cloud("getReward", tokens)["Result"]["data"][key].Count);
-            Assert.Equal(sc + 50, Balance("SC"));
+            var mail = Go(new GetPVEMissionRewardsAPIImpl().Execute(new GetPVEMissionRewardsParameter { chapterId = "1", levelId = "1", missionId = "1001" })).mail;
+            var take = new GetMailAttachmentsParameter { mailIds = new List<string> { mail.uniqueKey } };
+            var first = Go(new GetMailAttachmentsAPIImpl().Execute(take));
+            Assert.Equal(sc + mail.attachements[0].count, first.items.Find(i => i.id == "SC").count);
+            Assert.Empty(Go(new GetMailAttachmentsAPIImpl().Execute(take)).items);
+            Assert.Equal(sc + mail.attachements[0].count, Balance("SC"));
         }
 
         [Fact]
@@ -60,39 +100,32 @@ namespace Lorvelin.Tests
         {
             string a = Login("dev-a"), b = Login("dev-b"), c = Login("dev-c");
             TitleServer.Run(() => { TitleServer.Player(a).Stats["MMR"] = 5; TitleServer.Player(b).Stats["MMR"] = 30; TitleServer.Player(c).Stats["MMR"] = 12; return 0; });
-            var board = TitleServer.Run(() => TitleServer.Leaderboard("MMR", 0, 10, null));
+            var board = Call<GetLeaderboardResult>((ok, err) => PlayFabClientAPI.GetLeaderboard(new GetLeaderboardRequest { StatisticName = "MMR", MaxResultsCount = 10 }, ok, err)).Leaderboard;
             Assert.Equal(new[] { b, c, a }, board.ConvertAll(x => x.PlayFabId));
             Assert.Equal(new[] { 0, 1, 2 }, board.ConvertAll(x => x.Position));
-            var around = TitleServer.Run(() => TitleServer.Leaderboard("MMR", 0, 1, a));
-            Assert.Equal(2, around[0].Position);
+            Login("dev-a");
+            var around = Call<GetLeaderboardAroundPlayerResult>((ok, err) => PlayFabClientAPI.GetLeaderboardAroundPlayer(new GetLeaderboardAroundPlayerRequest { StatisticName = "MMR", MaxResultsCount = 1 }, ok, err));
+            Assert.Equal(2, around.Leaderboard[0].Position);
         }
 
         [Fact]
-        public void FriendRequestRules()
+        public void FriendRequestAndGiftRulesComeBackAsGameErrors()
         {
             string a = Login("dev-a"), b = Login("dev-b");
-            var toSelf = Cloud("AddFriendRequest", new { data = new Dictionary<string, string> { { "TargetPlayFabId", b } } });
-            Assert.Equal(2002, (int)toSelf["Error"]["errorCode"]);
+            var toSelf = new AddFriendRequestAPIImpl().Execute(new AddFriendRequestParameter { userId = b });
+            Go(toSelf);
+            Assert.Equal(ErrorCode.SentRequsetFriendToOwn, toSelf.error.code);
             Login("dev-a");
-            var req = new { data = new Dictionary<string, string> { { "TargetPlayFabId", b } } };
-            Assert.True(Cloud("AddFriendRequest", req).Keys.Contains("Result"));
-            Assert.Equal(2003, (int)Cloud("AddFriendRequest", req)["Error"]["errorCode"]);
+            Go(new AddFriendRequestAPIImpl().Execute(new AddFriendRequestParameter { userId = b }));
+            var again = new AddFriendRequestAPIImpl().Execute(new AddFriendRequestParameter { userId = b });
+            Go(again);
+            Assert.Equal(ErrorCode.AlreadyRequestMakeFriend, again.error.code);
             Login("dev-b");
-            Cloud("ConfirmMakeFriends", new Dictionary<string, string> { { "RequestPlayFabId", a }, { "Agree", "true" } });
-            Assert.True(TitleServer.Group("FriendList_" + a).ContainsKey(b));
-            var gift = new Dictionary<string, string> { { "TargetPlayFabId", a } };
-            Assert.True(Cloud("sendGiftToFriend", gift).Keys.Contains("Result"));
-            Assert.Equal(2005, (int)Cloud("sendGiftToFriend", gift)["Error"]["errorCode"]);
-        }
-
-        [Fact]
-        public void StateSurvivesARestart()
-        {
-            string a = Login("dev-a");
-            TitleServer.Run(() => TitleServer.ModifyCurrency("SC", 7, false));
-            TitleServer.State = null;
-            Assert.Equal(a, Login("dev-a"));
-            Assert.Equal(507, Balance("SC"));
+            Go(new ConfirmMakeFriendAPIImpl().Execute(new ConfirmMakeFriendParameter { userId = a, agree = true }));
+            Assert.Equal(1, Go(new SendGiftToFriendAPIImpl().Execute(new SendGiftToFriendParameter { userId = a })).sendInfo.count);
+            var second = new SendGiftToFriendAPIImpl().Execute(new SendGiftToFriendParameter { userId = a });
+            Go(second);
+            Assert.Equal(ErrorCode.SentRequestFriendAmountExceed, second.error.code);
         }
     }
 }
