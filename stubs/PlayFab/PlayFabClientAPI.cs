@@ -58,9 +58,11 @@ namespace PlayFab
                     if (!login && TitleServer.Session == null) throw new PlayFabException(PlayFabErrorCode.NotAuthenticated, "Must be logged in to call this method");
                     result = TitleServer.Run(call);
                 }
-                catch (PlayFabException e)
+                catch (Exception e)
                 {
-                    if (err != null) err(new PlayFabError { Error = e.Code, ErrorMessage = e.Message, HttpCode = 400, HttpStatus = "BadRequest" });
+                    var pe = e as PlayFabException;
+                    if (pe == null) Debug.LogError(e);
+                    if (err != null) err(new PlayFabError { Error = pe != null ? pe.Code : PlayFabErrorCode.Unknown, ErrorMessage = e.Message, HttpCode = pe != null ? 400 : 500, HttpStatus = pe != null ? "BadRequest" : "InternalServerError" });
                     return;
                 }
                 if (ok != null) ok(result);
@@ -108,8 +110,8 @@ namespace PlayFab
         public static void AddFriend(AddFriendRequest r, Action<AddFriendResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => TitleServer.AddFriend(r.FriendPlayFabId)); }
         public static void RemoveFriend(RemoveFriendRequest r, Action<RemoveFriendResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => { TitleServer.Me.Friends.Remove(r.FriendPlayFabId); return new RemoveFriendResult(); }); }
         public static void GetFriendsList(GetFriendsListRequest r, Action<GetFriendsListResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => TitleServer.GetFriendsList()); }
-        public static void ValidateGooglePlayPurchase(ValidateGooglePlayPurchaseRequest r, Action<ValidateGooglePlayPurchaseResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => { TitleServer.ValidateReceipt(r.ReceiptJson, r.Signature); return new ValidateGooglePlayPurchaseResult(); }); }
-        public static void ValidateIOSReceipt(ValidateIOSReceiptRequest r, Action<ValidateIOSReceiptResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => { TitleServer.ValidateReceipt(r.ReceiptData, "ios"); return new ValidateIOSReceiptResult(); }); }
+        public static void ValidateGooglePlayPurchase(ValidateGooglePlayPurchaseRequest r, Action<ValidateGooglePlayPurchaseResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => { TitleServer.ValidateReceipt(r.ReceiptJson, r.Signature, true); return new ValidateGooglePlayPurchaseResult(); }); }
+        public static void ValidateIOSReceipt(ValidateIOSReceiptRequest r, Action<ValidateIOSReceiptResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => { TitleServer.ValidateReceipt(r.ReceiptData, null, false); return new ValidateIOSReceiptResult(); }); }
     }
 }
 

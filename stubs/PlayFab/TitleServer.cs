@@ -311,7 +311,7 @@ namespace PlayFab.Internal
             foreach (var c in Seed.Currencies.Where(c => c.Value.Seconds > 0))
             {
                 long from, step = c.Value.Seconds * 1000L;
-                int bal = p.VC.TryGetValue(c.Key, out bal) ? bal : 0;
+                int bal = p.VC[c.Key] = p.VC.TryGetValue(c.Key, out bal) ? bal : c.Value.Initial;
                 if (!p.RechargeFrom.TryGetValue(c.Key, out from) || bal >= c.Value.Max) { p.RechargeFrom[c.Key] = Now; continue; }
                 long n = (Now - from) / step;
                 if (bal + n >= c.Value.Max) { p.VC[c.Key] = c.Value.Max; p.RechargeFrom[c.Key] = Now; }
@@ -407,10 +407,13 @@ namespace PlayFab.Internal
             return new ConsumeItemResult { ItemInstanceId = i.InstanceId, RemainingUses = i.Uses.Value };
         }
 
-        public static void ValidateReceipt(string receipt, string signature)
+        // A receipt is taken when it is well formed (Google: JSON with a signature; Apple: any data).
+        public static void ValidateReceipt(string receipt, string signature, bool google)
         {
-            try { if (string.IsNullOrEmpty(signature) || JsonDocument.Parse(receipt).RootElement.ValueKind != JsonValueKind.Object) throw Fail(PlayFabErrorCode.InvalidParams, "Invalid receipt"); }
-            catch (Exception e) when (!(e is PlayFabException)) { throw Fail(PlayFabErrorCode.InvalidParams, "Invalid receipt"); }
+            bool ok = !string.IsNullOrEmpty(receipt);
+            try { ok = ok && (!google || !string.IsNullOrEmpty(signature) && JsonDocument.Parse(receipt).RootElement.ValueKind == JsonValueKind.Object); }
+            catch (JsonException) { ok = false; }
+            if (!ok) throw Fail(PlayFabErrorCode.InvalidParams, "Invalid receipt");
         }
 
         // ---- PlayFab friends
