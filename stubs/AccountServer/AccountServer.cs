@@ -9,8 +9,6 @@ using UnityEngine;
 
 public static class AccountServer
 {
-    static Hashtable store;
-
     static string FilePath => Path.Combine(Application.persistentDataPath, "accounts.json");
 
     // The realm of a host, or null when the host is not an account service.
@@ -29,8 +27,7 @@ public static class AccountServer
     {
         string realmName = Realm(rq.uri.Host);
         if (realmName == null) return null;
-        if (store == null)
-            store = (File.Exists(FilePath) ? JSON.JsonDecode(File.ReadAllText(FilePath)) as Hashtable : null) ?? new Hashtable();
+        var store = (File.Exists(FilePath) ? JSON.JsonDecode(File.ReadAllText(FilePath)) as Hashtable : null) ?? new Hashtable();
         if (!(store[realmName] is Hashtable realm))
             store[realmName] = realm = new Hashtable { ["users"] = new ArrayList(), ["tokens"] = new Hashtable(), ["refresh"] = new Hashtable(), ["next_id"] = 1000 };
         var response = Route(realm, rq, rq.uri.AbsolutePath, Query(rq.uri));
