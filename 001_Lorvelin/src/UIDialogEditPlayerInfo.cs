@@ -185,7 +185,7 @@ public class UIDialogEditPlayerInfo : UIViewControlBase
                 && e.code != Lorvelin.Net.ErrorCode.ProfaneDisplayName
                 && e.code != Lorvelin.Net.ErrorCode.InvalidPartnerResponse;
         };
-        var upAsync = MonoSingleton<Lorvelin.Net.NetworkManager>.instance.SendMessage<Lorvelin.Net.IUploadTitleDisplayName, Lorvelin.Net.UploadTitleDisplayNameParameter, Lorvelin.Net.UploadTitleDisplayNameResult>(param, errorCallBackHandler: errorHandler);
+        var upAsync = MonoSingleton<Lorvelin.Net.NetworkManager>.instance.SendMessage<Lorvelin.Net.IUploadTitleDisplayName, Lorvelin.Net.UploadTitleDisplayNameParameter, Lorvelin.Net.UploadTitleDisplayNameResult>(param, customHandler: errorHandler);
         yield return StartCoroutine(upAsync); ;
         if (upAsync.hasError)
         {
@@ -200,7 +200,7 @@ public class UIDialogEditPlayerInfo : UIViewControlBase
                 || upAsync.error.code == Lorvelin.Net.ErrorCode.InvalidPartnerResponse)
             {
                 MessageBox.Show(LocalizationManager.Get("LOC_SYSTEM_MSG_INFO_TITLE"),
-                    upAsync.error.message, MessageBox.EType.OK, LocalizationManager.Get("LOC_OK"));
+                    upAsync.error.message, MBButtonStyle.OneButton, LocalizationManager.Get("LOC_OK"));
             }
             Debug.Log(string.Format("<color=red>up displayname failed!</color>"));
             yield break;
