@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Lorvelin.Tests
 {
-    // Callers of the billing and no-network stand-ins; AnalyticsLogger (and IAPManager through it) waits for Lorvelin.Logs.
+    // Callers of the billing and no-network stand-ins; AnalyticsLogger (and IAPManager through it) waits for Lorvelin.Logs and the battle classes.
     public class ThirdPartyPendingTests
     {
         [Fact]
