@@ -146,6 +146,12 @@ public class LeanTween
         tweens.RemoveAll(d => d.done);
     }
 
+    internal static void Clear()
+    {
+        tweens.Clear();
+        listeners.Clear();
+    }
+
     static LTDescr Add(GameObject go, UnityEngine.Object target, float time, Func<Action<float>> begin)
     {
         StubLoop.Ensure();
@@ -237,6 +243,7 @@ public class LeanTween
 
     public static void addListener(int eventId, Action<LTEvent> callback)
     {
+        StubLoop.Ensure();
         if (!listeners.TryGetValue(eventId, out var list))
             listeners[eventId] = list = new List<Action<LTEvent>>();
         list.Add(callback);

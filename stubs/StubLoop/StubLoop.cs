@@ -15,10 +15,15 @@ internal sealed class StubLoop : MonoBehaviour
         queued.Add(action);
     }
 
-    // Re-creates the hidden object when a scene load or a test destroyed it.
+    // Re-creates the hidden object when it was destroyed (the engine was reset): work queued for the old world is dropped.
     public static void Ensure()
     {
         if (current != null) return;
+        if (current is not null)
+        {
+            queued.Clear();
+            LeanTween.Clear();
+        }
         var go = new GameObject("(stand-in loop)");
         DontDestroyOnLoad(go);
         current = go.AddComponent<StubLoop>();
