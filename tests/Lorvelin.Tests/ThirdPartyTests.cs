@@ -35,6 +35,29 @@ namespace Lorvelin.Tests
         }
 
         [Fact]
+        public void TextHintPopsUpThenItsCompletionFadesItOutAndTheHintIsRemoved()
+        {
+            TestEngine.Reset();
+            var template = new GameObject("TextHint");
+            template.AddComponent<CanvasGroup>();
+            template.AddComponent<GlobalTextHint>();
+            var hints = MonoSingleton<GlobalUIHint>.instance;
+            Set(hints, "textHintObject", template);
+
+            hints.ShowTextHint("Saved", 1f, 1, GlobalUIHint.EHintTextPos.CENTER, 0.5f, 0.5f);
+            var shown = hints.transform.GetChild(hints.transform.childCount - 1);
+            Assert.True(hints.hasHint);
+            Headless.Run(0.6f);
+            Assert.Equal(1f, shown.localScale.x, 3);
+            Assert.Equal(1f, shown.GetComponent<CanvasGroup>().alpha, 3);
+            Headless.Run(1.5f);
+            Assert.Equal(0f, shown.GetComponent<CanvasGroup>().alpha, 3);
+            Assert.False(hints.hasHint);
+            Headless.Step();
+            Assert.True(shown == null);
+        }
+
+        [Fact]
         public void RewardedVideoThroughFyberManagerEndsAsFinishedAndGrantsTheReward()
         {
             TestEngine.Reset();
