@@ -42,7 +42,7 @@ namespace Facebook.Unity
 
     public static class FB
     {
-        // The local test user every login signs in as.
+        // The local test user every login signs in as; its token is its id, which is how the PlayFab stand-in knows the Facebook account.
         public const string TestUserId = "100000000000001";
 
         public static bool IsInitialized { get; private set; }
@@ -66,7 +66,7 @@ namespace Facebook.Unity
                     result.Error = "FB.Init has not been called";
                 else
                 {
-                    result.AccessToken = AccessToken.CurrentAccessToken = new AccessToken("local-test-token-" + TestUserId, TestUserId);
+                    result.AccessToken = AccessToken.CurrentAccessToken = new AccessToken(TestUserId, TestUserId);
                     result.ResultDictionary = new Dictionary<string, object> { ["user_id"] = TestUserId, ["access_token"] = result.AccessToken.TokenString };
                     result.RawResult = JSON.JsonEncode(result.ResultDictionary);
                 }
