@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using Lorvelin.Net;
 using UnityEngine;
 
 /// <summary>
