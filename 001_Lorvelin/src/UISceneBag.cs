@@ -122,10 +122,10 @@ public class UISceneBag : UIViewControlBase {
         {
             AudioManager.Instance.PlaySFX("SFX_Button");
 
-            MonoSingleton<UIContextManager>.instance.TopScreenType = current == TabControlEntry.ETab.DOBBLES ?
+            MonoSingleton<UIContextManager>.instance.TopScreenType = current == TabControlEntry.ETab.LORVELIN ?
                 AnalyticsLogger.EScreenType.COLLECTION_LORVELIN : AnalyticsLogger.EScreenType.COLLECTION_POWER;
             MonoSingleton<AnalyticsLogger>.instance.LogScreen(AnalyticsLogger.ENavActionType.CLICK_BUTTON);
-            _TxtGetMore.text = current == TabControlEntry.ETab.DOBBLES ? LocalizationManager.Get("LOC_COLLECTION_GETMOREDOBBLE") : LocalizationManager.Get("LOC_COLLECTION_GETMOREPOWER");
+            _TxtGetMore.text = current == TabControlEntry.ETab.LORVELIN ? LocalizationManager.Get("LOC_COLLECTION_GETMOREDOBBLE") : LocalizationManager.Get("LOC_COLLECTION_GETMOREPOWER");
         }
     }
 
