@@ -28,7 +28,7 @@ namespace PlayFab.Internal
 
         static readonly Dictionary<string, Func<JsonData, JsonData>> Functions = new Dictionary<string, Func<JsonData, JsonData>>
         {
-            { "initPlayer", InitPlayer }, { "syncData", p => { Sync(Me, p); return Time(); } }, { "regularDataUpdate", p => Battles(Me) },
+            { "initPlayer", InitPlayer }, { "syncData", p => { Sync(Me, p); return Time(); } }, { "regularDataUpdate", p => { Seasons(); return Battles(Me); } },
             { "getReward", GetReward }, { "openBoxReward", OpenBox }, { "modifyItems", p => Grant(Me, Items(Parse(S(p, "mailContent"), "[]"))) },
             { "levelUp", LevelUp }, { "buyAP", BuyAP }, { "consumeAPTicket", ConsumeAPTicket }, { "getLoginReward", LoginReward },
             { "pveNormalServerReward", MissionReward }, { "pveAllStarReward", ChapterReward }, { "updateDailySolo", DailySolo }, { "eventConsume", EventConsume },
@@ -362,14 +362,23 @@ namespace PlayFab.Internal
 
         // ---- duels
 
+        static bool Open(JsonData b) { return I(b, "DefenderScore", -1) < 0 && L(b, "EndTimestamp") >= Now; }
+
+        // A duel the defender left past its end goes to the history as the attacker's win (an expire reward).
         static JsonData Battles(PlayerRecord me)
         {
             JsonData current = Obj(), history = Obj();
-            foreach (var kv in TitleServer.Group("PVPBattles"))
+            var group = TitleServer.Group("PVPBattles");
+            foreach (var key in group.Keys.ToList())
             {
-                var b = Parse(kv.Value, "{}");
-                if (S(b, "AttackerId") != me.Id && S(b, "DefenderId") != me.Id) continue;
-                (I(b, "DefenderScore", -1) < 0 ? current : history)[kv.Key] = b;
+                var b = Parse(group[key], "{}");
+                if (!Open(b) && I(b, "DefenderScore", -1) < 0 && S(b, "Expired") == null && TitleServer.State.Players.ContainsKey(S(b, "AttackerId")))
+                {
+                    b["Expired"] = true;
+                    Put(group, key, b);
+                    Settle(TitleServer.Player(S(b, "AttackerId")), I(b, "DefenderDuelPoint"), 1, 3, "PVP_" + key);
+                }
+                if (S(b, "AttackerId") == me.Id || S(b, "DefenderId") == me.Id) (Open(b) ? current : history)[key] = b;
             }
             return Obj("PVPBattleInfo", Obj("currentBattles", current, "battleHistory", history));
         }
@@ -422,7 +431,7 @@ namespace PlayFab.Internal
             string key = S(p, "battle_key") ?? "";
             if (!group.ContainsKey(key)) throw new GameError((int)PlayFabErrorCode.InvalidParams, "No battle " + key);
             var b = Get(group, key);
-            if (S(b, "DefenderId") != me.Id || I(b, "DefenderScore", -1) >= 0) throw new GameError((int)PlayFabErrorCode.InvalidParams, "Battle not open for this player");
+            if (S(b, "DefenderId") != me.Id || !Open(b)) throw new GameError((int)PlayFabErrorCode.InvalidParams, "Battle not open for this player");
             var attacker = TitleServer.Player(S(b, "AttackerId"));
             int sa = I(b, "AttackerScore"), sd = I(p, "score"), type = I(b, "battle_type");
             int dpa = DuelPoint(attacker), dpd = DuelPoint(me);
