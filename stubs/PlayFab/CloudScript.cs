@@ -312,7 +312,7 @@ namespace PlayFab.Internal
         // ---- daily solo event and the periodic rank rewards
 
         // Closes a finished period of a ranking: each ranked player gets the reward of the first
-        // row whose Rank reaches theirs, as a mail; a daily ranking starts again from nothing.
+        // row whose Rank reaches theirs, as a mail; a daily ranking (reset) starts again from nothing.
         static void Seasons()
         {
             Season("DailySolo", Day, "DailyIntervalChallengePoint", DailySoloMail, "DailySoloRewards", Rules["SoloRewards"], true);
@@ -332,7 +332,7 @@ namespace PlayFab.Internal
                 for (int i = 0; i < table.Count; i++)
                     if (rank <= (int)table[i]["Rank"])
                     {
-                        var content = Obj("RankIndex", rank.ToString(), "DuelPoint", e.StatValue.ToString()).ToJson();
+                        var content = (reset ? Obj("rank", rank, "rewardIndex", i) : Obj("RankIndex", rank.ToString(), "DuelPoint", e.StatValue.ToString())).ToJson();
                         Mail(TitleServer.Player(e.PlayFabId), "emails", type, "system", title, Items(table[i]["Items"]), content);
                         break;
                     }
