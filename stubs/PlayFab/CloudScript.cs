@@ -279,10 +279,11 @@ namespace PlayFab.Internal
             long next = L(state, "nextdate");
             if (Now < next) throw new GameError((int)PlayFabErrorCode.InvalidParams, "Login reward already taken today");
             var days = Rules["LoginRewards"];
-            int day = state.Keys.Contains("continuedays") && Now < next + Day ? (I(state, "continuedays") + 1) % days.Count : 0;
+            // continuedays counts the days taken in a row (a missed day starts again); the client shows the next as day continuedays + 1.
+            int streak = Now < next + Day ? I(state, "continuedays") : 0;
             long tomorrow = (Now / Day + 1) * Day;
-            Put(me.ReadOnly, "LoginReward", Obj("continuedays", day, "datetime", Now, "nextdate", tomorrow));
-            var mail = Mail(me, "emails", LoginRewardMail, "system", "LoginReward", Items(days[day]));
+            Put(me.ReadOnly, "LoginReward", Obj("continuedays", streak + 1, "datetime", Now, "nextdate", tomorrow));
+            var mail = Mail(me, "emails", LoginRewardMail, "system", "LoginReward", Items(days[streak % days.Count]));
             return Obj("playerId", me.Id, "nexttime", tomorrow, "mailInfo", mail);
         }
 
