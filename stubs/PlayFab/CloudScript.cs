@@ -129,10 +129,7 @@ namespace PlayFab.Internal
                 else if (id == "Experience") { int e = Num(p.ReadOnly, id) + it.Value; p.ReadOnly[id] = e.ToString(); special[id] = e; }
                 else if (id.StartsWith("Lorvelin_") || id.StartsWith("Power_") || id.StartsWith("Symbol"))
                 {
-                    string key = id.StartsWith("Lorvelin_") ? "LorvelinCharacters" : id.StartsWith("Power_") ? "Powers" : "Symbols";
-                    var owned = Get(p.ReadOnly, key);
-                    if (!owned.Keys.Contains(id)) owned[id] = key == "Symbols" ? new JsonData("1") : Obj("id", id, "level", 1);
-                    Put(p.ReadOnly, key, owned);
+                    Unlock(p, id.StartsWith("Lorvelin_") ? "LorvelinCharacters" : id.StartsWith("Power_") ? "Powers" : "Symbols", id);
                     special[id] = 1;
                 }
                 else
@@ -219,16 +216,16 @@ namespace PlayFab.Internal
                 Put(me.ReadOnly, "PVEProgressInfo", progress);
             }
             var act = d.Keys.Contains("Actives") ? d["Actives"] : Obj();
-            var unlock = new List<KeyValuePair<string, int>>();
             foreach (var k in new[] { "LorvelinCharacters", "Powers", "Symbols" })
-                foreach (var id in Strings(S(act, k))) unlock.Add(new KeyValuePair<string, int>(id, 1));
-            foreach (var u in unlock)
-            {
-                string key = u.Key.StartsWith("Power") ? "Powers" : u.Key.StartsWith("Symbol") ? "Symbols" : "LorvelinCharacters";
-                var owned = Get(me.ReadOnly, key);
-                if (!owned.Keys.Contains(u.Key)) owned[u.Key] = key == "Symbols" ? new JsonData("1") : Obj("id", u.Key, "level", 1);
-                Put(me.ReadOnly, key, owned);
-            }
+                foreach (var id in Strings(S(act, k))) Unlock(me, k, id);
+        }
+
+        // Adds a character or power at level 1 (a symbol as "1") to its read-only list, once.
+        static void Unlock(PlayerRecord p, string key, string id)
+        {
+            var owned = Get(p.ReadOnly, key);
+            if (!owned.Keys.Contains(id)) owned[id] = key == "Symbols" ? new JsonData("1") : Obj("id", id, "level", 1);
+            Put(p.ReadOnly, key, owned);
         }
 
         // ---- collection, energy, login reward, PvE
