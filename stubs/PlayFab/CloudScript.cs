@@ -541,8 +541,8 @@ namespace PlayFab.Internal
             string from = S(p, "RequestPlayFabId") ?? "";
             var inbox = TitleServer.Group("FriendsConfirm_" + me.Id);
             var requests = inbox.Where(kv => S(Parse(kv.Value, "{}"), "sender") == from).Select(kv => kv.Key).ToList();
-            if (requests.Count == 0) throw new GameError((int)PlayFabErrorCode.InvalidParams, "No request from " + from);
-            if (S(p, "Agree") == "true")
+            if (requests.Count == 0 && !Friends(me.Id).ContainsKey(from)) throw new GameError((int)PlayFabErrorCode.InvalidParams, "No request from " + from);
+            if (S(p, "Agree") == "true" && !Friends(me.Id).ContainsKey(from))
             {
                 TitleServer.Player(from);
                 int max = (int)Rules["FriendMax"];

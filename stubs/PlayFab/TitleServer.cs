@@ -65,7 +65,7 @@ namespace PlayFab.Internal
         }
         public static SeedData Seed { get { return seed ?? (seed = JsonSerializer.Deserialize<SeedData>(SeedText, Json)); } }
 
-        // Points the server at a fresh state file (tests), forgetting the session and pending replies' owner.
+        // Points the server at a fresh, empty state file (tests) and forgets the session.
         public static void Reset(string file)
         {
             path = Path.GetFullPath(file);
