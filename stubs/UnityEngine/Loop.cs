@@ -436,18 +436,29 @@ namespace UnityEngine
             foreach (var f in Fields(s.GetType()))
             {
                 bool engine = f.DeclaringType.Assembly == engineAsm;
-                if (engine ? f.IsInitOnly || typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) : !Serialized(f)) continue;
+                if (engine ? f.IsInitOnly || typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) : !Serialized(f) || !Storable(f.FieldType)) continue;
                 f.SetValue(d, Map(f.GetValue(s), map));
             }
         }
 
-        static object Map(object v, Dictionary<object, object> map)
+        // What Unity's serializer keeps: values, assets and objects, arrays and lists of them, [Serializable] classes of the game.
+        static bool Storable(Type t) => t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsArray && Storable(t.GetElementType())
+            || (t.IsGenericType ? t.GetGenericTypeDefinition() == typeof(List<>) && Storable(t.GetGenericArguments()[0]) : t.IsDefined(typeof(SerializableAttribute), false) && !(t.Namespace ?? "").StartsWith("System"));
+
+        // Serialized values copy as Unity's serializer does: arrays, lists and [Serializable] classes by value (bounded depth).
+        static object Map(object v, Dictionary<object, object> map, int level = 0)
         {
             if (v is Object o) return map.TryGetValue(o, out var n) ? n : o;
-            if (v is Array a) { var b = Array.CreateInstance(a.GetType().GetElementType(), a.Length); for (int i = 0; i < a.Length; i++) b.SetValue(Map(a.GetValue(i), map), i); return b; }
-            if (v is IList l && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
-            { var n2 = (IList)Activator.CreateInstance(v.GetType()); foreach (var x in l) n2.Add(Map(x, map)); return n2; }
-            return v;
+            if (level > 7 || v == null || v is string || v is Delegate || v.GetType().IsValueType) return v;
+            if (v is Array a) { var b = Array.CreateInstance(a.GetType().GetElementType(), a.Length); for (int i = 0; i < a.Length; i++) b.SetValue(Map(a.GetValue(i), map, level + 1), i); return b; }
+            var t = v.GetType();
+            if (v is IList l && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            { var n2 = (IList)Activator.CreateInstance(t); foreach (var x in l) n2.Add(Map(x, map, level + 1)); return n2; }
+            if (!Storable(t) || t.Assembly == engineAsm) return v;
+            var c = RuntimeHelpers.GetUninitializedObject(t);
+            for (var k = t; k != null && k != typeof(object); k = k.BaseType)
+                foreach (var f in k.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) f.SetValue(c, Map(f.GetValue(v), map, level + 1));
+            return c;
         }
 
         // Stands in for scene and prefab data: null serialized references get fresh objects before Awake.
