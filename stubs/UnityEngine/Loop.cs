@@ -499,7 +499,8 @@ namespace UnityEngine
                         finally { depth--; }
                     }
                 }
-                else if (typeof(Object).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(Object)) v = Resources.Blank(t, f.Name);
+                else if (typeof(Object).IsAssignableFrom(t)) { if (!t.IsAbstract && t != typeof(Object)) v = Resources.Blank(t, f.Name); }
+                else if (t.IsClass && Storable(t) && t.GetConstructor(Type.EmptyTypes) != null) Call(() => v = Activator.CreateInstance(t));
                 if (v != null) f.SetValue(c, v);
             }
         }
