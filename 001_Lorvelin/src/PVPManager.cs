@@ -712,6 +712,26 @@ public class PVPManager : MonoSingleton<PVPManager>
         LoadingManager.instance.HideLoading();
     }
 
+    public void WorldMatch()
+    {
+        StartCoroutine(WorldMatchProcess());
+    }
+
+    public IEnumerator WorldMatchProcess()
+    {
+        LoadingManager.instance.ShowLoading();
+        LoadingManager.instance.UpdateProgress(LocalizationManager.Get(LOC_MATCHING));
+        var wmResult = NetworkManager.instance.SendMessage<IPVPWorldMatchAPI, PVPWorldMatchParameter, PVPWorldMatchResult>(new PVPWorldMatchParameter());
+        yield return StartCoroutine(wmResult);
+        var wm = wmResult.result;
+        if (wmResult.hasError || string.IsNullOrEmpty(wm.rivalId))
+        {
+            if (onFinishWorldMatch != null) onFinishWorldMatch(false, null, null, 0, 0);
+        }
+        else if (onFinishWorldMatch != null) onFinishWorldMatch(true, wm.rivalId, wm.rivalNickName, wm.rivalDuelPoint, wm.rivalLevel ?? 1);
+        LoadingManager.instance.HideLoading();
+    }
+
     public void EndBotBattle()
     {
         StartCoroutine(EndBotBattleProcess());

@@ -137,6 +137,9 @@ public class UISceneDuel : MonoBehaviour
     {
         AudioManager.Instance.PlaySFX("SFX_Button");
         Debug.Log("OnClickBotMatch");
+        uiControlMatchBattlePage.gameObject.SetActive(true);
+        uiControlduelMainPage.gameObject.SetActive(false);
+        MonoSingleton<PVPManager>.instance.BotMatch();
     }
 
     /// <summary>
@@ -167,6 +170,7 @@ public class UISceneDuel : MonoBehaviour
 
         uiControlMatchBattlePage.gameObject.SetActive(true);
         uiControlduelMainPage.gameObject.SetActive(false);
+        MonoSingleton<PVPManager>.instance.WorldMatch();
     }
 
     void OnClickFriendMatch()
