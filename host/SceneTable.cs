@@ -75,7 +75,13 @@ public static class SceneTable
     public static readonly Dictionary<string, Action<GameObject>> Prefabs = new Dictionary<string, Action<GameObject>>
     {
         ["Prefabs/symbol"] = g => g.tag = "symbol",
+        ["UIControlDuelRecordItem"] = Add("UIControlDuelBattleCell"),
+        ["UIControlRankingCell"] = Add("UIControlDuelRankCell"),
+        ["UIDialogDuelResult_Draw"] = Add("UIDialogDuelResult"),
+        ["UIDialogDuelResult_Lose"] = Add("UIDialogDuelResultLose"),
+        ["UIDialogDuelResult_Unknown"] = Add("UIDialogDuelResultUnknown"),
     };
+    static Action<GameObject> Add(string component) => g => { var t = Class(component); if (t != null) g.AddComponent(t); };
 
     public static void Register()
     {
