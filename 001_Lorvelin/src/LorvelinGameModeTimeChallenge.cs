@@ -143,9 +143,9 @@ public class LorvelinGameModeTimeChallenge : LorvelinGameMode
         GameResult rt = new GameResult(result);
         rt.gameScoreResult = BattleManager.Instance.scoreManager.GetResultScore();
         rt.rankLevel = starRank.currentRankLevel;
-        // This relies on ERankLevel being ordered, with every rank from ONE_STAR up counting as a
+        // This relies on ERankLevel being ordered, with every rank from ONESTAR up counting as a
         // win.
-        if(rt.rankLevel >= StarRank.ERankLevel.ONE_STAR)
+        if(rt.rankLevel >= StarRank.ERankLevel.ONESTAR)
         {
             rt.isWin = true;
         }
@@ -196,7 +196,7 @@ public class LorvelinGameModeTimeChallenge : LorvelinGameMode
                 {
                     // If the cards are still mid-elimination, finishing is deferred.
                     // OneTurnComplete ends the game once that turn's animation completes.
-                    if (cardController.GetCardState() > Card.ECardState.RUSHDURATION || cardController.GetCardState() == Card.ECardState.AUTO_PLAY)
+                    if (cardController.GetCardState() == CardStateController.CardStates.IDLE || cardController.GetCardState() > CardStateController.CardStates.MOVE_AND_CLEAR_BOTTOM_END)
                     {
                         //游戏直接结束，不需要等待动画
                         FinishGameMode();

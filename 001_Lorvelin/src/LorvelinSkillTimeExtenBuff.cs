@@ -18,7 +18,7 @@ public class LorvelinSkillTimeExtenBuff : LorvelinSkillBuff
     public override void CastBuff()
     {
         base.CastBuff();
-        if (BattleManager.Instance.currentGameMode == GameMode.TimeChallenge)
+        if (BattleManager.Instance.currentGameMode == EGameMode.TIME_CHALLENGE)
         {
             LorvelinGameModeTimeChallenge timeChallengeMode = (LorvelinGameModeTimeChallenge)BattleManager.Instance.currentGameModeEntity;
 

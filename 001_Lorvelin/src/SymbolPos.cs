@@ -8,6 +8,7 @@ public enum PosType{
 	ONE_IN_MIDDLE,
 	TWO_IN_MIDDLE,
 	THR_IN_MIDDLE,
+	NO_IN_MIDDLE,
 } 
 
 public class SymbolPos{

@@ -143,7 +143,7 @@ public class UILorvelinSkillInBattle : MonoBehaviour
 		{
 			// Silenced or unset active skills leave every bar, outline and button exactly as they
 			// were.
-			if (lorvelinSkill.CurrSkillType != LorvelinSkill.ESkillType.ACTIVE || lorvelinSkill.CurrSkillState == LorvelinSkill.ESkillState.SILENCE || lorvelinSkill.CurrSkillState == LorvelinSkill.ESkillState.NONE)
+			if (lorvelinSkill.CurrSkillType != LorvelinSkill.ESkillType.ACTIVE || lorvelinSkill.CurrSkillState == LorvelinSkill.ESkillState.SILENCE || lorvelinSkill.CurrSkillState == LorvelinSkill.ESkillState.CHAOS)
 			{
 				return;
 			}

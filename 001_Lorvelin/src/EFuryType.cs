@@ -1,0 +1,6 @@
+public enum EFuryType
+{
+	FURY_NULL,
+	FURY_SCORE,
+	FURY_EXTRA,
+}

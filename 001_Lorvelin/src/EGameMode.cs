@@ -1,0 +1,5 @@
+public enum EGameMode
+{
+	TIME_CHALLENGE,
+	STEP_BY_STEP,
+}

@@ -1,0 +1,97 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Lorvelin;
+using Lorvelin.Net;
+
+/// <summary>
+/// The in-battle UI root. When a story mission ends it records the mission's progress and stars,
+/// unlocks the next mission, grants the mission reward, pushes the new state to the server and
+/// shows the result menu.
+/// </summary>
+public class UIManagerForBattle : MonoBehaviour
+{
+	public static UIManagerForBattle Instance { get; private set; }
+	// The store page the rate-me dialog opens; the login scene sets it from the server's settings.
+	public static string sAppRateUrl;
+
+	public UIGamePlayControl uiGamePlayControl;
+	public UIGameResultMenu uiGameResultMenu;
+	public UILorvelinInBattle uiLorvelinInbattle;
+
+	// True when the mission just won had no star before: its reward is the first-clear one.
+	public bool IsFirstTimeBattle { get; private set; }
+	// True while the result is being saved to the server.
+	public bool NeedsWaitingForServer { get; private set; }
+
+	void Awake()
+	{
+		Instance = this;
+	}
+
+	void Start()
+	{
+		BattleManager.Instance.onGameFinished += OnGameFinished;
+	}
+
+	void OnDestroy()
+	{
+		if (BattleManager.IsActive) BattleManager.Instance.onGameFinished -= OnGameFinished;
+		if (Instance == this) Instance = null;
+	}
+
+	private void OnGameFinished(GameResult result)
+	{
+		if (BattleManager.Instance.battleType != EBattleType.PVE_MISSION) return;
+		BattleData battleData = BattleManager.Instance.battleData;
+		Dictionary<int, PVEProgressInfo> progresses = UserProfile.current.gameInfo.pveProgressInfos;
+		PVEProgressInfo info;
+		if (!progresses.TryGetValue(battleData.missionId, out info))
+		{
+			progresses[battleData.missionId] = info = new PVEProgressInfo { missionId = battleData.missionId, chapter = battleData.chapter, level = battleData.level };
+		}
+		IsFirstTimeBattle = result.isWin && info.starRecord == 0;
+		var rewards = new Dictionary<string, int>();
+		if (result.isWin)
+		{
+			int stars = (int)result.rankLevel + 1;
+			info.locked = false;
+			info.star = Mathf.Max(info.star, stars);
+			info.starRecord = Mathf.Max(info.starRecord, stars);
+			info.score = Mathf.Max(info.score, result.gameScoreResult.totalScore);
+			info.itemCount = Mathf.Max(info.itemCount, result.itemCount);
+			info.comboCount = Mathf.Max(info.comboCount, result.gameplayComboMax);
+
+			List<BattleData> missions = PVEDataManager.instance.chapterList.SelectMany(chapter => chapter).ToList();
+			BattleData next = missions.SkipWhile(m => m.missionId != battleData.missionId).Skip(1).FirstOrDefault();
+			if (next != null && (!progresses.ContainsKey(next.missionId) || progresses[next.missionId].locked))
+			{
+				progresses[next.missionId] = new PVEProgressInfo { missionId = next.missionId, chapter = next.chapter, level = next.level };
+			}
+
+			rewards = PVEDataManager.instance.GenerateMissionReward(battleData.missionId, IsFirstTimeBattle);
+			UserProfileManager.instance.ModifyItems(rewards.Select(r => new ItemInfo { id = r.Key, count = r.Value, type = ItemTypeUtilty.GetType(r.Key) }).ToList());
+		}
+		UserProfileManager.instance.Save();
+		if (!MonoSingleton<NetworkManager>.instance.offline)
+		{
+			StartCoroutine(SyncResult());
+		}
+		uiGameResultMenu.ShowGameResultMenu(result, battleData, rewards);
+	}
+
+	private IEnumerator SyncResult()
+	{
+		NeedsWaitingForServer = true;
+		GameInfo gameInfo = UserProfile.current.gameInfo;
+		var param = new SyncDataParameter
+		{
+			progresses = gameInfo.pveProgressInfos, gold = gameInfo.gold, energy = gameInfo.energy, experience = gameInfo.experience,
+			level = gameInfo.level, dobbles = gameInfo.lorvelinInfos, powers = gameInfo.powerInfos, symbols = gameInfo.symbolInfos,
+		};
+		var result = MonoSingleton<NetworkManager>.instance.SendMessage<ISyncDataAPI, SyncDataParameter, SyncDataResult>(param);
+		yield return StartCoroutine(result);
+		NeedsWaitingForServer = false;
+	}
+}
