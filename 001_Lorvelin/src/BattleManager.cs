@@ -596,7 +596,7 @@ public class BattleManager : MonoBehaviour
                 MonoSingleton<AnalyticsLogger>.instance.lastMatchSessionId,
                 "not_applicable",
                 1,                                          // pve
-                gameResult.isWin ? AnalyticsLogger.EEndMatchReason.win : AnalyticsLogger.EEndMatchReason.lose,
+                gameResult.isWin ? AnalyticsLogger.EEndMatchReason.WIN : AnalyticsLogger.EEndMatchReason.LOSE,
                 MonoSingleton<AnalyticsLogger>.instance.GetMatchModeByBattleData(battleData),
                 true,
                 true,
@@ -626,7 +626,7 @@ public class BattleManager : MonoBehaviour
                 MonoSingleton<AnalyticsLogger>.instance.lastMatchSessionId,
                 battleType == EBattleType.PVP_DUEL ? "mission_" + instance.battleData.missionId.ToString() : "chapter_" + Instance.battleData.chapter.ToString() + "_level_" + Instance.battleData.level.ToString(),
                 battleType == EBattleType.PVP_DUEL ? 2 : 1,                                         // pvp : pve
-                gameResult.isWin ? AnalyticsLogger.EEndMatchReason.win : AnalyticsLogger.EEndMatchReason.lose,
+                gameResult.isWin ? AnalyticsLogger.EEndMatchReason.WIN : AnalyticsLogger.EEndMatchReason.LOSE,
                 MonoSingleton<AnalyticsLogger>.instance.GetMatchModeByBattleData(battleData),
                 true,
                 true,

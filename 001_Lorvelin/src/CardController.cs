@@ -91,7 +91,7 @@ public class CardController : MonoBehaviour
 		{
 			Destroy(CardContainer.transform.GetChild(i).gameObject);
 		}
-		BattleConfigs.TryGetValue("HintTime", out thinkingTime);
+		BattleConfigs.TryGetValue("HintTime", ref thinkingTime);
 		TheBattleData = BattleManager.Instance.battleData;
 		BattleManager.Instance.symbolSpriteSet = Resources.Load<SpriteSet>(TheBattleData.symbolTheme);
 		MonoSingleton<GlobleStateController>.instance.currentState = GlobleStateController.GameStates.DISABLE_INPUT;

@@ -87,7 +87,7 @@ public class CardControllerClassic : MonoBehaviour {
 
 	public void InitCards(){
 		Reset();
-		BattleConfigs.TryGetValue("HintTime",out thinkingTime);
+		BattleConfigs.TryGetValue("HintTime",ref thinkingTime);
 		battleData=BattleManager.Instance.battleData;
 		BattleManager.Instance.symbolSpriteSet=Resources.Load<SpriteSet>(battleData.symbolTheme);
 		// Input stays blocked while the two starting cards are built and is reopened at the end of

@@ -57,7 +57,7 @@ public class CardStateController : MonoBehaviour {
 		cardController.AddSymbolForTopCard();
 		yield return null;
 		float moveTime=0.5f;
-        BattleConfigs.TryGetValue("SymbolMoveTime", out moveTime);
+        BattleConfigs.TryGetValue("SymbolMoveTime", ref moveTime);
 		yield return new WaitForSeconds(moveTime);
 		currentState=CardStates.MOVE_AND_CLEAR_BOTTOM_END;
 	}

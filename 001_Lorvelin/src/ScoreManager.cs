@@ -125,7 +125,7 @@ public class ScoreManager : MonoBehaviour
         this.isGoldenFinger = isGoldenFinger;
 
         float scoreFactor = 1;
-        BattleConfigs.TryGetValue("LastHurrahScoreFactor", out scoreFactor);
+        BattleConfigs.TryGetValue("LastHurrahScoreFactor", ref scoreFactor);
         for (int i = 0; i < eliminateSymbolList.Count; i++)
         {
             baseScore = BattleManager.Instance.battleData.scoreParaBase;

@@ -277,9 +277,9 @@ public class Symbol : MonoBehaviour, IPointerDownHandler {
         // Move timings come from battle config and overwrite the serialized moveTime. A missing
         // key leaves the value at default, and a moveTime of 0 makes the move finish on its first
         // step.
-        BattleConfigs.TryGetValue("SymbolMoveTime", out moveTime);
-        BattleConfigs.TryGetValue("SymbolApexScale", out symbolApexScale);
-        BattleConfigs.TryGetValue("SymbolMovePitch", out symbolMovePitch);
+        BattleConfigs.TryGetValue("SymbolMoveTime", ref moveTime);
+        BattleConfigs.TryGetValue("SymbolApexScale", ref symbolApexScale);
+        BattleConfigs.TryGetValue("SymbolMovePitch", ref symbolMovePitch);
 
         gameObject.GetComponent<Animator>().SetBool("scaleDown", false);
 
