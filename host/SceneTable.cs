@@ -47,7 +47,7 @@ public static class SceneTable
             O("UIManager/DialogContainer"),
             O("UIManager/DialogContainer/UIDialogLoginReward", "UIDialogLoginReward"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup", "CanvasGroup"),
-            O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialMask", "Image"),
+            O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialMask", "Image", "Button"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/Foreground", "Image"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/ContentOutline", "Image"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/Content", "Text"),
