@@ -41,7 +41,7 @@ namespace PlayFab
         public static string TitleId { get; set; }
         public static WebRequestType RequestType { get; set; }
         public static int RequestTimeout { get; set; }
-        public static string DeviceUniqueIdentifier { get { return Environment.GetEnvironmentVariable("LORVELIN_DEVICE_ID") ?? "headless-device-0001"; } }
+        public static string DeviceUniqueIdentifier { get { return SystemInfo.deviceUniqueIdentifier; } }
     }
 
     public static class PlayFabClientAPI
@@ -58,9 +58,11 @@ namespace PlayFab
                     if (!login && TitleServer.Session == null) throw new PlayFabException(PlayFabErrorCode.NotAuthenticated, "Must be logged in to call this method");
                     result = TitleServer.Run(call);
                 }
-                catch (PlayFabException e)
+                catch (Exception e)
                 {
-                    if (err != null) err(new PlayFabError { Error = e.Code, ErrorMessage = e.Message, HttpCode = 400, HttpStatus = "BadRequest" });
+                    var pe = e as PlayFabException;
+                    if (pe == null) Debug.LogError(e);
+                    if (err != null) err(new PlayFabError { Error = pe != null ? pe.Code : PlayFabErrorCode.Unknown, ErrorMessage = e.Message, HttpCode = pe != null ? 400 : 500, HttpStatus = pe != null ? "BadRequest" : "InternalServerError" });
                     return;
                 }
                 if (ok != null) ok(result);
@@ -108,8 +110,8 @@ namespace PlayFab
         public static void AddFriend(AddFriendRequest r, Action<AddFriendResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => TitleServer.AddFriend(r.FriendPlayFabId)); }
         public static void RemoveFriend(RemoveFriendRequest r, Action<RemoveFriendResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => { TitleServer.Me.Friends.Remove(r.FriendPlayFabId); return new RemoveFriendResult(); }); }
         public static void GetFriendsList(GetFriendsListRequest r, Action<GetFriendsListResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => TitleServer.GetFriendsList()); }
-        public static void ValidateGooglePlayPurchase(ValidateGooglePlayPurchaseRequest r, Action<ValidateGooglePlayPurchaseResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => { TitleServer.ValidateReceipt(r.ReceiptJson, r.Signature); return new ValidateGooglePlayPurchaseResult(); }); }
-        public static void ValidateIOSReceipt(ValidateIOSReceiptRequest r, Action<ValidateIOSReceiptResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => { TitleServer.ValidateReceipt(r.ReceiptData, "ios"); return new ValidateIOSReceiptResult(); }); }
+        public static void ValidateGooglePlayPurchase(ValidateGooglePlayPurchaseRequest r, Action<ValidateGooglePlayPurchaseResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => { TitleServer.ValidateReceipt(r.ReceiptJson, r.Signature, true); return new ValidateGooglePlayPurchaseResult(); }); }
+        public static void ValidateIOSReceipt(ValidateIOSReceiptRequest r, Action<ValidateIOSReceiptResult> ok, Action<PlayFabError> err, object customData = null) { Send(ok, err, () => { TitleServer.ValidateReceipt(r.ReceiptData, null, false); return new ValidateIOSReceiptResult(); }); }
     }
 }
 
@@ -121,28 +123,29 @@ namespace PlayFab.Internal
         public PlayFabException(PlayFabErrorCode code, string message) : base(message) { Code = code; }
     }
 
-    // Delivers queued replies from Update, as the SDK's HTTP layer does: never inside the call.
+    // Delivers queued replies from Update on a frame after the call's, as the SDK's HTTP layer does.
     public class PlayFabPump : MonoBehaviour
     {
         static PlayFabPump instance;
-        static readonly Queue<Action> queue = new Queue<Action>();
+        static readonly Queue<KeyValuePair<int, Action>> queue = new Queue<KeyValuePair<int, Action>>();
 
         public static void Post(Action reply)
         {
-            queue.Enqueue(reply);
             if (instance == null)
             {
+                queue.Clear(); // replies of a world the engine has reset
                 var go = new GameObject("PlayFabPump");
                 DontDestroyOnLoad(go);
                 instance = go.AddComponent<PlayFabPump>();
             }
+            queue.Enqueue(new KeyValuePair<int, Action>(Time.frameCount, reply));
         }
 
         void Update()
         {
-            for (int n = queue.Count; n > 0 && queue.Count > 0; n--)
+            while (queue.Count > 0 && queue.Peek().Key < Time.frameCount)
             {
-                try { queue.Dequeue()(); }
+                try { queue.Dequeue().Value(); }
                 catch (Exception e) { Debug.LogError(e); }
             }
         }

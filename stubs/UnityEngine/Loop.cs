@@ -99,7 +99,7 @@ namespace UnityEngine
             }
             Time.time = now; Time.deltaTime = FrameTime * Time.timeScale;
             foreach (var mb in Engine.Running())
-                if (!mb.started && mb.go.Live && mb.on) { mb.started = true; if (Engine.Send(mb, "Start") is IEnumerator e) mb.StartCoroutine(e); }
+                if (!mb.started && !mb.destroyed && mb.go.Live && mb.on) { mb.started = true; if (Engine.Send(mb, "Start") is IEnumerator e) mb.StartCoroutine(e); }
             Engine.Each("Update");
             foreach (var t in Engine.invokes.Where(t => t.at <= Time.time).ToList())
             {
@@ -127,8 +127,9 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var g in Engine.objects.Where(g => g.transform.p == null).ToList()) Engine.DestroyNow(g);
+            foreach (var g in Engine.objects) { g.destroyed = true; foreach (var c in g.comps) c.destroyed = true; }
             Engine.objects.Clear(); Engine.behaviours.Clear(); Engine.coroutines.Clear(); Engine.invokes.Clear();
-            Engine.destroyQueue.Clear(); Engine.loads.Clear(); Engine.pending = null; Resources.cache.Clear(); PlayerPrefs.prefs = null;
+            Engine.destroyQueue.Clear(); Engine.loads.Clear(); Engine.pending = null; Engine.depthOf.Clear(); Resources.cache.Clear(); PlayerPrefs.prefs = null;
             Time.time = Time.unscaledTime = Time.realtimeSinceStartup = Engine.fixedTime = Engine.levelStart = 0;
             Time.frameCount = 0; Time.timeScale = 1; Engine.level = ""; QuitRequested = false;
             EventSystems.EventSystem.current = null;
@@ -156,8 +157,8 @@ namespace UnityEngine
         // then OnMouseDown/OnMouseUp on the object itself, as a touch on its collider.
         public static bool Click(string path)
         {
-            var go = FindByPath(path);
-            if (go == null || !go.activeInHierarchy) { Debug.LogWarning("click: no active object at " + path); return false; }
+            var go = FindByPath(path, true);
+            if (go == null) { Debug.LogWarning("click: no active object at " + path); return false; }
             var e = new EventSystems.PointerEventData(EventSystems.EventSystem.current) { pointerPress = go };
             Engine.Bubble<EventSystems.IPointerDownHandler>(go, h => h.OnPointerDown(e));
             Engine.Bubble<EventSystems.IPointerUpHandler>(go, h => h.OnPointerUp(e));
@@ -168,7 +169,7 @@ namespace UnityEngine
 
         public static bool Type(string path, string text)
         {
-            var f = FindByPath(path)?.GetComponent<UI.InputField>();
+            var f = FindByPath(path, true)?.comps.OfType<UI.InputField>().FirstOrDefault();
             if (f == null || !f.isActiveAndEnabled) { Debug.LogWarning("type: no active InputField at " + path); return false; }
             Engine.Call(() => { f.text = text; f.onEndEdit.Invoke(text); });
             return true;
@@ -196,7 +197,7 @@ namespace UnityEngine
                 foreach (var k in g.transform.kids) Line(k.gameObject, depth + 1);
             }
             if (path == null) foreach (var r in Engine.Scene()) Line(r, 0);
-            else { var g = FindByPath(path); if (g == null) return "no object at " + path + "\n"; Line(g, 0); }
+            else { var g = FindByPath(path, true) ?? FindByPath(path); if (g == null) return "no object at " + path + "\n"; Line(g, 0); }
             return sb.ToString();
         }
     }
@@ -213,6 +214,7 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         internal static readonly Dictionary<string, Action<GameObject>> prefabs = new Dictionary<string, Action<GameObject>>();
         internal static List<Component> pending;
+        internal static bool building;
         internal static float fixedTime, levelStart;
         internal static string level = "";
         static readonly Dictionary<(Type, string), MethodInfo> msgs = new Dictionary<(Type, string), MethodInfo>();
@@ -237,7 +239,7 @@ namespace UnityEngine
             }
         }
         internal static List<MonoBehaviour> Running() => behaviours.Where(b => !b.destroyed && b.awoken).ToList();
-        internal static void Each(string message) { foreach (var mb in Running()) if (mb.on && mb.started && mb.go.Live) Send(mb, message); }
+        internal static void Each(string message) { foreach (var mb in Running()) if (mb.on && mb.started && !mb.destroyed && mb.go.Live) Send(mb, message); }
 
         internal static MethodInfo Msg(Type t, string name)
         {
@@ -279,17 +281,17 @@ namespace UnityEngine
         // A new component: filled and woken at once, or at the end of the scene build / clone that made it.
         internal static void Added(Component c)
         {
-            if (pending != null) { pending.Add(c); return; }
+            if (pending != null) { pending.Add(c); if (depth > 0) depthOf[c] = depth; return; }
             Fill(c);
             if (c.go.Live) Wake(c);
         }
 
+        // Builds, then fills references (the objects this makes are filled in turn), then wakes all in order.
         internal static void Batch(Action build, bool fill)
         {
             var outer = pending; var mine = pending = new List<Component>();
-            try { Call(build); }
+            try { Call(build); if (fill) for (int i = 0; i < mine.Count; i++) Fill(mine[i]); }
             finally { pending = outer; }
-            if (fill) foreach (var c in mine) Fill(c);
             foreach (var c in mine) if (!c.destroyed && c.go.Live) Wake(c);
         }
 
@@ -352,7 +354,8 @@ namespace UnityEngine
             if (!scenes.TryGetValue(name, out var build)) { Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings"); return; }
             foreach (var g in Scene().Where(g => !g.keep)) DestroyNow(g);
             level = name; levelStart = Time.time;
-            Batch(build, true);
+            building = true;
+            Batch(() => { try { build(); } finally { building = false; } }, true);
         }
 
         // ---- coroutines ----
@@ -410,7 +413,7 @@ namespace UnityEngine
                 GameObject Make(GameObject s, Transform parent)
                 {
                     var d = new GameObject(s.name) { tag = s.tag, layer = s.layer };
-                    d.self = s.self;
+                    d.self = s.self; d.made = s.made;
                     var st = (RectTransform)s.transform; var dt = (RectTransform)d.transform;
                     dt.localPosition = st.localPosition; dt.localScale = st.localScale; dt.localRotation = st.localRotation;
                     dt.anchoredPosition = st.anchoredPosition; dt.sizeDelta = st.sizeDelta; dt.pivot = st.pivot;
@@ -461,7 +464,15 @@ namespace UnityEngine
         // A field named as a prefab gets a prefab outside the scene, with the game class its name gives.
         const int MaxFillDepth = 3;
         static int depth;
+        internal static readonly Dictionary<Component, int> depthOf = new Dictionary<Component, int>(ReferenceEqualityComparer.Instance);
         internal static void Fill(Component c)
+        {
+            int saved = depth;
+            if (depthOf.Remove(c, out var d)) depth = d;
+            try { FillFields(c); } finally { depth = saved; }
+        }
+
+        static void FillFields(Component c)
         {
             if (c.GetType().Assembly == engineAsm) return;
             foreach (var f in Fields(c.GetType()).Where(Serialized).ToList())
@@ -469,7 +480,7 @@ namespace UnityEngine
                 if (f.GetValue(c) != null) continue;
                 var t = f.FieldType;
                 object v = null;
-                bool prefab = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0, game = t.Assembly != engineAsm;
+                bool prefab = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0, game = EngineBase(t) == typeof(MonoBehaviour);
                 if (t == typeof(string)) v = "";
                 else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
                 else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
@@ -492,9 +503,12 @@ namespace UnityEngine
             }
         }
 
+        // A game class made straight on MonoBehaviour (not on a UI component such as Text) is a scene's manager or screen.
+        static Type EngineBase(Type t) { while (t != null && t.Assembly != engineAsm) t = t.BaseType; return t; }
+
         static GameObject Child(Component c, string name)
         {
-            var g = new GameObject(name);
+            var g = new GameObject(name) { made = true };
             g.transform.SetParent(c.transform, false);
             return g;
         }
