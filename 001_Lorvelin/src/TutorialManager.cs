@@ -56,20 +56,20 @@ public class TutorialManager : MonoSingleton<TutorialManager>
             int version = _version;
             foreach (var action in step.actions)
             {
-                Invoke("TutorialActions", action);
+                Run("TutorialActions", action);
                 if (version != _version)
                 {
                     return;
                 }
             }
         }
-        if (step.conditions.Count > 0 && step.conditions.All(c => (bool)Invoke("TutorialConditions", c)))
+        if (step.conditions.Count > 0 && step.conditions.All(c => (bool)Run("TutorialConditions", c)))
         {
             SkipCurrentStep();
         }
     }
 
-    static object Invoke(string type, TutorialConfig.Call call)
+    static object Run(string type, TutorialConfig.Call call)
     {
         MethodInfo mi = Type.GetType(type).GetMethod(call.method, BindingFlags.Static | BindingFlags.Public);
         return mi.Invoke(null, mi.GetParameters().Length == 0 ? null : new object[] { call.parameters ?? new string[0] });
