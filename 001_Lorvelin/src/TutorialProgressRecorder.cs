@@ -19,7 +19,7 @@ public static class TutorialProgressRecorder
     /// </summary>
     public static void LoadNotificationSetup()
     {
-        LoadFromUserData(PlayerPrefs.GetString(PrefsKey, string.Empty));
+        LoadFromUserData(PlayerPrefs.GetString(PrefsKey));
     }
 
     public static void LoadFromUserData(string progress)
