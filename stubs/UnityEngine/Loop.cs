@@ -35,9 +35,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal bool done;
-        public bool isDone => done;
-        public float progress => done ? 1 : 0;
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public class Time
@@ -49,7 +46,6 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1;
         public static float realtimeSinceStartup { get; internal set; }
-        public static float timeSinceLevelLoad => time - Engine.levelStart;
         public static int frameCount { get; internal set; }
     }
 
@@ -60,7 +56,6 @@ namespace UnityEngine
         public static string version => "1.0.0";
         public static string productName => "Lorvelin";
         public static int targetFrameRate { get; set; }
-        public static bool isPlaying => true;
         public static void Quit() => Headless.QuitRequested = true;
         public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
         [Obsolete("Use SceneManager.LoadScene")]
@@ -130,7 +125,7 @@ namespace UnityEngine
             foreach (var g in Engine.objects) { g.destroyed = true; foreach (var c in g.comps) c.destroyed = true; }
             Engine.objects.Clear(); Engine.behaviours.Clear(); Engine.coroutines.Clear(); Engine.invokes.Clear();
             Engine.destroyQueue.Clear(); Engine.loads.Clear(); Engine.pending = null; Engine.depthOf.Clear(); Resources.cache.Clear(); PlayerPrefs.prefs = null;
-            Time.time = Time.unscaledTime = Time.realtimeSinceStartup = Engine.fixedTime = Engine.levelStart = 0;
+            Time.time = Time.unscaledTime = Time.realtimeSinceStartup = Engine.fixedTime = 0;
             Time.frameCount = 0; Time.timeScale = 1; Engine.level = ""; QuitRequested = false;
             EventSystems.EventSystem.current = null;
         }
@@ -210,7 +205,7 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Action<GameObject>> prefabs = new Dictionary<string, Action<GameObject>>();
         internal static List<Component> pending;
         internal static bool building;
-        internal static float fixedTime, levelStart;
+        internal static float fixedTime;
         internal static string level = "";
         static readonly Dictionary<(Type, string), MethodInfo> msgs = new Dictionary<(Type, string), MethodInfo>();
         internal static readonly Assembly engineAsm = typeof(Object).Assembly;
@@ -348,7 +343,7 @@ namespace UnityEngine
         {
             if (!scenes.TryGetValue(name, out var build)) { Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings"); return; }
             foreach (var g in Scene().Where(g => !g.keep)) DestroyNow(g);
-            level = name; levelStart = Time.time;
+            level = name;
             building = true;
             Batch(() => { try { build(); } finally { building = false; } }, true);
         }
@@ -411,7 +406,7 @@ namespace UnityEngine
                     d.self = s.self; d.made = s.made;
                     var st = (RectTransform)s.transform; var dt = (RectTransform)d.transform;
                     dt.localPosition = st.localPosition; dt.localScale = st.localScale; dt.localRotation = st.localRotation;
-                    dt.anchoredPosition = st.anchoredPosition; dt.sizeDelta = st.sizeDelta; dt.pivot = st.pivot;
+                    dt.anchoredPosition = st.anchoredPosition; dt.sizeDelta = st.sizeDelta;
                     if (parent != null) { dt.p = parent; parent.kids.Add(dt); }
                     m[s] = d; m[st] = dt;
                     foreach (var c in s.comps.Skip(1)) m[c] = d.AddComponent(c.GetType());
@@ -441,18 +436,29 @@ namespace UnityEngine
             foreach (var f in Fields(s.GetType()))
             {
                 bool engine = f.DeclaringType.Assembly == engineAsm;
-                if (engine ? f.IsInitOnly || typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) : !Serialized(f)) continue;
+                if (engine ? f.IsInitOnly || typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) : !Serialized(f) || !Storable(f.FieldType)) continue;
                 f.SetValue(d, Map(f.GetValue(s), map));
             }
         }
 
-        static object Map(object v, Dictionary<object, object> map)
+        // What Unity's serializer keeps: values, assets and objects, arrays and lists of them, [Serializable] classes of the game.
+        static bool Storable(Type t) => t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsArray && Storable(t.GetElementType())
+            || (t.IsGenericType ? t.GetGenericTypeDefinition() == typeof(List<>) && Storable(t.GetGenericArguments()[0]) : t.IsDefined(typeof(SerializableAttribute), false) && !(t.Namespace ?? "").StartsWith("System"));
+
+        // Serialized values copy as Unity's serializer does: arrays, lists and [Serializable] classes by value (bounded depth).
+        static object Map(object v, Dictionary<object, object> map, int level = 0)
         {
             if (v is Object o) return map.TryGetValue(o, out var n) ? n : o;
-            if (v is Array a) { var b = Array.CreateInstance(a.GetType().GetElementType(), a.Length); for (int i = 0; i < a.Length; i++) b.SetValue(Map(a.GetValue(i), map), i); return b; }
-            if (v is IList l && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
-            { var n2 = (IList)Activator.CreateInstance(v.GetType()); foreach (var x in l) n2.Add(Map(x, map)); return n2; }
-            return v;
+            if (level > 7 || v == null || v is string || v is Delegate || v.GetType().IsValueType) return v;
+            if (v is Array a) { var b = Array.CreateInstance(a.GetType().GetElementType(), a.Length); for (int i = 0; i < a.Length; i++) b.SetValue(Map(a.GetValue(i), map, level + 1), i); return b; }
+            var t = v.GetType();
+            if (v is IList l && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            { var n2 = (IList)Activator.CreateInstance(t); foreach (var x in l) n2.Add(Map(x, map, level + 1)); return n2; }
+            if (!Storable(t) || t.Assembly == engineAsm) return v;
+            var c = RuntimeHelpers.GetUninitializedObject(t);
+            for (var k = t; k != null && k != typeof(object); k = k.BaseType)
+                foreach (var f in k.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) f.SetValue(c, Map(f.GetValue(v), map, level + 1));
+            return c;
         }
 
         // Stands in for scene and prefab data: null serialized references get fresh objects before Awake.
@@ -493,7 +499,8 @@ namespace UnityEngine
                         finally { depth--; }
                     }
                 }
-                else if (typeof(Object).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(Object)) v = Resources.Blank(t, f.Name);
+                else if (typeof(Object).IsAssignableFrom(t)) { if (!t.IsAbstract && t != typeof(Object)) v = Resources.Blank(t, f.Name); }
+                else if (t.IsClass && Storable(t) && t.GetConstructor(Type.EmptyTypes) != null) Call(() => v = Activator.CreateInstance(t));
                 if (v != null) f.SetValue(c, v);
             }
         }
