@@ -1,0 +1,9 @@
+namespace Lorvelin.GoalSystem
+{
+    public enum LogCategory
+    {
+        Event,
+        Network,
+        Transaction
+    }
+}
