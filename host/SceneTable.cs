@@ -59,6 +59,11 @@ public static class SceneTable
     {
         // Main menu buttons whose flash animators Update picks by index (0..4).
         ["UISceneMainMenu.buttonFlashAnimators"] = Kids<Animator>(5, "ButtonFlash"),
+        // The big character's prefab, the debug prefab, the log store's address and the mixer asset with its exposed volumes.
+        ["UISceneMainMenu._BigLorvelin"] = (Func<Component, object>)(c => Resources.Load<GameObject>("Prefabs/UIBigLorvelinController")),
+        ["GameManager.cheat"] = (Func<Component, object>)(c => Resources.Load<GameObject>("Prefabs/DebugForTest")),
+        ["SimpleS3Client.url"] = "https://lorvelin-logs.s3.example",
+        ["AudioManager.audioMixer"] = (Func<Component, object>)(c => { var m = new UnityEngine.Audio.AudioMixer(); m.SetFloat("BGMVolume", 0); m.SetFloat("SFXVolume", 0); return m; }),
         // The seven day slots: each reward list's parent holds Day, ImgTitle and SunShineMask.
         ["UIDialogLoginReward.rewardLists"] = (Func<Component, object>)(c => Enumerable.Range(1, 7).Select(i =>
         {
