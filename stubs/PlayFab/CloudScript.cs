@@ -28,7 +28,7 @@ namespace PlayFab.Internal
 
         static readonly Dictionary<string, Func<JsonData, JsonData>> Functions = new Dictionary<string, Func<JsonData, JsonData>>
         {
-            { "initPlayer", InitPlayer }, { "syncData", p => { Sync(Me, p); return Time(); } }, { "regularDataUpdate", p => Battles(Me) },
+            { "initPlayer", InitPlayer }, { "syncData", p => { Sync(Me, p); return Time(); } }, { "regularDataUpdate", p => { Seasons(); return Battles(Me); } },
             { "getReward", GetReward }, { "openBoxReward", OpenBox }, { "modifyItems", p => Grant(Me, Items(Parse(S(p, "mailContent"), "[]"))) },
             { "levelUp", LevelUp }, { "buyAP", BuyAP }, { "consumeAPTicket", ConsumeAPTicket }, { "getLoginReward", LoginReward },
             { "pveNormalServerReward", MissionReward }, { "pveAllStarReward", ChapterReward }, { "updateDailySolo", DailySolo }, { "eventConsume", EventConsume },
@@ -129,10 +129,7 @@ namespace PlayFab.Internal
                 else if (id == "Experience") { int e = Num(p.ReadOnly, id) + it.Value; p.ReadOnly[id] = e.ToString(); special[id] = e; }
                 else if (id.StartsWith("Lorvelin_") || id.StartsWith("Power_") || id.StartsWith("Symbol"))
                 {
-                    string key = id.StartsWith("Lorvelin_") ? "LorvelinCharacters" : id.StartsWith("Power_") ? "Powers" : "Symbols";
-                    var owned = Get(p.ReadOnly, key);
-                    if (!owned.Keys.Contains(id)) owned[id] = key == "Symbols" ? new JsonData("1") : Obj("id", id, "level", 1);
-                    Put(p.ReadOnly, key, owned);
+                    Unlock(p, id.StartsWith("Lorvelin_") ? "LorvelinCharacters" : id.StartsWith("Power_") ? "Powers" : "Symbols", id);
                     special[id] = 1;
                 }
                 else
@@ -219,16 +216,16 @@ namespace PlayFab.Internal
                 Put(me.ReadOnly, "PVEProgressInfo", progress);
             }
             var act = d.Keys.Contains("Actives") ? d["Actives"] : Obj();
-            var unlock = new List<KeyValuePair<string, int>>();
             foreach (var k in new[] { "LorvelinCharacters", "Powers", "Symbols" })
-                foreach (var id in Strings(S(act, k))) unlock.Add(new KeyValuePair<string, int>(id, 1));
-            foreach (var u in unlock)
-            {
-                string key = u.Key.StartsWith("Power") ? "Powers" : u.Key.StartsWith("Symbol") ? "Symbols" : "LorvelinCharacters";
-                var owned = Get(me.ReadOnly, key);
-                if (!owned.Keys.Contains(u.Key)) owned[u.Key] = key == "Symbols" ? new JsonData("1") : Obj("id", u.Key, "level", 1);
-                Put(me.ReadOnly, key, owned);
-            }
+                foreach (var id in Strings(S(act, k))) Unlock(me, k, id);
+        }
+
+        // Adds a character or power at level 1 (a symbol as "1") to its read-only list, once.
+        static void Unlock(PlayerRecord p, string key, string id)
+        {
+            var owned = Get(p.ReadOnly, key);
+            if (!owned.Keys.Contains(id)) owned[id] = key == "Symbols" ? new JsonData("1") : Obj("id", id, "level", 1);
+            Put(p.ReadOnly, key, owned);
         }
 
         // ---- collection, energy, login reward, PvE
@@ -279,10 +276,11 @@ namespace PlayFab.Internal
             long next = L(state, "nextdate");
             if (Now < next) throw new GameError((int)PlayFabErrorCode.InvalidParams, "Login reward already taken today");
             var days = Rules["LoginRewards"];
-            int day = state.Keys.Contains("continuedays") && Now < next + Day ? (I(state, "continuedays") + 1) % days.Count : 0;
+            // continuedays counts the days taken in a row (a missed day starts again); the client shows the next as day continuedays + 1.
+            int streak = Now < next + Day ? I(state, "continuedays") : 0;
             long tomorrow = (Now / Day + 1) * Day;
-            Put(me.ReadOnly, "LoginReward", Obj("continuedays", day, "datetime", Now, "nextdate", tomorrow));
-            var mail = Mail(me, "emails", LoginRewardMail, "system", "LoginReward", Items(days[day]));
+            Put(me.ReadOnly, "LoginReward", Obj("continuedays", streak + 1, "datetime", Now, "nextdate", tomorrow));
+            var mail = Mail(me, "emails", LoginRewardMail, "system", "LoginReward", Items(days[streak % days.Count]));
             return Obj("playerId", me.Id, "nexttime", tomorrow, "mailInfo", mail);
         }
 
@@ -312,7 +310,7 @@ namespace PlayFab.Internal
         // ---- daily solo event and the periodic rank rewards
 
         // Closes a finished period of a ranking: each ranked player gets the reward of the first
-        // row whose Rank reaches theirs, as a mail; a daily ranking starts again from nothing.
+        // row whose Rank reaches theirs, as a mail; a daily ranking (reset) starts again from nothing.
         static void Seasons()
         {
             Season("DailySolo", Day, "DailyIntervalChallengePoint", DailySoloMail, "DailySoloRewards", Rules["SoloRewards"], true);
@@ -332,7 +330,7 @@ namespace PlayFab.Internal
                 for (int i = 0; i < table.Count; i++)
                     if (rank <= (int)table[i]["Rank"])
                     {
-                        var content = Obj("RankIndex", rank.ToString(), "DuelPoint", e.StatValue.ToString()).ToJson();
+                        var content = (reset ? Obj("rank", rank, "rewardIndex", i) : Obj("RankIndex", rank.ToString(), "DuelPoint", e.StatValue.ToString())).ToJson();
                         Mail(TitleServer.Player(e.PlayFabId), "emails", type, "system", title, Items(table[i]["Items"]), content);
                         break;
                     }
@@ -362,14 +360,23 @@ namespace PlayFab.Internal
 
         // ---- duels
 
+        static bool Open(JsonData b) { return I(b, "DefenderScore", -1) < 0 && L(b, "EndTimestamp") >= Now; }
+
+        // A duel the defender left past its end goes to the history as the attacker's win (an expire reward).
         static JsonData Battles(PlayerRecord me)
         {
             JsonData current = Obj(), history = Obj();
-            foreach (var kv in TitleServer.Group("PVPBattles"))
+            var group = TitleServer.Group("PVPBattles");
+            foreach (var key in group.Keys.ToList())
             {
-                var b = Parse(kv.Value, "{}");
-                if (S(b, "AttackerId") != me.Id && S(b, "DefenderId") != me.Id) continue;
-                (I(b, "DefenderScore", -1) < 0 ? current : history)[kv.Key] = b;
+                var b = Parse(group[key], "{}");
+                if (!Open(b) && I(b, "DefenderScore", -1) < 0 && S(b, "Expired") == null && TitleServer.State.Players.ContainsKey(S(b, "AttackerId")))
+                {
+                    b["Expired"] = true;
+                    Put(group, key, b);
+                    Settle(TitleServer.Player(S(b, "AttackerId")), I(b, "DefenderDuelPoint"), 1, 3, "PVP_" + key);
+                }
+                if (S(b, "AttackerId") == me.Id || S(b, "DefenderId") == me.Id) (Open(b) ? current : history)[key] = b;
             }
             return Obj("PVPBattleInfo", Obj("currentBattles", current, "battleHistory", history));
         }
@@ -422,7 +429,7 @@ namespace PlayFab.Internal
             string key = S(p, "battle_key") ?? "";
             if (!group.ContainsKey(key)) throw new GameError((int)PlayFabErrorCode.InvalidParams, "No battle " + key);
             var b = Get(group, key);
-            if (S(b, "DefenderId") != me.Id || I(b, "DefenderScore", -1) >= 0) throw new GameError((int)PlayFabErrorCode.InvalidParams, "Battle not open for this player");
+            if (S(b, "DefenderId") != me.Id || !Open(b)) throw new GameError((int)PlayFabErrorCode.InvalidParams, "Battle not open for this player");
             var attacker = TitleServer.Player(S(b, "AttackerId"));
             int sa = I(b, "AttackerScore"), sd = I(p, "score"), type = I(b, "battle_type");
             int dpa = DuelPoint(attacker), dpd = DuelPoint(me);
@@ -534,8 +541,8 @@ namespace PlayFab.Internal
             string from = S(p, "RequestPlayFabId") ?? "";
             var inbox = TitleServer.Group("FriendsConfirm_" + me.Id);
             var requests = inbox.Where(kv => S(Parse(kv.Value, "{}"), "sender") == from).Select(kv => kv.Key).ToList();
-            if (requests.Count == 0) throw new GameError((int)PlayFabErrorCode.InvalidParams, "No request from " + from);
-            if (S(p, "Agree") == "true")
+            if (requests.Count == 0 && !Friends(me.Id).ContainsKey(from)) throw new GameError((int)PlayFabErrorCode.InvalidParams, "No request from " + from);
+            if (S(p, "Agree") == "true" && !Friends(me.Id).ContainsKey(from))
             {
                 TitleServer.Player(from);
                 int max = (int)Rules["FriendMax"];
