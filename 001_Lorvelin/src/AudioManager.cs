@@ -156,7 +156,7 @@ public class AudioManager : MonoBehaviour
         }
     }
 
-    public void PlayBGM(string sound, float volume = 1.0f, bool isLoop = true, bool crossFade = false)
+    public void PlayBGM(string sound, float volume = 1, bool isLoop = true, bool crossFade = false)
     {
         // Also cancels running fades and any pending delayed volume save.
         StopAllCoroutines();
@@ -321,7 +321,7 @@ public class AudioManager : MonoBehaviour
         yield break;
     }
 
-    public AudioSource PlaySFX(string sound, float volume = 1.0f, bool isLoop = false)
+    public AudioSource PlaySFX(string sound, float volume = 1, bool isLoop = false)
     {
         if (audioClips.ContainsKey(sound))
         {
