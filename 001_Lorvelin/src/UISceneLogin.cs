@@ -81,6 +81,11 @@ public class UISceneLogin : MonoBehaviour
 		UserProfileManager.instance.Initialize(PlayFabConfig.TitleID);
 
 		_ucProgress.gameObject.SetActive(false);
+
+		_btnLoginWithPlayground.onClick.AddListener(OnClickLoginWithPlayground);
+		_btnLoginWithFacebook.onClick.AddListener(OnClickLoginWithFacebook);
+		_btnLoginWithDeviceId.onClick.AddListener(OnClickLoginWithDeviceId);
+		_btnLoginWithPlayFab.onClick.AddListener(OnClickLoginWithPlayFab);
 	}
 
 	// Use this for initialization
@@ -243,6 +248,12 @@ public class UISceneLogin : MonoBehaviour
 		{
 			nickname = string.Format("User{0}", user.internalId);
 		}
+
+		// The chosen channel's account replaces the automatic login.
+		StopAllCoroutines();
+		AccountInfo accountInfo = new AccountInfo();
+		accountInfo.userId = user.internalId;
+		StartCoroutine(StartInitPlayerProcess(accountInfo, user.username, user.password, nickname));
 	}
 
 	private void OnLoginCancel()
