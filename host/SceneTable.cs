@@ -26,6 +26,10 @@ public static class SceneTable
             O("Debugger", "Debugger"),
             O("AudioManager", "AudioManager"),
             O("Canvas", "Canvas"),
+            O("Canvas/UISceneLogin/Buttons/Playground", "Button"),
+            O("Canvas/UISceneLogin/Buttons/Facebook", "Button"),
+            O("Canvas/UISceneLogin/Buttons/DeviceId", "Button"),
+            O("Canvas/UISceneLogin/Buttons/PlayFab", "Button"),
             O("Canvas/UISceneLogin", "UISceneLogin"),
         }).ToArray(),
         ["MainScenes"] = Common.Concat(new[]
@@ -48,6 +52,8 @@ public static class SceneTable
             O("UIManager/UIControlPlayerInfo", "UIControlPlayerInfo"),
             O("UIManager/DialogContainer"),
             O("UIManager/DialogContainer/UIDialogLoginReward", "UIDialogLoginReward"),
+            O("UIManager/DialogContainer/UIDialogEditPlayerInfo", "UIDialogEditPlayerInfo"),
+            O("UIManager/UISceneMainMenu/BtnLogout", "SimpleQuit", "Button"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/ArrowL"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/ArrowR"),
         }).ToArray(),
@@ -66,8 +72,30 @@ public static class SceneTable
             foreach (var n in new[] { "Day", "ImgTitle", "SunShineMask" }) Kid(day.transform, n);
             return Kid(day.transform, "Rewards").transform;
         }).ToArray()),
+        // The login channel buttons sit in the panel the scene hides while a channel logs in.
+        ["UISceneLogin._rtfButtons"] = At<RectTransform>("Buttons"),
+        ["UISceneLogin._btnLoginWithPlayground"] = At<UnityEngine.UI.Button>("Buttons/Playground"),
+        ["UISceneLogin._btnLoginWithFacebook"] = At<UnityEngine.UI.Button>("Buttons/Facebook"),
+        ["UISceneLogin._btnLoginWithDeviceId"] = At<UnityEngine.UI.Button>("Buttons/DeviceId"),
+        ["UISceneLogin._btnLoginWithPlayFab"] = At<UnityEngine.UI.Button>("Buttons/PlayFab"),
+        // The name dialog's portraits to choose from; it starts hidden (the top bar's portrait pushes it).
+        ["UIDialogEditPlayerInfo._portraitList"] = (Func<Component, object>)(c => Enumerable.Range(1, 2).Select(i =>
+        {
+            var g = Kid(c.transform, "Portrait" + i);
+            g.AddComponent<UnityEngine.UI.Image>().sprite = Resources.Load<Sprite>("Portraits/Portrait" + i);
+            return g;
+        }).ToList()),
+        ["UIDialogEditPlayerInfo._btnClose"] = (Func<Component, object>)(c => { c.gameObject.SetActive(false); return null; }),
+        // The logout button's click calls SimpleQuit.LogOut (a persistent listener).
+        ["Button.<onClick>k__BackingField"] = (Func<Component, object>)(c =>
+        {
+            var b = (UnityEngine.UI.Button)c;
+            if (b.GetComponent<SimpleQuit>() is SimpleQuit q) b.onClick.AddListener(q.LogOut);
+            return b.onClick;
+        }),
     };
 
+    static Func<Component, object> At<T>(string path) where T : Component => c => c.transform.Find(path).GetComponent<T>();
     static GameObject Kid(Transform parent, string name) { var g = new GameObject(name); g.transform.SetParent(parent, false); return g; }
     static Func<Component, object> Kids<T>(int n, string name) where T : Component => c => Enumerable.Range(0, n).Select(i => Kid(c.transform, name + i).GetComponent<T>()).ToArray();
 
