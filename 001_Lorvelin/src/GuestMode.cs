@@ -10,6 +10,7 @@ public class GuestMode : MonoBehaviour {
 		// A new random id on every guest login, so guest progress is not linked across logins.
 		System.Guid guid = System.Guid.NewGuid();
 		string guidCode = guid.ToString(); 
+		UserProfile.current = UserProfileManager.instance.deviceProfile;
 	
 		UserProfile.current.account.id = guidCode;	//服务器那边会生成一个guid，将此guid设置为UserProfile中的id
 
