@@ -20,7 +20,7 @@ namespace Lorvelin.WelviNor
 
 		public void Initialize()
 		{
-			string[] saved = PlayerPrefs.GetString(PREFS_KEY, string.Empty).Split('\n');
+			string[] saved = PlayerPrefs.GetString(PREFS_KEY).Split('\n');
 			if (saved.Length < 3)
 				return;
 			user = new User { userid = saved[0], username = saved[1] };
@@ -70,7 +70,7 @@ namespace Lorvelin.WelviNor
 		public void Logout()
 		{
 			user = null;
-			PlayerPrefs.DeleteKey(PREFS_KEY);
+			PlayerPrefs.SetString(PREFS_KEY, string.Empty);
 		}
 
 		private void Save()
