@@ -391,7 +391,7 @@ public class UISceneMainMenu : MonoBehaviour
         {
             MonoSingleton<GameManager>.instance.uiSceneBagVC._panelLorvelin.InitPanel();
             // With nothing equipped the gallery moves to index 1.
-            MonoSingleton<GameManager>.instance.uiSceneBagVC._panelLorvelin._uiControlCardGallery.MoveToCardByIndex(1);
+            MonoSingleton<GameManager>.instance.uiSceneBagVC._panelLorvelin._uiControlCardGallery.MoveToCardByIndex(1, true);
         }
     }
 
