@@ -119,6 +119,7 @@ public static class SceneTable
         ["UIDialogDuelResult_Draw"] = Add("UIDialogDuelResult"),
         ["UIDialogDuelResult_Lose"] = Add("UIDialogDuelResultLose"),
         ["UIDialogDuelResult_Unknown"] = Add("UIDialogDuelResultUnknown"),
+        ["UIDialogDuelReward"] = g => Add("UIRewardCell")(g.transform.Find("_goRewardCell").gameObject),
     };
     static Action<GameObject> Add(string component) => g => { var t = Class(component); if (t != null) g.AddComponent(t); };
 

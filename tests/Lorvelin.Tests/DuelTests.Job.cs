@@ -47,7 +47,7 @@ namespace Lorvelin.Tests
         [InlineData("", 7, -1, typeof(UIDialogDuelResultUnknown))]    // the defender has not played yet
         public void TheResultDialogFollowsTheWinnerAndTheScores(string winner, int attackerScore, int defenderScore, Type dialog)
         {
-            TestEngine.Boot("MainScenes");
+            TestEngine.Reset();
             UserProfile.current = new UserProfile();
             UserProfile.current.account.id = "me";
             var menu = new GameObject("menu").AddComponent<UIDuelGameResultMenu>();
