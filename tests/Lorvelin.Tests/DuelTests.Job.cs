@@ -1,21 +1,42 @@
 using System;
 using System.IO;
+using System.Linq;
 using PlayFab.Internal;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Lorvelin.Tests
 {
-    // Duel jobs from the start: the lobby and its lists, a bot duel to its result; and the result dialog each outcome opens.
+    // Duel jobs from the start: the MMR ranking, the lobby and a bot duel to its result; and the result dialog each outcome opens.
     public partial class DuelTests
     {
-        static void StartGame()
+        // A start as the player of one device, with its own data folder, up to the main menu.
+        static string StartAs(string device)
         {
+            TestEngine.Reset();
+            Environment.SetEnvironmentVariable("LORVELIN_DATA", Path.Combine(TestEngine.DataDir, device));
+            Environment.SetEnvironmentVariable("LORVELIN_DEVICE_ID", device);
             Headless.RunInitializeOnLoadMethods(typeof(MonoSingleton<>).Assembly);
             Headless.LoadScene("LoginScene");
             for (int i = 0; i < 3000 && GameObject.Find("GameManager") == null; i++) Headless.Step();
             Headless.Run(2);
             UserProfile.current.gameInfo.pveProgressInfos[1016] = new PVEProgressInfo { missionId = 1016 };
+            return UserProfile.current.account.id;
+        }
+
+        [Fact]
+        public void TheMMRRankingListsTheAccountsInOrderAndTheOwnRow()
+        {
+            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "duel-rank-test-" + Environment.ProcessId + ".json"));
+            string rival = StartAs("duel-rival");
+            string me = StartAs("duel-me");
+            TitleServer.Run(() => { TitleServer.Player(rival).Stats["MMR"] = 40; TitleServer.Player(me).Stats["MMR"] = 15; return 0; });
+
+            var dialog = new GameObject("UIDialogPWWRanking").AddComponent<UIDialogPWWRanking>();
+            Headless.Run(2);
+            var rows = dialog.GetComponentsInChildren<UIControlDuelRankCell>().Select(c => c.transform.Find("_txtValue").GetComponent<Text>().text).ToList();
+            Assert.Equal(new[] { "1015", "1040", "1015" }, rows);    // the own row, then the ladder in order
         }
 
         [Fact]
@@ -23,7 +44,7 @@ namespace Lorvelin.Tests
         {
             TestEngine.Reset();
             TitleServer.Reset(Path.Combine(Path.GetTempPath(), "duel-test-" + Environment.ProcessId + ".json"));
-            StartGame();
+            StartAs("duel-me");
             Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnDuel"));
             Headless.Run(3);
             Assert.NotNull(Headless.FindByPath("UIManager/UISceneDuel/uiControlduelMainPage", true));
