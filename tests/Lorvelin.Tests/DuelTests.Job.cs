@@ -61,6 +61,25 @@ namespace Lorvelin.Tests
             Assert.Equal(Math.Sign(info.attackerScore - info.defenderScore), Math.Sign(UserProfile.current.gameInfo.duelpoint - before));
         }
 
+        [Fact]
+        public void AWeekLaterTheLobbyShowsTheWeeklyRankRewardAndCollectsIt()
+        {
+            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "duel-reward-test-" + Environment.ProcessId + ".json"));
+            long now = TitleServer.Now;
+            TitleServer.Clock = () => now;
+            try
+            {
+                StartAs("duel-me");
+                now += 8L * 24 * 3600 * 1000;
+                Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnDuel"));
+                Headless.Run(3);
+                Assert.True(Headless.Click("UIManager/DialogContainer/UIDialogDuelReward(Clone)/_btnCollect"));
+                Headless.Run(3);
+                Assert.Contains(UserProfile.current.gameInfo.mailInfos.Values, m => m.type == MailInfo.MailType.PVPReward && m.picked);
+            }
+            finally { TitleServer.Clock = () => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
+        }
+
         [Theory]
         [InlineData("me", 10, 5, typeof(UIDialogDuelResult))]
         [InlineData("rival", 5, 10, typeof(UIDialogDuelResultLose))]
