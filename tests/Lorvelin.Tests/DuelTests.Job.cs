@@ -52,13 +52,43 @@ namespace Lorvelin.Tests
 
             Assert.True(Headless.Click("UIManager/UISceneDuel/_btnBotMatch"));
             Headless.Run(2);
-            Assert.True(Headless.Click("UIManager/UISceneDuel/uiControlMatchBattlePage/_btnFight"));
-            for (int i = 0; i < 600 && !MonoSingleton<GameManager>.instance.uiDialogDuelGameResultVC.gameObject.activeSelf; i++) Headless.Run(1);
-
-            var info = MonoSingleton<PVPManager>.instance._info;
+            var info = FightToResult("UIManager/UISceneDuel/uiControlMatchBattlePage/_btnFight");
             Assert.Equal(PVPManager.BOT_BATTLE_ID, info.id);
             Assert.Equal(info.attackerScore > info.defenderScore ? UserProfile.current.account.id : info.attackerScore < info.defenderScore ? info.defenderId : "", info.winnerId ?? "");
             Assert.Equal(Math.Sign(info.attackerScore - info.defenderScore), Math.Sign(UserProfile.current.gameInfo.duelpoint - before));
+        }
+
+        // Fights the lobby's selected or matched battle until the result dialog shows.
+        static PVPBattleInfo FightToResult(string fightButton)
+        {
+            Assert.True(Headless.Click(fightButton));
+            for (int i = 0; i < 600 && !MonoSingleton<GameManager>.instance.uiDialogDuelGameResultVC.gameObject.activeSelf; i++) Headless.Run(1);
+            Headless.Run(2);
+            return MonoSingleton<PVPManager>.instance._info;
+        }
+
+        [Fact]
+        public void AWorldMatchChallengesTheOtherAccountWhichAnswersItAndBothSeeTheWinner()
+        {
+            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "duel-pvp-test-" + Environment.ProcessId + ".json"));
+            string rival = StartAs("duel-rival");
+            string me = StartAs("duel-me");
+            Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnDuel"));
+            Headless.Run(3);
+            Assert.True(Headless.Click("UIManager/UISceneDuel/_btnWorldMatch"));
+            Headless.Run(2);
+            var sent = FightToResult("UIManager/UISceneDuel/uiControlMatchBattlePage/_btnFight");
+            Assert.Equal(rival, sent.defenderId);
+            Assert.Contains(sent.id, UserProfile.current.gameInfo.pvpBattleInfos.Keys);
+
+            StartAs("duel-rival");
+            Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnDuel"));
+            Headless.Run(3);
+            Assert.True(Headless.Click("UIManager/UISceneDuel/uiControlduelMainPage/_uiInfoContainer/_rtfYourTurn/" + sent.id + "/_btnSelect"));
+            var answered = FightToResult("UIManager/UISceneDuel/uiControlduelMainPage/_uiControlFooter/_btnOK");
+            Assert.Equal(sent.id, answered.id);
+            Assert.Equal(answered.attackerScore > answered.defenderScore ? me : answered.attackerScore < answered.defenderScore ? rival : "", answered.winnerId ?? "");
+            Assert.Contains(sent.id, UserProfile.current.gameInfo.pvpBattleRecords.Keys);
         }
 
         [Fact]
