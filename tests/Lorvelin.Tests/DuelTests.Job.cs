@@ -68,7 +68,7 @@ namespace Lorvelin.Tests
         }
 
         [Fact]
-        public void AWorldMatchChallengesTheOtherAccountWhichAnswersItAndBothSeeTheWinner()
+        public void AWorldMatchChallengesTheOtherAccountWhichAnswersItThenTheLadderRanksBoth()
         {
             TitleServer.Reset(Path.Combine(Path.GetTempPath(), "duel-pvp-test-" + Environment.ProcessId + ".json"));
             string rival = StartAs("duel-rival");
@@ -89,6 +89,14 @@ namespace Lorvelin.Tests
             Assert.Equal(sent.id, answered.id);
             Assert.Equal(answered.attackerScore > answered.defenderScore ? me : answered.attackerScore < answered.defenderScore ? rival : "", answered.winnerId ?? "");
             Assert.Contains(sent.id, UserProfile.current.gameInfo.pvpBattleRecords.Keys);
+
+            var result = MonoSingleton<GameManager>.instance.uiDialogDuelGameResultVC.transform.GetChild(0).name;
+            Assert.True(Headless.Click("GameManager/uiDialogDuelGameResultVC/" + result + "/_btnOk"));
+            Assert.True(Headless.Click("UIManager/UISceneDuel/_btnDuelRankBoard"));
+            Headless.Run(2);
+            var ladder = MonoSingleton<GameManager>.instance.uiDialogDuelRankingVC.transform.Find("_rtfContent");
+            var byPoints = new[] { me, rival }.OrderByDescending(id => TitleServer.Player(id).Stats["DuelPoint"]).ToArray();
+            Assert.Equal(byPoints, Enumerable.Range(0, ladder.childCount).Select(i => ladder.GetChild(i).name).ToArray());
         }
 
         [Fact]
