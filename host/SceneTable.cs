@@ -40,6 +40,7 @@ public static class SceneTable
             O("LoadingManager", "LoadingManager"),
             O("BattleSession", "BattleManager"),
             O("BattleSession/CardContainer"),
+            O("BattleSession/battleStartCountdown", "BattleStartCountdown", "CountdownClip"),
             O("BattleSession/LorvelinCharacterBattleContainer", "UILorvelinCharacterInBattle"),
             O("UIManager", "Canvas", "UIManagerForBattle"),
             O("UIManager/UISceneMainMenu", "UISceneMainMenu"),
@@ -57,6 +58,9 @@ public static class SceneTable
     // a Func<Component, object> value is called to make the value (e.g. an array of built children).
     public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
     {
+        // The battle's card controllers are set when a round starts; the scene holds none.
+        ["BattleManager.cardController"] = null,
+        ["BattleManager.cardControllerClassic"] = null,
         // Main menu buttons whose flash animators Update picks by index (0..4).
         ["UISceneMainMenu.buttonFlashAnimators"] = Kids<Animator>(5, "ButtonFlash"),
         // The seven day slots: each reward list's parent holds Day, ImgTitle and SunShineMask.
@@ -74,8 +78,49 @@ public static class SceneTable
     // What prefab files hold beyond the class their name gives, by Resources path.
     public static readonly Dictionary<string, Action<GameObject>> Prefabs = new Dictionary<string, Action<GameObject>>
     {
-        ["Prefabs/symbol"] = g => g.tag = "symbol",
+        ["Prefabs/symbol"] = g =>
+        {
+            g.tag = "symbol";
+            Kid(g.transform, "icon").AddComponent<SpriteRenderer>();
+            Set(g.GetComponent("Symbol"), "comboVFXs", new[] { new GameObject("combo1"), new GameObject("combo2") });
+            Set(g.GetComponent("Symbol"), "matchChainAudios", new[] { new AudioClip(), new AudioClip(), new AudioClip() });
+            g.AddComponent<SymbolClips>();
+        },
+        // The card prefab: a shadow child; its card class (normal or classic) is added by the game.
+        ["Prefabs/Card"] = g => { UnityEngine.Object.DestroyImmediate(g.GetComponent("Card")); Kid(g.transform, "shadow"); },
     };
+
+    // Game classes are named, not referenced, here: the start builds while some of them are still out of the game build.
+    static void Set(Component c, string field, object value) => c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(c, value);
+    static string Get(GameObject g, string component, string member)
+    {
+        var c = g.GetComponent(component);
+        return (c.GetType().GetField(member)?.GetValue(c) ?? c.GetType().GetProperty(member)?.GetValue(c))?.ToString();
+    }
+
+    // The start countdown's animator: its 3-2-1-go clip ends with PlayAudioGo and Stop.
+    public class CountdownClip : MonoBehaviour
+    {
+        float played;
+        void OnEnable() => played = 0;
+        void Update()
+        {
+            if (Get(gameObject, "BattleStartCountdown", "isPlaying") == "True" && (played += Time.deltaTime) >= 3) { gameObject.SendMessage("PlayAudioGo"); gameObject.SendMessage("Stop"); }
+        }
+    }
+
+    // The symbol prefab's animator: its match/disappear clip ends with FinishEliminate, its wrong-click clip with FinishWrongState.
+    public class SymbolClips : MonoBehaviour
+    {
+        string last;
+        float left;
+        void Update()
+        {
+            var state = Get(gameObject, "Symbol", "SymbolState");
+            if (state != last) { last = state; left = state == "ELIMINATING" ? 0.5f : state == "WRONGCLICKED" ? 0.3f : 0; }
+            if (left > 0 && (left -= Time.deltaTime) <= 0) gameObject.SendMessage(state == "ELIMINATING" ? "FinishEliminate" : "FinishWrongState");
+        }
+    }
 
     public static void Register()
     {
@@ -108,7 +153,7 @@ public static class SceneTable
         }
     }
 
-    static readonly Assembly[] Assemblies = { typeof(MonoSingleton<>).Assembly, typeof(GameObject).Assembly };
+    static readonly Assembly[] Assemblies = { typeof(MonoSingleton<>).Assembly, typeof(GameObject).Assembly, typeof(SceneTable).Assembly };
     static Type Class(string name) => Assemblies.SelectMany(a => a.GetTypes())
         .FirstOrDefault(t => (t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t));
 }

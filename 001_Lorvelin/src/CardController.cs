@@ -97,6 +97,7 @@ public class CardController : MonoBehaviour
 		MonoSingleton<GlobleStateController>.instance.currentState = GlobleStateController.GameStates.DISABLE_INPUT;
 		cardList.Clear();
 		NormalCard top = NewCard(0);
+		top.InitRandomPool();
 		if (symbolListForTopCard != null) top.GenerateCardBySymbolList(symbolListForTopCard);
 		else top.GenerateSymbolsFromPool(top.cardRandomPool);
 		top.transform.localPosition = new Vector3(0, upCardY, 0);

@@ -1,0 +1,123 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Lorvelin.Tests
+{
+    // Story missions played through BattleManager in MainScenes, over engine frames.
+    public class BattleTests
+    {
+        static BattleManager battle => BattleManager.Instance;
+        static CardController cards => battle.cardController;
+        static bool InputOn => MonoSingleton<GlobleStateController>.instance.currentState == GlobleStateController.GameStates.ENABLE_INPUT;
+
+        // MainScenes with a new player; the mission (changed by tweak) is started as the level page
+        // starts it, its intro story skipped and the 3-2-1 countdown run.
+        static void StartMission(int missionId, Action<BattleData> tweak = null)
+        {
+            TestEngine.Reset();
+            UserProfileManager.instance.Initialize("BattleTests");
+            UserProfile.current = UserProfileManager.instance.CreateDefaultProfile();
+            new GameObject("AudioManager").AddComponent<AudioManager>();
+            MonoSingleton<Lorvelin.Net.NetworkManager>.instance.offline = true;
+            Headless.LoadScene("MainScenes");
+            Headless.Step();
+            battle.battleData = PVEDataManager.instance.chapterList.SelectMany(c => c).First(b => b.missionId == missionId);
+            tweak?.Invoke(battle.battleData);
+            MonoSingleton<GameManager>.instance.battleSession.SetActive(true);
+            Headless.Step();
+            battle.StartGame(battle.battleData.limitationTime > 0 ? EGameMode.TIME_CHALLENGE : EGameMode.STEP_BY_STEP, EBattleType.PVE_MISSION);
+            Headless.Step();
+            UnityEngine.Object.FindObjectOfType<UIStoryDisplay>()?.OnSkip();
+            Headless.Run(4);
+        }
+
+        // Taps the bottom card's copy of the top card's symbol, as a finger would, and lets the turn run.
+        static void TapMatch()
+        {
+            Assert.True(Headless.Click("BattleSession/CardContainer/Card1/Symbol" + cards.matchIndex));
+            Headless.Run(1.5f);
+        }
+
+        [Fact]
+        public void Mission_1001_played_to_the_end_gives_stars_reward_and_the_next_level()
+        {
+            StartMission(1001);
+            while (battle.gameState == BattleManager.EGameState.INGAME) TapMatch();
+            Headless.Run(15);
+
+            Assert.True(battle.gameResult.isWin);
+            Assert.Equal(StarRank.ERankLevel.THREESTAR, battle.gameResult.rankLevel);
+            var progress = UserProfile.current.gameInfo.pveProgressInfos;
+            Assert.Equal(3, progress[1001].starRecord);
+            Assert.False(progress[1002].locked);
+            Assert.True(UIManagerForBattle.Instance.IsFirstTimeBattle);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<UIDialogPVEWin>());
+        }
+
+        [Fact]
+        public void A_match_scores_and_a_wrong_tap_does_not()
+        {
+            StartMission(1001);
+            int idsOnTop(Symbol s) => cards.symbolListA.Count(a => a.GetComponent<Symbol>().symbolID == s.symbolID);
+            var wrong = cards.symbolListB.Select(s => s.GetComponent<Symbol>()).First(s => idsOnTop(s) == 0);
+            wrong.OnPointerDown(null);
+            Assert.Equal(0, battle.scoreManager.GetTotalScore());
+            Assert.False(InputOn);
+            Headless.Run(1);
+            Assert.True(InputOn);
+
+            int topBefore = cards.symbolListA.Count;
+            TapMatch();
+            Assert.True(battle.scoreManager.GetTotalScore() > 0);
+            Assert.Equal(topBefore, cards.symbolListA.Count);
+            Assert.Contains(cards.symbolListB, s => s.GetComponent<Symbol>().symbolID == cards.matchIndex);
+        }
+
+        [Fact]
+        public void Fury_fills_with_matches_and_fires()
+        {
+            StartMission(1001, d => d.furyChargePerSymbol = 40);
+            Assert.Equal(EFuryState.FURY_CHARGING, battle.furyModeController.FuryState);
+            for (int i = 0; i < 5 && battle.furyModeController.FuryState == EFuryState.FURY_CHARGING; i++) TapMatch();
+            Assert.Equal(EFuryState.FURY_FURYING, battle.furyModeController.FuryState);
+        }
+
+        [Fact]
+        public void A_trick_starts_and_ends()
+        {
+            StartMission(1001, d => { d.trickType = new[] { 2 }; d.trickChance = new[] { 1f }; d.noTrickChange = 0; d.trickStart = 2; d.trickLength = 3; });
+            var tricks = battle.trickManager;
+            for (int i = 0; i < 200 && tricks.trickState != TrickManager.ETrickSystemState.RUNING; i++) Headless.Step();
+            Assert.Equal(TrickManager.ETrickSystemState.RUNING, tricks.trickState);
+            Headless.Run(4);
+            Assert.Equal(TrickManager.ETrickSystemState.BLOCKING, tricks.trickState);
+            Assert.DoesNotContain(cards.symbolListA.Concat(cards.symbolListB), s => s.GetComponent<Symbol>().isColorTrick && s.GetComponent<Symbol>().SymbolDefaultColor != Color.white);
+        }
+
+        [Fact]
+        public void The_step_mode_ends_on_its_step_count()
+        {
+            StartMission(1001, d => { d.limitationTime = 0; d.limitationStep = 3; d.survivalIncreaseStepPerSymbol = 0; });
+            TapMatch();
+            TapMatch();
+            Assert.Equal(BattleManager.EGameState.INGAME, battle.gameState);
+            TapMatch();
+            Assert.Equal(BattleManager.EGameState.COMPLETE, battle.gameState);
+        }
+
+        [Fact]
+        public void The_time_mode_ends_on_its_time_and_a_loss_records_no_star()
+        {
+            StartMission(1001);
+            Headless.Run(battle.battleData.limitationTime - 2);
+            Assert.Equal(BattleManager.EGameState.INGAME, battle.gameState);
+            Headless.Run(20);
+            Assert.Equal(BattleManager.EGameState.COMPLETE, battle.gameState);
+            Assert.False(battle.gameResult.isWin);
+            Assert.Equal(0, UserProfile.current.gameInfo.pveProgressInfos[1001].starRecord);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<UIDialogPVELose>());
+        }
+    }
+}
