@@ -73,7 +73,7 @@ public static class SceneTable
             return Kid(day.transform, "Rewards").transform;
         }).ToArray()),
         // The login channel buttons sit in the panel the scene hides while a channel logs in.
-        ["UISceneLogin._rtfButtons"] = At<RectTransform>("Buttons"),
+        ["UISceneLogin._rtfButtons"] = (Func<Component, object>)(c => c.transform.Find("Buttons")),
         ["UISceneLogin._btnLoginWithPlayground"] = At<UnityEngine.UI.Button>("Buttons/Playground"),
         ["UISceneLogin._btnLoginWithFacebook"] = At<UnityEngine.UI.Button>("Buttons/Facebook"),
         ["UISceneLogin._btnLoginWithDeviceId"] = At<UnityEngine.UI.Button>("Buttons/DeviceId"),
@@ -90,7 +90,7 @@ public static class SceneTable
         ["Button.<onClick>k__BackingField"] = (Func<Component, object>)(c =>
         {
             var b = (UnityEngine.UI.Button)c;
-            if (b.GetComponent<SimpleQuit>() is SimpleQuit q) b.onClick.AddListener(q.LogOut);
+            if (b.name == "BtnLogout") b.onClick.AddListener(b.GetComponent<SimpleQuit>().LogOut);
             return b.onClick;
         }),
     };
