@@ -28,9 +28,9 @@ namespace Lorvelin.Tests
 
         static string NewName() => "wn" + Guid.NewGuid().ToString("N").Substring(0, 8);
 
-        static User SignUpAndLogIn(string name, string password)
+        static User SignUp(string name, string password)
         {
-            User signedUp = null, loggedIn = null;
+            User signedUp = null;
             MonoSingleton<WelviNorSDK>.instance.SignUp(u => signedUp = u, null, null);
             Headless.Step();
             Headless.Type(UI + "_uiSignUp/_iptEmail", name + "@mail.example");
@@ -40,21 +40,27 @@ namespace Lorvelin.Tests
             Assert.True(RunUntil(() => signedUp != null));
             Headless.Click(UI + "_uiSignUpConfirm/_btnOK");
             Headless.Step();
-            MonoSingleton<WelviNorSDK>.instance.Login(u => loggedIn = u, null, null);
+            return signedUp;
+        }
+
+        // Logs in on the WelviNor panel that is showing.
+        static void LogIn(string name, string password)
+        {
             Headless.Step();
             Headless.Type(UI + "_uiLogin/_iptUsername", name);
             Headless.Type(UI + "_uiLogin/_iptPassword", password);
             Headless.Click(UI + "_uiLogin/_btnLogin");
-            Assert.True(RunUntil(() => loggedIn != null));
-            Assert.Equal(signedUp.userid, loggedIn.userid);
-            return loggedIn;
         }
 
         [Fact]
         public void AWelviNorSignUpThenLogInIsKeptForTheNextStart_AndAWrongPasswordIsShown()
         {
             string name = NewName();
-            SignUpAndLogIn(name, "secret1");
+            User signedUp = SignUp(name, "secret1"), loggedIn = null;
+            MonoSingleton<WelviNorSDK>.instance.Login(u => loggedIn = u, null, null);
+            LogIn(name, "secret1");
+            Assert.True(RunUntil(() => loggedIn != null));
+            Assert.Equal(signedUp.userid, loggedIn.userid);
             Headless.Reset();
             MonoSingleton<WelviNorSDK>.instance.Initialize();
             Assert.Equal(name, WelviNorSDK.instance.user.username);
