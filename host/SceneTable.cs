@@ -54,6 +54,12 @@ public static class SceneTable
             O("UIManager/UISceneMainMenu/BtnLogout", "SimpleQuit", "Button"),
             O("UIManager/DialogContainer"),
             O("UIManager/DialogContainer/UIDialogLoginReward", "UIDialogLoginReward"),
+            O("UIManager/TutorialPanel/TutorialCanvasGroup", "CanvasGroup"),
+            O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialMask", "Image", "Button"),
+            O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/Foreground", "Image"),
+            O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/ContentOutline", "Image"),
+            O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/Content", "Text"),
+            O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/Arrow", "Image"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/ArrowL"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/ArrowR"),
         }).ToArray(),
@@ -65,6 +71,11 @@ public static class SceneTable
     {
         // Main menu buttons whose flash animators Update picks by index (0..4).
         ["UISceneMainMenu.buttonFlashAnimators"] = Kids<Animator>(5, "ButtonFlash"),
+        // The big character's prefab, the debug prefab, the log store's address and the mixer asset with its exposed volumes.
+        ["UISceneMainMenu._BigLorvelin"] = (Func<Component, object>)(c => Resources.Load<GameObject>("Prefabs/UIBigLorvelinController")),
+        ["GameManager.cheat"] = (Func<Component, object>)(c => Resources.Load<GameObject>("Prefabs/DebugForTest")),
+        ["SimpleS3Client.url"] = "https://lorvelin-logs.s3.example",
+        ["AudioManager.audioMixer"] = (Func<Component, object>)(c => { var m = new UnityEngine.Audio.AudioMixer(); m.SetFloat("BGMVolume", 0); m.SetFloat("SFXVolume", 0); return m; }),
         // The seven day slots: each reward list's parent holds Day, ImgTitle and SunShineMask.
         ["UIDialogLoginReward.rewardLists"] = (Func<Component, object>)(c => Enumerable.Range(1, 7).Select(i =>
         {

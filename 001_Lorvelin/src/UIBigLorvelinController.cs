@@ -1,40 +1,40 @@
 using UnityEngine;
 
 /// <summary>
-/// The big character on the main menu: a tap wakes it, it falls asleep again after a quiet spell
-/// unless it is kept awake.
+/// The main menu's big character: awake for a while after a tap, then it dozes off, unless kept
+/// always awake. Its animator's "Awake" flag shows the state.
 /// </summary>
 public class UIBigLorvelinController : MonoBehaviour
 {
-	[SerializeField]
-	private float _awakeSeconds = 10f;
+    [SerializeField] private Animator _animator;
+    [SerializeField] private float _awakeDuration = 10f;
 
-	private bool _alwaysAwake;
-	private float _sleepTime;
+    private bool _alwaysAwake;
+    private float _sleepTime;
 
-	public bool IsAwake { get; private set; }
+    public bool IsAwake { get { return _animator.GetBool("Awake"); } }
 
-	public void AlwaysAwake(bool value)
-	{
-		_alwaysAwake = value;
-		if (value)
-			AwakeSuddenly();
-	}
+    public void AlwaysAwake(bool value)
+    {
+        _alwaysAwake = value;
+        if (value)
+            AwakeSuddenly();
+    }
 
-	public void AwakeSuddenly()
-	{
-		IsAwake = true;
-		RefreshTime();
-	}
+    public void AwakeSuddenly()
+    {
+        _animator.SetBool("Awake", true);
+        RefreshTime();
+    }
 
-	public void RefreshTime()
-	{
-		_sleepTime = Time.time + _awakeSeconds;
-	}
+    public void RefreshTime()
+    {
+        _sleepTime = Time.time + _awakeDuration;
+    }
 
-	void Update()
-	{
-		if (IsAwake && !_alwaysAwake && Time.time > _sleepTime)
-			IsAwake = false;
-	}
+    void Update()
+    {
+        if (!_alwaysAwake && IsAwake && Time.time > _sleepTime)
+            _animator.SetBool("Awake", false);
+    }
 }
