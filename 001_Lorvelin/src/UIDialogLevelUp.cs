@@ -228,8 +228,8 @@ public class UIDialogLevelUp : MonoBehaviour
 
 		// The screen to return to depends on which setup method filled the dialog, and it is
 		// stored before the screen log, which reads it back.
-		MonoSingleton<UIContextManager>.instance.TopScreenType = (_currentLorvelinProperty != null) ? AnalyticsLogger.EScreenType.LORVELIN_SELECT : AnalyticsLogger.EScreenType.FEATURE_SELECT;
-		MonoSingleton<AnalyticsLogger>.instance.LogScreen((_currentLorvelinProperty != null) ? AnalyticsLogger.EScreenType.LORVELIN_LEVELUP : AnalyticsLogger.EScreenType.FEATURE_LEVELUP, MonoSingleton<UIContextManager>.instance.TopScreenType, AnalyticsLogger.ENavActionType.CLICK_BUTTON);
+		MonoSingleton<UIContextManager>.instance.TopScreenType = (_currentLorvelinProperty != null) ? AnalyticsLogger.EScreenType.COLLECTION_LORVELIN : AnalyticsLogger.EScreenType.COLLECTION_POWER;
+		MonoSingleton<AnalyticsLogger>.instance.LogScreen((_currentLorvelinProperty != null) ? AnalyticsLogger.EScreenType.DIALOG_LORVELIN_UPGRADE : AnalyticsLogger.EScreenType.DIALOG_POWER_UPGRADE, MonoSingleton<UIContextManager>.instance.TopScreenType, AnalyticsLogger.ENavActionType.CLICK_BUTTON);
 		Destroy(gameObject);
 	}
 }
