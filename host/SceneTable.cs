@@ -127,7 +127,14 @@ public static class SceneTable
         },
         // The card prefab: a shadow child; its card class (normal or classic) is added by the game.
         ["Prefabs/Card"] = g => { UnityEngine.Object.DestroyImmediate(g.GetComponent("Card")); Kid(g.transform, "shadow"); },
+        ["UIControlDuelRecordItem"] = Add("UIControlDuelBattleCell"),
+        ["UIControlRankingCell"] = Add("UIControlDuelRankCell"),
+        ["UIDialogDuelResult_Draw"] = Add("UIDialogDuelResult"),
+        ["UIDialogDuelResult_Lose"] = Add("UIDialogDuelResultLose"),
+        ["UIDialogDuelResult_Unknown"] = Add("UIDialogDuelResultUnknown"),
+        ["UIDialogDuelReward"] = g => Add("UIRewardCell")(g.transform.Find("_goRewardCell").gameObject),
     };
+    static Action<GameObject> Add(string component) => g => { var t = Class(component); if (t != null) g.AddComponent(t); };
 
     // Game classes are named, not referenced, here: the start builds while some of them are still out of the game build.
     static void Set(Component c, string field, object value) => c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(c, value);
