@@ -68,6 +68,12 @@ public static class SceneTable
         }).ToArray()),
     };
 
+    static object Field(object o, string name, object value = null)
+    {
+        var f = o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        if (value != null) f.SetValue(o, value);
+        return f.GetValue(o);
+    }
     static GameObject Kid(Transform parent, string name) { var g = new GameObject(name); g.transform.SetParent(parent, false); return g; }
     static Func<Component, object> Kids<T>(int n, string name) where T : Component => c => Enumerable.Range(0, n).Select(i => Kid(c.transform, name + i).GetComponent<T>()).ToArray();
 
@@ -75,6 +81,24 @@ public static class SceneTable
     public static readonly Dictionary<string, Action<GameObject>> Prefabs = new Dictionary<string, Action<GameObject>>
     {
         ["Prefabs/symbol"] = g => g.tag = "symbol",
+        // The friends screen: its class, and a tab button for each of its three panels (only the first shown).
+        ["UISceneFriend"] = g =>
+        {
+            var scene = Class("UISceneFriends") is Type t ? g.AddComponent(t) : null;
+            if (scene == null) return;
+            var tab = (Component)Field(scene, "uiControlFriendTab");
+            var entries = (System.Collections.IList)Field(tab, "friendTabEntrys");
+            foreach (var (panel, i) in new[] { "uiPanelFriends", "uiPanelSearch", "uiPanelMessage" }.Select((p, i) => (p, i)))
+            {
+                var e = Activator.CreateInstance(entries.GetType().GetGenericArguments()[0]);
+                var go = ((Component)Field(scene, panel)).gameObject;
+                go.SetActive(i == 0);
+                Field(e, "panel", go);
+                Field(e, "tabBtn", Kid(tab.transform, "Tab" + panel.Substring(7)).AddComponent<UnityEngine.UI.Button>());
+                Field(e, "tabType", Enum.ToObject(e.GetType().GetField("tabType").FieldType, i));
+                entries.Add(e);
+            }
+        },
     };
 
     public static void Register()

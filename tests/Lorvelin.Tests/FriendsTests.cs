@@ -1,0 +1,140 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Lorvelin.Net;
+using Lorvelin.Net.Channel;
+using PlayFab.Internal;
+using UnityEngine;
+using Xunit;
+
+namespace Lorvelin.Tests
+{
+    // Friend requests, gifts and removal through FriendManager over engine frames: two players on one title server.
+    public class FriendsTests
+    {
+        readonly FriendManager fm;
+        ErrorCode last;
+        int received;
+        List<string> requests, senders;
+        AccountInfo found;
+
+        public FriendsTests()
+        {
+            TestEngine.Reset();
+            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "friends-test-" + Environment.ProcessId + ".json"));
+            NetAPI.Initialize();
+            fm = FriendManager.instance;
+            fm.onFinishAddFriend += (e, id) => last = e;
+            fm.onFinishAgree += (e, id) => last = e;
+            fm.onFinishDeleteFriend += (e, id) => last = e;
+            fm.onFinishSendGift += (e, s, r, id) => last = e;
+            fm.onFinishGetGift += (e, s, r, id) => { last = e; received = r; };
+            fm.onFinishGetRequest += ids => requests = ids;
+            fm.onFinishGetGiftMailList += ids => senders = ids;
+            fm.onFinishSearch += (ok, info) => found = info;
+        }
+
+        static void Until(Func<bool> done) { for (int i = 0; i < 300 && !done(); i++) Headless.Step(); Assert.True(done()); }
+
+        static R Send<A, P, R>(P param) where A : INetGameAPI<P, R, NetError> where P : NetParameter where R : NetResult
+        {
+            var async = NetworkManager.instance.SendMessage<A, P, R>(param);
+            Until(() => async.finished);
+            return async.result;
+        }
+
+        static string Login(string device, string name)
+        {
+            var id = Send<ILoginWithDeviceIdAPI, LoginWithDeviceIdParameter, LoginResult>(new LoginWithDeviceIdParameter { deviceId = device, deviceModel = "test", os = "test", createAccount = true }).id;
+            Send<IUploadTitleDisplayName, UploadTitleDisplayNameParameter, UploadTitleDisplayNameResult>(new UploadTitleDisplayNameParameter { displayName = name });
+            return id;
+        }
+
+        // Runs one of FriendManager's coroutines to its end; answers the code its event gave.
+        ErrorCode Do(IEnumerator co)
+        {
+            bool done = false;
+            last = (ErrorCode)(-1);
+            IEnumerator Wait() { yield return fm.StartCoroutine(co); done = true; }
+            fm.StartCoroutine(Wait());
+            Until(() => done);
+            return last;
+        }
+
+        List<string> Friends()
+        {
+            List<Friend> list = null;
+            fm.GetFriends(l => list = l, null);
+            Until(() => list != null);
+            return list.Select(f => f.name).ToList();
+        }
+
+        [Fact]
+        public void PlayersFindEachOtherBecomeFriendsSwapAGiftAndPart()
+        {
+            string b = Login("dev-b", "Bryn"), a = Login("dev-a", "Ada");
+            Do(fm.RunSearchFriend("Bryn"));
+            Assert.Equal(b, found.userId);
+            Assert.Equal(ErrorCode.None, Do(fm.RunAddFriend(found.userId)));
+
+            Login("dev-b", "Bryn");
+            Do(fm.RunGetRequestMail());
+            Assert.Equal(new[] { a }, requests);
+            Assert.Equal(ErrorCode.None, Do(fm.RunAgreeRequest(a)));
+            Assert.Equal(new[] { "Ada" }, Friends());
+
+            Login("dev-a", "Ada");
+            Assert.Equal(new[] { "Bryn" }, Friends());
+            Assert.Equal(ErrorCode.None, Do(fm.RunSendGift(b)));
+            Assert.Equal(ErrorCode.SentRequestFriendAmountExceed, Do(fm.RunSendGift(b)));
+
+            Login("dev-b", "Bryn");
+            Do(fm.RunGetFriendGiftMailList());
+            Assert.Equal(new[] { a }, senders);
+            Assert.Equal(ErrorCode.None, Do(fm.RunGetGift(a)));
+            Assert.Equal(1, received);
+            Assert.Equal(ErrorCode.None, Do(fm.RunDeleteFriend(a)));
+            Assert.Empty(Friends());
+            Login("dev-a", "Ada");
+            Assert.Empty(Friends());
+        }
+
+        [Fact]
+        public void AFullFriendListRefusesARequestAndKeepsIt()
+        {
+            string b = Login("dev-b", "Bryn"), a = Login("dev-a", "Ada");
+            Do(fm.RunAddFriend(b));
+            // The seed's FriendMax is 50.
+            TitleServer.Run(() => { var list = TitleServer.Group("FriendList_" + b); for (int i = 0; i < 50; i++) list["p" + i] = "0"; return 0; });
+            Login("dev-b", "Bryn");
+            Assert.Equal(ErrorCode.FriendListIsFull, Do(fm.RunAgreeRequest(a)));
+            Do(fm.RunGetRequestMail());
+            Assert.Equal(new[] { a }, requests);
+        }
+
+        [Fact]
+        public void AGiftIsTakenOnce()
+        {
+            string b = Login("dev-b", "Bryn"), a = Login("dev-a", "Ada");
+            Do(fm.RunAddFriend(b));
+            Login("dev-b", "Bryn");
+            Do(fm.RunAgreeRequest(a));
+            Do(fm.RunSendGift(a));
+            Login("dev-a", "Ada");
+            Assert.Equal(ErrorCode.None, Do(fm.RunGetGift(b)));
+            Assert.Equal(1, received);
+            Assert.Equal(ErrorCode.InvalidParams, Do(fm.RunGetGift(b)));
+        }
+
+        [Fact]
+        public void ARequestToOneselfIsRefused()
+        {
+            string a = Login("dev-a", "Ada");
+            Assert.Equal(ErrorCode.SentRequsetFriendToOwn, Do(fm.RunAddFriend(a)));
+            Do(fm.RunGetRequestMail());
+            Assert.Empty(requests);
+        }
+    }
+}
