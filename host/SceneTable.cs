@@ -125,12 +125,32 @@ public static class SceneTable
             Set(g.GetComponent("Symbol"), "matchChainAudios", new[] { new AudioClip(), new AudioClip(), new AudioClip() });
             g.AddComponent<SymbolClips>();
         },
+        // The result dialogs: three stars, goal slots, reward slots.
+        ["UIDialogPVEWin"] = g => Fill(g, "UIDialogPVEWin", "imgGoalSlots", "imgGoalTicks", "tfIconContainers", "txtRewardCounts", "dropZones", "rankStars", "rankStarVFXs"),
+        ["UIDialogPVELose"] = g => Fill(g, "UIDialogPVELose", "imgGoalSlots", "imgGoalTicks", "imgGoalCrosses"),
         // The card prefab: a shadow child; its card class (normal or classic) is added by the game.
         ["Prefabs/Card"] = g => { UnityEngine.Object.DestroyImmediate(g.GetComponent("Card")); Kid(g.transform, "shadow"); },
     };
 
     // Game classes are named, not referenced, here: the start builds while some of them are still out of the game build.
     static void Set(Component c, string field, object value) => c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(c, value);
+    // Gives each named array field of the component three children of its element type.
+    static void Fill(GameObject g, string component, params string[] fields)
+    {
+        var c = g.GetComponent(component);
+        foreach (var f in fields.Select(n => c.GetType().GetField(n, BindingFlags.Instance | BindingFlags.NonPublic)))
+        {
+            var type = f.FieldType.GetElementType();
+            var items = Array.CreateInstance(type, 3);
+            for (int i = 0; i < 3; i++)
+            {
+                var kid = Kid(g.transform, f.Name + i);
+                items.SetValue(type == typeof(GameObject) ? kid : type == typeof(Transform) ? kid.transform : (object)kid.AddComponent(type), i);
+            }
+            f.SetValue(c, items);
+        }
+    }
+
     static string Get(GameObject g, string component, string member)
     {
         var c = g.GetComponent(component);
