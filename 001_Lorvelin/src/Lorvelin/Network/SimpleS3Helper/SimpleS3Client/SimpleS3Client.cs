@@ -12,12 +12,9 @@ namespace Lorvelin.Network.SimpleS3Helper.SimpleS3Client
         public string UserId { get { return UserProfile.current.account.id; } } 
         public IEnumerator UploadObjectCoroutine(UploadObjectRequest request)
         {
-            // One object a upload, under the player's id: <url>/<UserId>/<FileName>_<UTC time>.
-            var www = new WWW(url + "/" + UserId + "/" + request.FileName + "_" + DateTime.UtcNow.ToString("yyyyMMddHHmmssfff"),
+            // One object per upload, under the player's id: <url>/<UserId>/<FileName>_<UTC time>.
+            yield return new WWW(url + "/" + UserId + "/" + request.FileName + "_" + DateTime.UtcNow.ToString("yyyyMMddHHmmssfff"),
                 request.Content, new Dictionary<string, string> { { "Content-Type", "text/plain" } });
-            yield return www;
-            if (!string.IsNullOrEmpty(www.error))
-                Debug.LogWarning("UploadObject failed: " + www.error);
         }
     }
 }
