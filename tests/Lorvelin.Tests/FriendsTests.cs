@@ -101,6 +101,59 @@ namespace Lorvelin.Tests
             Assert.Empty(Friends());
         }
 
+        // The friends screen's three panels as the screen opens them (Init), driven by clicks.
+        static GameObject Open<T>() where T : MonoBehaviour
+        {
+            var panel = new GameObject(typeof(T).Name).AddComponent<T>();
+            typeof(T).GetMethod("Init").Invoke(panel, null);
+            Headless.Run(3);
+            return panel.gameObject;
+        }
+
+        static string Cell(GameObject panel, string part) { return panel.name + "/_rtfContent/UIControlFriendCell(Clone)/" + part; }
+
+        [Fact]
+        public void ThroughThePanelsARequestIsSentAcceptedAndAGiftGoesBothWays()
+        {
+            string b = Login("dev-b", "Bryn"), a = Login("dev-a", "Ada");
+            var search = Open<UIPanelFriendSearch>();
+            Headless.Type("UIPanelFriendSearch/_ipfSearchName", "Bryn");
+            Headless.Click("UIPanelFriendSearch/_btnSearch");
+            Headless.Run(3);
+            Assert.Contains("_txtName [Text \"Bryn\"]", Headless.Show(search.name));
+            Headless.Click(Cell(search, "_btnAdd"));
+            Headless.Run(3);
+            Assert.Equal(ErrorCode.None, last);
+
+            Login("dev-b", "Bryn");
+            var requests = Open<UIPanelFriendMessage>();
+            Assert.Contains("_txtName [Text \"Ada\"]", Headless.Show(requests.name));
+            Headless.Click(Cell(requests, "_btnAgree"));
+            Headless.Run(3);
+            Assert.DoesNotContain("UIControlFriendCell", Headless.Show(requests.name));
+            Assert.Equal(new[] { "Ada" }, Friends());
+
+            Login("dev-a", "Ada");
+            var list = Open<UIPanelFriendList>();
+            Assert.Contains("_txtName [Text \"Bryn\"]", Headless.Show(list.name));
+            Headless.Click(Cell(list, "_btnSendGift"));
+            Headless.Run(3);
+            Assert.Contains("_txtSendCount [Text \"1\"]", Headless.Show(list.name));
+            Assert.Contains("_btnSendGift [Button disabled]", Headless.Show(list.name));
+            UnityEngine.Object.Destroy(list);
+
+            Login("dev-b", "Bryn");
+            list = Open<UIPanelFriendList>();
+            Headless.Click(list.name + "/_btnGetAll");
+            Headless.Run(3);
+            Assert.Contains("_txtReceiveCount [Text \"1\"]", Headless.Show(list.name));
+            Headless.Click(list.name + "/_btnDelete");
+            Headless.Click(Cell(list, "_btnDelete"));
+            Headless.Run(3);
+            Assert.DoesNotContain("UIControlFriendCell", Headless.Show(list.name));
+            Assert.Empty(Friends());
+        }
+
         [Fact]
         public void AFullFriendListRefusesARequestAndKeepsIt()
         {
