@@ -26,6 +26,10 @@ public static class SceneTable
             O("Debugger", "Debugger"),
             O("AudioManager", "AudioManager"),
             O("Canvas", "Canvas"),
+            O("Canvas/UISceneLogin/Buttons/Playground", "Button"),
+            O("Canvas/UISceneLogin/Buttons/Facebook", "Button"),
+            O("Canvas/UISceneLogin/Buttons/DeviceId", "Button"),
+            O("Canvas/UISceneLogin/Buttons/PlayFab", "Button"),
             O("Canvas/UISceneLogin", "UISceneLogin"),
         }).ToArray(),
         ["MainScenes"] = Common.Concat(new[]
@@ -40,14 +44,23 @@ public static class SceneTable
             O("LoadingManager", "LoadingManager"),
             O("BattleSession", "BattleManager"),
             O("BattleSession/CardContainer"),
+            O("BattleSession/battleStartCountdown", "BattleStartCountdown", "CountdownClip"),
             O("BattleSession/LorvelinCharacterBattleContainer", "UILorvelinCharacterInBattle"),
             O("UIManager", "Canvas", "UIManagerForBattle"),
             O("UIManager/UISceneMainMenu", "UISceneMainMenu"),
             O("UIManager/UISceneStory", "UISceneStory"),
             O("UIManager/UISceneDuel", "UISceneDuel"),
             O("UIManager/UIControlPlayerInfo", "UIControlPlayerInfo"),
+            O("UIManager/DialogContainer/UIDialogEditPlayerInfo", "UIDialogEditPlayerInfo"),
+            O("UIManager/UISceneMainMenu/BtnLogout", "SimpleQuit", "Button"),
             O("UIManager/DialogContainer"),
             O("UIManager/DialogContainer/UIDialogLoginReward", "UIDialogLoginReward"),
+            O("UIManager/TutorialPanel/TutorialCanvasGroup", "CanvasGroup"),
+            O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialMask", "Image", "Button"),
+            O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/Foreground", "Image"),
+            O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/ContentOutline", "Image"),
+            O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/Content", "Text"),
+            O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/Arrow", "Image"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/ArrowL"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/ArrowR"),
         }).ToArray(),
@@ -57,8 +70,16 @@ public static class SceneTable
     // a Func<Component, object> value is called to make the value (e.g. an array of built children).
     public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
     {
+        // The battle's card controllers are set when a round starts; the scene holds none.
+        ["BattleManager.cardController"] = null,
+        ["BattleManager.cardControllerClassic"] = null,
         // Main menu buttons whose flash animators Update picks by index (0..4).
         ["UISceneMainMenu.buttonFlashAnimators"] = Kids<Animator>(5, "ButtonFlash"),
+        // The big character's prefab, the debug prefab, the log store's address and the mixer asset with its exposed volumes.
+        ["UISceneMainMenu._BigLorvelin"] = (Func<Component, object>)(c => Resources.Load<GameObject>("Prefabs/UIBigLorvelinController")),
+        ["GameManager.cheat"] = (Func<Component, object>)(c => Resources.Load<GameObject>("Prefabs/DebugForTest")),
+        ["SimpleS3Client.url"] = "https://lorvelin-logs.s3.example",
+        ["AudioManager.audioMixer"] = (Func<Component, object>)(c => { var m = new UnityEngine.Audio.AudioMixer(); m.SetFloat("BGMVolume", 0); m.SetFloat("SFXVolume", 0); return m; }),
         // The seven day slots: each reward list's parent holds Day, ImgTitle and SunShineMask.
         ["UIDialogLoginReward.rewardLists"] = (Func<Component, object>)(c => Enumerable.Range(1, 7).Select(i =>
         {
@@ -66,8 +87,30 @@ public static class SceneTable
             foreach (var n in new[] { "Day", "ImgTitle", "SunShineMask" }) Kid(day.transform, n);
             return Kid(day.transform, "Rewards").transform;
         }).ToArray()),
+        // The login channel buttons sit in the panel the scene hides while a channel logs in.
+        ["UISceneLogin._rtfButtons"] = (Func<Component, object>)(c => c.transform.Find("Buttons")),
+        ["UISceneLogin._btnLoginWithPlayground"] = At<UnityEngine.UI.Button>("Buttons/Playground"),
+        ["UISceneLogin._btnLoginWithFacebook"] = At<UnityEngine.UI.Button>("Buttons/Facebook"),
+        ["UISceneLogin._btnLoginWithDeviceId"] = At<UnityEngine.UI.Button>("Buttons/DeviceId"),
+        ["UISceneLogin._btnLoginWithPlayFab"] = At<UnityEngine.UI.Button>("Buttons/PlayFab"),
+        // The name dialog's portraits to choose from; it starts hidden (the top bar's portrait pushes it).
+        ["UIDialogEditPlayerInfo._portraitList"] = (Func<Component, object>)(c => Enumerable.Range(1, 2).Select(i =>
+        {
+            var g = Kid(c.transform, "Portrait" + i);
+            g.AddComponent<UnityEngine.UI.Image>().sprite = Resources.Load<Sprite>("Portraits/Portrait" + i);
+            return g;
+        }).ToList()),
+        ["UIDialogEditPlayerInfo._btnClose"] = (Func<Component, object>)(c => { c.gameObject.SetActive(false); return null; }),
+        // The logout button's click calls SimpleQuit.LogOut (a persistent listener).
+        ["Button.<onClick>k__BackingField"] = (Func<Component, object>)(c =>
+        {
+            var b = (UnityEngine.UI.Button)c;
+            if (b.name == "BtnLogout") b.onClick.AddListener(b.GetComponent<SimpleQuit>().LogOut);
+            return b.onClick;
+        }),
     };
 
+    static Func<Component, object> At<T>(string path) where T : Component => c => c.transform.Find(path).GetComponent<T>();
     static object Field(object o, string name, object value = null)
     {
         var f = o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
@@ -80,7 +123,22 @@ public static class SceneTable
     // What prefab files hold beyond the class their name gives, by Resources path.
     public static readonly Dictionary<string, Action<GameObject>> Prefabs = new Dictionary<string, Action<GameObject>>
     {
-        ["Prefabs/symbol"] = g => g.tag = "symbol",
+        ["Prefabs/symbol"] = g =>
+        {
+            g.tag = "symbol";
+            Kid(g.transform, "icon").AddComponent<SpriteRenderer>();
+            Set(g.GetComponent("Symbol"), "comboVFXs", new[] { new GameObject("combo1"), new GameObject("combo2") });
+            Set(g.GetComponent("Symbol"), "matchChainAudios", new[] { new AudioClip(), new AudioClip(), new AudioClip() });
+            g.AddComponent<SymbolClips>();
+        },
+        // The card prefab: a shadow child; its card class (normal or classic) is added by the game.
+        ["Prefabs/Card"] = g => { UnityEngine.Object.DestroyImmediate(g.GetComponent("Card")); Kid(g.transform, "shadow"); },
+        ["UIControlDuelRecordItem"] = Add("UIControlDuelBattleCell"),
+        ["UIControlRankingCell"] = Add("UIControlDuelRankCell"),
+        ["UIDialogDuelResult_Draw"] = Add("UIDialogDuelResult"),
+        ["UIDialogDuelResult_Lose"] = Add("UIDialogDuelResultLose"),
+        ["UIDialogDuelResult_Unknown"] = Add("UIDialogDuelResultUnknown"),
+        ["UIDialogDuelReward"] = g => Add("UIRewardCell")(g.transform.Find("_goRewardCell").gameObject),
         // The friends screen: its class, and a tab button for each of its three panels (only the first shown).
         ["UISceneFriend"] = g =>
         {
@@ -100,6 +158,39 @@ public static class SceneTable
             }
         },
     };
+    static Action<GameObject> Add(string component) => g => { var t = Class(component); if (t != null) g.AddComponent(t); };
+
+    // Game classes are named, not referenced, here: the start builds while some of them are still out of the game build.
+    static void Set(Component c, string field, object value) => c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(c, value);
+    static string Get(GameObject g, string component, string member)
+    {
+        var c = g.GetComponent(component);
+        return (c.GetType().GetField(member)?.GetValue(c) ?? c.GetType().GetProperty(member)?.GetValue(c))?.ToString();
+    }
+
+    // The start countdown's animator: its 3-2-1-go clip ends with PlayAudioGo and Stop.
+    public class CountdownClip : MonoBehaviour
+    {
+        float played;
+        void OnEnable() => played = 0;
+        void Update()
+        {
+            if (Get(gameObject, "BattleStartCountdown", "isPlaying") == "True" && (played += Time.deltaTime) >= 3) { gameObject.SendMessage("PlayAudioGo"); gameObject.SendMessage("Stop"); }
+        }
+    }
+
+    // The symbol prefab's animator: its match/disappear clip ends with FinishEliminate, its wrong-click clip with FinishWrongState.
+    public class SymbolClips : MonoBehaviour
+    {
+        string last;
+        float left;
+        void Update()
+        {
+            var state = Get(gameObject, "Symbol", "SymbolState");
+            if (state != last) { last = state; left = state == "ELIMINATING" ? 0.5f : state == "WRONGCLICKED" ? 0.3f : 0; }
+            if (left > 0 && (left -= Time.deltaTime) <= 0) gameObject.SendMessage(state == "ELIMINATING" ? "FinishEliminate" : "FinishWrongState");
+        }
+    }
 
     public static void Register()
     {
@@ -132,7 +223,7 @@ public static class SceneTable
         }
     }
 
-    static readonly Assembly[] Assemblies = { typeof(MonoSingleton<>).Assembly, typeof(GameObject).Assembly };
+    static readonly Assembly[] Assemblies = { typeof(MonoSingleton<>).Assembly, typeof(GameObject).Assembly, typeof(SceneTable).Assembly };
     static Type Class(string name) => Assemblies.SelectMany(a => a.GetTypes())
         .FirstOrDefault(t => (t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t));
 }
