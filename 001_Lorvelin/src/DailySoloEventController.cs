@@ -1,0 +1,89 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Lorvelin.Net;
+
+/// <summary>
+/// The day's daily solo event: its slot, deadline and rank table (updateDailySolo), the event
+/// ranking pages and the collection of a rank reward mail.
+/// </summary>
+public class DailySoloEventController : MonoSingleton<DailySoloEventController>
+{
+	// The server sends the day number; SoloConfig and SoloReward hold this many rotating slots.
+	private const int DAILY_SOLO_SLOTS = 2;
+
+	public ELayoutType currEventType;
+	public EDataState dataState;
+	public int dailySoloTimeSlot;
+	public long dailySoloNextTime;
+	public UserEventRankInfo dailySoloOwnRankInfo = new UserEventRankInfo();
+	public Dictionary<int, UserEventRankInfo> dailySoloUserRanksDic = new Dictionary<int, UserEventRankInfo>();
+	public List<UserEventRankInfo> dailySoloRankinfoList = new List<UserEventRankInfo>();
+
+	public IEnumerator RefreshDailySoloInfoProcess()
+	{
+		dataState = EDataState.LOADING;
+		var param = new RefreshDailySoloInfoParameter();
+		DailySoloRewardTemplateInfo info;
+		// The tier bounds are asked for by leaderboard position (rank - 1).
+		if (EventDataManager.instance.TryGetDailySoloRewardInfo(dailySoloTimeSlot, out info))
+		{
+			foreach (int rank in info.ranks)
+			{
+				param.ranks.Add(rank - 1);
+			}
+		}
+		var result = MonoSingleton<NetworkManager>.instance.SendMessage<IRefreshDailySoloInfoAPI, RefreshDailySoloInfoParameter, RefreshDailySoloInfoResult>(param);
+		yield return StartCoroutine(result);
+		if (result.hasError)
+		{
+			dataState = EDataState.FAILED;
+			yield break;
+		}
+		dailySoloTimeSlot = result.result.day % DAILY_SOLO_SLOTS;
+		dailySoloNextTime = result.result.nextTime;
+		dailySoloOwnRankInfo = result.result.userRankInfo ?? new UserEventRankInfo();
+		dailySoloUserRanksDic = result.result.ranks;
+		dataState = EDataState.READY_TO_SHOW;
+	}
+
+	public IEnumerator InitDailySoloInfo()
+	{
+		EventDataManager.instance.LoadXML();
+		yield return StartCoroutine(RefreshDailySoloInfoProcess());
+	}
+
+	public IEnumerator InitRankInfo(int startRank, int count)
+	{
+		dataState = EDataState.LOADING;
+		var result = MonoSingleton<NetworkManager>.instance.SendMessage<IGetDailySoloRanksAPI, GetDailySoloRanksParameter, GetDailySoloRanksResult>(new GetDailySoloRanksParameter { startRank = startRank, count = count });
+		yield return StartCoroutine(result);
+		if (result.hasError)
+		{
+			dataState = EDataState.FAILED;
+			yield break;
+		}
+		dailySoloRankinfoList = result.result.infos;
+		dataState = EDataState.READY_TO_SHOW;
+	}
+
+	public int GetCurrScoreToBeat()
+	{
+		return Mathf.Max(0, dailySoloOwnRankInfo.score);
+	}
+
+	public IEnumerator StartGetReward(MailInfo mail, bool isBox, UIControlBox.EBoxType boxType)
+	{
+		var param = new GetMailAttachmentsParameter { mailIds = new List<string> { mail.uniqueKey } };
+		var result = MonoSingleton<NetworkManager>.instance.SendMessage<IGetMailAttachmentsAPI, GetMailAttachmentsParameter, GetMailAttachmentsResult>(param);
+		yield return StartCoroutine(result);
+		if (result.hasError)
+		{
+			yield break;
+		}
+		mail.picked = true;
+		UserProfileManager.instance.UpdateItems(result.result.items);
+		UserProfileManager.instance.UpdateInventory(result.result.inventoryItems);
+		UserProfileManager.instance.Save();
+	}
+}

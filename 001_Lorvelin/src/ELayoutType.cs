@@ -1,0 +1,7 @@
+// The event the event screen has selected.
+public enum ELayoutType
+{
+	EventDailySolo,
+	EventFriendSolo,
+	EventMisson
+}
