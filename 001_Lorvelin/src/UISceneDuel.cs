@@ -50,10 +50,8 @@ public class UISceneDuel : MonoBehaviour
 
     void Start()
     {
-        // 100 is only the starting value; the out parameter overwrites it whatever TryGetValue
-        // returns.
         int costMatch = 100;
-        if (GameConfig.TryGetValue("DuelMatchRefreshGoldCost", out costMatch))
+        if (GameConfig.TryGetValue("DuelMatchRefreshGoldCost", ref costMatch))
         {
             _txtEnterWorldMatchCost.text = costMatch.ToString();
             // Colours the cost red when the player cannot pay, but only when the config key
@@ -149,10 +147,8 @@ public class UISceneDuel : MonoBehaviour
     {
         AudioManager.Instance.PlaySFX("SFX_Button");
         
-        // If the config lookup fails, costMatch has been overwritten by the out parameter, so the
-        // gold check no longer compares against the 100 shown here.
         int costMatch = 100;
-        if (GameConfig.TryGetValue("DuelMatchRefreshGoldCost", out costMatch))
+        if (GameConfig.TryGetValue("DuelMatchRefreshGoldCost", ref costMatch))
         {
             _txtEnterWorldMatchCost.text = costMatch.ToString();
         }
