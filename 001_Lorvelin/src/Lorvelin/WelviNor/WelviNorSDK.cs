@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Lorvelin.Net;
+using Lorvelin.Net.Channel;
 using Lorvelin.WelviNor.UI;
 
 namespace Lorvelin.WelviNor
@@ -71,6 +72,20 @@ namespace Lorvelin.WelviNor
 		{
 			user = null;
 			PlayerPrefs.SetString(PREFS_KEY, string.Empty);
+		}
+
+		public void GetFriends(Action<List<Friend>> successHandle, Action<NetError> errorHandle)
+		{
+			// Buddies are matched to their PlayFab ids through the "zenmerix" generic id; one without a game account is left out.
+			WelviNorAPI.GetFriendList(users =>
+			{
+				var param = new GetUserIdsWithGenericIdsParameter { serviceName = "zenmerix", genericIds = users.ConvertAll(u => WelviNorUtils.GetCustomId(u.userid)) };
+				NetworkManager.instance.SendMessage<IGetUserIdsWithGenericIdsAPI, GetUserIdsWithGenericIdsParameter, GetUserIdsWithGenericIdsResult>(param, r => successHandle(r.ids.ConvertAll(id =>
+				{
+					User u = users.Find(x => WelviNorUtils.GetCustomId(x.userid) == id.Key);
+					return new Friend { userid = u.userid, name = u.username, internalId = id.Value };
+				})), e => errorHandle(e));
+			}, e => errorHandle(new NetError("GetFriends", e)));
 		}
 
 		private void Save()

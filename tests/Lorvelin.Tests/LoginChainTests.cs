@@ -1,0 +1,192 @@
+using System;
+using System.IO;
+using System.Linq;
+using Lorvelin.Net;
+using Lorvelin.WelviNor;
+using PlayFab.Internal;
+using UnityEngine;
+using Xunit;
+
+namespace Lorvelin.Tests
+{
+    // Jobs 1-10 that wait for the login chain (AnalyticsLogger, the channels, the main menu): WelviNor account, linking, login panel.
+    public class LoginChainTests
+    {
+        const string UI = "WelviNorUI(Clone)/";
+
+        public LoginTests()
+        {
+            TestEngine.Reset();
+            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "login-test-" + Environment.ProcessId + ".json"));
+            NetAPI.Initialize();
+        }
+
+        static bool RunUntil(Func<bool> done)
+        {
+            for (int i = 0; i < 3000 && !done(); i++) Headless.Step();
+            return done();
+        }
+
+        static string NewName() => "wn" + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        // A device account logged in through the game's request chain, as the current profile.
+        static string LoginNewDevice()
+        {
+            var param = new LoginWithDeviceIdParameter { deviceId = Guid.NewGuid().ToString("N"), createAccount = true };
+            var login = NetworkManager.instance.SendMessage<ILoginWithDeviceIdAPI, LoginWithDeviceIdParameter, LoginResult>(param);
+            RunUntil(() => login.finished);
+            UserProfile.current = new UserProfile();
+            return UserProfile.current.account.id = login.result.id;
+        }
+
+        static User SignUp(string name, string password)
+        {
+            User signedUp = null;
+            MonoSingleton<WelviNorSDK>.instance.SignUp(u => signedUp = u, null, null);
+            Headless.Step();
+            Headless.Type(UI + "_uiSignUp/_iptEmail", name + "@mail.example");
+            Headless.Type(UI + "_uiSignUp/_iptUsername", name);
+            Headless.Type(UI + "_uiSignUp/_iptPassword", password);
+            Headless.Click(UI + "_uiSignUp/_btnSignUp");
+            Assert.True(RunUntil(() => signedUp != null));
+            Headless.Click(UI + "_uiSignUpConfirm/_btnOK");
+            Headless.Step();
+            return signedUp;
+        }
+
+        // Logs in on the WelviNor panel that is showing.
+        static void LogIn(string name, string password)
+        {
+            Headless.Step();
+            Headless.Type(UI + "_uiLogin/_iptUsername", name);
+            Headless.Type(UI + "_uiLogin/_iptPassword", password);
+            Headless.Click(UI + "_uiLogin/_btnLogin");
+        }
+
+        static void Start() { Headless.LoadScene("LoginScene"); Headless.Step(); }
+
+        static bool InMainMenu() => Application.loadedLevelName == "MainScenes";
+
+        static string TextAt(string path) => Headless.FindByPath(path).GetComponent<UnityEngine.UI.Text>().text;
+
+        [Fact]
+        public void AFirstStartMakesADeviceAccountAndShowsItsPlayerOnTheMainMenu_AndASecondStartFindsIt()
+        {
+            Start();
+            Assert.True(RunUntil(InMainMenu));
+            Headless.Run(1);
+            string id = UserProfile.current.account.id;
+            Assert.Equal(UserProfile.current.userInfo.nickname, TextAt("UIManager/UIControlPlayerInfo/_txtName"));
+            Assert.Equal(string.Format("{0:n0}", UserProfile.current.gameInfo.gold), TextAt("UIManager/UIControlPlayerInfo/_txtGold"));
+            Headless.Reset();
+            SceneTable.Register();
+            Start();
+            Assert.True(RunUntil(InMainMenu));
+            Assert.Equal(id, UserProfile.current.account.id);
+        }
+
+        [Fact]
+        public void AHigherServerVersionShowsTheUpdateDialogInsteadOfLoggingIn()
+        {
+            TitleServer.SetTitleData("AndroidAppVersion", "9.0.0");
+            Start();
+            Assert.True(RunUntil(() => GameObject.Find("MessageBox") != null));
+            Headless.Run(5);
+            Assert.Equal("LoginScene", Application.loadedLevelName);
+            Headless.Click("MessageBox/Option1");
+            Assert.True(Headless.QuitRequested);
+        }
+
+        [Fact]
+        public void TheDeviceIdButtonLogsInThroughItsChannelAndGoesOnToTheMainMenu()
+        {
+            Start();
+            Headless.Click("Canvas/UISceneLogin/Buttons/DeviceId");
+            Assert.True(RunUntil(InMainMenu));
+            Assert.Equal("deviceid", LoginRecordManager.instance.Load().channel);
+        }
+
+        [Fact]
+        public void ANameOfTwoCharactersIsRefusedAndOneOfFiveIsSavedAndShown()
+        {
+            const string Dialog = "UIManager/DialogContainer/UIDialogEditPlayerInfo/";
+            Start();
+            RunUntil(InMainMenu);
+            Headless.Run(1);
+            string old = UserProfile.current.userInfo.nickname;
+            Headless.Click("UIManager/UIControlPlayerInfo/_imgPortrait");
+            Headless.Type(Dialog + "_inputFieldOwnName", "ab");
+            Headless.Click(Dialog + "_btnValidate");
+            Headless.Run(2);
+            Assert.Equal(old, UserProfile.current.userInfo.nickname);
+            Headless.Type(Dialog + "_inputFieldOwnName", "Alice");
+            Headless.Click(Dialog + "_btnValidate");
+            Assert.True(RunUntil(() => UserProfile.current.userInfo.nickname == "Alice"));
+            Headless.Run(1);
+            Assert.Equal("Alice", TextAt("UIManager/UIControlPlayerInfo/_txtName"));
+            Assert.Equal("Alice", TitleServer.Player(UserProfile.current.account.id).DisplayName);
+        }
+
+        [Fact]
+        public void AWelviNorSignUpThenLogInIsKeptForTheNextStart_AndAWrongPasswordIsShown()
+        {
+            string name = NewName();
+            User signedUp = SignUp(name, "secret1"), loggedIn = null;
+            MonoSingleton<WelviNorSDK>.instance.Login(u => loggedIn = u, null, null);
+            LogIn(name, "secret1");
+            Assert.True(RunUntil(() => loggedIn != null));
+            Assert.Equal(signedUp.userid, loggedIn.userid);
+            Headless.Reset();
+            MonoSingleton<WelviNorSDK>.instance.Initialize();
+            Assert.Equal(name, WelviNorSDK.instance.user.username);
+
+            MonoSingleton<WelviNorSDK>.instance.Login(null, null, null);
+            Headless.Type(UI + "_uiLogin/_iptUsername", name);
+            Headless.Type(UI + "_uiLogin/_iptPassword", "wrong");
+            Headless.Click(UI + "_uiLogin/_btnLogin");
+            Assert.True(RunUntil(() => Headless.FindByPath(UI + "_uiLogin/_txtStatus").GetComponent<UnityEngine.UI.Text>().text.Contains("Invalid")));
+        }
+
+        [Fact]
+        public void LinkingAWelviNorAccountGivesThePlayerItsCustomId_AndASecondPlayerChoosesLocalOrCloud()
+        {
+            string first = LoginNewDevice(), name = NewName();
+            User user = SignUp(name, "secret1");
+            MonoSingleton<LinkAccountManager>.instance.LinkWelviNorAccount();
+            LogIn(name, "secret1");
+            string customId = WelviNorUtils.GetCustomId(user.userid);
+            Assert.True(RunUntil(() => LinkedAccountInfo.welvinorId == user.userid));
+            Assert.Equal(first, TitleServer.Run(() => TitleServer.State.Players.Values.Single(p => p.Link("custom") == customId).Id));
+
+            LoginNewDevice();
+            MonoSingleton<LinkAccountManager>.instance.LinkWelviNorAccount();
+            LogIn(name, "secret1");
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<LoginSelectBox>() != null));
+            Headless.Click("LoginSelectBox(Clone)/BtnAir");
+            Headless.Step();
+            Assert.Equal("LoginScene", Application.loadedLevelName);
+        }
+
+        [Fact]
+        public void TheLoginPanelRegistersThenLogsInAndEntersTheMainScene_AndTheNextLoginFindsTheAccount()
+        {
+            new GameObject("LogManager").AddComponent<Lorvelin.Logs.LogManager>();
+            var panel = new GameObject("LoginPanel").AddComponent<LoginPanel>();
+            string name = NewName();
+            panel.username.text = name;
+            panel.password.text = "secret1";
+            panel.email.text = name + "@mail.example";
+            panel.OnClickRegister();
+            Assert.True(RunUntil(() => Application.loadedLevelName == "MainScenes"));
+            string id = UserProfile.current.account.id;
+            Assert.Equal(name, TitleServer.Player(id).Username);
+
+            panel = new GameObject("LoginPanel").AddComponent<LoginPanel>();
+            panel.username.text = name;
+            panel.password.text = "secret1";
+            panel.OnClickLogin();
+            Assert.True(RunUntil(() => UserProfile.current?.account.id == id && LoginRecordManager.instance.Load()?.username == name));
+        }
+
+    }
+}
