@@ -143,7 +143,7 @@ public class UIControlFooter : MonoBehaviour
 		Init(_battleData);
 	}
 
-	public void Init(BattleData battleData)
+	public void Init(BattleData battleData = null)
 	{
 		_battleData = battleData;
 		if (battleData != null)
