@@ -88,7 +88,7 @@ public static class SceneTable
             return Kid(day.transform, "Rewards").transform;
         }).ToArray()),
         // The login channel buttons sit in the panel the scene hides while a channel logs in.
-        ["UISceneLogin._rtfButtons"] = At<RectTransform>("Buttons"),
+        ["UISceneLogin._rtfButtons"] = (Func<Component, object>)(c => c.transform.Find("Buttons")),
         ["UISceneLogin._btnLoginWithPlayground"] = At<UnityEngine.UI.Button>("Buttons/Playground"),
         ["UISceneLogin._btnLoginWithFacebook"] = At<UnityEngine.UI.Button>("Buttons/Facebook"),
         ["UISceneLogin._btnLoginWithDeviceId"] = At<UnityEngine.UI.Button>("Buttons/DeviceId"),
@@ -105,12 +105,18 @@ public static class SceneTable
         ["Button.<onClick>k__BackingField"] = (Func<Component, object>)(c =>
         {
             var b = (UnityEngine.UI.Button)c;
-            if (b.GetComponent<SimpleQuit>() is SimpleQuit q) b.onClick.AddListener(q.LogOut);
+            if (b.name == "BtnLogout") b.onClick.AddListener(b.GetComponent<SimpleQuit>().LogOut);
             return b.onClick;
         }),
     };
 
     static Func<Component, object> At<T>(string path) where T : Component => c => c.transform.Find(path).GetComponent<T>();
+    static object Field(object o, string name, object value = null)
+    {
+        var f = o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        if (value != null) f.SetValue(o, value);
+        return f.GetValue(o);
+    }
     static GameObject Kid(Transform parent, string name) { var g = new GameObject(name); g.transform.SetParent(parent, false); return g; }
     static Func<Component, object> Kids<T>(int n, string name) where T : Component => c => Enumerable.Range(0, n).Select(i => Kid(c.transform, name + i).GetComponent<T>()).ToArray();
 
@@ -130,7 +136,32 @@ public static class SceneTable
         ["UIDialogPVELose"] = g => Fill(g, "UIDialogPVELose", "imgGoalSlots", "imgGoalTicks", "imgGoalCrosses"),
         // The card prefab: a shadow child; its card class (normal or classic) is added by the game.
         ["Prefabs/Card"] = g => { UnityEngine.Object.DestroyImmediate(g.GetComponent("Card")); Kid(g.transform, "shadow"); },
+        ["UIControlDuelRecordItem"] = Add("UIControlDuelBattleCell"),
+        ["UIControlRankingCell"] = Add("UIControlDuelRankCell"),
+        ["UIDialogDuelResult_Draw"] = Add("UIDialogDuelResult"),
+        ["UIDialogDuelResult_Lose"] = Add("UIDialogDuelResultLose"),
+        ["UIDialogDuelResult_Unknown"] = Add("UIDialogDuelResultUnknown"),
+        ["UIDialogDuelReward"] = g => Add("UIRewardCell")(g.transform.Find("_goRewardCell").gameObject),
+        // The friends screen: its class, and a tab button for each of its three panels (only the first shown).
+        ["UISceneFriend"] = g =>
+        {
+            var scene = Class("UISceneFriends") is Type t ? g.AddComponent(t) : null;
+            if (scene == null) return;
+            var tab = (Component)Field(scene, "uiControlFriendTab");
+            var entries = (System.Collections.IList)Field(tab, "friendTabEntrys");
+            foreach (var (panel, i) in new[] { "uiPanelFriends", "uiPanelSearch", "uiPanelMessage" }.Select((p, i) => (p, i)))
+            {
+                var e = Activator.CreateInstance(entries.GetType().GetGenericArguments()[0]);
+                var go = ((Component)Field(scene, panel)).gameObject;
+                go.SetActive(i == 0);
+                Field(e, "panel", go);
+                Field(e, "tabBtn", Kid(tab.transform, "Tab" + panel.Substring(7)).AddComponent<UnityEngine.UI.Button>());
+                Field(e, "tabType", Enum.ToObject(e.GetType().GetField("tabType").FieldType, i));
+                entries.Add(e);
+            }
+        },
     };
+    static Action<GameObject> Add(string component) => g => { var t = Class(component); if (t != null) g.AddComponent(t); };
 
     // Game classes are named, not referenced, here: the start builds while some of them are still out of the game build.
     static void Set(Component c, string field, object value) => c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(c, value);

@@ -1,0 +1,137 @@
+using System;
+using System.IO;
+using System.Linq;
+using PlayFab.Internal;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Lorvelin.Tests
+{
+    // Duel jobs from the start: the MMR ranking, the lobby and a bot duel to its result; and the result dialog each outcome opens.
+    public partial class DuelTests
+    {
+        // A start as the player of one device, with its own data folder, up to the main menu.
+        static string StartAs(string device)
+        {
+            TestEngine.Reset();
+            Environment.SetEnvironmentVariable("LORVELIN_DATA", Path.Combine(TestEngine.DataDir, device));
+            Environment.SetEnvironmentVariable("LORVELIN_DEVICE_ID", device);
+            Headless.RunInitializeOnLoadMethods(typeof(MonoSingleton<>).Assembly);
+            Headless.LoadScene("LoginScene");
+            for (int i = 0; i < 3000 && GameObject.Find("GameManager") == null; i++) Headless.Step();
+            Headless.Run(2);
+            UserProfile.current.gameInfo.pveProgressInfos[1016] = new PVEProgressInfo { missionId = 1016 };
+            return UserProfile.current.account.id;
+        }
+
+        [Fact]
+        public void TheMMRRankingListsTheAccountsInOrderAndTheOwnRow()
+        {
+            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "duel-rank-test-" + Environment.ProcessId + ".json"));
+            string rival = StartAs("duel-rival");
+            string me = StartAs("duel-me");
+            TitleServer.Run(() => { TitleServer.Player(rival).Stats["MMR"] = 40; TitleServer.Player(me).Stats["MMR"] = 15; return 0; });
+
+            var dialog = new GameObject("UIDialogPWWRanking").AddComponent<UIDialogPWWRanking>();
+            Headless.Run(2);
+            var rows = dialog.GetComponentsInChildren<UIControlDuelRankCell>().Select(c => c.transform.Find("_txtValue").GetComponent<Text>().text).ToList();
+            Assert.Equal(new[] { "1015", "1040", "1015" }, rows);    // the own row, then the ladder in order
+        }
+
+        [Fact]
+        public void ABotDuelFromTheLobbyEndsWithAResultAndNewDuelPoints()
+        {
+            TestEngine.Reset();
+            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "duel-test-" + Environment.ProcessId + ".json"));
+            StartAs("duel-me");
+            Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnDuel"));
+            Headless.Run(3);
+            Assert.NotNull(Headless.FindByPath("UIManager/UISceneDuel/uiControlduelMainPage", true));
+            int before = UserProfile.current.gameInfo.duelpoint;
+
+            Assert.True(Headless.Click("UIManager/UISceneDuel/_btnBotMatch"));
+            Headless.Run(2);
+            var info = FightToResult("UIManager/UISceneDuel/uiControlMatchBattlePage/_btnFight");
+            Assert.Equal(PVPManager.BOT_BATTLE_ID, info.id);
+            Assert.Equal(info.attackerScore > info.defenderScore ? UserProfile.current.account.id : info.attackerScore < info.defenderScore ? info.defenderId : "", info.winnerId ?? "");
+            Assert.Equal(Math.Sign(info.attackerScore - info.defenderScore), Math.Sign(UserProfile.current.gameInfo.duelpoint - before));
+        }
+
+        // Fights the lobby's selected or matched battle until the result dialog shows.
+        static PVPBattleInfo FightToResult(string fightButton)
+        {
+            Assert.True(Headless.Click(fightButton));
+            for (int i = 0; i < 600 && !MonoSingleton<GameManager>.instance.uiDialogDuelGameResultVC.gameObject.activeSelf; i++) Headless.Run(1);
+            Headless.Run(2);
+            return MonoSingleton<PVPManager>.instance._info;
+        }
+
+        [Fact]
+        public void AWorldMatchChallengesTheOtherAccountWhichAnswersItThenTheLadderRanksBoth()
+        {
+            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "duel-pvp-test-" + Environment.ProcessId + ".json"));
+            string rival = StartAs("duel-rival");
+            string me = StartAs("duel-me");
+            Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnDuel"));
+            Headless.Run(3);
+            Assert.True(Headless.Click("UIManager/UISceneDuel/_btnWorldMatch"));
+            Headless.Run(2);
+            var sent = FightToResult("UIManager/UISceneDuel/uiControlMatchBattlePage/_btnFight");
+            Assert.Equal(rival, sent.defenderId);
+            Assert.Contains(sent.id, UserProfile.current.gameInfo.pvpBattleInfos.Keys);
+
+            StartAs("duel-rival");
+            Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnDuel"));
+            Headless.Run(3);
+            Assert.True(Headless.Click("UIManager/UISceneDuel/uiControlduelMainPage/_uiInfoContainer/_rtfYourTurn/" + sent.id + "/_btnSelect"));
+            var answered = FightToResult("UIManager/UISceneDuel/uiControlduelMainPage/_uiControlFooter/_btnOK");
+            Assert.Equal(sent.id, answered.id);
+            Assert.Equal(answered.attackerScore > answered.defenderScore ? me : answered.attackerScore < answered.defenderScore ? rival : "", answered.winnerId ?? "");
+            Assert.Contains(sent.id, UserProfile.current.gameInfo.pvpBattleRecords.Keys);
+
+            var result = MonoSingleton<GameManager>.instance.uiDialogDuelGameResultVC.transform.GetChild(0).name;
+            Assert.True(Headless.Click("GameManager/uiDialogDuelGameResultVC/" + result + "/_btnOk"));
+            Assert.True(Headless.Click("UIManager/UISceneDuel/_btnDuelRankBoard"));
+            Headless.Run(2);
+            var ladder = MonoSingleton<GameManager>.instance.uiDialogDuelRankingVC.transform.Find("_rtfContent");
+            var byPoints = new[] { me, rival }.OrderByDescending(id => TitleServer.Player(id).Stats["DuelPoint"]).ToArray();
+            Assert.Equal(byPoints, Enumerable.Range(0, ladder.childCount).Select(i => ladder.GetChild(i).name).ToArray());
+        }
+
+        [Fact]
+        public void AWeekLaterTheLobbyShowsTheWeeklyRankRewardAndCollectsIt()
+        {
+            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "duel-reward-test-" + Environment.ProcessId + ".json"));
+            long now = TitleServer.Now;
+            TitleServer.Clock = () => now;
+            try
+            {
+                StartAs("duel-me");
+                now += 8L * 24 * 3600 * 1000;
+                Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnDuel"));
+                Headless.Run(3);
+                Assert.True(Headless.Click("UIManager/DialogContainer/UIDialogDuelReward(Clone)/_btnCollect"));
+                Headless.Run(3);
+                Assert.Contains(UserProfile.current.gameInfo.mailInfos.Values, m => m.type == MailInfo.MailType.PVPReward && m.picked);
+            }
+            finally { TitleServer.Clock = () => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
+        }
+
+        [Theory]
+        [InlineData("me", 10, 5, typeof(UIDialogDuelResult))]
+        [InlineData("rival", 5, 10, typeof(UIDialogDuelResultLose))]
+        [InlineData("", 7, 7, typeof(UIDialogDuelResult))]            // a draw
+        [InlineData("", 7, -1, typeof(UIDialogDuelResultUnknown))]    // the defender has not played yet
+        public void TheResultDialogFollowsTheWinnerAndTheScores(string winner, int attackerScore, int defenderScore, Type dialog)
+        {
+            TestEngine.Reset();
+            UserProfile.current = new UserProfile();
+            UserProfile.current.account.id = "me";
+            var menu = new GameObject("menu").AddComponent<UIDuelGameResultMenu>();
+            menu.ShowGameResultMenu(new PVPBattleInfo { id = "b1", attackerId = "me", defenderId = "rival", rivalId = "rival",
+                winnerId = winner, attackerScore = attackerScore, defenderScore = defenderScore });
+            Assert.NotNull(menu.GetComponentInChildren(dialog));
+        }
+    }
+}
