@@ -195,7 +195,7 @@ public static class SceneTable
         void OnEnable() => played = 0;
         void Update()
         {
-            if (Get(gameObject, "BattleStartCountdown", "isPlaying") == "True" && (played += Time.deltaTime) >= 3) { gameObject.SendMessage("PlayAudioGo"); gameObject.SendMessage("Stop"); }
+            if (Get(gameObject, "BattleStartCountdown", "isPlaying") == "True" && (played += Time.deltaTime) >= 3) { gameObject.SendMessage("PlayAudioGo", SendMessageOptions.RequireReceiver); gameObject.SendMessage("Stop", SendMessageOptions.RequireReceiver); }
         }
     }
 
@@ -208,7 +208,7 @@ public static class SceneTable
         {
             var state = Get(gameObject, "Symbol", "SymbolState");
             if (state != last) { last = state; left = state == "ELIMINATING" ? 0.5f : state == "WRONGCLICKED" ? 0.3f : 0; }
-            if (left > 0 && (left -= Time.deltaTime) <= 0) gameObject.SendMessage(state == "ELIMINATING" ? "FinishEliminate" : "FinishWrongState");
+            if (left > 0 && (left -= Time.deltaTime) <= 0) gameObject.SendMessage(state == "ELIMINATING" ? "FinishEliminate" : "FinishWrongState", SendMessageOptions.RequireReceiver);
         }
     }
 
