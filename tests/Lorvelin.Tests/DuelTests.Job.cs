@@ -131,7 +131,7 @@ namespace Lorvelin.Tests
             var menu = new GameObject("menu").AddComponent<UIDuelGameResultMenu>();
             menu.ShowGameResultMenu(new PVPBattleInfo { id = "b1", attackerId = "me", defenderId = "rival", rivalId = "rival",
                 winnerId = winner, attackerScore = attackerScore, defenderScore = defenderScore });
-            Assert.NotNull(menu.GetComponentInChildren(dialog));
+            Assert.Contains(menu.GetComponentsInChildren<Component>(), c => c.GetType() == dialog);
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Lorvelin.Tests
     {
         const string UI = "WelviNorUI(Clone)/";
 
-        public LoginTests()
+        public LoginChainTests()
         {
             TestEngine.Reset();
             TitleServer.Reset(Path.Combine(Path.GetTempPath(), "login-test-" + Environment.ProcessId + ".json"));
