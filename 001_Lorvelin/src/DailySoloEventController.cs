@@ -49,7 +49,6 @@ public class DailySoloEventController : MonoSingleton<DailySoloEventController>
 
 	public IEnumerator InitDailySoloInfo()
 	{
-		EventDataManager.instance.LoadXML();
 		yield return StartCoroutine(RefreshDailySoloInfoProcess());
 	}
 
