@@ -54,6 +54,8 @@ public static class SceneTable
             O("UIManager/UISceneMainMenu/BtnLogout", "SimpleQuit", "Button"),
             O("UIManager/DialogContainer"),
             O("UIManager/DialogContainer/UIDialogLoginReward", "UIDialogLoginReward"),
+            O("UIManager/DialogContainer/UIDialogBuyEnergy", "UIDialogBuyEnergy"),
+            O("UIManager/UISceneBag", "UISceneBag"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup", "CanvasGroup"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialMask", "Image", "Button"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/Foreground", "Image"),
@@ -74,6 +76,10 @@ public static class SceneTable
         // The big character's prefab, the debug prefab, the log store's address and the mixer asset with its exposed volumes.
         ["UISceneMainMenu._BigLorvelin"] = (Func<Component, object>)(c => Resources.Load<GameObject>("Prefabs/UIBigLorvelinController")),
         ["GameManager.cheat"] = (Func<Component, object>)(c => Resources.Load<GameObject>("Prefabs/DebugForTest")),
+        // The shop screen's template; the energy dialog and the collection start hidden until pushed.
+        ["GameManager.uisceneShop"] = (Func<Component, object>)(c => Resources.Load<GameObject>("Prefabs/UISceneShop")),
+        ["UIDialogBuyEnergy._btnClose"] = (Func<Component, object>)Hide,
+        ["UISceneBag._btnBack"] = (Func<Component, object>)Hide,
         ["SimpleS3Client.url"] = "https://lorvelin-logs.s3.example",
         ["AudioManager.audioMixer"] = (Func<Component, object>)(c => { var m = new UnityEngine.Audio.AudioMixer(); m.SetFloat("BGMVolume", 0); m.SetFloat("SFXVolume", 0); return m; }),
         // The seven day slots: each reward list's parent holds Day, ImgTitle and SunShineMask.
@@ -107,6 +113,12 @@ public static class SceneTable
     };
 
     static Func<Component, object> At<T>(string path) where T : Component => c => c.transform.Find(path).GetComponent<T>();
+    static object Hide(Component c) { c.gameObject.SetActive(false); return null; }
+    static void Icons(GameObject g)
+    {
+        var c = g.GetComponent<MonoBehaviour>();
+        c.GetType().GetField("_imgIconList", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(c, Enumerable.Range(1, 3).Select(i => Kid(g.transform, "Icon" + i)).ToList());
+    }
     static GameObject Kid(Transform parent, string name) { var g = new GameObject(name); g.transform.SetParent(parent, false); return g; }
     static Func<Component, object> Kids<T>(int n, string name) where T : Component => c => Enumerable.Range(0, n).Select(i => Kid(c.transform, name + i).GetComponent<T>()).ToArray();
 
@@ -114,6 +126,8 @@ public static class SceneTable
     public static readonly Dictionary<string, Action<GameObject>> Prefabs = new Dictionary<string, Action<GameObject>>
     {
         ["Prefabs/symbol"] = g => g.tag = "symbol",
+        // Shop tiles: one icon a box, gem or gold order (1-based).
+        ["UIControlBoxItem"] = Icons, ["UIControlGemItem"] = Icons, ["UIControlGoldItem"] = Icons,
     };
 
     public static void Register()
