@@ -116,8 +116,14 @@ public static class SceneTable
     static object Hide(Component c) { c.gameObject.SetActive(false); return null; }
     static void Icons(GameObject g)
     {
-        var c = g.GetComponent<MonoBehaviour>();
-        c.GetType().GetField("_imgIconList", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(c, Enumerable.Range(1, 3).Select(i => Kid(g.transform, "Icon" + i)).ToList());
+        foreach (var f in new[] { "_imgIconList", "_imgGOList" }) Set(g, g.GetComponent<MonoBehaviour>().GetType().Name, f, Enumerable.Range(1, 3).Select(i => Kid(g.transform, "Icon" + i)).ToList());
+    }
+    // Sets a field of the named game class on g or under it, where it has that field.
+    static void Set(GameObject g, string cls, string field, object v)
+    {
+        var c = g.GetComponent(cls);
+        c?.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.SetValue(c, v);
+        foreach (Transform t in g.transform) Set(t.gameObject, cls, field, v);
     }
     static GameObject Kid(Transform parent, string name) { var g = new GameObject(name); g.transform.SetParent(parent, false); return g; }
     static Func<Component, object> Kids<T>(int n, string name) where T : Component => c => Enumerable.Range(0, n).Select(i => Kid(c.transform, name + i).GetComponent<T>()).ToArray();
@@ -127,7 +133,10 @@ public static class SceneTable
     {
         ["Prefabs/symbol"] = g => g.tag = "symbol",
         // Shop tiles: one icon a box, gem or gold order (1-based).
-        ["UIControlBoxItem"] = Icons, ["UIControlGemItem"] = Icons, ["UIControlGoldItem"] = Icons,
+        ["UIControlBoxItem"] = Icons, ["UIControlGemItem"] = Icons, ["UIControlGoldItem"] = Icons, ["DialogBuyGold"] = Icons, ["DialogBuyBox"] = Icons,
+        // The opened box's lid sprites, three for each box type.
+        ["UISceneOpenBox"] = g => { foreach (var f in new[] { "_spListNormalBox", "_spListSilverBox", "_spListGoldBox" }) Set(g, "UIControlBox", f, Enumerable.Range(1, 3).Select(i => Resources.Load<Sprite>(f + i)).ToList());
+            foreach (var n in new[] { "_goOpenBoxVFX", "_goLightVFX", "_goContinueOpenVFX" }) g.transform.Find(n)?.gameObject.AddComponent<ParticleSystem>(); },
     };
 
     public static void Register()
