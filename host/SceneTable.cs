@@ -55,6 +55,8 @@ public static class SceneTable
             O("UIManager/UISceneMainMenu/BtnLogout", "SimpleQuit", "Button"),
             O("UIManager/DialogContainer"),
             O("UIManager/DialogContainer/UIDialogLoginReward", "UIDialogLoginReward"),
+            O("UIManager/DialogContainer/UIDialogBuyEnergy", "UIDialogBuyEnergy"),
+            O("UIManager/UISceneBag", "UISceneBag"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup", "CanvasGroup"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialMask", "Image", "Button"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/Foreground", "Image"),
@@ -78,6 +80,10 @@ public static class SceneTable
         // The big character's prefab, the debug prefab, the log store's address and the mixer asset with its exposed volumes.
         ["UISceneMainMenu._BigLorvelin"] = (Func<Component, object>)(c => Resources.Load<GameObject>("Prefabs/UIBigLorvelinController")),
         ["GameManager.cheat"] = (Func<Component, object>)(c => Resources.Load<GameObject>("Prefabs/DebugForTest")),
+        // The shop screen's template; the energy dialog and the collection start hidden until pushed.
+        ["GameManager.uisceneShop"] = (Func<Component, object>)(c => Resources.Load<GameObject>("Prefabs/UISceneShop")),
+        ["UIDialogBuyEnergy._btnClose"] = (Func<Component, object>)Hide,
+        ["UISceneBag._btnBack"] = (Func<Component, object>)Hide,
         ["SimpleS3Client.url"] = "https://lorvelin-logs.s3.example",
         ["AudioManager.audioMixer"] = (Func<Component, object>)(c => { var m = new UnityEngine.Audio.AudioMixer(); m.SetFloat("BGMVolume", 0); m.SetFloat("SFXVolume", 0); return m; }),
         // The seven day slots: each reward list's parent holds Day, ImgTitle and SunShineMask.
@@ -116,6 +122,18 @@ public static class SceneTable
         var f = o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
         if (value != null) f.SetValue(o, value);
         return f.GetValue(o);
+    }
+    static object Hide(Component c) { c.gameObject.SetActive(false); return null; }
+    static void Icons(GameObject g)
+    {
+        foreach (var f in new[] { "_imgIconList", "_imgGOList" }) Set(g, g.GetComponent<MonoBehaviour>().GetType().Name, f, Enumerable.Range(1, 3).Select(i => Kid(g.transform, "Icon" + i)).ToList());
+    }
+    // Sets a field of the named game class on g or under it, where it has that field.
+    static void Set(GameObject g, string cls, string field, object v)
+    {
+        var c = g.GetComponent(cls);
+        c?.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.SetValue(c, v);
+        foreach (Transform t in g.transform) Set(t.gameObject, cls, field, v);
     }
     static GameObject Kid(Transform parent, string name) { var g = new GameObject(name); g.transform.SetParent(parent, false); return g; }
     static Func<Component, object> Kids<T>(int n, string name) where T : Component => c => Enumerable.Range(0, n).Select(i => Kid(c.transform, name + i).GetComponent<T>()).ToArray();
@@ -160,6 +178,11 @@ public static class SceneTable
                 entries.Add(e);
             }
         },
+        // Shop tiles: one icon a box, gem or gold order (1-based).
+        ["UIControlBoxItem"] = Icons, ["UIControlGemItem"] = Icons, ["UIControlGoldItem"] = Icons, ["DialogBuyGold"] = Icons, ["DialogBuyBox"] = Icons,
+        // The opened box's lid sprites, three for each box type.
+        ["UISceneOpenBox"] = g => { foreach (var f in new[] { "_spListNormalBox", "_spListSilverBox", "_spListGoldBox" }) Set(g, "UIControlBox", f, Enumerable.Range(1, 3).Select(i => Resources.Load<Sprite>(f + i)).ToList());
+            foreach (var n in new[] { "_goOpenBoxVFX", "_goLightVFX", "_goContinueOpenVFX" }) g.transform.Find(n)?.gameObject.AddComponent<ParticleSystem>(); },
     };
     static Action<GameObject> Add(string component) => g => { var t = Class(component); if (t != null) g.AddComponent(t); };
 
