@@ -17,8 +17,7 @@ namespace Lorvelin.Tests
         readonly FriendManager fm;
         ErrorCode last;
         int received;
-        List<string> requests, senders;
-        AccountInfo found;
+        List<string> requests;
 
         public FriendsTests()
         {
@@ -32,8 +31,6 @@ namespace Lorvelin.Tests
             fm.onFinishSendGift += (e, s, r, id) => last = e;
             fm.onFinishGetGift += (e, s, r, id) => { last = e; received = r; };
             fm.onFinishGetRequest += ids => requests = ids;
-            fm.onFinishGetGiftMailList += ids => senders = ids;
-            fm.onFinishSearch += (ok, info) => found = info;
         }
 
         static void Until(Func<bool> done) { for (int i = 0; i < 300 && !done(); i++) Headless.Step(); Assert.True(done()); }
@@ -71,36 +68,6 @@ namespace Lorvelin.Tests
             return list.Select(f => f.name).ToList();
         }
 
-        [Fact]
-        public void PlayersFindEachOtherBecomeFriendsSwapAGiftAndPart()
-        {
-            string b = Login("dev-b", "Bryn"), a = Login("dev-a", "Ada");
-            Do(fm.RunSearchFriend("Bryn"));
-            Assert.Equal(b, found.userId);
-            Assert.Equal(ErrorCode.None, Do(fm.RunAddFriend(found.userId)));
-
-            Login("dev-b", "Bryn");
-            Do(fm.RunGetRequestMail());
-            Assert.Equal(new[] { a }, requests);
-            Assert.Equal(ErrorCode.None, Do(fm.RunAgreeRequest(a)));
-            Assert.Equal(new[] { "Ada" }, Friends());
-
-            Login("dev-a", "Ada");
-            Assert.Equal(new[] { "Bryn" }, Friends());
-            Assert.Equal(ErrorCode.None, Do(fm.RunSendGift(b)));
-            Assert.Equal(ErrorCode.SentRequestFriendAmountExceed, Do(fm.RunSendGift(b)));
-
-            Login("dev-b", "Bryn");
-            Do(fm.RunGetFriendGiftMailList());
-            Assert.Equal(new[] { a }, senders);
-            Assert.Equal(ErrorCode.None, Do(fm.RunGetGift(a)));
-            Assert.Equal(1, received);
-            Assert.Equal(ErrorCode.None, Do(fm.RunDeleteFriend(a)));
-            Assert.Empty(Friends());
-            Login("dev-a", "Ada");
-            Assert.Empty(Friends());
-        }
-
         // The friends screen's three panels as the screen opens them (Init), driven by clicks.
         static GameObject Open<T>() where T : MonoBehaviour
         {
@@ -113,7 +80,7 @@ namespace Lorvelin.Tests
         static string Cell(GameObject panel, string part) { return panel.name + "/_rtfContent/UIControlFriendCell(Clone)/" + part; }
 
         [Fact]
-        public void ThroughThePanelsARequestIsSentAcceptedAndAGiftGoesBothWays()
+        public void ThroughThePanelsPlayersBefriendSendAndTakeAGiftAndPart()
         {
             string b = Login("dev-b", "Bryn"), a = Login("dev-a", "Ada");
             var search = Open<UIPanelFriendSearch>();
@@ -152,6 +119,8 @@ namespace Lorvelin.Tests
             Headless.Run(3);
             Assert.DoesNotContain("UIControlFriendCell", Headless.Show(list.name));
             Assert.Empty(Friends());
+            Login("dev-a", "Ada");
+            Assert.Empty(Friends());
         }
 
         [Fact]
@@ -168,13 +137,14 @@ namespace Lorvelin.Tests
         }
 
         [Fact]
-        public void AGiftIsTakenOnce()
+        public void AGiftGoesOnceADayAndIsTakenOnce()
         {
             string b = Login("dev-b", "Bryn"), a = Login("dev-a", "Ada");
             Do(fm.RunAddFriend(b));
             Login("dev-b", "Bryn");
             Do(fm.RunAgreeRequest(a));
-            Do(fm.RunSendGift(a));
+            Assert.Equal(ErrorCode.None, Do(fm.RunSendGift(a)));
+            Assert.Equal(ErrorCode.SentRequestFriendAmountExceed, Do(fm.RunSendGift(a)));
             Login("dev-a", "Ada");
             Assert.Equal(ErrorCode.None, Do(fm.RunGetGift(b)));
             Assert.Equal(1, received);
