@@ -138,9 +138,11 @@ public static class SceneTable
         ["Prefabs/Card"] = g => { UnityEngine.Object.DestroyImmediate(g.GetComponent("Card")); Kid(g.transform, "shadow"); },
         ["UIControlDuelRecordItem"] = Add("UIControlDuelBattleCell"),
         ["UIControlRankingCell"] = Add("UIControlDuelRankCell"),
-        ["UIDialogDuelResult_Draw"] = Add("UIDialogDuelResult"),
-        ["UIDialogDuelResult_Lose"] = Add("UIDialogDuelResultLose"),
-        ["UIDialogDuelResult_Unknown"] = Add("UIDialogDuelResultUnknown"),
+        // The duel result dialogs: two skill slots a side (lists here).
+        ["UIDialogDuelResult"] = g => Fill(g, "UIDialogDuelResult", "_imgOwnSkills", "_txtOwnSkillLevels", "_gameObjOwnSkillLevels", "_imgRivalSkills", "_txtRivalSkillLevels", "_gameObjRivalSkillLevels"),
+        ["UIDialogDuelResult_Draw"] = g => { Add("UIDialogDuelResult")(g); Fill(g, "UIDialogDuelResult", "_imgOwnSkills", "_txtOwnSkillLevels", "_gameObjOwnSkillLevels", "_imgRivalSkills", "_txtRivalSkillLevels", "_gameObjRivalSkillLevels"); },
+        ["UIDialogDuelResult_Lose"] = g => { Add("UIDialogDuelResultLose")(g); Fill(g, "UIDialogDuelResultLose", "_imgOwnSkills", "_txtOwnSkillLevels", "_goOwnSkillLevels", "_imgRivalSkills", "_txtRivalSkillLevels", "_gameObjRivalSkillLevels"); },
+        ["UIDialogDuelResult_Unknown"] = g => { Add("UIDialogDuelResultUnknown")(g); Fill(g, "UIDialogDuelResultUnknown", "_imgOwnSkills", "_txtOwnSkillLevels", "_gameObjOwnSkillLevels"); },
         ["UIDialogDuelReward"] = g => Add("UIRewardCell")(g.transform.Find("_goRewardCell").gameObject),
         // The friends screen: its class, and a tab button for each of its three panels (only the first shown).
         ["UISceneFriend"] = g =>
@@ -171,14 +173,14 @@ public static class SceneTable
         var c = g.GetComponent(component);
         foreach (var f in fields.Select(n => c.GetType().GetField(n, BindingFlags.Instance | BindingFlags.NonPublic)))
         {
-            var type = f.FieldType.GetElementType();
+            var type = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
             var items = Array.CreateInstance(type, 3);
             for (int i = 0; i < 3; i++)
             {
                 var kid = Kid(g.transform, f.Name + i);
                 items.SetValue(type == typeof(GameObject) ? kid : type == typeof(Transform) ? kid.transform : (object)kid.AddComponent(type), i);
             }
-            f.SetValue(c, items);
+            f.SetValue(c, f.FieldType.IsArray ? items : Activator.CreateInstance(f.FieldType, items));
         }
     }
 
