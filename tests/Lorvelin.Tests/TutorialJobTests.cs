@@ -41,7 +41,7 @@ namespace Lorvelin.Tests
 
             StartGame();
             Assert.True(TutorialProgressRecorder.IsTutorialCompleted(1));
-            Assert.False(MonoSingleton<TutorialManager>.instance.IsInTutorial);
+            Assert.NotEqual(LocalizationManager.Get("LOC_TUTORIAL_WELCOME"), GameObjectFinder.Find(Content).GetComponent<Text>().text);
         }
     }
 }

@@ -193,6 +193,7 @@ namespace Lorvelin.Net.PlayFabImpl
             if (param.level != null
                 || param.experience != null
                 || (param.progresses != null && param.progresses.Count > 0)
+                || param.tutorialProgress != null
                 )
             {
                 JsonData playerAttributeNode = new JsonData();
