@@ -100,7 +100,7 @@ public static class SceneTable
             g.AddComponent<UnityEngine.UI.Image>().sprite = Resources.Load<Sprite>("Portraits/Portrait" + i);
             return g;
         }).ToList()),
-        ["UIDialogEditPlayerInfo._btnClose"] = (Func<Component, object>)(c => { c.gameObject.SetActive(false); return null; }),
+        ["UIDialogEditPlayerInfo._btnClose"] = (Func<Component, object>)(c => { c.gameObject.SetActive(false); Field(Headless.FindByPath("GameManager").GetComponent("GameManager"), "uiDialogEditPlayerInfo", c); return null; }),
         // The logout button's click calls SimpleQuit.LogOut (a persistent listener).
         ["Button.<onClick>k__BackingField"] = (Func<Component, object>)(c =>
         {

@@ -103,7 +103,8 @@ namespace Lorvelin.Tests
             Start();
             Headless.Click("Canvas/UISceneLogin/Buttons/DeviceId");
             Assert.True(RunUntil(InMainMenu));
-            Assert.Equal("deviceid", LoginRecordManager.instance.Load().channel);
+            Assert.Equal("deviceid", Lorvelin.Net.Channel.ChannelSDK.current.user.channel);
+            Assert.Equal(UserProfile.current.account.id, LoginRecordManager.instance.Load().internalId);
         }
 
         [Fact]
