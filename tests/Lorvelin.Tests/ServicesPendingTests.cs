@@ -30,6 +30,7 @@ namespace Lorvelin.Tests
             TestEngine.Reset();
             TitleServer.Reset(Path.Combine(Path.GetTempPath(), "services-test-" + Environment.ProcessId + ".json"));
             NetAPI.Initialize();
+            UserProfileManager.instance.Initialize(Lorvelin.Net.PlayFabImpl.PlayFabConfig.TitleID);
             Headless.RegisterScene("Settings", () => SceneTable.Build(SceneTable.Scenes["LoginScene"].Where(o => o.Path == "AudioManager")));
             Headless.LoadScene("Settings");
             var login = Send<ILoginWithDeviceIdAPI, LoginWithDeviceIdParameter, LoginResult>(new LoginWithDeviceIdParameter { deviceId = "svc-" + Guid.NewGuid().ToString("N"), createAccount = true });
