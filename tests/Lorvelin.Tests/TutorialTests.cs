@@ -16,6 +16,7 @@ namespace Lorvelin.Tests
         static TutorialManager Start(params TutorialConfig.Tutorial[] tutorials)
         {
             TutorialProgressRecorder.LoadNotificationSetup();
+            UserProfile.current = null;   // no player from an earlier test: its powers would trigger tutorials
             TutorialConfig.tutorials = tutorials.ToList();
             Headless.LoadScene("MainScenes");
             Headless.Step();
