@@ -35,6 +35,11 @@ public static class SceneTable
         ["MainScenes"] = Common.Concat(new[]
         {
             O("GameManager", "GameManager"),
+            O("GameManager/uiDialogDuelRankingVC", "UIDialogDuelRanking"),
+            O("GameManager/uiDialogDuelRankingVC/_uiPWWRanking", "UIDialogPWWRanking"),
+            O("GameManager/uisceneEventMainVC", "UISceneEvent"),
+            O("GameManager/uisceneEventDailySoloVC", "UISceneEventDailySolo"),
+            O("GameManager/uiDialogEventRankingVC", "UIDialogEventsRanking"),
             O("LorvelinDataManager", "LorvelinDataManager"),
             O("EnergyManager", "EnergyManager"),
             O("UIContextManager", "UIContextManager"),
@@ -49,7 +54,9 @@ public static class SceneTable
             O("UIManager", "Canvas", "UIManagerForBattle"),
             O("UIManager/UISceneMainMenu", "UISceneMainMenu"),
             O("UIManager/UISceneStory", "UISceneStory"),
+            O("UIManager/UISceneStory/_levelPage", "UIControlLevelPage"),
             O("UIManager/UISceneDuel", "UISceneDuel"),
+            O("UIManager/UISceneDuel/uiControlduelMainPage", "UIControlDuelMainPage"),
             O("UIManager/UIControlPlayerInfo", "UIControlPlayerInfo"),
             O("UIManager/DialogContainer/UIDialogEditPlayerInfo", "UIDialogEditPlayerInfo"),
             O("UIManager/UISceneMainMenu/BtnLogout", "SimpleQuit", "Button"),
@@ -84,6 +91,14 @@ public static class SceneTable
         ["GameManager.uisceneShop"] = (Func<Component, object>)(c => Resources.Load<GameObject>("Prefabs/UISceneShop")),
         ["UIDialogBuyEnergy._btnClose"] = (Func<Component, object>)Hide,
         ["UISceneBag._btnBack"] = (Func<Component, object>)Hide,
+        // Footers and own-rank rows that are the screen's own part, not another screen's.
+        ["UIControlDuelMainPage._uiControlFooter"] = Own("_uiControlFooter", "UIControlFooter"),
+        ["UISceneEventDailySolo._uiFooter"] = Own("_uiFooter", "UIControlFooter"),
+        ["UISceneEvent._uiFooter"] = Own("_uiFooter", "UIControlFooter"),
+        ["UIControlLevelPage._footer"] = Own("_footer", "UIControlFooter"),
+        ["UIDialogDuelRanking._ownRankCell"] = Own("_ownRankCell", "UIControlDuelRankCell"),
+        ["UIDialogPWWRanking._ownrankCell"] = Own("_ownrankCell", "UIControlDuelRankCell"),
+        ["UIDialogEventsRanking._ownrankCell"] = Own("_ownrankCell", "UIControlDuelRankCell"),
         ["SimpleS3Client.url"] = "https://lorvelin-logs.s3.example",
         ["AudioManager.audioMixer"] = (Func<Component, object>)(c => { var m = new UnityEngine.Audio.AudioMixer(); m.SetFloat("BGMVolume", 0); m.SetFloat("SFXVolume", 0); return m; }),
         // The seven day slots: each reward list's parent holds Day, ImgTitle and SunShineMask.
@@ -123,6 +138,7 @@ public static class SceneTable
         if (value != null) f.SetValue(o, value);
         return f.GetValue(o);
     }
+    static Func<Component, object> Own(string name, string component) => c => Kid(c.transform, name).AddComponent(Class(component));
     static object Hide(Component c) { c.gameObject.SetActive(false); return null; }
     static void Icons(GameObject g)
     {

@@ -83,6 +83,7 @@ public class UIDialogDuelRanking : MonoBehaviour
             cell.transform.SetParent(_rtfContent, false);
             cell.InitDefault();
             cell.ladderInfo = info;
+            MonoSingleton<UserPortraitManager>.instance.GetSimplifiedPlayerInfo(cell.SetIconAndName, info.userId);
         }
     }
 

@@ -399,12 +399,25 @@ namespace PlayFab.Internal
             return r;
         }
 
-        // Moves both players' duel points by the Elo rule (K from the seed, scaled by the battle type).
-        static int Elo(int me, int rival, double score, int type)
+        static double Factor(int type)
         {
             var f = Rules["BattleTypeFactor"];
-            double factor = type >= 0 && type < f.Count ? double.Parse(f[type].ToJson(), System.Globalization.CultureInfo.InvariantCulture) : 1;
-            return (int)Math.Round((int)Rules["DuelK"] * factor * (score - 1 / (1 + Math.Pow(10, (rival - me) / 400.0))));
+            return type >= 0 && type < f.Count ? double.Parse(f[type].ToJson(), System.Globalization.CultureInfo.InvariantCulture) : 1;
+        }
+
+        // Duel points and gold as the client's PVPFomula shows them: the Elo gain (K from the seed) rounded up, and the
+        // game's DuelGoldMatrix row of the player's highest character level, both scaled by the battle type.
+        static int Elo(int me, int rival, double score, int type)
+        {
+            return (int)(Math.Ceiling((int)Rules["DuelK"] * (score - 1 / (1 + Math.Pow(10, (rival - me) / 400.0)))) * Factor(type));
+        }
+        static int DuelGold(PlayerRecord p, bool win, int type)
+        {
+            var owned = Get(p.ReadOnly, "LorvelinCharacters");
+            int level = Math.Max(1, owned.Keys.Select(k => I(owned[k], "level")).DefaultIfEmpty(1).Max());
+            var row = System.Xml.Linq.XDocument.Parse(UnityEngine.Resources.Load<UnityEngine.TextAsset>("DuelGoldMatrix").text).Root.Elements()
+                .FirstOrDefault(e => (int)e.Attribute("LorvelinLevel") == level);
+            return row == null ? 0 : (int)((int)row.Attribute(win ? "WinGold" : "LoseGold") * Factor(type));
         }
 
         // Records a result for one player: duel points, wins/losses, MMR. Answers the reward mail.
@@ -414,7 +427,7 @@ namespace PlayFab.Internal
             SetDuelPoint(p, dp + delta);
             p.Stats["MMR"] = Stat(p, "MMR") + delta;
             if (score != 0.5) p.Stats[score > 0.5 ? "PVPWinning" : "PVPLosing"] = Stat(p, score > 0.5 ? "PVPWinning" : "PVPLosing") + 1;
-            return Mail(p, "emails", PickReward, "system", title, Items(Rules[score > 0.5 ? "DuelWinReward" : "DuelLoseReward"]));
+            return Mail(p, "emails", PickReward, "system", title, new List<KeyValuePair<string, int>> { new KeyValuePair<string, int>("SC", DuelGold(p, score > 0.5, type)) });
         }
 
         static JsonData WinLose(string a, string d, int sa, int sd)
@@ -450,7 +463,9 @@ namespace PlayFab.Internal
             var names = Rules["BotNames"];
             var scores = Obj();
             foreach (var g in Strings(Rules["BotGames"].ToJson())) scores[g] = Rng.Next((int)Rules["BotScore"][0], (int)Rules["BotScore"][1] + 1);
-            return Obj("rivalInfo", Obj("BotId", "bot_" + TitleServer.NewId(), "Name", (string)names[Rng.Next(names.Count)], "DuelPoint", dp, "MMR", Stat(me, "MMR"),
+            string id = "bot_" + TitleServer.NewId(), name = (string)names[Rng.Next(names.Count)];
+            Put(TitleServer.Group("Bots"), id, Obj("data", Obj("NickName", name), "statisticsData", Obj("DuelPoint", dp)));   // queryPlayersInfo knows it
+            return Obj("rivalInfo", Obj("BotId", id, "Name", name, "DuelPoint", dp, "MMR", Stat(me, "MMR"),
                 "GameScores", scores, "FloatScore", 0, "LorvelinIds", Rules["BotLorvelins"], "PowerIds", Rules["BotPowers"]));
         }
 
@@ -488,7 +503,7 @@ namespace PlayFab.Internal
             var stats = Strings(S(p, "statisticskeys"));
             foreach (var id in Strings(S(p, "playerIds")))
             {
-                if (!TitleServer.State.Players.TryGetValue(id, out PlayerRecord pl)) continue;
+                if (!TitleServer.State.Players.TryGetValue(id, out PlayerRecord pl)) { if (TitleServer.Group("Bots").ContainsKey(id)) r[id] = Get(TitleServer.Group("Bots"), id); continue; }
                 JsonData data = Obj(), st = Obj();
                 foreach (var k in keys) if (pl.Data.ContainsKey(k)) data[k] = pl.Data[k];
                 if (keys.Contains("NickName") && !pl.Data.ContainsKey("NickName")) data["NickName"] = Name(pl);
