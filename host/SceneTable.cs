@@ -40,6 +40,7 @@ public static class SceneTable
             O("GameManager/uisceneEventMainVC", "UISceneEvent"),
             O("GameManager/uisceneEventDailySoloVC", "UISceneEventDailySolo"),
             O("GameManager/uiDialogEventRankingVC", "UIDialogEventsRanking"),
+            O("GameManager/uiDialogDailySoloResult", "UIDialogDailySoloResult"),
             O("LorvelinDataManager", "LorvelinDataManager"),
             O("EnergyManager", "EnergyManager"),
             O("UIContextManager", "UIContextManager"),
@@ -99,6 +100,12 @@ public static class SceneTable
         ["UIDialogDuelRanking._ownRankCell"] = Own("_ownRankCell", "UIControlDuelRankCell"),
         ["UIDialogPWWRanking._ownrankCell"] = Own("_ownrankCell", "UIControlDuelRankCell"),
         ["UIDialogEventsRanking._ownrankCell"] = Own("_ownrankCell", "UIControlDuelRankCell"),
+        // The rankings, the event screens and the event result start hidden until opened.
+        ["UIDialogDuelRanking._btnClose"] = (Func<Component, object>)Hide,
+        ["UIDialogEventsRanking._btnClose"] = (Func<Component, object>)Hide,
+        ["UISceneEvent._btnReturn"] = (Func<Component, object>)Hide,
+        ["UISceneEventDailySolo._btnReturn"] = (Func<Component, object>)Hide,
+        ["UIDialogDailySoloResult._btnClose"] = (Func<Component, object>)Hide,
         ["SimpleS3Client.url"] = "https://lorvelin-logs.s3.example",
         ["AudioManager.audioMixer"] = (Func<Component, object>)(c => { var m = new UnityEngine.Audio.AudioMixer(); m.SetFloat("BGMVolume", 0); m.SetFloat("SFXVolume", 0); return m; }),
         // The seven day slots: each reward list's parent holds Day, ImgTitle and SunShineMask.

@@ -43,6 +43,7 @@ public class UIManagerForBattle : MonoBehaviour
 
 	private void OnGameFinished(GameResult result)
 	{
+		if (BattleManager.Instance.battleType == EBattleType.EVENT_DAILY_SOLO) StartCoroutine(DailySoloResult(result));
 		if (BattleManager.Instance.battleType != EBattleType.PVE_MISSION) return;
 		BattleData battleData = BattleManager.Instance.battleData;
 		Dictionary<int, PVEProgressInfo> progresses = UserProfile.current.gameInfo.pveProgressInfos;
@@ -93,5 +94,31 @@ public class UIManagerForBattle : MonoBehaviour
 		var result = MonoSingleton<NetworkManager>.instance.SendMessage<ISyncDataAPI, SyncDataParameter, SyncDataResult>(param);
 		yield return StartCoroutine(result);
 		NeedsWaitingForServer = false;
+	}
+
+	// A daily solo run: its score goes to the day's ranking (updateDailySolo), then the result dialog shows it; the
+	// dialog's buttons lead back to the event screen or to its ranking.
+	private IEnumerator DailySoloResult(GameResult result)
+	{
+		DailySoloEventController controller = MonoSingleton<DailySoloEventController>.instance;
+		var solo = new GameDailySoloResult(result) { scoreToBeat = controller.GetCurrScoreToBeat(), yourOwnBestScore = controller.dailySoloOwnRankInfo.score };
+		var param = new RefreshDailySoloInfoParameter { score = result.gameScoreResult.totalScore };
+		yield return StartCoroutine(MonoSingleton<NetworkManager>.instance.SendMessage<IRefreshDailySoloInfoAPI, RefreshDailySoloInfoParameter, RefreshDailySoloInfoResult>(param));
+		GameManager gm = MonoSingleton<GameManager>.instance;
+		UIDialogDailySoloResult dialog = gm.uiDialogDailySoloResult;
+		dialog.onClickTryAgain = BackToEvent;
+		dialog.onClickLeaderBoard = () => MonoSingleton<UIContextManager>.instance.Push(gm.uiDialogEventRankingVC.gameObject, AnalyticsLogger.EScreenType.EVENT_LEADERBOARD);
+		dialog.onClickClose -= BackToEvent;
+		dialog.onClickClose += BackToEvent;
+		dialog.gameObject.SetActive(true);
+		dialog.SetResult(solo, BattleManager.Instance.battleData);
+	}
+
+	private void BackToEvent()
+	{
+		GameManager gm = MonoSingleton<GameManager>.instance;
+		gm.uiDialogDailySoloResult.gameObject.SetActive(false);
+		gm.battleSession.SetActive(false);
+		MonoSingleton<UIContextManager>.instance.Push(gm.uisceneEventDailySoloVC.gameObject, AnalyticsLogger.EScreenType.EVENT_INFO);
 	}
 }

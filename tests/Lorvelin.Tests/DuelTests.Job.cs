@@ -8,7 +8,8 @@ using Xunit;
 
 namespace Lorvelin.Tests
 {
-    // Duel jobs from the start: the MMR ranking, the lobby and a bot duel to its result; and the result dialog each outcome opens.
+    // Duel jobs from the start: the lobby and a bot duel to its result, a world match answered by the other account, the rankings,
+    // the weekly reward; and the result dialog each outcome opens.
     public partial class DuelTests
     {
         // A start as the player of one device, with its own data folder, up to the main menu.
@@ -44,12 +45,20 @@ namespace Lorvelin.Tests
             Assert.Equal(Math.Sign(info.attackerScore - info.defenderScore), Math.Sign(UserProfile.current.gameInfo.duelpoint - before));
         }
 
-        // Fights the lobby's selected or matched battle until the result dialog shows.
+        // Fights the lobby's selected or matched battle, tapping the symbol the two cards share, until the result dialog shows.
         static PVPBattleInfo FightToResult(string fightButton)
         {
             Assert.True(Headless.Click(fightButton));
-            for (int i = 0; i < 600 && !MonoSingleton<GameManager>.instance.uiDialogDuelGameResultVC.gameObject.activeSelf; i++) Headless.Run(1);
+            var result = MonoSingleton<GameManager>.instance.uiDialogDuelGameResultVC.transform;
+            for (int i = 0; i < 600 && result.childCount == 0; i++)
+            {
+                var battle = BattleManager.Instance;
+                if (battle.gameState == BattleManager.EGameState.INGAME && battle.cardController != null)
+                    Headless.Click("BattleSession/CardContainer/Card1/Symbol" + battle.cardController.matchIndex);
+                Headless.Run(1);
+            }
             Headless.Run(2);
+            Assert.True(result.childCount > 0);
             return MonoSingleton<PVPManager>.instance._info;
         }
 
@@ -86,6 +95,62 @@ namespace Lorvelin.Tests
             menu.ShowGameResultMenu(new PVPBattleInfo { id = "b1", attackerId = "me", defenderId = "rival", rivalId = "rival",
                 winnerId = winner, attackerScore = attackerScore, defenderScore = defenderScore });
             Assert.Contains(menu.GetComponentsInChildren<Component>(), c => c.GetType() == dialog);
+        }
+
+        [Fact]
+        public void TheMMRRankingListsTheAccountsInOrderAndTheOwnRow()
+        {
+            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "duel-rank-test-" + Environment.ProcessId + ".json"));
+            string rival = StartAs("duel-rival");
+            string me = StartAs("duel-me");
+            TitleServer.Run(() =>
+            {
+                TitleServer.Player(rival).Stats["MMR"] = 40; TitleServer.Player(me).Stats["MMR"] = 15;
+                TitleServer.Player(me).DisplayName = UserProfile.current.userInfo.nickname;    // as the name dialog uploads it
+                return 0;
+            });
+
+            Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnDuel"));
+            Headless.Run(3);
+            Assert.True(Headless.Click("UIManager/UISceneDuel/_btnDuelRankBoard"));
+            Assert.True(Headless.Click("GameManager/uiDialogDuelRankingVC/_btnMMR"));
+            Headless.Run(2);
+            var dialog = Headless.FindByPath("GameManager/uiDialogDuelRankingVC/_uiPWWRanking");
+            var rows = dialog.GetComponentsInChildren<UIControlDuelRankCell>().Select(c => c.transform.Find("_txtValue").GetComponent<Text>().text).ToList();
+            Assert.Equal(new[] { "1015", "1040", "1015" }, rows);    // the own row, then the ladder in order
+        }
+
+        [Fact]
+        public void AWorldMatchChallengesTheOtherAccountWhichAnswersItThenTheLadderRanksBoth()
+        {
+            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "duel-pvp-test-" + Environment.ProcessId + ".json"));
+            string rival = StartAs("duel-rival");
+            string me = StartAs("duel-me");
+            Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnDuel"));
+            Headless.Run(3);
+            Assert.True(Headless.Click("UIManager/UISceneDuel/_btnWorldMatch"));
+            Headless.Run(2);
+            var sent = FightToResult("UIManager/UISceneDuel/uiControlMatchBattlePage/_btnFight");
+            Assert.Equal(rival, sent.defenderId);
+            Assert.Contains(sent.id, UserProfile.current.gameInfo.pvpBattleInfos.Keys);
+
+            StartAs("duel-rival");
+            Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnDuel"));
+            Headless.Run(3);
+            Assert.True(Headless.Click("UIManager/UISceneDuel/uiControlduelMainPage/_uiInfoContainer/_rtfYourTurn/" + sent.id + "/_btnSelect"));
+            var answered = FightToResult("UIManager/UISceneDuel/uiControlduelMainPage/_uiControlFooter/_btnOK");
+            Assert.Equal(sent.id, answered.id);
+            Assert.Equal(answered.attackerScore > answered.defenderScore ? me : answered.attackerScore < answered.defenderScore ? rival : "", answered.winnerId ?? "");
+            Assert.Contains(sent.id, UserProfile.current.gameInfo.pvpBattleRecords.Keys);
+
+            var result = MonoSingleton<GameManager>.instance.uiDialogDuelGameResultVC.transform.GetChild(0).name;
+            Assert.True(Headless.Click("GameManager/uiDialogDuelGameResultVC/" + result + "/_btnOk"));
+            Assert.True(Headless.Click("UIManager/UISceneDuel/_btnDuelRankBoard"));
+            Headless.Run(2);
+            var ladder = MonoSingleton<GameManager>.instance.uiDialogDuelRankingVC.transform.Find("_rtfContent");
+            var rows = Enumerable.Range(0, ladder.childCount).Select(i => ladder.GetChild(i).name).ToArray();
+            Assert.Equal(new[] { me, rival }.OrderBy(id => id), rows.OrderBy(id => id));
+            Assert.True(TitleServer.Player(rows[0]).Stats["DuelPoint"] >= TitleServer.Player(rows[1]).Stats["DuelPoint"], answered.attackerScore + ":" + answered.defenderScore);
         }
     }
 }
