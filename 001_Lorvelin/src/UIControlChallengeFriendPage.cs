@@ -39,7 +39,7 @@ public class UIControlChallengeFriendPage : MonoBehaviour
         {
             if (!cell.IsSelect) continue;
             var friend = cell.friendInfo;
-            UIControlMatchBattlePage.Fight(UIControlMatchBattlePage.NewBattle(PVPBattleType.FriendBattle, friend.userid, friend.name, friend.duelPoint, 1), null);
+            UIControlMatchBattlePage.Fight(UIControlMatchBattlePage.NewBattle(PVPBattleType.FriendBattle, friend.internalId, friend.name, friend.duelPoint, 1), null);
             return;
         }
     }

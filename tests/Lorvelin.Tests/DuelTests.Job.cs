@@ -50,7 +50,8 @@ namespace Lorvelin.Tests
         {
             Assert.True(Headless.Click(fightButton));
             var result = MonoSingleton<GameManager>.instance.uiDialogDuelGameResultVC.transform;
-            for (int i = 0; i < 600 && result.childCount == 0; i++)
+            var shown = result.childCount > 0 ? result.GetChild(0) : null;
+            for (int i = 0; i < 600 && (result.childCount == 0 || result.GetChild(0) == shown); i++)
             {
                 var battle = BattleManager.Instance;
                 if (battle.gameState == BattleManager.EGameState.INGAME && battle.cardController != null)
@@ -151,6 +152,31 @@ namespace Lorvelin.Tests
             var rows = Enumerable.Range(0, ladder.childCount).Select(i => ladder.GetChild(i).name).ToArray();
             Assert.Equal(new[] { me, rival }.OrderBy(id => id), rows.OrderBy(id => id));
             Assert.True(TitleServer.Player(rows[0]).Stats["DuelPoint"] >= TitleServer.Player(rows[1]).Stats["DuelPoint"], answered.attackerScore + ":" + answered.defenderScore);
+
+            // The record in the lobby's history rematches the same rival.
+            Assert.True(Headless.Click("GameManager/uiDialogDuelRankingVC/_btnClose"));
+            Assert.True(Headless.Click("UIManager/UISceneDuel/uiControlduelMainPage/_uiInfoContainer/_rtfRecord/" + sent.id + "/_btnView"));
+            var again = FightToResult("GameManager/uiDialogDuelGameResultVC/" + MonoSingleton<GameManager>.instance.uiDialogDuelGameResultVC.transform.GetChild(0).name + "/_btnRematch");
+            Assert.Equal(new[] { rival, me }, new[] { again.attackerId, again.defenderId });
+            Assert.Equal(PVPBattleType.RepeatBattle, again.BattleType);
+        }
+
+        [Fact]
+        public void AFriendChallengeFightsTheCheckedFriendAsAFriendBattle()
+        {
+            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "duel-friend-test-" + Environment.ProcessId + ".json"));
+            string friend = StartAs("duel-friend");
+            string name = UserProfile.current.userInfo.nickname;
+            string me = StartAs("duel-me");
+            TitleServer.Run(() => TitleServer.Group("FriendList_" + me)[friend] = TitleServer.Group("FriendList_" + friend)[me] = "0");
+            Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnDuel"));
+            Headless.Run(3);
+            Assert.True(Headless.Click("UIManager/UISceneDuel/_btnFriendMatch"));
+            Headless.Run(3);
+            Assert.True(Headless.Click("UIManager/UISceneDuel/uiControlChallengeFriendPage/_rtfContent/" + name + "/_btnCheck"));
+            var sent = FightToResult("UIManager/UISceneDuel/uiControlChallengeFriendPage/_btnChallenge");
+            Assert.Equal(friend, sent.defenderId);
+            Assert.Equal(PVPBattleType.FriendBattle, sent.BattleType);
         }
     }
 }
