@@ -57,6 +57,14 @@ public static class SceneTable
             O("UIManager/DialogContainer/UIDialogLoginReward", "UIDialogLoginReward"),
             O("UIManager/DialogContainer/UIDialogBuyEnergy", "UIDialogBuyEnergy"),
             O("UIManager/UISceneBag", "UISceneBag"),
+            // Each collection panel has its own card gallery with its own page indicator.
+            O("UIManager/UISceneBag/_panelLorvelin/_uiControlCardGallery/_uiCardIndicator", "UICardIndicator"),
+            O("UIManager/UISceneBag/_panelLorvelin/_uiControlCardGallery", "UIControlCardGallery"),
+            O("UIManager/UISceneBag/_panelLorvelin", "UIPanelLorvelin"),
+            O("UIManager/UISceneBag/_panelPower/_uiControlCardGallery/_uiCardIndicator", "UICardIndicator"),
+            O("UIManager/UISceneBag/_panelPower/_uiControlCardGallery", "UIControlCardGallery"),
+            O("UIManager/UISceneBag/_panelPower", "UIPanelPower"),
+            O("UIManager/UISceneEventDailySolo", "UISceneEventDailySolo"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup", "CanvasGroup"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialMask", "Image", "Button"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/Foreground", "Image"),
@@ -84,6 +92,12 @@ public static class SceneTable
         ["GameManager.uisceneShop"] = (Func<Component, object>)(c => Resources.Load<GameObject>("Prefabs/UISceneShop")),
         ["UIDialogBuyEnergy._btnClose"] = (Func<Component, object>)Hide,
         ["UISceneBag._btnBack"] = (Func<Component, object>)Hide,
+        // The daily solo screen (hidden until pushed) and its five reward tiers: a title, a score, a reward cell and a goal row each.
+        ["UISceneEventDailySolo._btnReturn"] = (Func<Component, object>)Hide,
+        ["UISceneEventDailySolo._txtTopTitle"] = Many("_txtTopTitle", 5),
+        ["UISceneEventDailySolo._txtScoreToBeat"] = Many("_txtScoreToBeat", 5),
+        ["UISceneEventDailySolo._rewardCellList"] = Many("_rewardCellList", 5),
+        ["UISceneEventDailySolo._rtfGoalContents"] = Many("_rtfGoalContents", 5),
         ["SimpleS3Client.url"] = "https://lorvelin-logs.s3.example",
         ["AudioManager.audioMixer"] = (Func<Component, object>)(c => { var m = new UnityEngine.Audio.AudioMixer(); m.SetFloat("BGMVolume", 0); m.SetFloat("SFXVolume", 0); return m; }),
         // The seven day slots: each reward list's parent holds Day, ImgTitle and SunShineMask.
@@ -194,18 +208,21 @@ public static class SceneTable
     static void Fill(GameObject g, string component, params string[] fields)
     {
         var c = g.GetComponent(component);
-        foreach (var f in fields.Select(n => c.GetType().GetField(n, BindingFlags.Instance | BindingFlags.NonPublic)))
-        {
-            var type = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
-            var items = Array.CreateInstance(type, 3);
-            for (int i = 0; i < 3; i++)
-            {
-                var kid = Kid(g.transform, f.Name + i);
-                items.SetValue(type == typeof(GameObject) ? kid : type == typeof(Transform) ? kid.transform : (object)kid.AddComponent(type), i);
-            }
-            f.SetValue(c, f.FieldType.IsArray ? items : Activator.CreateInstance(f.FieldType, items));
-        }
+        foreach (var n in fields) c.GetType().GetField(n, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(c, Many(n, 3)(c));
     }
+    // n children for the component's array or list field, of its element type.
+    static Func<Component, object> Many(string field, int n) => c =>
+    {
+        var f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
+        var type = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+        var items = Array.CreateInstance(type, n);
+        for (int i = 0; i < n; i++)
+        {
+            var kid = Kid(c.transform, f.Name + i);
+            items.SetValue(type == typeof(GameObject) ? kid : type == typeof(Transform) ? kid.transform : (object)kid.AddComponent(type), i);
+        }
+        return f.FieldType.IsArray ? items : Activator.CreateInstance(f.FieldType, items);
+    };
 
     static string Get(GameObject g, string component, string member)
     {

@@ -192,6 +192,15 @@ namespace PlayFab.Internal
         {
             var me = Me;
             if (!me.Stats.ContainsKey("DuelPoint")) { SetDuelPoint(me, DuelPoint(me)); me.Stats["MMR"] = 0; }
+            // A new player gets every mission's progress ("chapter_level", ids as the client numbers them), locked but the first.
+            if (!me.ReadOnly.ContainsKey("PVEProgressInfo"))
+            {
+                var progress = Obj();
+                for (int c = 1; c <= Rules["Chapters"].Count; c++)
+                    for (int l = 1; l <= (int)Rules["Chapters"][c - 1]; l++)
+                        progress[c + "_" + l] = Obj("missionId", 1000 + (c - 1) * 9 + l, "score", 0, "star", 0, "locked", c + l > 2, "starRecord", 0, "itemCount", 0, "comboCount", 0);
+                Put(me.ReadOnly, "PVEProgressInfo", progress);
+            }
             Sync(me, p);
             Seasons();
             var r = Battles(me);

@@ -461,7 +461,8 @@ namespace UnityEngine
             return c;
         }
 
-        // Stands in for scene and prefab data: null serialized references get fresh objects before Awake.
+        // Stands in for scene and prefab data: null serialized references get fresh objects before Awake
+        // (a game component: the first under the object itself, else in its scene, shown or hidden).
         // A field named as a prefab gets a prefab outside the scene, with the game class its name gives.
         const int MaxFillDepth = 3;
         static int depth;
@@ -487,7 +488,7 @@ namespace UnityEngine
                 else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
                 else if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component))
                 {
-                    if (game && !prefab) v = Tree(c.transform.root.gameObject).SelectMany(g => g.comps).Concat(Live(t)).FirstOrDefault(x => t.IsInstanceOfType(x) && x != c);
+                    if (game && !prefab) v = Tree(c.gameObject).Concat(Tree(c.transform.root.gameObject)).Concat(Scene().SelectMany(Tree)).SelectMany(g => g.comps).FirstOrDefault(x => t.IsInstanceOfType(x) && x != c);
                     if (v == null && (!game && !prefab || depth < MaxFillDepth))
                     {
                         depth++;
