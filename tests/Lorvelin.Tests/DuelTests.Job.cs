@@ -45,7 +45,8 @@ namespace Lorvelin.Tests
             Assert.Equal(Math.Sign(info.attackerScore - info.defenderScore), Math.Sign(UserProfile.current.gameInfo.duelpoint - before));
         }
 
-        // Fights the lobby's selected or matched battle, tapping the symbol the two cards share, until the result dialog shows.
+        // Fights the lobby's selected or matched battle, tapping the bottom card's copy of the top card's symbol each second,
+        // until the result dialog shows.
         static PVPBattleInfo FightToResult(string fightButton)
         {
             Assert.True(Headless.Click(fightButton));
@@ -59,7 +60,7 @@ namespace Lorvelin.Tests
                 Headless.Run(1);
             }
             Headless.Run(2);
-            Assert.True(result.childCount > 0);
+            Assert.True(result.childCount > 0, BattleManager.Instance.gameState + " " + BattleManager.Instance.cardController?.GetCardState());
             return MonoSingleton<PVPManager>.instance._info;
         }
 
