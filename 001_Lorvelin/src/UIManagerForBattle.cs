@@ -8,7 +8,7 @@ using Lorvelin.Net;
 /// <summary>
 /// The in-battle UI root. When a story mission ends it records the mission's progress and stars,
 /// unlocks the next mission, grants the mission reward, pushes the new state to the server and
-/// shows the result menu.
+/// shows the result menu; a daily solo run's score goes to the event and its result dialog shows.
 /// </summary>
 public class UIManagerForBattle : MonoBehaviour
 {
@@ -101,7 +101,7 @@ public class UIManagerForBattle : MonoBehaviour
 	private IEnumerator DailySoloResult(GameResult result)
 	{
 		DailySoloEventController controller = MonoSingleton<DailySoloEventController>.instance;
-		var solo = new GameDailySoloResult(result) { scoreToBeat = controller.GetCurrScoreToBeat(), yourOwnBestScore = controller.dailySoloOwnRankInfo.score };
+		var solo = new GameDailySoloResult(result) { isWin = result.isWin, scoreToBeat = controller.GetCurrScoreToBeat(), yourOwnBestScore = controller.dailySoloOwnRankInfo.score };
 		var param = new RefreshDailySoloInfoParameter { score = result.gameScoreResult.totalScore };
 		yield return StartCoroutine(MonoSingleton<NetworkManager>.instance.SendMessage<IRefreshDailySoloInfoAPI, RefreshDailySoloInfoParameter, RefreshDailySoloInfoResult>(param));
 		GameManager gm = MonoSingleton<GameManager>.instance;
@@ -119,6 +119,7 @@ public class UIManagerForBattle : MonoBehaviour
 		GameManager gm = MonoSingleton<GameManager>.instance;
 		gm.uiDialogDailySoloResult.gameObject.SetActive(false);
 		gm.battleSession.SetActive(false);
+		MonoSingleton<UIContextManager>.instance.Push(gm.uisceneEventMainVC.gameObject, AnalyticsLogger.EScreenType.EVENT);
 		MonoSingleton<UIContextManager>.instance.Push(gm.uisceneEventDailySoloVC.gameObject, AnalyticsLogger.EScreenType.EVENT_INFO);
 	}
 }
