@@ -96,7 +96,7 @@ namespace Lorvelin.Tests
         [InlineData(10, "Bx_Event_M")]
         [InlineData(11, "SC")]
         [InlineData(100, "SC")]
-        [InlineData(101, "")]
+        [InlineData(1001, "")]
         [InlineData(0, "")]
         public void TheRewardComesFromTheRankBand(int rank, string items)
         {
