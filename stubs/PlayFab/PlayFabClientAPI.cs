@@ -60,7 +60,8 @@ namespace PlayFab
                 }
                 catch (Exception e)
                 {
-                    var pe = e as PlayFabException;
+                    // A server file that can't be read or written is a server out of reach.
+                    var pe = e as PlayFabException ?? (e is System.IO.IOException ? TitleServer.Fail(PlayFabErrorCode.ConnectionError, e.Message) : null);
                     if (pe == null) Debug.LogError(e);
                     if (err != null) err(new PlayFabError { Error = pe != null ? pe.Code : PlayFabErrorCode.Unknown, ErrorMessage = e.Message, HttpCode = pe != null ? 400 : 500, HttpStatus = pe != null ? "BadRequest" : "InternalServerError" });
                     return;
