@@ -1,13 +1,14 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// One row of the character table; LorvelinCharacterSet is built from it. The copy constructor
+/// One row of the character table (level 1 until the profile gives the owned level);
+/// LorvelinCharacterSet is built from it. The copy constructor
 /// gives the copy its own skill list.
 /// </summary>
 public class LorvelinCharacterProperty
 {
 	public string id;
-	public int level;
+	public int level = 1;
 	public int powerUpID;
 	public string icon;
 	public string name;
