@@ -72,9 +72,9 @@ public static class SceneTable
     // a Func<Component, object> value is called to make the value (e.g. an array of built children).
     public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
     {
-        // The battle's card controllers are set when a round starts; the scene holds none.
-        ["BattleManager.cardController"] = null,
-        ["BattleManager.cardControllerClassic"] = null,
+        // The battle's card controllers are set when a round starts; the scene holds none (a missing reference).
+        ["BattleManager.cardController"] = Missing("cardController"),
+        ["BattleManager.cardControllerClassic"] = Missing("cardControllerClassic"),
         // Main menu buttons whose flash animators Update picks by index (0..4).
         ["UISceneMainMenu.buttonFlashAnimators"] = Kids<Animator>(5, "ButtonFlash"),
         // The big character's prefab, the debug prefab, the log store's address and the mixer asset with its exposed volumes.
@@ -123,6 +123,14 @@ public static class SceneTable
         if (value != null) f.SetValue(o, value);
         return f.GetValue(o);
     }
+    // A field left empty in the scene: a destroyed object, null to the game, that the start's filling leaves alone.
+    static Func<Component, object> Missing(string field) => c =>
+    {
+        var g = new GameObject(field);
+        var x = g.AddComponent(c.GetType().GetField(field).FieldType);
+        UnityEngine.Object.DestroyImmediate(g);
+        return x;
+    };
     static object Hide(Component c) { c.gameObject.SetActive(false); return null; }
     static void Icons(GameObject g)
     {
@@ -154,6 +162,8 @@ public static class SceneTable
         ["UIDialogPVELose"] = g => Fill(g, "UIDialogPVELose", "imgGoalSlots", "imgGoalTicks", "imgGoalCrosses"),
         // The card prefab: a shadow child; its card class (normal or classic) is added by the game.
         ["Prefabs/Card"] = g => { UnityEngine.Object.DestroyImmediate(g.GetComponent("Card")); Kid(g.transform, "shadow"); },
+        // A goal's row in the battle: its icon and its count.
+        ["Prefabs/LootItem"] = g => { Kid(g.transform, "icon").AddComponent<UnityEngine.UI.Image>(); Kid(g.transform, "count").AddComponent<UnityEngine.UI.Text>(); },
         ["UIControlDuelRecordItem"] = Add("UIControlDuelBattleCell"),
         ["UIControlRankingCell"] = Add("UIControlDuelRankCell"),
         // The duel result dialogs: two skill slots a side (lists here).

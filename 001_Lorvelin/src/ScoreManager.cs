@@ -93,6 +93,7 @@ public class ScoreManager : MonoBehaviour
     }
     private void OnDestroy()
     {
+        Symbol.onSymbolEliminate -= SettleSingleSymbolScore;
         EventDispatcher.Instance.RemoveEventListener("AddClassicScoreEvent", AddClassicScoreListener);
     }
     #endregion

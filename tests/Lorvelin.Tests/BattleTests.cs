@@ -10,10 +10,11 @@ namespace Lorvelin.Tests
     {
         static BattleManager battle => BattleManager.Instance;
         static CardController cards => battle.cardController;
+        static readonly System.Reflection.MethodInfo Clone = typeof(object).GetMethod("MemberwiseClone", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
         static bool InputOn => MonoSingleton<GlobleStateController>.instance.currentState == GlobleStateController.GameStates.ENABLE_INPUT;
 
-        // MainScenes with a new player; the mission (changed by tweak) is started as the level page
-        // starts it, its intro story skipped and the 3-2-1 countdown run.
+        // MainScenes with a new player; the mission (a copy changed by tweak, the shared data kept) is started
+        // as the level page starts it, its intro story skipped and the 3-2-1 countdown run.
         static void StartMission(int missionId, Action<BattleData> tweak = null)
         {
             TestEngine.Reset();
@@ -25,7 +26,7 @@ namespace Lorvelin.Tests
             Headless.LoadScene("MainScenes");
             Headless.Step();
             battle.battleData = PVEDataManager.instance.chapterList.SelectMany(c => c).First(b => b.missionId == missionId);
-            tweak?.Invoke(battle.battleData);
+            if (tweak != null) tweak(battle.battleData = (BattleData)Clone.Invoke(battle.battleData, null));
             MonoSingleton<GameManager>.instance.battleSession.SetActive(true);
             Headless.Step();
             battle.StartGame(battle.battleData.limitationTime > 0 ? EGameMode.TIME_CHALLENGE : EGameMode.STEP_BY_STEP, EBattleType.PVE_MISSION);
@@ -41,7 +42,7 @@ namespace Lorvelin.Tests
             Headless.Run(1.5f);
         }
 
-        [Fact(Skip = "Played to the end it scores two stars, not three")]
+        [Fact]
         public void Mission_1001_played_to_the_end_gives_stars_reward_and_the_next_level()
         {
             StartMission(1001);
@@ -108,16 +109,17 @@ namespace Lorvelin.Tests
             Assert.Equal(BattleManager.EGameState.COMPLETE, battle.gameState);
         }
 
-        [Fact(Skip = "The last hurrah eliminates by itself and scores 200, a win without taps")]
+        // Untouched, mission 1002 ends lost: the last hurrah scores, but makes none of the three combos its goal asks.
+        [Fact]
         public void The_time_mode_ends_on_its_time_and_a_loss_records_no_star()
         {
-            StartMission(1001);
+            StartMission(1002);
             Headless.Run(battle.battleData.limitationTime - 2);
             Assert.Equal(BattleManager.EGameState.INGAME, battle.gameState);
             Headless.Run(20);
             Assert.Equal(BattleManager.EGameState.COMPLETE, battle.gameState);
             Assert.False(battle.gameResult.isWin);
-            Assert.Equal(0, UserProfile.current.gameInfo.pveProgressInfos[1001].starRecord);
+            Assert.Equal(0, UserProfile.current.gameInfo.pveProgressInfos[1002].starRecord);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<UIDialogPVELose>());
         }
     }
