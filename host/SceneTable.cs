@@ -35,6 +35,8 @@ public static class SceneTable
         ["MainScenes"] = Common.Concat(new[]
         {
             O("GameManager", "GameManager"),
+            O("GameManager/uisceneEventMainVC", "UISceneEvent"),
+            O("GameManager/uisceneEventDailySoloVC", "UISceneEventDailySolo"),
             O("LorvelinDataManager", "LorvelinDataManager"),
             O("EnergyManager", "EnergyManager"),
             O("UIContextManager", "UIContextManager"),
@@ -46,9 +48,14 @@ public static class SceneTable
             O("BattleSession/CardContainer"),
             O("BattleSession/battleStartCountdown", "BattleStartCountdown", "CountdownClip"),
             O("BattleSession/LorvelinCharacterBattleContainer", "UILorvelinCharacterInBattle"),
+            O("BattleSession/uiSymbolComboScoreGroup", "UISymbolComboScoreGroup"),
             O("UIManager", "Canvas", "UIManagerForBattle"),
             O("UIManager/UISceneMainMenu", "UISceneMainMenu"),
             O("UIManager/UISceneStory", "UISceneStory"),
+            O("UIManager/UISceneStory/_levelPage/_levelItemScrollRect", "ScrollRect", "VTracer"),
+            O("UIManager/UISceneStory/_levelPage/_levelItemScrollRect/Viewport/_levelItemContainer"),
+            O("UIManager/UISceneStory/_levelPage", "UIControlLevelPage"),
+            O("UIManager/UISceneStory/_levelPage/treasureBox", "UIControlTreasureBox"),
             O("UIManager/UISceneDuel", "UISceneDuel"),
             O("UIManager/UIControlPlayerInfo", "UIControlPlayerInfo"),
             O("UIManager/DialogContainer/UIDialogEditPlayerInfo", "UIDialogEditPlayerInfo"),
@@ -75,6 +82,27 @@ public static class SceneTable
         // The battle's card controllers are set when a round starts; the scene holds none (a missing reference).
         ["BattleManager.cardController"] = Missing("cardController"),
         ["BattleManager.cardControllerClassic"] = Missing("cardControllerClassic"),
+        // The battle's intro/outro story panel, with its buttons.
+        ["BattleManager.uiStoryDisplayPrefab"] = (Func<Component, object>)(c => Resources.Load("Prefabs/UIStoryDisplay", Class("UIStoryDisplay"))),
+        // The pool of score popups over matched symbols, hidden until used.
+        ["UISymbolComboScoreGroup.symbolComboScoreTexts"] = (Func<Component, object>)(c =>
+        {
+            var t = Class("UISymbolComboScore");
+            var a = Array.CreateInstance(t, 8);
+            for (int i = 0; i < a.Length; i++) { var g = Kid(c.transform, "comboScore" + i); a.SetValue(g.AddComponent(t), i); g.AddComponent<ComboScoreClip>(); g.SetActive(false); }
+            return a;
+        }),
+        // The level list scrolls: a level item's tap asks the tracer three levels up for the list's speed.
+        ["UIControlLevelPage._levelItemScrollRect"] = At<UnityEngine.UI.ScrollRect>("_levelItemScrollRect"),
+        ["UIControlLevelPage._levelItemContainer"] = At<RectTransform>("_levelItemScrollRect/Viewport/_levelItemContainer"),
+        ["VTracer._rect"] = (Func<Component, object>)(c => c.GetComponent<UnityEngine.UI.ScrollRect>()),
+        // The chapter's three star boxes on the level page.
+        ["UIControlTreasureBox._btnBoxList"] = (Func<Component, object>)(c => Enumerable.Range(1, 3).Select(i =>
+        {
+            var b = Kid(Kid(c.transform, "Box" + i).transform, "Button").AddComponent<UnityEngine.UI.Button>();
+            Set(b.gameObject.AddComponent(Class("UIControlBoxBtn")), "_btnBox", b);
+            return b;
+        }).ToList()),
         // Main menu buttons whose flash animators Update picks by index (0..4).
         ["UISceneMainMenu.buttonFlashAnimators"] = Kids<Animator>(5, "ButtonFlash"),
         // The big character's prefab, the debug prefab, the log store's address and the mixer asset with its exposed volumes.
@@ -84,6 +112,10 @@ public static class SceneTable
         ["GameManager.uisceneShop"] = (Func<Component, object>)(c => Resources.Load<GameObject>("Prefabs/UISceneShop")),
         ["UIDialogBuyEnergy._btnClose"] = (Func<Component, object>)Hide,
         ["UISceneBag._btnBack"] = (Func<Component, object>)Hide,
+        // Footers that are the screen's own part, not another screen's.
+        ["UISceneEventDailySolo._uiFooter"] = Own("_uiFooter", "UIControlFooter"),
+        ["UISceneEvent._uiFooter"] = Own("_uiFooter", "UIControlFooter"),
+        ["UIControlLevelPage._footer"] = Own("_footer", "UIControlFooter"),
         ["SimpleS3Client.url"] = "https://lorvelin-logs.s3.example",
         ["AudioManager.audioMixer"] = (Func<Component, object>)(c => { var m = new UnityEngine.Audio.AudioMixer(); m.SetFloat("BGMVolume", 0); m.SetFloat("SFXVolume", 0); return m; }),
         // The seven day slots: each reward list's parent holds Day, ImgTitle and SunShineMask.
@@ -131,6 +163,7 @@ public static class SceneTable
         UnityEngine.Object.DestroyImmediate(g);
         return x;
     };
+    static Func<Component, object> Own(string name, string component) => c => Kid(c.transform, name).AddComponent(Class(component));
     static object Hide(Component c) { c.gameObject.SetActive(false); return null; }
     static void Icons(GameObject g)
     {
@@ -158,12 +191,29 @@ public static class SceneTable
             g.AddComponent<SymbolClips>();
         },
         // The result dialogs: three stars, goal slots, reward slots.
-        ["UIDialogPVEWin"] = g => Fill(g, "UIDialogPVEWin", "imgGoalSlots", "imgGoalTicks", "tfIconContainers", "txtRewardCounts", "dropZones", "rankStars", "rankStarVFXs"),
+        // The win dialog: each drop zone has a shadow and a trail, the opened box a particle effect; a thrown reward is an icon, a card frame and a count on a loft with a trail.
+        ["UIDialogPVEWin"] = g =>
+        {
+            Fill(g, "UIDialogPVEWin", "imgGoalSlots", "imgGoalTicks", "tfIconContainers", "txtRewardCounts", "dropZones", "rankStars", "rankStarVFXs");
+            for (int i = 0; i < 3; i++) { var z = g.transform.Find("dropZones" + i); Kid(z, "Shadow").AddComponent<CanvasGroup>(); Kid(z, "Trail").AddComponent<TrailRenderer>(); }
+            Set(g.GetComponent("UIDialogPVEWin"), "boxItemPrefab", Resources.Load<GameObject>("PVEWinRewardItem"));
+            g.transform.Find("boxOpenVFXObj").gameObject.AddComponent<ParticleSystem>();
+        },
+        ["PVEWinRewardItem"] = g =>
+        {
+            var upper = Kid(Kid(g.transform, "Loft").transform, "UpperLayer").transform;
+            Kid(upper, "ItemIcon").AddComponent<UnityEngine.UI.Image>();
+            Kid(upper, "CardBG").AddComponent<UnityEngine.UI.Image>().gameObject.SetActive(false);
+            Kid(upper, "Quantity").AddComponent<UnityEngine.UI.Text>();
+            Kid(g.transform.Find("Loft"), "item_trail").AddComponent<ParticleSystem>();
+        },
         ["UIDialogPVELose"] = g => Fill(g, "UIDialogPVELose", "imgGoalSlots", "imgGoalTicks", "imgGoalCrosses"),
         // The card prefab: a shadow child; its card class (normal or classic) is added by the game.
         ["Prefabs/Card"] = g => { UnityEngine.Object.DestroyImmediate(g.GetComponent("Card")); Kid(g.transform, "shadow"); },
         // A goal's row in the battle: its icon and its count.
         ["Prefabs/LootItem"] = g => { Kid(g.transform, "icon").AddComponent<UnityEngine.UI.Image>(); Kid(g.transform, "count").AddComponent<UnityEngine.UI.Text>(); },
+        ["UIControlLevelItem"] = g => Fill(g, "UIControlLevelItem", "_imgStars"),
+        ["Prefabs/UIStoryDisplay"] = g => g.AddComponent<StoryButtons>(),
         ["UIControlDuelRecordItem"] = Add("UIControlDuelBattleCell"),
         ["UIControlRankingCell"] = Add("UIControlDuelRankCell"),
         // The duel result dialogs: two skill slots a side (lists here).
@@ -231,6 +281,24 @@ public static class SceneTable
         void Update()
         {
             if (Get(gameObject, "BattleStartCountdown", "isPlaying") == "True" && (played += Time.deltaTime) >= 3) { gameObject.SendMessage("PlayAudioGo", SendMessageOptions.RequireReceiver); gameObject.SendMessage("Stop", SendMessageOptions.RequireReceiver); }
+        }
+    }
+
+    // A score popup's animator: its clip ends with ShowComboScoreFinish.
+    public class ComboScoreClip : MonoBehaviour
+    {
+        float left;
+        void OnEnable() => left = 0.8f;
+        void Update() { if (left > 0 && (left -= Time.deltaTime) <= 0) gameObject.SendMessage("ShowComboScoreFinish", SendMessageOptions.RequireReceiver); }
+    }
+
+    // The story panel's buttons as its prefab wires them: a tap on the panel shows the next line, Skip ends the story.
+    public class StoryButtons : MonoBehaviour
+    {
+        void Awake()
+        {
+            foreach (var (name, call) in new[] { ("Next", "OnClickNext"), ("Skip", "OnSkip") })
+                Kid(transform, name).AddComponent<UnityEngine.UI.Button>().onClick.AddListener(() => gameObject.SendMessage(call, SendMessageOptions.RequireReceiver));
         }
     }
 

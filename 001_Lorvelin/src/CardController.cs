@@ -104,6 +104,7 @@ public class CardController : MonoBehaviour
 		top.SetupSortingOrder("TopCard", "Symbol", "VFX");
 		cardList.Add(top.gameObject);
 		cardList.Add(DealBottomCard(NewCard(1), symbolListForBottomCard).gameObject);
+		symbolListForTopCard = symbolListForBottomCard = null;   // the tutorial's fixed first deal is used once
 		cardStateController.currentState = CardStateController.CardStates.IDLE;
 		MonoSingleton<GlobleStateController>.instance.currentState = GlobleStateController.GameStates.ENABLE_INPUT;
 	}
