@@ -36,7 +36,6 @@ public static class SceneTable
         {
             O("GameManager", "GameManager"),
             O("GameManager/uisceneEventMainVC", "UISceneEvent"),
-            O("GameManager/uisceneEventDailySoloVC", "UISceneEventDailySolo"),
             O("LorvelinDataManager", "LorvelinDataManager"),
             O("EnergyManager", "EnergyManager"),
             O("UIContextManager", "UIContextManager"),
@@ -64,6 +63,14 @@ public static class SceneTable
             O("UIManager/DialogContainer/UIDialogLoginReward", "UIDialogLoginReward"),
             O("UIManager/DialogContainer/UIDialogBuyEnergy", "UIDialogBuyEnergy"),
             O("UIManager/UISceneBag", "UISceneBag"),
+            // Each collection panel has its own card gallery with its own page indicator.
+            O("UIManager/UISceneBag/_panelLorvelin/_uiControlCardGallery/_uiCardIndicator", "UICardIndicator"),
+            O("UIManager/UISceneBag/_panelLorvelin/_uiControlCardGallery", "UIControlCardGallery"),
+            O("UIManager/UISceneBag/_panelLorvelin", "UIPanelLorvelin"),
+            O("UIManager/UISceneBag/_panelPower/_uiControlCardGallery/_uiCardIndicator", "UICardIndicator"),
+            O("UIManager/UISceneBag/_panelPower/_uiControlCardGallery", "UIControlCardGallery"),
+            O("UIManager/UISceneBag/_panelPower", "UIPanelPower"),
+            O("UIManager/UISceneEventDailySolo", "UISceneEventDailySolo"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup", "CanvasGroup"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialMask", "Image", "Button"),
             O("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialFG/Foreground", "Image"),
@@ -115,7 +122,21 @@ public static class SceneTable
         // Footers that are the screen's own part, not another screen's.
         ["UISceneEventDailySolo._uiFooter"] = Own("_uiFooter", "UIControlFooter"),
         ["UISceneEvent._uiFooter"] = Own("_uiFooter", "UIControlFooter"),
-        ["UIControlLevelPage._footer"] = Own("_footer", "UIControlFooter"),
+        // The level page's own footer; its level-up hint starts hidden until UpdateLevelBar shows it.
+        ["UIControlLevelPage._footer"] = (Func<Component, object>)(c =>
+        {
+            var f = (Component)Own("_footer", "UIControlFooter")(c);
+            var hint = Kid(f.transform, "_lorvelinLevelUpPrompt").AddComponent<UnityEngine.UI.Image>();
+            hint.gameObject.SetActive(false);
+            Set(f, "_lorvelinLevelUpPrompt", hint);
+            return f;
+        }),
+        // The daily solo screen (hidden until pushed) and its five reward tiers: a title, a score, a reward cell and a goal row each.
+        ["UISceneEventDailySolo._btnReturn"] = (Func<Component, object>)Hide,
+        ["UISceneEventDailySolo._txtTopTitle"] = Many("_txtTopTitle", 5),
+        ["UISceneEventDailySolo._txtScoreToBeat"] = Many("_txtScoreToBeat", 5),
+        ["UISceneEventDailySolo._rewardCellList"] = Many("_rewardCellList", 5),
+        ["UISceneEventDailySolo._rtfGoalContents"] = Many("_rtfGoalContents", 5),
         ["SimpleS3Client.url"] = "https://lorvelin-logs.s3.example",
         ["AudioManager.audioMixer"] = (Func<Component, object>)(c => { var m = new UnityEngine.Audio.AudioMixer(); m.SetFloat("BGMVolume", 0); m.SetFloat("SFXVolume", 0); return m; }),
         // The seven day slots: each reward list's parent holds Day, ImgTitle and SunShineMask.
@@ -254,18 +275,21 @@ public static class SceneTable
     static void Fill(GameObject g, string component, params string[] fields)
     {
         var c = g.GetComponent(component);
-        foreach (var f in fields.Select(n => c.GetType().GetField(n, BindingFlags.Instance | BindingFlags.NonPublic)))
-        {
-            var type = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
-            var items = Array.CreateInstance(type, 3);
-            for (int i = 0; i < 3; i++)
-            {
-                var kid = Kid(g.transform, f.Name + i);
-                items.SetValue(type == typeof(GameObject) ? kid : type == typeof(Transform) ? kid.transform : (object)kid.AddComponent(type), i);
-            }
-            f.SetValue(c, f.FieldType.IsArray ? items : Activator.CreateInstance(f.FieldType, items));
-        }
+        foreach (var n in fields) c.GetType().GetField(n, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(c, Many(n, 3)(c));
     }
+    // n children for the component's array or list field, of its element type.
+    static Func<Component, object> Many(string field, int n) => c =>
+    {
+        var f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
+        var type = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+        var items = Array.CreateInstance(type, n);
+        for (int i = 0; i < n; i++)
+        {
+            var kid = Kid(c.transform, f.Name + i);
+            items.SetValue(type == typeof(GameObject) ? kid : type == typeof(Transform) ? kid.transform : (object)kid.AddComponent(type), i);
+        }
+        return f.FieldType.IsArray ? items : Activator.CreateInstance(f.FieldType, items);
+    };
 
     static string Get(GameObject g, string component, string member)
     {
