@@ -120,17 +120,9 @@ public static class SceneTable
         ["UIDialogBuyEnergy._btnClose"] = (Func<Component, object>)Hide,
         ["UISceneBag._btnBack"] = (Func<Component, object>)Hide,
         // Footers that are the screen's own part, not another screen's.
-        ["UISceneEventDailySolo._uiFooter"] = Own("_uiFooter", "UIControlFooter"),
-        ["UISceneEvent._uiFooter"] = Own("_uiFooter", "UIControlFooter"),
-        // The level page's own footer; its level-up hint starts hidden until UpdateLevelBar shows it.
-        ["UIControlLevelPage._footer"] = (Func<Component, object>)(c =>
-        {
-            var f = (Component)Own("_footer", "UIControlFooter")(c);
-            var hint = Kid(f.transform, "_lorvelinLevelUpPrompt").AddComponent<UnityEngine.UI.Image>();
-            hint.gameObject.SetActive(false);
-            Set(f, "_lorvelinLevelUpPrompt", hint);
-            return f;
-        }),
+        ["UISceneEventDailySolo._uiFooter"] = Footer("_uiFooter"),
+        ["UISceneEvent._uiFooter"] = Footer("_uiFooter"),
+        ["UIControlLevelPage._footer"] = Footer("_footer"),
         // The daily solo screen (hidden until pushed) and its five reward tiers: a title, a score, a reward cell and a goal row each.
         ["UISceneEventDailySolo._btnReturn"] = (Func<Component, object>)Hide,
         ["UISceneEventDailySolo._txtTopTitle"] = Many("_txtTopTitle", 5),
@@ -185,6 +177,15 @@ public static class SceneTable
         return x;
     };
     static Func<Component, object> Own(string name, string component) => c => Kid(c.transform, name).AddComponent(Class(component));
+    // A screen's own footer; its level-up hint starts hidden until UpdateLevelBar shows it.
+    static Func<Component, object> Footer(string name) => c =>
+    {
+        var f = (Component)Own(name, "UIControlFooter")(c);
+        var hint = Kid(f.transform, "_lorvelinLevelUpPrompt").AddComponent<UnityEngine.UI.Image>();
+        hint.gameObject.SetActive(false);
+        Set(f, "_lorvelinLevelUpPrompt", hint);
+        return f;
+    };
     static object Hide(Component c) { c.gameObject.SetActive(false); return null; }
     static void Icons(GameObject g)
     {
