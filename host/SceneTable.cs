@@ -35,7 +35,11 @@ public static class SceneTable
         ["MainScenes"] = Common.Concat(new[]
         {
             O("GameManager", "GameManager"),
+            O("GameManager/uiDialogDuelRankingVC", "UIDialogDuelRanking"),
+            O("GameManager/uiDialogDuelRankingVC/_uiPWWRanking", "UIDialogPWWRanking"),
             O("GameManager/uisceneEventMainVC", "UISceneEvent"),
+            O("GameManager/uiDialogEventRankingVC", "UIDialogEventsRanking"),
+            O("GameManager/uiDialogDailySoloResult", "UIDialogDailySoloResult"),
             O("LorvelinDataManager", "LorvelinDataManager"),
             O("EnergyManager", "EnergyManager"),
             O("UIContextManager", "UIContextManager"),
@@ -56,6 +60,7 @@ public static class SceneTable
             O("UIManager/UISceneStory/_levelPage", "UIControlLevelPage"),
             O("UIManager/UISceneStory/_levelPage/treasureBox", "UIControlTreasureBox"),
             O("UIManager/UISceneDuel", "UISceneDuel"),
+            O("UIManager/UISceneDuel/uiControlduelMainPage", "UIControlDuelMainPage"),
             O("UIManager/UIControlPlayerInfo", "UIControlPlayerInfo"),
             O("UIManager/DialogContainer/UIDialogEditPlayerInfo", "UIDialogEditPlayerInfo"),
             O("UIManager/UISceneMainMenu/BtnLogout", "SimpleQuit", "Button"),
@@ -123,6 +128,16 @@ public static class SceneTable
         ["UISceneEventDailySolo._uiFooter"] = Footer("_uiFooter"),
         ["UISceneEvent._uiFooter"] = Footer("_uiFooter"),
         ["UIControlLevelPage._footer"] = Footer("_footer"),
+        ["UIControlDuelMainPage._uiControlFooter"] = Footer("_uiControlFooter"),
+        // Own-rank rows that are the screen's own part.
+        ["UIDialogDuelRanking._ownRankCell"] = Own("_ownRankCell", "UIControlDuelRankCell"),
+        ["UIDialogPWWRanking._ownrankCell"] = Own("_ownrankCell", "UIControlDuelRankCell"),
+        ["UIDialogEventsRanking._ownrankCell"] = Own("_ownrankCell", "UIControlDuelRankCell"),
+        // The rankings, the event screens and the event result start hidden until opened.
+        ["UIDialogDuelRanking._btnClose"] = (Func<Component, object>)Hide,
+        ["UIDialogEventsRanking._btnClose"] = (Func<Component, object>)Hide,
+        ["UISceneEvent._btnReturn"] = (Func<Component, object>)Hide,
+        ["UIDialogDailySoloResult._btnClose"] = (Func<Component, object>)Hide,
         // The daily solo screen (hidden until pushed) and its five reward tiers: a title, a score, a reward cell and a goal row each.
         ["UISceneEventDailySolo._btnReturn"] = (Func<Component, object>)Hide,
         ["UISceneEventDailySolo._txtTopTitle"] = Many("_txtTopTitle", 5),
