@@ -35,6 +35,7 @@ public static class SceneTable
         ["MainScenes"] = Common.Concat(new[]
         {
             O("GameManager", "GameManager"),
+            O("Debugger", "Debugger"),
             O("LorvelinDataManager", "LorvelinDataManager"),
             O("EnergyManager", "EnergyManager"),
             O("UIContextManager", "UIContextManager"),
@@ -184,7 +185,10 @@ public static class SceneTable
         ["UIControlBoxItem"] = Icons, ["UIControlGemItem"] = Icons, ["UIControlGoldItem"] = Icons, ["DialogBuyGold"] = Icons, ["DialogBuyBox"] = Icons,
         // The opened box's lid sprites, three for each box type.
         ["UISceneOpenBox"] = g => { foreach (var f in new[] { "_spListNormalBox", "_spListSilverBox", "_spListGoldBox" }) Set(g, "UIControlBox", f, Enumerable.Range(1, 3).Select(i => Resources.Load<Sprite>(f + i)).ToList());
-            foreach (var n in new[] { "_goOpenBoxVFX", "_goLightVFX", "_goContinueOpenVFX" }) g.transform.Find(n)?.gameObject.AddComponent<ParticleSystem>(); },
+            foreach (var n in new[] { "_goOpenBoxVFX", "_goLightVFX", "_goContinueOpenVFX" }) g.transform.Find(n)?.gameObject.AddComponent<ParticleSystem>();
+            // Card end points: a row of four, and five centred slots for shorter rows.
+            var ends = Enumerable.Range(0, 9).Select(i => (RectTransform)Kid(g.transform, "_rtfEnd" + i).transform).ToList();
+            Set(g, "UISceneOpenBox", "_rtfFlyEndList", ends.Take(4).ToList()); Set(g, "UISceneOpenBox", "_rtfSpecialEndList", ends.Skip(4).ToList()); Set(g, "UISceneOpenBox", "_rtfAllEndList", ends); },
     };
     static Action<GameObject> Add(string component) => g => { var t = Class(component); if (t != null) g.AddComponent(t); };
 

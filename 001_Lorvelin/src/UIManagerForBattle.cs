@@ -79,6 +79,17 @@ public class UIManagerForBattle : MonoBehaviour
 			StartCoroutine(SyncResult());
 		}
 		uiGameResultMenu.ShowGameResultMenu(result, battleData, rewards);
+		// A first clear asks a player who has not rated yet to rate the game in its store.
+		if (IsFirstTimeBattle && !UserProfile.current.gameInfo.hasRatedGame)
+		{
+			UIDialogRateMe.Show(LocalizationManager.Get("LOC_RATE_TITLE"), LocalizationManager.Get("LOC_RATE_CONTENT"), LocalizationManager.Get("LOC_RATE_YES"), LocalizationManager.Get("LOC_RATE_LATER")).onResult = button =>
+			{
+				if (button != MBButton.Option1) return;
+				UserProfile.current.gameInfo.hasRatedGame = true;
+				UserProfileManager.instance.Save();
+				Application.OpenURL(sAppRateUrl);
+			};
+		}
 	}
 
 	private IEnumerator SyncResult()

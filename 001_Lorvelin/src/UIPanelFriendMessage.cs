@@ -51,9 +51,12 @@ public class UIPanelFriendMessage : MonoBehaviour {
         }, ids.Distinct().ToArray());
     }
 
-    // A handled request leaves the list.
+    // A handled request leaves the list, and its mail (kept under the sender's id) the inbox.
     void OnFinishRequest(ErrorCode errorCode, string id) {
         if (errorCode != ErrorCode.Success) return;
+        var remove = new RemoveMailParameter();
+        remove.mailIds.Add(id);
+        MonoSingleton<NetworkManager>.instance.SendMessage<IRemoveMailAPI, RemoveMailParameter, RemoveMailResult>(remove);
         foreach (var cell in _cells.Where(s => s.friendInfo.internalId == id).ToList()) {
             _cells.Remove(cell);
             Destroy(cell.gameObject);

@@ -531,7 +531,7 @@ namespace PlayFab.Internal
             if (Friends(me.Id).ContainsKey(target)) throw new GameError(FriendAlreadyExists, "Already friends");
             var inbox = TitleServer.Group("FriendsConfirm_" + target);
             if (inbox.Values.Any(m => S(Parse(m, "{}"), "sender") == me.Id)) throw new GameError(AlreadyRequested, "Request already sent");
-            Mail(other, "FriendsConfirm", FriendRequestMail, me.Id, Name(me), new List<KeyValuePair<string, int>>(), Obj("RequestPlayFabId", me.Id).ToJson());
+            Mail(other, "FriendsConfirm", FriendRequestMail, me.Id, Name(me), new List<KeyValuePair<string, int>>(), Obj("RequestPlayFabId", me.Id).ToJson(), me.Id);
             return Obj();
         }
 
@@ -540,8 +540,7 @@ namespace PlayFab.Internal
             var me = Me;
             string from = S(p, "RequestPlayFabId") ?? "";
             var inbox = TitleServer.Group("FriendsConfirm_" + me.Id);
-            var requests = inbox.Where(kv => S(Parse(kv.Value, "{}"), "sender") == from).Select(kv => kv.Key).ToList();
-            if (requests.Count == 0 && !Friends(me.Id).ContainsKey(from)) throw new GameError((int)PlayFabErrorCode.InvalidParams, "No request from " + from);
+            if (!inbox.ContainsKey(from) && !Friends(me.Id).ContainsKey(from)) throw new GameError((int)PlayFabErrorCode.InvalidParams, "No request from " + from);
             if (S(p, "Agree") == "true" && !Friends(me.Id).ContainsKey(from))
             {
                 TitleServer.Player(from);
@@ -550,7 +549,6 @@ namespace PlayFab.Internal
                 Friends(me.Id)[from] = Now.ToString();
                 Friends(from)[me.Id] = Now.ToString();
             }
-            foreach (var k in requests) inbox.Remove(k);
             return Obj();
         }
 

@@ -144,10 +144,12 @@ namespace UnityEngine
         }
 
         // Pointer down, up and click on the active object at path, each to the first handler up the hierarchy;
-        // then OnMouseDown/OnMouseUp on the object itself, as a touch on its collider.
+        // then OnMouseDown/OnMouseUp on the object itself, as a touch on its collider. With no such object, the
+        // path is a label for the immediate-mode GUI (GUI.Button/Toggle) in an OnGUI pass.
         public static bool Click(string path)
         {
             var go = FindByPath(path, true);
+            if (go == null && GUI.Press(path)) return true;
             if (go == null) { Debug.LogWarning("click: no active object at " + path); return false; }
             var e = new EventSystems.PointerEventData(EventSystems.EventSystem.current) { pointerPress = go };
             Engine.Bubble<EventSystems.IPointerDownHandler>(go, h => h.OnPointerDown(e));

@@ -142,8 +142,12 @@ namespace UnityEngine
     {
         public static Color color { get; set; } = Color.white;
         public static GUISkin skin { get; set; } = ScriptableObject.CreateInstance<GUISkin>();
-        public static bool Button(Rect position, string text) => false;
-        public static bool Toggle(Rect position, bool value, string text, GUIStyle style) => value;
+        // The label a host click names: the button or toggle drawn with it in the next OnGUI pass answers it.
+        static string pressed;
+        internal static bool Press(string label) { pressed = label; Engine.Each("OnGUI"); bool hit = pressed == null; pressed = null; return hit; }
+        static bool Hit(string text) { if (pressed != text) return false; pressed = null; return true; }
+        public static bool Button(Rect position, string text) => Hit(text);
+        public static bool Toggle(Rect position, bool value, string text, GUIStyle style) => Hit(text) ? !value : value;
     }
 
     public class GUILayout

@@ -86,7 +86,6 @@ namespace UnityEngine.Purchasing
         public ProductType type { get; internal set; }
     }
 
-    // The store sends no prices here: the metadata names the product and leaves the price empty.
     public class ProductMetadata
     {
         public string localizedPriceString { get; internal set; } = "";
@@ -120,6 +119,8 @@ namespace UnityEngine.Purchasing
     public class ConfigurationBuilder
     {
         internal List<Product> products = new List<Product>();
+        // The store console's price list (US dollars, by store product id); a product not listed has no price.
+        static readonly Dictionary<string, decimal> Prices = new Dictionary<string, decimal> { ["com_rentabex_spotit_gem_1"] = 0.99m, ["com_rentabex_spotit_gem_2"] = 4.99m };
 
         public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) => new ConfigurationBuilder();
 
@@ -129,7 +130,9 @@ namespace UnityEngine.Purchasing
             products.Add(new Product
             {
                 definition = new ProductDefinition { id = id, storeSpecificId = storeId, type = type },
-                metadata = new ProductMetadata { localizedTitle = id }
+                metadata = Prices.TryGetValue(storeId, out var price)
+                    ? new ProductMetadata { localizedTitle = id, localizedPrice = price, isoCurrencyCode = "USD", localizedPriceString = price.ToString("$0.00", System.Globalization.CultureInfo.InvariantCulture) }
+                    : new ProductMetadata { localizedTitle = id }
             });
             return this;
         }
