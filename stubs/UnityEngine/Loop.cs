@@ -184,6 +184,7 @@ namespace UnityEngine
                         case UI.Toggle o: sb.Append(o.isOn ? " [Toggle on]" : " [Toggle off]"); break;
                         case UI.InputField f: sb.Append(" [InputField \"").Append(f.text).Append("\"]"); break;
                         case UI.Slider s: sb.Append(" [Slider ").Append(s.value).Append(']'); break;
+                        case Animator a when a.bools.Count > 0: sb.Append(" [Animator ").Append(string.Join(" ", a.bools.Select(kv => kv.Key + "=" + kv.Value))).Append(']'); break;
                     }
                 sb.Append('\n');
                 foreach (var k in g.transform.kids) Line(k.gameObject, depth + 1);

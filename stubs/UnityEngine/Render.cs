@@ -78,7 +78,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        internal readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         internal string lastTrigger;
         public void SetBool(string name, bool value) => bools[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out var b) && b;

@@ -7,9 +7,9 @@ using Xunit;
 namespace Lorvelin.Tests
 {
     // Shop jobs from the start, as the typed commands drive them: a fresh player on a fresh title server.
-    public class ShopTests
+    public class ShopTests : IDisposable
     {
-        const string Shop = "UIContextManager/UISceneShop", Bar = "UIManager/UIControlPlayerInfo";
+        const string Shop = "UIContextManager/UISceneShop", Bar = "UIManager/UIControlPlayerInfo", Energy = "GameManager/uiDialogBuyEnergyVC";
 
         public ShopTests()
         {
@@ -19,6 +19,11 @@ namespace Lorvelin.Tests
             Headless.Run(10);
         }
 
+        // The store stays set up for the process, as on a device; the next test's start sets it up again.
+        public void Dispose() => IAPManager.m_StoreController = null;
+
+        static int Server(string currency) => TitleServer.Run(() => TitleServer.Me.VC[currency]);
+
         static string Text(string path) => Headless.Show(path).Split('"')[1];
 
         [Fact]
@@ -26,12 +31,28 @@ namespace Lorvelin.Tests
         {
             Headless.Click(Bar + "/_btnAddGem"); Headless.Run(5);
             Assert.Contains("UIControlBoxItem", Headless.Show(Shop + "/_boxContainer"));
+            Assert.Equal("$0.99", Text(Shop + "/_gemContainer/UIControlGemItem(Clone)/_txtCost"));
             Headless.Click(Shop + "/_gemContainer/UIControlGemItem(Clone)/_buyBtn"); Headless.Run(5);
             Assert.Equal("100", Text(Bar + "/_txtGem"));
+            Assert.Equal(100, Server("HC"));
             Headless.Click(Shop + "/_goldContainer/UIControlGoldItem(Clone)/_buyBtn"); Headless.Run(1);
             Headless.Click("UIManager/DialogContainer/DialogBuyGold(Clone)/_btnBuy"); Headless.Run(5);
             Assert.Equal("50", Text(Bar + "/_txtGem"));
             Assert.Equal("3,000", Text(Bar + "/_txtGold"));
+            Assert.Equal((50, 3000), (Server("HC"), Server("SC")));
+        }
+
+        [Fact]
+        public void EnergyIsBoughtWithGemsAndByAVideo()
+        {
+            Headless.Click(Bar + "/_btnAddEnergy"); Headless.Run(1);
+            Headless.Click(Energy + "/_btnGemBuy");
+            Headless.Click(Energy + "/_btnConfirmBuy"); Headless.Run(5);
+            Assert.Equal(("10", "90"), (Text(Bar + "/_txtEnergy"), Text(Bar + "/_txtGem")));
+            Assert.Equal((10, 90), (Server("AP"), Server("HC")));
+            Headless.Click(Bar + "/_btnAddEnergy"); Headless.Run(1);
+            Headless.Click(Energy + "/_btnVideo"); Headless.Run(5);
+            Assert.Equal("11", Text(Bar + "/_txtEnergy"));
         }
 
         [Fact]
