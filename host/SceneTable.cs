@@ -93,6 +93,9 @@ public static class SceneTable
         ["GameManager.uisceneShop"] = (Func<Component, object>)(c => Resources.Load<GameObject>("Prefabs/UISceneShop")),
         ["UIDialogBuyEnergy._btnClose"] = (Func<Component, object>)Hide,
         ["UISceneBag._btnBack"] = (Func<Component, object>)Hide,
+        // The collection panels' lines for a skill's parameters.
+        ["UIPanelLorvelin._listLevelUpTxt"] = Many("_listLevelUpTxt", 3),
+        ["UIPanelPower._listLevelUpTxt"] = Many("_listLevelUpTxt", 3),
         // The daily solo screen (hidden until pushed) and its five reward tiers: a title, a score, a reward cell and a goal row each.
         ["UISceneEventDailySolo._btnReturn"] = (Func<Component, object>)Hide,
         ["UISceneEventDailySolo._txtTopTitle"] = Many("_txtTopTitle", 5),
@@ -197,6 +200,8 @@ public static class SceneTable
         },
         // Shop tiles: one icon a box, gem or gold order (1-based).
         ["UIControlBoxItem"] = Icons, ["UIControlGemItem"] = Icons, ["UIControlGoldItem"] = Icons, ["DialogBuyGold"] = Icons, ["DialogBuyBox"] = Icons,
+        // The level-up dialog's lines for a skill's parameters: a description and a new value each.
+        ["UIDialogLevelUp"] = g => Fill(g, "UIDialogLevelUp", "_listLevelUpDescTxt", "_listLevelUpUpdateTxt"),
         // The opened box's lid sprites, three for each box type.
         ["UISceneOpenBox"] = g => { foreach (var f in new[] { "_spListNormalBox", "_spListSilverBox", "_spListGoldBox" }) Set(g, "UIControlBox", f, Enumerable.Range(1, 3).Select(i => Resources.Load<Sprite>(f + i)).ToList());
             foreach (var n in new[] { "_goOpenBoxVFX", "_goLightVFX", "_goContinueOpenVFX" }) g.transform.Find(n)?.gameObject.AddComponent<ParticleSystem>();

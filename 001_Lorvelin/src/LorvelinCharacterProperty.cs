@@ -7,7 +7,7 @@ using System.Collections.Generic;
 public class LorvelinCharacterProperty
 {
 	public string id;
-	public int level;
+	public int level = 1;	// 1 for a character not owned: the collection shows its level-1 card
 	public int powerUpID;
 	public string icon;
 	public string name;
