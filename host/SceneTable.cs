@@ -37,7 +37,6 @@ public static class SceneTable
             O("GameManager", "GameManager"),
             O("Debugger", "Debugger"),
             O("LorvelinDataManager", "LorvelinDataManager"),
-            O("EnergyManager", "EnergyManager"),
             O("UIContextManager", "UIContextManager"),
             O("TutorialManager", "TutorialManager"),
             O("LorvelinInBattle", "LorvelinInBattle"),
