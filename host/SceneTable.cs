@@ -199,6 +199,8 @@ public static class SceneTable
         },
         // Shop tiles: one icon a box, gem or gold order (1-based).
         ["UIControlBoxItem"] = Icons, ["UIControlGemItem"] = Icons, ["UIControlGoldItem"] = Icons, ["DialogBuyGold"] = Icons, ["DialogBuyBox"] = Icons,
+        // A collection card has its own card-count bar.
+        ["UIControlCard"] = g => Set(g, "UIControlCard", "_levelBar", Kid(g.transform, "_levelBar").AddComponent(Class("UIControlLevelUpBar"))),
         // The level-up dialog's lines for a skill's parameters: a description and a new value each.
         ["UIDialogLevelUp"] = g => Fill(g, "UIDialogLevelUp", "_listLevelUpDescTxt", "_listLevelUpUpdateTxt"),
         // The opened box's lid sprites, three for each box type.

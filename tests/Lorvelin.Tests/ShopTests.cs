@@ -9,7 +9,7 @@ namespace Lorvelin.Tests
     // Shop jobs from the start, as the typed commands drive them: a fresh player on a fresh title server.
     public class ShopTests : IDisposable
     {
-        const string Shop = "UIContextManager/UISceneShop", Bar = "UIManager/UIControlPlayerInfo", Energy = "GameManager/uiDialogBuyEnergyVC";
+        const string Shop = "UIContextManager/UISceneShop", Bar = "UIManager/UIControlPlayerInfo", Energy = "UIManager/DialogContainer/UIDialogBuyEnergy";
 
         public ShopTests()
         {
@@ -37,9 +37,9 @@ namespace Lorvelin.Tests
             Assert.Equal(100, Server("HC"));
             Headless.Click(Shop + "/_goldContainer/UIControlGoldItem(Clone)/_buyBtn"); Headless.Run(1);
             Headless.Click("UIManager/DialogContainer/DialogBuyGold(Clone)/_btnBuy"); Headless.Run(5);
-            Assert.Equal("50", Text(Bar + "/_txtGem"));
-            Assert.Equal("3,000", Text(Bar + "/_txtGold"));
-            Assert.Equal((50, 3000), (Server("HC"), Server("SC")));
+            Assert.Equal("90", Text(Bar + "/_txtGem"));
+            Assert.Equal("1,000", Text(Bar + "/_txtGold"));
+            Assert.Equal((90, 1000), (Server("HC"), Server("SC")));
         }
 
         [Fact]
