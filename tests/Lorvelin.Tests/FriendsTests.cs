@@ -99,6 +99,8 @@ namespace Lorvelin.Tests
             Headless.Run(3);
             Assert.DoesNotContain("UIControlFriendCell", Headless.Show(requests.name));
             Assert.Equal(new[] { "Ada" }, Friends());
+            Do(fm.RunGetRequestMail());
+            Assert.Empty(this.requests);
 
             Login("dev-a", "Ada");
             var list = Open<UIPanelFriendList>();

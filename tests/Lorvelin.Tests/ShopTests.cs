@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using Lorvelin.Net;
 using PlayFab.Internal;
 using UnityEngine;
 using Xunit;
@@ -9,7 +11,8 @@ namespace Lorvelin.Tests
     // Shop jobs from the start, as the typed commands drive them: a fresh player on a fresh title server.
     public class ShopTests : IDisposable
     {
-        const string Shop = "UIContextManager/UISceneShop", Bar = "UIManager/UIControlPlayerInfo", Energy = "UIManager/DialogContainer/UIDialogBuyEnergy";
+        const string Shop = "UIContextManager/UISceneShop", Bar = "UIManager/UIControlPlayerInfo", Energy = "UIManager/DialogContainer/UIDialogBuyEnergy",
+            Dialogs = "UIManager/DialogContainer", Lorvelin = "UIManager/UISceneBag/_panelLorvelin";
 
         public ShopTests()
         {
@@ -64,6 +67,90 @@ namespace Lorvelin.Tests
             Headless.Click(Shop + "/_boxContainer/UIControlBoxItem(Clone)/_buyBtn"); Headless.Run(1);
             Headless.Click("UIManager/DialogContainer/DialogBuyBox(Clone)/_btnBuy"); Headless.Run(5);
             Assert.Equal("0", Text(Bar + "/_txtGem"));
+        }
+
+        [Fact]
+        public void ABoxBoughtIsOpenedAndItsCardsJoinTheCollection()
+        {
+            Headless.Click(Bar + "/_btnAddGem"); Headless.Run(5);
+            Headless.Click(Shop + "/_boxContainer/UIControlBoxItem(Clone)/_buyBtn"); Headless.Run(1);
+            Headless.Click(Dialogs + "/DialogBuyBox(Clone)/_btnBuy"); Headless.Run(8);
+            Assert.Contains("uiControlCardItemPrefab(Clone)", Headless.Show(Dialogs + "/UISceneOpenBox(Clone)/_tfItemContainer"));
+            // The seed's silver box holds three cards.
+            Assert.Equal(3, TitleServer.Run(() => TitleServer.Me.Items.Sum(i => i.Uses ?? 0)));
+            Assert.Equal(3, UserProfile.current.gameInfo.inventoryItems.Values.Where(i => i.id.Contains("Card")).Sum(i => i.count));
+        }
+
+        [Fact]
+        public void EnergyComesBackOneARechargeTimeUpToTheCap()
+        {
+            UserProfile.current.gameInfo.energy = 3;
+            Headless.Run(301);
+            Assert.Equal("4", Text(Bar + "/_txtEnergy"));
+            Headless.Run(900);
+            Assert.Equal("5", Text(Bar + "/_txtEnergy"));
+        }
+
+        [Fact]
+        public void TheLoginRewardIsTakenOnceADay()
+        {
+            // The dialog waits for mission 1016 and tutorial 16.
+            UserProfile.current.gameInfo.pveProgressInfos[1016].locked = false;
+            TutorialProgressRecorder.UpdateProgress(16, true);
+            Headless.LoadScene("MainScenes"); Headless.Run(3);
+            Headless.Click(Dialogs + "/UIDialogLoginReward/btnGetReward"); Headless.Run(3);
+            Assert.Equal(("600", 600), (Text(Bar + "/_txtGold"), Server("SC")));
+            Headless.LoadScene("MainScenes"); Headless.Run(3);
+            Assert.DoesNotContain("UIDialogLoginReward", Headless.Show(Dialogs));
+            var again = MonoSingleton<NetworkManager>.instance.SendMessage<IGetLoginRewardAPI, GetLoginRewardParameter, GetLoginRewardResult>(new GetLoginRewardParameter(), null, null, false);
+            Headless.Run(2);
+            Assert.True(again.hasError);
+            Assert.Equal(600, Server("SC"));
+        }
+
+        // The player owns Lorvelin_1 and two of its cards, with the gold given, as a new install reads them from the server.
+        static void OwnTheFirstCharacter(int gold)
+        {
+            TitleServer.Run(() =>
+            {
+                var me = TitleServer.Me;
+                me.ReadOnly["LorvelinCharacters"] = "{\"Lorvelin_1\":{\"id\":\"Lorvelin_1\",\"level\":1}}";
+                me.Items.Add(new ItemRecord { ItemId = "LorvelinCard_1", InstanceId = "card1", Uses = 2 });
+                return me.VC["SC"] = gold;
+            });
+            TestEngine.Boot("LoginScene");
+            Headless.Run(10);
+            Headless.Click("UIManager/UISceneMainMenu/_btnCollections"); Headless.Run(3);
+            Headless.Click(Lorvelin + "/_btnLevelUp"); Headless.Run(5);
+        }
+
+        [Fact]
+        public void ACharacterLevelsUpForItsCardsAndGold()
+        {
+            OwnTheFirstCharacter(500);
+            Assert.Equal("2", Text(Dialogs + "/UIDialogLevelUp(Clone)/_txtLevel"));
+            // Level 1 to 2 costs 100 gold and 2 cards.
+            Assert.Equal(("400", 400), (Text(Bar + "/_txtGold"), Server("SC")));
+            Assert.Equal((2, 0), TitleServer.Run(() => ((int)LitJson.JsonMapper.ToObject(TitleServer.Me.ReadOnly["LorvelinCharacters"])["Lorvelin_1"]["level"], TitleServer.Me.Items.Count)));
+        }
+
+        [Fact]
+        public void ALevelUpShortOfGoldShowsTheErrorAndSpendsNothing()
+        {
+            OwnTheFirstCharacter(50);
+            Assert.Equal("Not enough gold", Text(Dialogs + "/DialogLevelUpError(Clone)/_txtTitle"));
+            Assert.Equal((50, 2), (Server("SC"), TitleServer.Run(() => TitleServer.Me.Items.Single().Uses.Value)));
+        }
+
+        [Fact]
+        public void TheDebugToggleShowsTheCheatThatUnlocksEveryCharacter()
+        {
+            Assert.False(Headless.Click("ActLorvelin"));
+            Assert.True(Headless.Click("DBG"));
+            Assert.True(Headless.Click("ActLorvelin"));
+            Headless.Click("UIManager/UISceneMainMenu/_btnCollections"); Headless.Run(3);
+            Assert.DoesNotContain("_disable]", Headless.Show(Lorvelin + "/_uiControlCardGallery/_cardListContainer"));
+            Headless.Click("DBG");
         }
     }
 }
