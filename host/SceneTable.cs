@@ -35,13 +35,13 @@ public static class SceneTable
         ["MainScenes"] = Common.Concat(new[]
         {
             O("GameManager", "GameManager"),
+            O("Debugger", "Debugger"),
             O("GameManager/uiDialogDuelRankingVC", "UIDialogDuelRanking"),
             O("GameManager/uiDialogDuelRankingVC/_uiPWWRanking", "UIDialogPWWRanking"),
             O("GameManager/uisceneEventMainVC", "UISceneEvent"),
             O("GameManager/uiDialogEventRankingVC", "UIDialogEventsRanking"),
             O("GameManager/uiDialogDailySoloResult", "UIDialogDailySoloResult"),
             O("LorvelinDataManager", "LorvelinDataManager"),
-            O("EnergyManager", "EnergyManager"),
             O("UIContextManager", "UIContextManager"),
             O("TutorialManager", "TutorialManager"),
             O("LorvelinInBattle", "LorvelinInBattle"),
@@ -51,10 +51,14 @@ public static class SceneTable
             O("BattleSession/CardContainer"),
             O("BattleSession/battleStartCountdown", "BattleStartCountdown", "CountdownClip"),
             O("BattleSession/LorvelinCharacterBattleContainer", "UILorvelinCharacterInBattle"),
+            O("BattleSession/uiSymbolComboScoreGroup", "UISymbolComboScoreGroup"),
             O("UIManager", "Canvas", "UIManagerForBattle"),
             O("UIManager/UISceneMainMenu", "UISceneMainMenu"),
             O("UIManager/UISceneStory", "UISceneStory"),
+            O("UIManager/UISceneStory/_levelPage/_levelItemScrollRect", "ScrollRect", "VTracer"),
+            O("UIManager/UISceneStory/_levelPage/_levelItemScrollRect/Viewport/_levelItemContainer"),
             O("UIManager/UISceneStory/_levelPage", "UIControlLevelPage"),
+            O("UIManager/UISceneStory/_levelPage/treasureBox", "UIControlTreasureBox"),
             O("UIManager/UISceneDuel", "UISceneDuel"),
             O("UIManager/UISceneDuel/uiControlduelMainPage", "UIControlDuelMainPage"),
             O("UIManager/UIControlPlayerInfo", "UIControlPlayerInfo"),
@@ -87,9 +91,30 @@ public static class SceneTable
     // a Func<Component, object> value is called to make the value (e.g. an array of built children).
     public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
     {
-        // The battle's card controllers are set when a round starts; the scene holds none.
-        ["BattleManager.cardController"] = null,
-        ["BattleManager.cardControllerClassic"] = null,
+        // The battle's card controllers are set when a round starts; the scene holds none (a missing reference).
+        ["BattleManager.cardController"] = Missing("cardController"),
+        ["BattleManager.cardControllerClassic"] = Missing("cardControllerClassic"),
+        // The battle's intro/outro story panel, with its buttons.
+        ["BattleManager.uiStoryDisplayPrefab"] = (Func<Component, object>)(c => Resources.Load("Prefabs/UIStoryDisplay", Class("UIStoryDisplay"))),
+        // The pool of score popups over matched symbols, hidden until used.
+        ["UISymbolComboScoreGroup.symbolComboScoreTexts"] = (Func<Component, object>)(c =>
+        {
+            var t = Class("UISymbolComboScore");
+            var a = Array.CreateInstance(t, 8);
+            for (int i = 0; i < a.Length; i++) { var g = Kid(c.transform, "comboScore" + i); a.SetValue(g.AddComponent(t), i); g.AddComponent<ComboScoreClip>(); g.SetActive(false); }
+            return a;
+        }),
+        // The level list scrolls: a level item's tap asks the tracer three levels up for the list's speed.
+        ["UIControlLevelPage._levelItemScrollRect"] = At<UnityEngine.UI.ScrollRect>("_levelItemScrollRect"),
+        ["UIControlLevelPage._levelItemContainer"] = At<RectTransform>("_levelItemScrollRect/Viewport/_levelItemContainer"),
+        ["VTracer._rect"] = (Func<Component, object>)(c => c.GetComponent<UnityEngine.UI.ScrollRect>()),
+        // The chapter's three star boxes on the level page.
+        ["UIControlTreasureBox._btnBoxList"] = (Func<Component, object>)(c => Enumerable.Range(1, 3).Select(i =>
+        {
+            var b = Kid(Kid(c.transform, "Box" + i).transform, "Button").AddComponent<UnityEngine.UI.Button>();
+            Set(b.gameObject.AddComponent(Class("UIControlBoxBtn")), "_btnBox", b);
+            return b;
+        }).ToList()),
         // Main menu buttons whose flash animators Update picks by index (0..4).
         ["UISceneMainMenu.buttonFlashAnimators"] = Kids<Animator>(5, "ButtonFlash"),
         // The big character's prefab, the debug prefab, the log store's address and the mixer asset with its exposed volumes.
@@ -99,11 +124,12 @@ public static class SceneTable
         ["GameManager.uisceneShop"] = (Func<Component, object>)(c => Resources.Load<GameObject>("Prefabs/UISceneShop")),
         ["UIDialogBuyEnergy._btnClose"] = (Func<Component, object>)Hide,
         ["UISceneBag._btnBack"] = (Func<Component, object>)Hide,
-        // Footers and own-rank rows that are the screen's own part, not another screen's.
-        ["UIControlDuelMainPage._uiControlFooter"] = Own("_uiControlFooter", "UIControlFooter"),
-        ["UISceneEventDailySolo._uiFooter"] = Own("_uiFooter", "UIControlFooter"),
-        ["UISceneEvent._uiFooter"] = Own("_uiFooter", "UIControlFooter"),
-        ["UIControlLevelPage._footer"] = Own("_footer", "UIControlFooter"),
+        // Footers that are the screen's own part, not another screen's.
+        ["UISceneEventDailySolo._uiFooter"] = Footer("_uiFooter"),
+        ["UISceneEvent._uiFooter"] = Footer("_uiFooter"),
+        ["UIControlLevelPage._footer"] = Footer("_footer"),
+        ["UIControlDuelMainPage._uiControlFooter"] = Footer("_uiControlFooter"),
+        // Own-rank rows that are the screen's own part.
         ["UIDialogDuelRanking._ownRankCell"] = Own("_ownRankCell", "UIControlDuelRankCell"),
         ["UIDialogPWWRanking._ownrankCell"] = Own("_ownrankCell", "UIControlDuelRankCell"),
         ["UIDialogEventsRanking._ownrankCell"] = Own("_ownrankCell", "UIControlDuelRankCell"),
@@ -112,6 +138,9 @@ public static class SceneTable
         ["UIDialogEventsRanking._btnClose"] = (Func<Component, object>)Hide,
         ["UISceneEvent._btnReturn"] = (Func<Component, object>)Hide,
         ["UIDialogDailySoloResult._btnClose"] = (Func<Component, object>)Hide,
+        // The collection panels' lines for a skill's parameters.
+        ["UIPanelLorvelin._listLevelUpTxt"] = Many("_listLevelUpTxt", 3),
+        ["UIPanelPower._listLevelUpTxt"] = Many("_listLevelUpTxt", 3),
         // The daily solo screen (hidden until pushed) and its five reward tiers: a title, a score, a reward cell and a goal row each.
         ["UISceneEventDailySolo._btnReturn"] = (Func<Component, object>)Hide,
         ["UISceneEventDailySolo._txtTopTitle"] = Many("_txtTopTitle", 5),
@@ -157,7 +186,24 @@ public static class SceneTable
         if (value != null) f.SetValue(o, value);
         return f.GetValue(o);
     }
+    // A field left empty in the scene: a destroyed object, null to the game, that the start's filling leaves alone.
+    static Func<Component, object> Missing(string field) => c =>
+    {
+        var g = new GameObject(field);
+        var x = g.AddComponent(c.GetType().GetField(field).FieldType);
+        UnityEngine.Object.DestroyImmediate(g);
+        return x;
+    };
     static Func<Component, object> Own(string name, string component) => c => Kid(c.transform, name).AddComponent(Class(component));
+    // A screen's own footer; its level-up hint starts hidden until UpdateLevelBar shows it.
+    static Func<Component, object> Footer(string name) => c =>
+    {
+        var f = (Component)Own(name, "UIControlFooter")(c);
+        var hint = Kid(f.transform, "_lorvelinLevelUpPrompt").AddComponent<UnityEngine.UI.Image>();
+        hint.gameObject.SetActive(false);
+        Set(f, "_lorvelinLevelUpPrompt", hint);
+        return f;
+    };
     static object Hide(Component c) { c.gameObject.SetActive(false); return null; }
     static void Icons(GameObject g)
     {
@@ -185,10 +231,29 @@ public static class SceneTable
             g.AddComponent<SymbolClips>();
         },
         // The result dialogs: three stars, goal slots, reward slots.
-        ["UIDialogPVEWin"] = g => Fill(g, "UIDialogPVEWin", "imgGoalSlots", "imgGoalTicks", "tfIconContainers", "txtRewardCounts", "dropZones", "rankStars", "rankStarVFXs"),
+        // The win dialog: each drop zone has a shadow and a trail, the opened box a particle effect; a thrown reward is an icon, a card frame and a count on a loft with a trail.
+        ["UIDialogPVEWin"] = g =>
+        {
+            Fill(g, "UIDialogPVEWin", "imgGoalSlots", "imgGoalTicks", "tfIconContainers", "txtRewardCounts", "dropZones", "rankStars", "rankStarVFXs");
+            for (int i = 0; i < 3; i++) { var z = g.transform.Find("dropZones" + i); Kid(z, "Shadow").AddComponent<CanvasGroup>(); Kid(z, "Trail").AddComponent<TrailRenderer>(); }
+            Set(g.GetComponent("UIDialogPVEWin"), "boxItemPrefab", Resources.Load<GameObject>("PVEWinRewardItem"));
+            g.transform.Find("boxOpenVFXObj").gameObject.AddComponent<ParticleSystem>();
+        },
+        ["PVEWinRewardItem"] = g =>
+        {
+            var upper = Kid(Kid(g.transform, "Loft").transform, "UpperLayer").transform;
+            Kid(upper, "ItemIcon").AddComponent<UnityEngine.UI.Image>();
+            Kid(upper, "CardBG").AddComponent<UnityEngine.UI.Image>().gameObject.SetActive(false);
+            Kid(upper, "Quantity").AddComponent<UnityEngine.UI.Text>();
+            Kid(g.transform.Find("Loft"), "item_trail").AddComponent<ParticleSystem>();
+        },
         ["UIDialogPVELose"] = g => Fill(g, "UIDialogPVELose", "imgGoalSlots", "imgGoalTicks", "imgGoalCrosses"),
         // The card prefab: a shadow child; its card class (normal or classic) is added by the game.
         ["Prefabs/Card"] = g => { UnityEngine.Object.DestroyImmediate(g.GetComponent("Card")); Kid(g.transform, "shadow"); },
+        // A goal's row in the battle: its icon and its count.
+        ["Prefabs/LootItem"] = g => { Kid(g.transform, "icon").AddComponent<UnityEngine.UI.Image>(); Kid(g.transform, "count").AddComponent<UnityEngine.UI.Text>(); },
+        ["UIControlLevelItem"] = g => Fill(g, "UIControlLevelItem", "_imgStars"),
+        ["Prefabs/UIStoryDisplay"] = g => g.AddComponent<StoryButtons>(),
         ["UIControlDuelRecordItem"] = Add("UIControlDuelBattleCell"),
         ["UIControlRankingCell"] = Add("UIControlDuelRankCell"),
         // The duel result dialogs: two skill slots a side (lists here).
@@ -217,9 +282,16 @@ public static class SceneTable
         },
         // Shop tiles: one icon a box, gem or gold order (1-based).
         ["UIControlBoxItem"] = Icons, ["UIControlGemItem"] = Icons, ["UIControlGoldItem"] = Icons, ["DialogBuyGold"] = Icons, ["DialogBuyBox"] = Icons,
+        // A collection card has its own card-count bar.
+        ["UIControlCard"] = g => Set(g, "UIControlCard", "_levelBar", Kid(g.transform, "_levelBar").AddComponent(Class("UIControlLevelUpBar"))),
+        // The level-up dialog's lines for a skill's parameters: a description and a new value each.
+        ["UIDialogLevelUp"] = g => Fill(g, "UIDialogLevelUp", "_listLevelUpDescTxt", "_listLevelUpUpdateTxt"),
         // The opened box's lid sprites, three for each box type.
         ["UISceneOpenBox"] = g => { foreach (var f in new[] { "_spListNormalBox", "_spListSilverBox", "_spListGoldBox" }) Set(g, "UIControlBox", f, Enumerable.Range(1, 3).Select(i => Resources.Load<Sprite>(f + i)).ToList());
-            foreach (var n in new[] { "_goOpenBoxVFX", "_goLightVFX", "_goContinueOpenVFX" }) g.transform.Find(n)?.gameObject.AddComponent<ParticleSystem>(); },
+            foreach (var n in new[] { "_goOpenBoxVFX", "_goLightVFX", "_goContinueOpenVFX" }) g.transform.Find(n)?.gameObject.AddComponent<ParticleSystem>();
+            // Card end points: a row of four, and five centred slots for shorter rows.
+            var ends = Enumerable.Range(0, 9).Select(i => (RectTransform)Kid(g.transform, "_rtfEnd" + i).transform).ToList();
+            Set(g, "UISceneOpenBox", "_rtfFlyEndList", ends.Take(4).ToList()); Set(g, "UISceneOpenBox", "_rtfSpecialEndList", ends.Skip(4).ToList()); Set(g, "UISceneOpenBox", "_rtfAllEndList", ends); },
     };
     static Action<GameObject> Add(string component) => g => { var t = Class(component); if (t != null) g.AddComponent(t); };
 
@@ -259,6 +331,24 @@ public static class SceneTable
         void Update()
         {
             if (Get(gameObject, "BattleStartCountdown", "isPlaying") == "True" && (played += Time.deltaTime) >= 3) { gameObject.SendMessage("PlayAudioGo", SendMessageOptions.RequireReceiver); gameObject.SendMessage("Stop", SendMessageOptions.RequireReceiver); }
+        }
+    }
+
+    // A score popup's animator: its clip ends with ShowComboScoreFinish.
+    public class ComboScoreClip : MonoBehaviour
+    {
+        float left;
+        void OnEnable() => left = 0.8f;
+        void Update() { if (left > 0 && (left -= Time.deltaTime) <= 0) gameObject.SendMessage("ShowComboScoreFinish", SendMessageOptions.RequireReceiver); }
+    }
+
+    // The story panel's buttons as its prefab wires them: a tap on the panel shows the next line, Skip ends the story.
+    public class StoryButtons : MonoBehaviour
+    {
+        void Awake()
+        {
+            foreach (var (name, call) in new[] { ("Next", "OnClickNext"), ("Skip", "OnSkip") })
+                Kid(transform, name).AddComponent<UnityEngine.UI.Button>().onClick.AddListener(() => gameObject.SendMessage(call, SendMessageOptions.RequireReceiver));
         }
     }
 
