@@ -13,7 +13,7 @@ namespace Lorvelin.Tests
     public partial class DuelTests
     {
         // A start as the player of one device, with its own data folder, up to the main menu.
-        static string StartAs(string device)
+        internal static string StartAs(string device)
         {
             TestEngine.Reset();
             Environment.SetEnvironmentVariable("LORVELIN_DATA", Path.Combine(TestEngine.DataDir, device));
@@ -45,14 +45,20 @@ namespace Lorvelin.Tests
             Assert.Equal(Math.Sign(info.attackerScore - info.defenderScore), Math.Sign(UserProfile.current.gameInfo.duelpoint - before));
         }
 
-        // Fights the lobby's selected or matched battle, tapping the bottom card's copy of the top card's symbol each second,
-        // until the result dialog shows.
+        // Fights the lobby's selected or matched battle until the result dialog shows.
         static PVPBattleInfo FightToResult(string fightButton)
         {
             Assert.True(Headless.Click(fightButton));
             var result = MonoSingleton<GameManager>.instance.uiDialogDuelGameResultVC.transform;
             var shown = result.childCount > 0 ? result.GetChild(0) : null;
-            for (int i = 0; i < 600 && (result.childCount == 0 || result.GetChild(0) == shown); i++)
+            PlayUntil(() => result.childCount > 0 && result.GetChild(0) != shown);
+            return MonoSingleton<PVPManager>.instance._info;
+        }
+
+        // Taps the bottom card's copy of the top card's symbol each second until done.
+        internal static void PlayUntil(Func<bool> done)
+        {
+            for (int i = 0; i < 600 && !done(); i++)
             {
                 var battle = BattleManager.Instance;
                 if (battle.gameState == BattleManager.EGameState.INGAME && battle.cardController != null)
@@ -60,8 +66,7 @@ namespace Lorvelin.Tests
                 Headless.Run(1);
             }
             Headless.Run(2);
-            Assert.True(result.childCount > 0, BattleManager.Instance.gameState + " " + BattleManager.Instance.cardController?.GetCardState());
-            return MonoSingleton<PVPManager>.instance._info;
+            Assert.True(done(), BattleManager.Instance.gameState + " " + BattleManager.Instance.cardController?.GetCardState());
         }
 
         [Fact]

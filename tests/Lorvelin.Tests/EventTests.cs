@@ -3,30 +3,46 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Lorvelin.Net;
-using Lorvelin.Net.PlayFabImpl.Game;
 using PlayFab.Internal;
 using UnityEngine;
 using Xunit;
 
 namespace Lorvelin.Tests
 {
-    // The daily solo event through DailySoloEventController over engine frames (its screens wait for BattleManager and GameManager).
+    // The daily solo event from the start, then its rules through DailySoloEventController over engine frames.
     public class EventTests
     {
-        // GameAPIClientImpl is still out of the build (it waits for SyncDataAPIImpl): the event's three APIs are handed over directly.
-        class EventApis : INetGameAPIClient
+        [Fact]
+        public void TheDaysBattleShowsItsResultRanksTheScoreAndASecondEntryWithoutEnergyIsRefused()
         {
-            public NetCallback onFinish { get; set; }
-            public NetCallback onError { get; set; }
-            public bool initialized { get { return true; } }
-            public void Initialize() { }
-            public T GetAPI<T>() where T : INetGameAPI
-            {
-                var impls = new INetGameAPI[] { new RefreshDailySoloInfoAPIImpl(), new GetDailySoloRanksAPIImpl(), new GetMailAttachmentsAPIImpl() };
-                return (T)impls.First(a => a is T);
-            }
+            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "event-job-test-" + Environment.ProcessId + ".json"));
+            string me = DuelTests.StartAs("event-me");
+            UserProfile.current.gameInfo.pveProgressInfos[1031] = new PVEProgressInfo { missionId = 1031 };
+            UserProfile.current.gameInfo.energy = 1;
+            Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnEvents"));
+            Headless.Run(3);
+            Assert.True(Headless.Click("GameManager/uisceneEventMainVC/_uiFooter/_btnEnter"));
+            Headless.Run(3);
+            Assert.True(Headless.Click("UIManager/UISceneEventDailySolo/_uiFooter/_btnOK"));
+            var result = MonoSingleton<GameManager>.instance.uiDialogDailySoloResult.gameObject;
+            DuelTests.PlayUntil(() => result.activeSelf);
+            Assert.Equal(0, UserProfile.current.gameInfo.energy);    // the entry's one energy, spent once
+            int score = TitleServer.Run(() => TitleServer.Player(me).Stats["DailyIntervalChallengePoint"]);
+            Assert.Equal($"{score:n0}", result.transform.Find("_txtResultScore").GetComponent<UnityEngine.UI.Text>().text);
+
+            Assert.True(Headless.Click("GameManager/uiDialogDailySoloResult/_btnClose"));
+            Headless.Run(3);
+            Assert.True(Headless.Click("UIManager/UISceneEventDailySolo/_btnLeaderBoard"));
+            Headless.Run(2);
+            var first = Headless.FindByPath("GameManager/uiDialogEventRankingVC/mainContentRect").transform.GetChild(0);
+            Assert.Equal(score.ToString(), first.Find("_txtValue").GetComponent<UnityEngine.UI.Text>().text);
+
+            Assert.True(Headless.Click("GameManager/uiDialogEventRankingVC/_btnClose"));
+            Assert.True(Headless.Click("UIManager/UISceneEventDailySolo/_uiFooter/_btnOK"));
+            Headless.Run(3);
+            Assert.True(Headless.FindByPath("UIManager/DialogContainer/UIDialogBuyEnergy").activeSelf);
+            Assert.False(MonoSingleton<GameManager>.instance.battleSession.activeSelf);
         }
 
         static void Until(Func<bool> done) { for (int i = 0; i < 300 && !done(); i++) Headless.Step(); Assert.True(done()); }
@@ -58,7 +74,7 @@ namespace Lorvelin.Tests
             TitleServer.Reset(Path.Combine(Path.GetTempPath(), "event-test-" + Environment.ProcessId + ".json"));
             long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
             TitleServer.Clock = () => now;
-            typeof(NetAPI).GetField("_gameApi", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new EventApis());
+            NetAPI.Initialize();
             UserProfile.current = new UserProfile();
             Player("Bryn", 300);
             string me = Player("Ada", 500);
