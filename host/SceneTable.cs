@@ -56,6 +56,7 @@ public static class SceneTable
             O("UIManager/UISceneStory/_levelPage", "UIControlLevelPage"),
             O("UIManager/UISceneStory/_levelPage/treasureBox", "UIControlTreasureBox"),
             O("UIManager/UISceneDuel", "UISceneDuel"),
+            O("UIManager/UISceneDuel/uiControlduelMainPage", "UIControlDuelMainPage"),
             O("UIManager/UIControlPlayerInfo", "UIControlPlayerInfo"),
             O("UIManager/DialogContainer/UIDialogEditPlayerInfo", "UIDialogEditPlayerInfo"),
             O("UIManager/UISceneMainMenu/BtnLogout", "SimpleQuit", "Button"),
@@ -123,6 +124,7 @@ public static class SceneTable
         ["UISceneEventDailySolo._uiFooter"] = Footer("_uiFooter"),
         ["UISceneEvent._uiFooter"] = Footer("_uiFooter"),
         ["UIControlLevelPage._footer"] = Footer("_footer"),
+        ["UIControlDuelMainPage._uiControlFooter"] = Footer("_uiControlFooter"),
         // The daily solo screen (hidden until pushed) and its five reward tiers: a title, a score, a reward cell and a goal row each.
         ["UISceneEventDailySolo._btnReturn"] = (Func<Component, object>)Hide,
         ["UISceneEventDailySolo._txtTopTitle"] = Many("_txtTopTitle", 5),
