@@ -122,5 +122,27 @@ namespace Lorvelin.Tests
             Assert.Equal(0, UserProfile.current.gameInfo.pveProgressInfos[1002].starRecord);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<UIDialogPVELose>());
         }
+
+        [Fact]
+        public void Pause_stops_the_time_resume_goes_on_and_quit_returns_to_the_story()
+        {
+            StartMission(1001);
+            var timer = UnityEngine.Object.FindObjectOfType<LorvelinGameModeTimeChallenge>().timeCountDowner;
+            Assert.True(Headless.Click("UIManager/uiGamePlayControl/menuButton"));
+            Headless.Run(1);
+            float left = timer.LeftTime;
+            Headless.Run(3);
+            Assert.Equal(left, timer.LeftTime);
+            Assert.True(Headless.Click("UIManager/uiDialogPausePrefab(Clone)/btnResume"));
+            Headless.Run(2);
+            Assert.True(timer.LeftTime < left);
+
+            Assert.True(Headless.Click("UIManager/uiGamePlayControl/menuButton"));
+            Headless.Run(1);
+            Assert.True(Headless.Click("UIManager/uiDialogPausePrefab(Clone)/btnQuit"));
+            Headless.Run(2);
+            Assert.True(MonoSingleton<GameManager>.instance.uisceneStory.activeSelf);
+            Assert.False(MonoSingleton<GameManager>.instance.battleSession.activeSelf);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.Json;
 using PlayFab.Internal;
 using UnityEngine;
 using UnityEngine.UI;
@@ -42,6 +43,29 @@ namespace Lorvelin.Tests
             StartGame();
             Assert.True(TutorialProgressRecorder.IsTutorialCompleted(1));
             Assert.NotEqual(LocalizationManager.Get("LOC_TUTORIAL_WELCOME"), GameObjectFinder.Find(Content).GetComponent<Text>().text);
+        }
+
+        [Fact]
+        public void TheDuelTutorialsBotBattleEndsAsAWinWithNothingSent()
+        {
+            const string Page = "UIManager/UISceneDuel/uiControlduelMainPage/";
+            TestEngine.Reset();
+            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "duel-tutorial-test-" + Environment.ProcessId + ".json"));
+            StartGame();
+            UserProfile.current.gameInfo.pveProgressInfos[1016] = new PVEProgressInfo { missionId = 1016 };
+            TutorialActions.SetupBotForDuelTutorial();
+            Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnDuel"));
+            Headless.Run(3);
+            Assert.True(Headless.Click(Page + "_uiInfoContainer/_rtfYourTurn/BOT001/_btnSelect"));
+            Assert.True(Headless.Click(Page + "_uiControlFooter/_btnOK"));
+            Headless.Run(5);
+            string server = JsonSerializer.Serialize(TitleServer.Player(TitleServer.Session));
+
+            const string Result = "GameManager/uiDialogDuelGameResultVC/UIDialogDuelResult(Clone)";
+            for (int i = 0; i < 200 && Headless.FindByPath(Result, true) == null; i++) Headless.Run(1);
+            Assert.NotNull(Headless.FindByPath(Result, true));
+            Assert.Equal(UserProfile.current.account.id, MonoSingleton<PVPManager>.instance._info.winnerId);
+            Assert.Equal(server, JsonSerializer.Serialize(TitleServer.Player(TitleServer.Session)));
         }
     }
 }
