@@ -35,9 +35,13 @@ public static class SceneTable
         ["MainScenes"] = Common.Concat(new[]
         {
             O("GameManager", "GameManager"),
+            O("Debugger", "Debugger"),
+            O("GameManager/uiDialogDuelRankingVC", "UIDialogDuelRanking"),
+            O("GameManager/uiDialogDuelRankingVC/_uiPWWRanking", "UIDialogPWWRanking"),
             O("GameManager/uisceneEventMainVC", "UISceneEvent"),
+            O("GameManager/uiDialogEventRankingVC", "UIDialogEventsRanking"),
+            O("GameManager/uiDialogDailySoloResult", "UIDialogDailySoloResult"),
             O("LorvelinDataManager", "LorvelinDataManager"),
-            O("EnergyManager", "EnergyManager"),
             O("UIContextManager", "UIContextManager"),
             O("TutorialManager", "TutorialManager"),
             O("LorvelinInBattle", "LorvelinInBattle"),
@@ -125,6 +129,18 @@ public static class SceneTable
         ["UISceneEvent._uiFooter"] = Footer("_uiFooter"),
         ["UIControlLevelPage._footer"] = Footer("_footer"),
         ["UIControlDuelMainPage._uiControlFooter"] = Footer("_uiControlFooter"),
+        // Own-rank rows that are the screen's own part.
+        ["UIDialogDuelRanking._ownRankCell"] = Own("_ownRankCell", "UIControlDuelRankCell"),
+        ["UIDialogPWWRanking._ownrankCell"] = Own("_ownrankCell", "UIControlDuelRankCell"),
+        ["UIDialogEventsRanking._ownrankCell"] = Own("_ownrankCell", "UIControlDuelRankCell"),
+        // The rankings, the event screens and the event result start hidden until opened.
+        ["UIDialogDuelRanking._btnClose"] = (Func<Component, object>)Hide,
+        ["UIDialogEventsRanking._btnClose"] = (Func<Component, object>)Hide,
+        ["UISceneEvent._btnReturn"] = (Func<Component, object>)Hide,
+        ["UIDialogDailySoloResult._btnClose"] = (Func<Component, object>)Hide,
+        // The collection panels' lines for a skill's parameters.
+        ["UIPanelLorvelin._listLevelUpTxt"] = Many("_listLevelUpTxt", 3),
+        ["UIPanelPower._listLevelUpTxt"] = Many("_listLevelUpTxt", 3),
         // The daily solo screen (hidden until pushed) and its five reward tiers: a title, a score, a reward cell and a goal row each.
         ["UISceneEventDailySolo._btnReturn"] = (Func<Component, object>)Hide,
         ["UISceneEventDailySolo._txtTopTitle"] = Many("_txtTopTitle", 5),
@@ -266,9 +282,16 @@ public static class SceneTable
         },
         // Shop tiles: one icon a box, gem or gold order (1-based).
         ["UIControlBoxItem"] = Icons, ["UIControlGemItem"] = Icons, ["UIControlGoldItem"] = Icons, ["DialogBuyGold"] = Icons, ["DialogBuyBox"] = Icons,
+        // A collection card has its own card-count bar.
+        ["UIControlCard"] = g => Set(g, "UIControlCard", "_levelBar", Kid(g.transform, "_levelBar").AddComponent(Class("UIControlLevelUpBar"))),
+        // The level-up dialog's lines for a skill's parameters: a description and a new value each.
+        ["UIDialogLevelUp"] = g => Fill(g, "UIDialogLevelUp", "_listLevelUpDescTxt", "_listLevelUpUpdateTxt"),
         // The opened box's lid sprites, three for each box type.
         ["UISceneOpenBox"] = g => { foreach (var f in new[] { "_spListNormalBox", "_spListSilverBox", "_spListGoldBox" }) Set(g, "UIControlBox", f, Enumerable.Range(1, 3).Select(i => Resources.Load<Sprite>(f + i)).ToList());
-            foreach (var n in new[] { "_goOpenBoxVFX", "_goLightVFX", "_goContinueOpenVFX" }) g.transform.Find(n)?.gameObject.AddComponent<ParticleSystem>(); },
+            foreach (var n in new[] { "_goOpenBoxVFX", "_goLightVFX", "_goContinueOpenVFX" }) g.transform.Find(n)?.gameObject.AddComponent<ParticleSystem>();
+            // Card end points: a row of four, and five centred slots for shorter rows.
+            var ends = Enumerable.Range(0, 9).Select(i => (RectTransform)Kid(g.transform, "_rtfEnd" + i).transform).ToList();
+            Set(g, "UISceneOpenBox", "_rtfFlyEndList", ends.Take(4).ToList()); Set(g, "UISceneOpenBox", "_rtfSpecialEndList", ends.Skip(4).ToList()); Set(g, "UISceneOpenBox", "_rtfAllEndList", ends); },
     };
     static Action<GameObject> Add(string component) => g => { var t = Class(component); if (t != null) g.AddComponent(t); };
 

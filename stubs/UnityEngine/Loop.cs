@@ -144,10 +144,12 @@ namespace UnityEngine
         }
 
         // Pointer down, up and click on the active object at path, each to the first handler up the hierarchy;
-        // then OnMouseDown/OnMouseUp on the object itself, as a touch on its collider.
+        // then OnMouseDown/OnMouseUp on the object itself, as a touch on its collider. With no such object, the
+        // path is a label for the immediate-mode GUI (GUI.Button/Toggle) in an OnGUI pass.
         public static bool Click(string path)
         {
             var go = FindByPath(path, true);
+            if (go == null && GUI.Press(path)) return true;
             if (go == null) { Debug.LogWarning("click: no active object at " + path); return false; }
             var e = new EventSystems.PointerEventData(EventSystems.EventSystem.current) { pointerPress = go };
             Engine.Bubble<EventSystems.IPointerDownHandler>(go, h => h.OnPointerDown(e));
@@ -182,6 +184,7 @@ namespace UnityEngine
                         case UI.Toggle o: sb.Append(o.isOn ? " [Toggle on]" : " [Toggle off]"); break;
                         case UI.InputField f: sb.Append(" [InputField \"").Append(f.text).Append("\"]"); break;
                         case UI.Slider s: sb.Append(" [Slider ").Append(s.value).Append(']'); break;
+                        case Animator a when a.bools.Count > 0: sb.Append(" [Animator ").Append(string.Join(" ", a.bools.Select(kv => kv.Key + "=" + kv.Value))).Append(']'); break;
                     }
                 sb.Append('\n');
                 foreach (var k in g.transform.kids) Line(k.gameObject, depth + 1);
