@@ -47,7 +47,7 @@ public static class SceneTable
             O("LorvelinInBattle", "LorvelinInBattle"),
             O("GlobalUIHint", "GlobalUIHint"),
             O("LoadingManager", "LoadingManager"),
-            O("BattleSession", "BattleManager"),
+            O("BattleSession", "BattleManager", "FuryModeController"),
             O("BattleSession/CardContainer"),
             O("BattleSession/battleStartCountdown", "BattleStartCountdown", "CountdownClip"),
             O("BattleSession/LorvelinCharacterBattleContainer", "UILorvelinCharacterInBattle"),
@@ -92,6 +92,7 @@ public static class SceneTable
     public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
     {
         // The battle's card controllers are set when a round starts; the scene holds none (a missing reference).
+        ["FuryModeController.furyVFXGroup"] = (Func<Component, object>)(c => { var g = Kid(c.transform, "furyVFXGroup"); g.AddComponent<FuryClip>(); g.SetActive(false); return g; }),
         ["BattleManager.cardController"] = Missing("cardController"),
         ["BattleManager.cardControllerClassic"] = Missing("cardControllerClassic"),
         // The battle's intro/outro story panel, with its buttons.
@@ -340,6 +341,13 @@ public static class SceneTable
         float left;
         void OnEnable() => left = 0.8f;
         void Update() { if (left > 0 && (left -= Time.deltaTime) <= 0) gameObject.SendMessage("ShowComboScoreFinish", SendMessageOptions.RequireReceiver); }
+    }
+
+    // The fury effect's looping clip: each loop ends with the FURY_OVER event.
+    public class FuryClip : MonoBehaviour
+    {
+        float played;
+        void Update() { if ((played += Time.deltaTime) >= 1) { played = 0; LeanTween.dispatchEvent((int)ELTEvents.FURY_OVER); } }
     }
 
     // The story panel's buttons as its prefab wires them: a tap on the panel shows the next line, Skip ends the story.

@@ -78,12 +78,14 @@ namespace Lorvelin.Tests
         }
 
         [Fact]
-        public void Fury_fills_with_matches_and_fires()
+        public void Fury_fills_with_matches_fires_and_ends_when_drained()
         {
-            StartMission(1001, d => d.furyChargePerSymbol = 40);
+            StartMission(1001, d => { d.furyChargePerSymbol = 40; d.furyType = "FURY_EXTRA"; d.furyFurySpeed = 100; });
             Assert.Equal(EFuryState.FURY_CHARGING, battle.furyModeController.FuryState);
             for (int i = 0; i < 5 && battle.furyModeController.FuryState == EFuryState.FURY_CHARGING; i++) TapMatch();
             Assert.Equal(EFuryState.FURY_FURYING, battle.furyModeController.FuryState);
+            TapMatch();
+            Assert.Equal(EFuryState.FURY_CHARGING, battle.furyModeController.FuryState);
         }
 
         [Fact]
