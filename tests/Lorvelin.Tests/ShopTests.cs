@@ -16,13 +16,14 @@ namespace Lorvelin.Tests
 
         public ShopTests()
         {
+            // The store stays set up for the process, as on a device: each start here sets it up again.
+            IAPManager.m_StoreController = null;
             Environment.SetEnvironmentVariable("LORVELIN_DEVICE_ID", "shop-" + Guid.NewGuid().ToString("N"));
             TestEngine.Boot("LoginScene");
             TitleServer.Reset(Path.Combine(Path.GetTempPath(), "shop-test-" + Environment.ProcessId + ".json"));
             Headless.Run(10);
         }
 
-        // The store stays set up for the process, as on a device; the next test's start sets it up again.
         public void Dispose() => IAPManager.m_StoreController = null;
 
         static int Server(string currency) => TitleServer.Run(() => TitleServer.Me.VC[currency]);
