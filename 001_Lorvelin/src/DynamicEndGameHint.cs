@@ -50,9 +50,8 @@ public class DynamicEndGameHint
             string nowEquipLorvelinId = UserProfile.current.gameInfo.powerEquipedInfos.lorvelin;
 
             // Needs one fewer slot than there are powers. The first key in enumeration order is
-            // skipped and key i + 1 fills slot i, so four keys give three IDs. An empty powers
-            // dictionary makes the size negative and throws.
-            string[] nowEquipPowerIDs = new string[UserProfile.current.gameInfo.powerEquipedInfos.powers.Count - 1];
+            // skipped and key i + 1 fills slot i, so four keys give three IDs; none equipped gives none.
+            string[] nowEquipPowerIDs = new string[Mathf.Max(0, UserProfile.current.gameInfo.powerEquipedInfos.powers.Count - 1)];
             List<int> PowerKeys = new List<int>();
             PowerKeys.AddRange(UserProfile.current.gameInfo.powerEquipedInfos.powers.Keys);
             for (int i = 0; i < PowerKeys.Count - 1; i++)
