@@ -15,7 +15,7 @@ namespace Lorvelin.Tests
 
         // MainScenes with a new player; the mission (a copy changed by tweak, the shared data kept) is started
         // as the level page starts it, its intro story skipped and the 3-2-1 countdown run.
-        static void StartMission(int missionId, Action<BattleData> tweak = null)
+        internal static void StartMission(int missionId, Action<BattleData> tweak = null)
         {
             TestEngine.Reset();
             UnityEngine.Random.seed = 1;
@@ -36,7 +36,7 @@ namespace Lorvelin.Tests
         }
 
         // Taps the bottom card's copy of the top card's symbol, as a finger would, and lets the turn run.
-        static void TapMatch()
+        internal static void TapMatch()
         {
             Assert.True(Headless.Click("BattleSession/CardContainer/Card1/Symbol" + cards.matchIndex));
             Headless.Run(1.5f);

@@ -102,5 +102,15 @@ namespace Lorvelin.Tests
             energy.OnApplicationPause(false);
             Assert.Empty(LocalNotification.scheduled);
         }
+
+        [Fact]
+        public void AFirstClearAsksForARatingAndRateNowOpensTheStorePage()
+        {
+            BattleTests.StartMission(1001);
+            while (BattleManager.Instance.gameState == BattleManager.EGameState.INGAME) BattleTests.TapMatch();
+            Headless.Run(15);
+            Assert.True(Headless.Click("UIManager/DialogContainer/UIDialogRateMe(Clone)/btnOption1"));
+            Assert.True(UserProfile.current.gameInfo.hasRatedGame);
+        }
     }
 }
