@@ -124,9 +124,11 @@ public static class SceneTable
         ["GameManager.uisceneShop"] = (Func<Component, object>)(c => Resources.Load<GameObject>("Prefabs/UISceneShop")),
         ["UIDialogBuyEnergy._btnClose"] = (Func<Component, object>)Hide,
         ["UISceneBag._btnBack"] = (Func<Component, object>)Hide,
-        // The collection panels' lines for a skill's parameters.
+        // The collection panels' lines for a skill's parameters, and their own card-count bars.
         ["UIPanelLorvelin._listLevelUpTxt"] = Many("_listLevelUpTxt", 3),
         ["UIPanelPower._listLevelUpTxt"] = Many("_listLevelUpTxt", 3),
+        ["UIPanelLorvelin._levelBar"] = Own("_levelBar", "UIControlLevelUpBar"),
+        ["UIPanelPower._levelBar"] = Own("_levelBar", "UIControlLevelUpBar"),
         // Footers that are the screen's own part, not another screen's.
         ["UISceneEventDailySolo._uiFooter"] = Footer("_uiFooter"),
         ["UISceneEvent._uiFooter"] = Footer("_uiFooter"),
@@ -283,7 +285,7 @@ public static class SceneTable
         // Shop tiles: one icon a box, gem or gold order (1-based).
         ["UIControlBoxItem"] = Icons, ["UIControlGemItem"] = Icons, ["UIControlGoldItem"] = Icons, ["DialogBuyGold"] = Icons, ["DialogBuyBox"] = Icons,
         // A collection card has its own card-count bar.
-        ["UIControlCard"] = g => Set(g, "UIControlCard", "_levelBar", Kid(g.transform, "_levelBar").AddComponent(Class("UIControlLevelUpBar"))),
+        ["UIControlCard"] = g => Set(g, "UIControlCard", "_levelBar", Own("_levelBar", "UIControlLevelUpBar")(g.transform)),
         // The level-up dialog's lines for a skill's parameters: a description and a new value each.
         ["UIDialogLevelUp"] = g => Fill(g, "UIDialogLevelUp", "_listLevelUpDescTxt", "_listLevelUpUpdateTxt"),
         // The opened box's lid sprites, three for each box type.
