@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -113,6 +114,14 @@ public class UserProfileManager
                 case ItemType.Symbol:
                     if (!info.symbolInfos.ContainsKey(item.id))
                         info.symbolInfos[item.id] = new SymbolInfo { id = item.id };
+                    break;
+                case ItemType.LorvelinCard:
+                case ItemType.PowerCard:
+                    // A card joins the held stack of its kind, or a new one under the card's id.
+                    InventoryItem held = info.inventoryItems.Values.FirstOrDefault(i => i.id == item.id);
+                    if (held == null)
+                        info.inventoryItems[item.id] = held = new InventoryItem { uid = item.id, id = item.id };
+                    held.count = add ? held.count + item.count : item.count;
                     break;
                 default:
                     int? current = GetValue(item.type);

@@ -104,11 +104,13 @@ namespace Lorvelin.Tests
         }
 
         [Fact]
-        public void AFirstClearAsksForARatingAndRateNowOpensTheStorePage()
+        public void AFirstClearGivesItsCardAndAsksForARatingThatRateNowRecords()
         {
             BattleTests.StartMission(1001);
             while (BattleManager.Instance.gameState == BattleManager.EGameState.INGAME) BattleTests.TapMatch();
             Headless.Run(15);
+            // Mission 1001's first-clear reward is one LorvelinCard_2.
+            Assert.Equal(1, UserProfile.current.gameInfo.inventoryItems.Values.Single(i => i.id == "LorvelinCard_2").count);
             Assert.True(Headless.Click("UIManager/DialogContainer/UIDialogRateMe(Clone)/btnOption1"));
             Assert.True(UserProfile.current.gameInfo.hasRatedGame);
         }
