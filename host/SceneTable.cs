@@ -47,7 +47,7 @@ public static class SceneTable
             O("LorvelinInBattle", "LorvelinInBattle"),
             O("GlobalUIHint", "GlobalUIHint"),
             O("LoadingManager", "LoadingManager"),
-            O("BattleSession", "BattleManager"),
+            O("BattleSession", "BattleManager", "FuryModeController"),
             O("BattleSession/CardContainer"),
             O("BattleSession/battleStartCountdown", "BattleStartCountdown", "CountdownClip"),
             O("BattleSession/LorvelinCharacterBattleContainer", "UILorvelinCharacterInBattle"),
@@ -92,6 +92,7 @@ public static class SceneTable
     public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
     {
         // The battle's card controllers are set when a round starts; the scene holds none (a missing reference).
+        ["FuryModeController.furyVFXGroup"] = (Func<Component, object>)(c => { var g = Kid(c.transform, "furyVFXGroup"); g.AddComponent<FuryClip>(); g.SetActive(false); return g; }),
         ["BattleManager.cardController"] = Missing("cardController"),
         ["BattleManager.cardControllerClassic"] = Missing("cardControllerClassic"),
         // The battle's intro/outro story panel, with its buttons.
@@ -124,6 +125,11 @@ public static class SceneTable
         ["GameManager.uisceneShop"] = (Func<Component, object>)(c => Resources.Load<GameObject>("Prefabs/UISceneShop")),
         ["UIDialogBuyEnergy._btnClose"] = (Func<Component, object>)Hide,
         ["UISceneBag._btnBack"] = (Func<Component, object>)Hide,
+        // The collection panels' lines for a skill's parameters, and their own card-count bars.
+        ["UIPanelLorvelin._listLevelUpTxt"] = Many("_listLevelUpTxt", 3),
+        ["UIPanelPower._listLevelUpTxt"] = Many("_listLevelUpTxt", 3),
+        ["UIPanelLorvelin._levelBar"] = Own("_levelBar", "UIControlLevelUpBar"),
+        ["UIPanelPower._levelBar"] = Own("_levelBar", "UIControlLevelUpBar"),
         // Footers that are the screen's own part, not another screen's.
         ["UISceneEventDailySolo._uiFooter"] = Footer("_uiFooter"),
         ["UISceneEvent._uiFooter"] = Footer("_uiFooter"),
@@ -138,9 +144,6 @@ public static class SceneTable
         ["UIDialogEventsRanking._btnClose"] = (Func<Component, object>)Hide,
         ["UISceneEvent._btnReturn"] = (Func<Component, object>)Hide,
         ["UIDialogDailySoloResult._btnClose"] = (Func<Component, object>)Hide,
-        // The collection panels' lines for a skill's parameters.
-        ["UIPanelLorvelin._listLevelUpTxt"] = Many("_listLevelUpTxt", 3),
-        ["UIPanelPower._listLevelUpTxt"] = Many("_listLevelUpTxt", 3),
         // The daily solo screen (hidden until pushed) and its five reward tiers: a title, a score, a reward cell and a goal row each.
         ["UISceneEventDailySolo._btnReturn"] = (Func<Component, object>)Hide,
         ["UISceneEventDailySolo._txtTopTitle"] = Many("_txtTopTitle", 5),
@@ -283,7 +286,7 @@ public static class SceneTable
         // Shop tiles: one icon a box, gem or gold order (1-based).
         ["UIControlBoxItem"] = Icons, ["UIControlGemItem"] = Icons, ["UIControlGoldItem"] = Icons, ["DialogBuyGold"] = Icons, ["DialogBuyBox"] = Icons,
         // A collection card has its own card-count bar.
-        ["UIControlCard"] = g => Set(g, "UIControlCard", "_levelBar", Kid(g.transform, "_levelBar").AddComponent(Class("UIControlLevelUpBar"))),
+        ["UIControlCard"] = g => Set(g, "UIControlCard", "_levelBar", Own("_levelBar", "UIControlLevelUpBar")(g.transform)),
         // The level-up dialog's lines for a skill's parameters: a description and a new value each.
         ["UIDialogLevelUp"] = g => Fill(g, "UIDialogLevelUp", "_listLevelUpDescTxt", "_listLevelUpUpdateTxt"),
         // The opened box's lid sprites, three for each box type.
@@ -340,6 +343,13 @@ public static class SceneTable
         float left;
         void OnEnable() => left = 0.8f;
         void Update() { if (left > 0 && (left -= Time.deltaTime) <= 0) gameObject.SendMessage("ShowComboScoreFinish", SendMessageOptions.RequireReceiver); }
+    }
+
+    // The fury effect's looping clip: each loop ends with the FURY_OVER event.
+    public class FuryClip : MonoBehaviour
+    {
+        float played;
+        void Update() { if ((played += Time.deltaTime) >= 1) { played = 0; LeanTween.dispatchEvent((int)ELTEvents.FURY_OVER); } }
     }
 
     // The story panel's buttons as its prefab wires them: a tap on the panel shows the next line, Skip ends the story.

@@ -15,7 +15,7 @@ namespace Lorvelin.Tests
 
         // MainScenes with a new player; the mission (a copy changed by tweak, the shared data kept) is started
         // as the level page starts it, its intro story skipped and the 3-2-1 countdown run.
-        static void StartMission(int missionId, Action<BattleData> tweak = null)
+        internal static void StartMission(int missionId, Action<BattleData> tweak = null)
         {
             TestEngine.Reset();
             UnityEngine.Random.seed = 1;
@@ -36,7 +36,7 @@ namespace Lorvelin.Tests
         }
 
         // Taps the bottom card's copy of the top card's symbol, as a finger would, and lets the turn run.
-        static void TapMatch()
+        internal static void TapMatch()
         {
             Assert.True(Headless.Click("BattleSession/CardContainer/Card1/Symbol" + cards.matchIndex));
             Headless.Run(1.5f);
@@ -78,12 +78,14 @@ namespace Lorvelin.Tests
         }
 
         [Fact]
-        public void Fury_fills_with_matches_and_fires()
+        public void Fury_fills_with_matches_fires_and_ends_when_drained()
         {
-            StartMission(1001, d => d.furyChargePerSymbol = 40);
+            StartMission(1001, d => { d.furyChargePerSymbol = 40; d.furyType = "FURY_EXTRA"; d.furyFurySpeed = 100; });
             Assert.Equal(EFuryState.FURY_CHARGING, battle.furyModeController.FuryState);
             for (int i = 0; i < 5 && battle.furyModeController.FuryState == EFuryState.FURY_CHARGING; i++) TapMatch();
             Assert.Equal(EFuryState.FURY_FURYING, battle.furyModeController.FuryState);
+            TapMatch();
+            Assert.Equal(EFuryState.FURY_CHARGING, battle.furyModeController.FuryState);
         }
 
         [Fact]
@@ -121,6 +123,28 @@ namespace Lorvelin.Tests
             Assert.False(battle.gameResult.isWin);
             Assert.Equal(0, UserProfile.current.gameInfo.pveProgressInfos[1002].starRecord);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<UIDialogPVELose>());
+        }
+
+        [Fact]
+        public void Pause_stops_the_time_resume_goes_on_and_quit_returns_to_the_story()
+        {
+            StartMission(1001);
+            var timer = UnityEngine.Object.FindObjectOfType<LorvelinGameModeTimeChallenge>().timeCountDowner;
+            Assert.True(Headless.Click("UIManager/uiGamePlayControl/menuButton"));
+            Headless.Run(1);
+            float left = timer.LeftTime;
+            Headless.Run(3);
+            Assert.Equal(left, timer.LeftTime);
+            Assert.True(Headless.Click("UIManager/uiDialogPausePrefab(Clone)/btnResume"));
+            Headless.Run(2);
+            Assert.True(timer.LeftTime < left);
+
+            Assert.True(Headless.Click("UIManager/uiGamePlayControl/menuButton"));
+            Headless.Run(1);
+            Assert.True(Headless.Click("UIManager/uiDialogPausePrefab(Clone)/btnQuit"));
+            Headless.Run(2);
+            Assert.True(MonoSingleton<GameManager>.instance.uisceneStory.activeSelf);
+            Assert.False(MonoSingleton<GameManager>.instance.battleSession.activeSelf);
         }
     }
 }
