@@ -15,7 +15,7 @@ public class UIControlDuelInfoContainer : MonoBehaviour
 
     public Callback<UIControlDuelBattleCell> onClickBattleCell;
     public Callback<UIControlDuelInfoContainer, UIControlDuelRecordItem> onClickRecordView;
-    public UIControlDuelBattleCell uiTutorialBattleCell;
+    public UIControlDuelBattleCell uiTutorialBattleCell { get; private set; }
 
     public void RefreshLayout()
     {
