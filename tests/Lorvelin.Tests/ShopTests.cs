@@ -9,22 +9,18 @@ using Xunit;
 namespace Lorvelin.Tests
 {
     // Shop jobs from the start, as the typed commands drive them: a fresh player on a fresh title server.
-    public class ShopTests : IDisposable
+    public class ShopTests
     {
         const string Shop = "UIContextManager/UISceneShop", Bar = "UIManager/UIControlPlayerInfo", Energy = "UIManager/DialogContainer/UIDialogBuyEnergy",
             Dialogs = "UIManager/DialogContainer", Lorvelin = "UIManager/UISceneBag/_panelLorvelin";
 
         public ShopTests()
         {
-            // The store stays set up for the process, as on a device: each start here sets it up again.
-            IAPManager.m_StoreController = null;
             Environment.SetEnvironmentVariable("LORVELIN_DEVICE_ID", "shop-" + Guid.NewGuid().ToString("N"));
             TestEngine.Boot("LoginScene");
             TitleServer.Reset(Path.Combine(Path.GetTempPath(), "shop-test-" + Environment.ProcessId + ".json"));
             Headless.Run(10);
         }
-
-        public void Dispose() => IAPManager.m_StoreController = null;
 
         static int Server(string currency) => TitleServer.Run(() => TitleServer.Me.VC[currency]);
 

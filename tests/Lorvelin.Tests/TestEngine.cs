@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Lorvelin.Tests
 {
-    // What the start builds, for tests: an empty engine with the start's scene table and a fresh player-data folder.
+    // What the start builds, for tests: an empty engine with the start's scene table, a fresh player-data folder and no store set up yet.
     public static class TestEngine
     {
         public static readonly string DataDir = Path.Combine(Path.GetTempPath(), "lorvelin-tests-" + Environment.ProcessId);
@@ -16,6 +16,7 @@ namespace Lorvelin.Tests
         public static void Reset()
         {
             Headless.Reset();
+            IAPManager.m_StoreController = null;   // the store stays set up for the process, as on a device
             if (Directory.Exists(DataDir)) Directory.Delete(DataDir, true);
             Environment.SetEnvironmentVariable("LORVELIN_DATA", DataDir);
             SceneTable.Register();
