@@ -48,8 +48,9 @@ namespace PlayFab.Internal
         static SeedData seed;
         public static ServerState State;
         public static string Session;
-        // Server clock in epoch ms; tests may move it.
-        public static Func<long> Clock = () => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        // Server clock in epoch ms; tests may move it (Reset puts the real one back).
+        static readonly Func<long> RealClock = () => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        public static Func<long> Clock = RealClock;
         public static long Now { get { return Clock(); } }
 
         public static string FilePath { get { return path ?? (path = Path.GetFullPath(Environment.GetEnvironmentVariable("LORVELIN_SERVER_FILE") ?? "playfab-server.json")); } }
@@ -65,10 +66,11 @@ namespace PlayFab.Internal
         }
         public static SeedData Seed { get { return seed ?? (seed = JsonSerializer.Deserialize<SeedData>(SeedText, Json)); } }
 
-        // Points the server at a fresh, empty state file (tests) and forgets the session.
+        // Points the server at a fresh, empty state file (tests), on the real clock, and forgets the session.
         public static void Reset(string file)
         {
             path = Path.GetFullPath(file);
+            Clock = RealClock;
             State = new ServerState();
             Session = null;
             Save();
