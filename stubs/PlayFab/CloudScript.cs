@@ -648,7 +648,7 @@ namespace PlayFab.Internal
             foreach (var id in Strings(S(p, "playerIds")))
             {
                 if (!TitleServer.State.Players.TryGetValue(id, out PlayerRecord pl)) continue;
-                pl.Data.Clear(); pl.ReadOnly.Clear(); pl.Stats.Clear(); pl.Items.Clear(); pl.RechargeFrom.Clear();
+                pl.Data.Clear(); pl.ReadOnly.Clear(); pl.Stats.Clear(); pl.Items.Clear(); pl.RechargeFrom.Clear(); pl.DisplayName = null;
                 foreach (var c in TitleServer.Seed.Currencies) pl.VC[c.Key] = c.Value.Initial;
                 foreach (var g in new[] { "emails_", "FriendsConfirm_", "FriendGift_" }) TitleServer.State.Groups.Remove(g + id);
             }
