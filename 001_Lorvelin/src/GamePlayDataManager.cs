@@ -20,12 +20,7 @@ public class GamePlayDataManager
 
 	public bool LoadData()
 	{
-		string text = MonoSingleton<ResourceManager>.instance.GetAssetDirectly<string>(filePath, true);
-		if (text == null)
-		{
-			TextAsset asset = Resources.Load<TextAsset>(filePath);
-			text = asset != null ? asset.text : null;
-		}
+		string text = MonoSingleton<ResourceManager>.instance.GetText(filePath);
 		bool loaded = text != null && Load(text);
 		if (!loaded)
 			Debug.LogError("GamePlayDataManager: " + filePath + " failed to load");

@@ -26,12 +26,7 @@ public class PVEDataManager
 
 	public bool LoadXml()
 	{
-		string text = MonoSingleton<ResourceManager>.instance.GetAssetDirectly<string>(filePath, true);
-		if (text == null)
-		{
-			TextAsset asset = Resources.Load<TextAsset>(filePath);
-			text = asset != null ? asset.text : null;
-		}
+		string text = MonoSingleton<ResourceManager>.instance.GetText(filePath);
 		bool loaded = text != null && Load(text);
 		if (!loaded)
 			Debug.LogError("PVEDataManager: " + filePath + " failed to load");

@@ -20,6 +20,17 @@ public class ResourceManager : MonoSingleton<ResourceManager>
     }
 
     /// <summary>
+    /// The cached text at path, else the bundled text asset's text, or null.
+    /// </summary>
+    public string GetText(string path)
+    {
+        string text = GetAssetDirectly<string>(path, true);
+        if (text != null) return text;
+        TextAsset asset = Resources.Load<TextAsset>(path);
+        return asset != null ? asset.text : null;
+    }
+
+    /// <summary>
     /// The cached asset, else (with fromResources) the bundled one, cached when keep is set.
     /// </summary>
     public T GetAsset<T>(string path, bool fromResources = true, bool keep = true) where T : UnityEngine.Object
