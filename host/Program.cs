@@ -24,8 +24,10 @@ public static class Program
                     var a = (rest ?? "").Split(' ', 2);
                     Headless.Type(a[0], a.Length > 1 ? a[1] : ""); Headless.Step(); break;
                 case "show": Console.Write(Headless.Show(rest)); break;
+                case "pause": Headless.Pause(true); Headless.Step(); break;
+                case "resume": Headless.Pause(false); Headless.Step(); break;
                 case "quit": Headless.Quit(); return 0;
-                default: Console.WriteLine("unknown command: " + p[0] + " (wait S, click PATH, type PATH TEXT, show [PATH], quit)"); break;
+                default: Console.WriteLine("unknown command: " + p[0] + " (wait S, click PATH, type PATH TEXT, show [PATH], pause, resume, quit)"); break;
             }
         }
         Headless.Quit();

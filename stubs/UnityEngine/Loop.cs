@@ -130,8 +130,16 @@ namespace UnityEngine
             EventSystems.EventSystem.current = null;
         }
 
-        // Sends OnApplicationQuit, as Unity does when the program ends.
-        public static void Quit() { foreach (var mb in Engine.Running().Where(m => m.go.Live)) Engine.Send(mb, "OnApplicationQuit"); }
+        // Sends OnApplicationQuit, then destroys every object (OnDisable, OnDestroy), as Unity does when the program ends.
+        public static void Quit()
+        {
+            foreach (var mb in Engine.Running().Where(m => m.go.Live)) Engine.Send(mb, "OnApplicationQuit");
+            foreach (var g in Engine.objects.Where(g => g.transform.p == null).ToList()) Engine.DestroyNow(g);
+            QuitRequested = true;
+        }
+
+        // Sends OnApplicationPause(true) when the app goes to the background, (false) when it comes back.
+        public static void Pause(bool pause) { foreach (var mb in Engine.Running().Where(m => m.go.Live)) Engine.Send(mb, "OnApplicationPause", pause); }
 
         // "Root/Child/..." from a scene root; activeOnly as GameObject.Find.
         public static GameObject FindByPath(string path, bool activeOnly = false)
