@@ -1,4 +1,4 @@
-// The state an AsyncOpResult carries; nothing in the game names a value of it.
+// The status of an AsyncOpResult, set by its SetStatus and read by its status property; it names no values.
 public enum E_Status
 {
 }

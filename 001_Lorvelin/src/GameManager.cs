@@ -64,8 +64,8 @@ public class GameManager : MonoSingleton<GameManager>
 
         AnalyticsLogger.instance.LogTimingEventStart("DurationLog", "PVEDataManager", "load pve xml data");
         PVEDataManager.instance.LoadXml();
-        EventDataManager.instance.LoadXML();
         AnalyticsLogger.instance.LogTimingEventEnd("DurationLog", "PVEDataManager", "load pve xml data");
+        EventDataManager.instance.LoadXML();
 
         AnalyticsLogger.instance.LogTimingEventStart("DurationLog", "BattleConfigs", "load battle config xml data");
         BattleConfigs.LoadXml();

@@ -728,7 +728,7 @@ public class PVPManager : MonoSingleton<PVPManager>
         {
             if (onFinishWorldMatch != null) onFinishWorldMatch(false, null, null, 0, 0);
         }
-        else if (onFinishWorldMatch != null) onFinishWorldMatch(true, wm.rivalId, wm.rivalNickName, wm.rivalDuelPoint, wm.rivalLevel ?? 1);
+        else if (onFinishWorldMatch != null) onFinishWorldMatch(true, wm.rivalId, wm.rivalNickName, wm.rivalDuelPoint, wm.rivalLevel.Value);
         LoadingManager.instance.HideLoading();
     }
 

@@ -20,12 +20,10 @@ public class ResourceManager : MonoSingleton<ResourceManager>
     }
 
     /// <summary>
-    /// The cached text at path, else the bundled text asset's text, or null.
+    /// The bundled text asset's text at path, or null.
     /// </summary>
     public string GetText(string path)
     {
-        string text = GetAssetDirectly<string>(path, true);
-        if (text != null) return text;
         TextAsset asset = Resources.Load<TextAsset>(path);
         return asset != null ? asset.text : null;
     }

@@ -7,7 +7,7 @@ public class LorvelinLevelUpTutorialTrigger {}
 public class ChapterReachStarTutorialTrigger {}
 public class ChapterBoxCoolingTutorialTrigger {}
 
-// Tutorial ids the code names.
+// Tutorial ids by name: AchievementLevel is the duel tutorial, whose completion shows the duel points on the player bar.
 public enum ETutorialId
 {
     AchievementLevel = 16,

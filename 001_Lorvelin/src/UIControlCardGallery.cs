@@ -150,7 +150,7 @@ public class UIControlCardGallery : MonoBehaviour, IEndDragHandler,IDragHandler
         MoveToCardByIndex(index, true);
     }
 
-    public void MoveToCardByIndex(int cardIndex, bool isLorvelin = true)
+    public void MoveToCardByIndex(int cardIndex, bool isLorvelin)
     {
         _currentCardIndex = cardIndex;
         // Card 3 sits at x = -680, which moves two card widths to the left.

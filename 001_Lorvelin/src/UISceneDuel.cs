@@ -141,7 +141,7 @@ public class UISceneDuel : MonoBehaviour
     }
 
     /// <summary>
-    /// Only checks gold and opens the match page; no gold is taken here.
+    /// Checks gold, opens the match page and starts a world match (PVPManager.WorldMatch); no gold is taken here.
     /// </summary>
     public void OnClickWorldMatch()
     {

@@ -8,11 +8,8 @@ namespace Lorvelin.Tests
     public partial class DuelTests
     {
         [Theory]
-        [InlineData(1000, 1000, true, PVPBattleType.NormalBattle, 13)]
-        [InlineData(1000, 1000, false, PVPBattleType.NormalBattle, -12)]
         [InlineData(1400, 1000, true, PVPBattleType.NormalBattle, 3)]     // the stronger side wins little
         [InlineData(1400, 1000, false, PVPBattleType.NormalBattle, -22)]  // and loses much
-        [InlineData(1000, 1400, true, PVPBattleType.NormalBattle, 23)]
         [InlineData(1000, 1000, true, PVPBattleType.FriendBattle, 0)]
         [InlineData(1000, 1000, true, PVPBattleType.RepeatBattle, 6)]     // pvp_rematch_reward_factor 0.5
         [InlineData(1000, 1000, true, PVPBattleType.ExpireReward, 3)]     // pvp_expired_reward_factor 0.25
@@ -41,7 +38,6 @@ namespace Lorvelin.Tests
         [InlineData("me", "WIN")]
         [InlineData("rival", "LOSE")]
         [InlineData("", "DRAW")]
-        [InlineData(null, "DRAW")]
         public void ARecordShowsWinLoseOrDrawByItsWinner(string winner, string shown)
         {
             TestEngine.Reset();

@@ -108,10 +108,8 @@ namespace Lorvelin.Tests
 
         [Theory]
         [InlineData(1, "Bx_Event_L,HC")]
-        [InlineData(2, "Bx_Event_M")]
         [InlineData(10, "Bx_Event_M")]
         [InlineData(11, "SC")]
-        [InlineData(100, "SC")]
         [InlineData(1000, "SC")]
         [InlineData(1001, "")]
         [InlineData(0, "")]

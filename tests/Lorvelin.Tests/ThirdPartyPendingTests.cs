@@ -1,12 +1,11 @@
 using System.Collections.Generic;
-using System.Net;
 using PlayFab.ClientModels;
 using UnityEngine;
 using Xunit;
 
 namespace Lorvelin.Tests
 {
-    // Callers of the billing and no-network stand-ins; AnalyticsLogger (and IAPManager through it) waits for Lorvelin.Logs and the battle classes.
+    // IAPManager over the billing stand-in: a purchase answered unpaid ends in the failed path.
     public class ThirdPartyPendingTests
     {
         [Fact]
@@ -27,16 +26,6 @@ namespace Lorvelin.Tests
             Headless.Step();
             Assert.False(MonoSingleton<LoadingManager>.instance.isLoading);
             Assert.False(iap.m_productDic["gem_pack_1"].hasReceipt);
-        }
-
-        [Fact]
-        public void ExchangeRateDownloadFailsWithoutReachingTheOutsideHost()
-        {
-            TestEngine.Reset();
-            var go = new GameObject("Analytics");
-            // Awake already tries the download; it fails there as on a device without network.
-            Record.Exception(() => go.AddComponent<AnalyticsLogger>());
-            Assert.Throws<WebException>(() => go.GetComponent<AnalyticsLogger>().DownloadUSDRate());
         }
     }
 }

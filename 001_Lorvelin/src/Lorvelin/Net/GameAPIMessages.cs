@@ -2,7 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using Lorvelin.Net;
 
-// Results that their decompiled-style Impls write global::.
+// The parameter and result classes of the game API calls that GameServerAPI.cs does not hold.
+// These five results stand in the global namespace: their interfaces and Impls name them with global::.
 public class GetAccountInfoResult : NetResult
 {
 	public AccountInfo		accountInfo		{get; internal set;}
