@@ -32,6 +32,17 @@ public static class SceneTable
             O("Canvas/UISceneLogin/Buttons/PlayFab", "Button"),
             O("Canvas/UISceneLogin", "UISceneLogin"),
         }).ToArray(),
+        // The older login scene the logout button loads: the login panel (username and password, register, guest) and guest mode.
+        ["login"] = Common.Concat(new[]
+        {
+            O("Canvas", "Canvas"),
+            O("Canvas/LoginPanel/LoginButton", "Button"),
+            O("Canvas/LoginPanel/registerButton", "Button"),
+            O("Canvas/LoginPanel/GuestButton", "Button"),
+            O("Canvas/LoginPanel", "LoginPanel"),
+            O("Canvas/GuestMode/GuestButton", "Button"),
+            O("Canvas/GuestMode", "GuestMode"),
+        }).ToArray(),
         ["MainScenes"] = Common.Concat(new[]
         {
             O("GameManager", "GameManager"),
@@ -165,6 +176,15 @@ public static class SceneTable
         ["UISceneLogin._btnLoginWithFacebook"] = At<UnityEngine.UI.Button>("Buttons/Facebook"),
         ["UISceneLogin._btnLoginWithDeviceId"] = At<UnityEngine.UI.Button>("Buttons/DeviceId"),
         ["UISceneLogin._btnLoginWithPlayFab"] = At<UnityEngine.UI.Button>("Buttons/PlayFab"),
+        // The login panel's buttons; its register toggle shows the e-mail field and the Register button.
+        ["LoginPanel.LoginButton"] = (Func<Component, object>)(c => c.transform.Find("LoginButton").gameObject),
+        ["LoginPanel.registerButton"] = (Func<Component, object>)(c => c.transform.Find("registerButton").gameObject),
+        ["LoginPanel.registerToggle"] = (Func<Component, object>)(c =>
+        {
+            var t = Kid(c.transform, "registerToggle").AddComponent<UnityEngine.UI.Toggle>();
+            t.onValueChanged.AddListener(on => { ((GameObject)Field(c, "emailObj")).SetActive(on); ((GameObject)Field(c, "registerButton")).SetActive(on); });
+            return t;
+        }),
         // The name dialog's portraits to choose from; it starts hidden (the top bar's portrait pushes it).
         ["UIDialogEditPlayerInfo._portraitList"] = (Func<Component, object>)(c => Enumerable.Range(1, 2).Select(i =>
         {
@@ -178,10 +198,13 @@ public static class SceneTable
         {
             var b = (UnityEngine.UI.Button)c;
             if (b.name == "BtnLogout") b.onClick.AddListener(b.GetComponent<SimpleQuit>().LogOut);
+            if (LoginCalls.TryGetValue(b.name, out var call)) b.onClick.AddListener(() => b.transform.parent.gameObject.SendMessage(call, SendMessageOptions.RequireReceiver));
             return b.onClick;
         }),
     };
 
+    // The login scene's buttons call their panel's method (persistent listeners), by the button's name.
+    static readonly Dictionary<string, string> LoginCalls = new Dictionary<string, string> { ["LoginButton"] = "OnClickLogin", ["registerButton"] = "OnClickRegister", ["GuestButton"] = "GuestLogin" };
     static Func<Component, object> At<T>(string path) where T : Component => c => c.transform.Find(path).GetComponent<T>();
     static object Field(object o, string name, object value = null)
     {

@@ -3,11 +3,11 @@ using UnityEngine;
 public class SimpleQuit : MonoBehaviour {
 
     /// <summary>
-    /// Logging out only loads the login scene here.
+    /// Logging out only loads the "login" scene here.
     /// </summary>
     public void LogOut()
     {
-        Application.LoadLevel("LoginScene");
+        Application.LoadLevel("login");
     }
 
     public void Quit()

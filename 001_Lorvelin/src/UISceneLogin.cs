@@ -203,6 +203,7 @@ public class UISceneLogin : MonoBehaviour
 	{
 		ChannelSDK.SetChannel("zenmerix");
 		
+		StopAllCoroutines();
 		_rtfButtons.gameObject.SetActive(false);
 		
 		ChannelSDK.current.Login(OnLoginSuccess, OnLoginCancel, OnLoginError);
@@ -212,6 +213,7 @@ public class UISceneLogin : MonoBehaviour
 	{
 		ChannelSDK.SetChannel("facebook");
 		
+		StopAllCoroutines();
 		_rtfButtons.gameObject.SetActive(false);
 		
 		ChannelSDK.current.Login(OnLoginSuccess, OnLoginCancel, OnLoginError);
@@ -221,6 +223,7 @@ public class UISceneLogin : MonoBehaviour
 	{
 		ChannelSDK.SetChannel("deviceid");
 
+		StopAllCoroutines();
 		_rtfButtons.gameObject.SetActive(false);
 
 		ChannelSDK.current.Login(OnLoginSuccess, OnLoginCancel, OnLoginError);
@@ -230,6 +233,7 @@ public class UISceneLogin : MonoBehaviour
 	{
 		ChannelSDK.SetChannel("playfab");
 
+		StopAllCoroutines();
 		_rtfButtons.gameObject.SetActive(false);
 
 		ChannelSDK.current.Login(OnLoginSuccess, OnLoginCancel, OnLoginError);
@@ -249,8 +253,6 @@ public class UISceneLogin : MonoBehaviour
 			nickname = string.Format("User{0}", user.internalId);
 		}
 
-		// The chosen channel's account replaces the automatic login.
-		StopAllCoroutines();
 		AccountInfo accountInfo = new AccountInfo();
 		accountInfo.userId = user.internalId;
 		StartCoroutine(StartInitPlayerProcess(accountInfo, user.username, user.password, nickname));

@@ -1,6 +1,7 @@
-// Stand-in for the Facebook SDK's FB, AccessToken and login result: no sign-in service; Init and LogInWithReadPermissions answer on a later frame and log in one local test user.
+// Stand-in for the Facebook SDK's FB, AccessToken and login result: no sign-in service; Init and LogInWithReadPermissions answer on a later frame and log in one local test user, whose token is kept between starts as the SDK keeps it.
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace Facebook.Unity
 {
@@ -18,7 +19,13 @@ namespace Facebook.Unity
 
     public class AccessToken
     {
-        public static AccessToken CurrentAccessToken { get; internal set; }
+        // Kept in the player's data folder (token and user id), so the next start is still logged in.
+        static string FilePath => Path.Combine(UnityEngine.Application.persistentDataPath, "facebook-token");
+        public static AccessToken CurrentAccessToken
+        {
+            get { if (!File.Exists(FilePath)) return null; var t = File.ReadAllLines(FilePath); return new AccessToken(t[0], t[1]); }
+            internal set { if (value == null) File.Delete(FilePath); else File.WriteAllLines(FilePath, new[] { value.TokenString, value.UserId }); }
+        }
         public string TokenString { get; }
         public string UserId { get; }
 

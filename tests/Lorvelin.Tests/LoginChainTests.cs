@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Lorvelin.Tests
 {
-    // Jobs 1-10 that wait for the login chain (AnalyticsLogger, the channels, the main menu): WelviNor account, linking, login panel.
+    // Jobs 1-10 that wait for the login chain (AnalyticsLogger, the channels, the main menu): WelviNor account, linking, login panel, a chosen channel, Facebook.
     public class LoginChainTests
     {
         const string UI = "WelviNorUI(Clone)/";
@@ -169,25 +169,56 @@ namespace Lorvelin.Tests
         }
 
         [Fact]
-        public void TheLoginPanelRegistersThenLogsInAndEntersTheMainScene_AndTheNextLoginFindsTheAccount()
+        public void TheLoginSceneRegistersAUserThatThenLogsInThroughItsPanel()
         {
-            new GameObject("LogManager").AddComponent<Lorvelin.Logs.LogManager>();
-            var panel = new GameObject("LoginPanel").AddComponent<LoginPanel>();
+            const string Panel = "Canvas/LoginPanel/";
             string name = NewName();
-            panel.username.text = name;
-            panel.password.text = "secret1";
-            panel.email.text = name + "@mail.example";
-            panel.OnClickRegister();
-            Assert.True(RunUntil(() => Application.loadedLevelName == "MainScenes"));
+            new GameObject("LogManager").AddComponent<Lorvelin.Logs.LogManager>();
+            Headless.LoadScene("login");
+            Headless.Step();
+            Headless.Click(Panel + "registerToggle");
+            Headless.Type(Panel + "username", name);
+            Headless.Type(Panel + "password", "secret1");
+            Headless.Type(Panel + "email", name + "@mail.example");
+            Headless.Click(Panel + "registerButton");
+            Assert.True(RunUntil(InMainMenu));
             string id = UserProfile.current.account.id;
             Assert.Equal(name, TitleServer.Player(id).Username);
 
-            panel = new GameObject("LoginPanel").AddComponent<LoginPanel>();
-            panel.username.text = name;
-            panel.password.text = "secret1";
-            panel.OnClickLogin();
-            Assert.True(RunUntil(() => UserProfile.current?.account.id == id && LoginRecordManager.instance.Load()?.username == name));
+            Headless.LoadScene("login");
+            Headless.Step();
+            Headless.Type(Panel + "username", name);
+            Headless.Type(Panel + "password", "secret1");
+            Headless.Click(Panel + "LoginButton");
+            Assert.True(RunUntil(InMainMenu));
+            Assert.Equal(id, UserProfile.current.account.id);
+            Assert.Equal(name, UserProfile.current.userInfo.nickname);
         }
 
+        [Fact]
+        public void AChosenChannelStopsTheAutomaticLogin_ACancelledOneShowsTheButtonsAgain()
+        {
+            Start();
+            Headless.Click("Canvas/UISceneLogin/Buttons/Playground");
+            Headless.Step();
+            Headless.Click("Canvas/UIDialogLogin/_btnClose");
+            Headless.Run(30);
+            Assert.Equal("LoginScene", Application.loadedLevelName);
+            Assert.True(Headless.FindByPath("Canvas/UISceneLogin/Buttons").activeSelf);
+        }
+
+        [Fact]
+        public void AFacebookLoginHoldsAcrossARestart()
+        {
+            Start();
+            Headless.Click("Canvas/UISceneLogin/Buttons/Facebook");
+            Assert.True(RunUntil(InMainMenu));
+            string id = UserProfile.current.account.id;
+            Headless.Reset();
+            SceneTable.Register();
+            Start();
+            Assert.True(RunUntil(InMainMenu));
+            Assert.Equal(id, UserProfile.current.account.id);
+        }
     }
 }

@@ -34,7 +34,7 @@ namespace Lorvelin.Tests
             Headless.Step();
             Headless.Click("UIManager/UISceneMainMenu/BtnLogout");
             Headless.Step();
-            Assert.Equal("LoginScene", Application.loadedLevelName);
+            Assert.Equal("login", Application.loadedLevelName);
         }
     }
 }
