@@ -1,5 +1,6 @@
 using Lorvelin.Net;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -83,14 +84,31 @@ public class UIControlMatchBattlePage : MonoBehaviour
     }
 
     /// <summary>
-    /// Fights the battle with the player's chosen team, as the lobby's fight button does.
+    /// Fights the battle with the player's chosen team and passive powers for one match's energy, as the lobby's
+    /// fight button does; short of energy, the buy-energy dialog opens instead.
     /// </summary>
     public static void Fight(PVPBattleInfo info, BotInfo bot)
     {
         AudioManager.Instance.PlaySFX("SFX_Button");
+        if (UserProfileManager.instance.energy < 1)
+        {
+            MonoSingleton<UIContextManager>.instance.Push(MonoSingleton<GameManager>.instance.uiDialogBuyEnergyVC.gameObject, AnalyticsLogger.EScreenType.DIALOG_BUY_ENERGY);
+            MonoSingleton<AnalyticsLogger>.instance.LogScreen(AnalyticsLogger.ENavActionType.CLICK_CURRENCY);
+            return;
+        }
+        int energy = 1;
+        GameConfig.TryGetValue("EnergyCostPerMatch", ref energy);
+        MonoSingleton<EnergyManager>.instance.UseEnergy(energy);
         MonoSingleton<LorvelinInBattle>.instance.SetLorvelinInBattleWithChoice();
         MonoSingleton<LorvelinInBattle>.instance.SaveEquip();
         info.attackerDobbles.AddRange(MonoSingleton<LorvelinInBattle>.instance.GetLorvelinInBattleID());
+        var powers = MonoSingleton<LorvelinDataManager>.instance;
+        foreach (int id in MonoSingleton<LorvelinInBattle>.instance.GetLorvelinInBattleSkillID())
+        {
+            LorvelinSkillProperty skill;
+            if (powers.lorvelinPowerUpDictionary.TryGetValue(new Skill_ID_Level { id = id, level = 1 }, out skill) && skill.skillType != LorvelinSkill.ESkillType.ACTIVE)
+                info.attackerPowers.Add(powers.lorvelinPowerDictionary.First(p => p.Value == id).Key);
+        }
         BattleManager.Instance.battleData = PVPDataManager.instance.GetInfoByGameId(info.gameId);
         MonoSingleton<GameManager>.instance.battleSession.SetActive(true);
         MonoSingleton<PVPManager>.instance.StartCoroutine(MonoSingleton<PVPManager>.instance.StartBattle(info, bot));

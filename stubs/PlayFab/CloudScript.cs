@@ -89,7 +89,17 @@ namespace PlayFab.Internal
         static string Name(PlayerRecord p) { string n; return p.Data.TryGetValue("NickName", out n) ? n : p.DisplayName ?? ""; }
         static int Stat(PlayerRecord p, string s, int def = 0) { int v; return p.Stats.TryGetValue(s, out v) ? v : def; }
         static int DuelPoint(PlayerRecord p) { return Stat(p, "DuelPoint", (int)Rules["DuelPointStart"]); }
-        static void SetDuelPoint(PlayerRecord p, int v) { p.Stats["DuelPoint"] = p.Stats["PVPRankGold"] = Math.Max(0, v); }
+        // Duel points, then each ranked player's league ladder (gold, silver, bronze) by the PlayerRank bands of the game's PVPReward.
+        static void SetDuelPoint(PlayerRecord p, int v)
+        {
+            p.Stats["DuelPoint"] = Math.Max(0, v);
+            var bands = System.Xml.Linq.XDocument.Parse(UnityEngine.Resources.Load<UnityEngine.TextAsset>("PVPReward").text).Root.Elements().Select(e => (int)e.Element("PlayerRank")).ToList();
+            string[] leagues = { "PVPRankGold", "PVPRankSilver", "PVPRankBronze" };
+            var ranked = TitleServer.State.Players.Values.Where(x => x.Stats.ContainsKey("DuelPoint")).OrderByDescending(x => x.Stats["DuelPoint"]).ToList();
+            for (int r = 0; r < ranked.Count; r++)
+                for (int i = 0; i < leagues.Length; i++)
+                    if (i == bands.FindIndex(b => r < b)) ranked[r].Stats[leagues[i]] = ranked[r].Stats["DuelPoint"]; else ranked[r].Stats.Remove(leagues[i]);
+        }
         static int Num(Dictionary<string, string> d, string key, int def = 0) { string v; int n; return d.TryGetValue(key, out v) && int.TryParse(v, out n) ? n : def; }
         static int Level(PlayerRecord p) { return Num(p.ReadOnly, "Level", 1); }
 

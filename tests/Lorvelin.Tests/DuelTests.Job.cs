@@ -128,7 +128,7 @@ namespace Lorvelin.Tests
         }
 
         [Fact]
-        public void AWorldMatchChallengesTheOtherAccountWhichAnswersItThenTheLadderRanksBoth()
+        public void AWorldMatchChallengesTheOtherAccountWhichAnswersItThenTheLeaderTopsTheGoldLadder()
         {
             TitleServer.Reset(Path.Combine(Path.GetTempPath(), "duel-pvp-test-" + Environment.ProcessId + ".json"));
             string rival = StartAs("duel-rival");
@@ -156,8 +156,7 @@ namespace Lorvelin.Tests
             Headless.Run(2);
             var ladder = MonoSingleton<GameManager>.instance.uiDialogDuelRankingVC.transform.Find("_rtfContent");
             var rows = Enumerable.Range(0, ladder.childCount).Select(i => ladder.GetChild(i).name).ToArray();
-            Assert.Equal(new[] { me, rival }.OrderBy(id => id), rows.OrderBy(id => id));
-            Assert.True(TitleServer.Player(rows[0]).Stats["DuelPoint"] >= TitleServer.Player(rows[1]).Stats["DuelPoint"], answered.attackerScore + ":" + answered.defenderScore);
+            Assert.Equal(new[] { TitleServer.Player(me).Stats["DuelPoint"] > TitleServer.Player(rival).Stats["DuelPoint"] ? me : rival }, rows);    // gold: rank 1
 
             // The record in the lobby's history rematches the same rival.
             Assert.True(Headless.Click("GameManager/uiDialogDuelRankingVC/_btnClose"));
@@ -165,6 +164,49 @@ namespace Lorvelin.Tests
             var again = FightToResult("GameManager/uiDialogDuelGameResultVC/" + MonoSingleton<GameManager>.instance.uiDialogDuelGameResultVC.transform.GetChild(0).name + "/_btnRematch");
             Assert.Equal(new[] { rival, me }, new[] { again.attackerId, again.defenderId });
             Assert.Equal(PVPBattleType.RepeatBattle, again.BattleType);
+        }
+
+        [Fact]
+        public void EachPlayerIsOnTheLeagueLadderOfTheirRankBand()
+        {
+            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "duel-league-test-" + Environment.ProcessId + ".json"));
+            string first = StartAs("duel-first"), second = StartAs("duel-second");
+            TitleServer.Run(() => TitleServer.Player(first).Stats["DuelPoint"] = TitleServer.Player(second).Stats["DuelPoint"] + 50);
+            string third = StartAs("duel-third");    // a new player's points rank all three: PVPReward's bands 1, 10, 100
+            Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnDuel"));
+            Headless.Run(3);
+            Assert.True(Headless.Click("UIManager/UISceneDuel/_btnDuelRankBoard"));
+            Headless.Run(2);
+            var ladder = MonoSingleton<GameManager>.instance.uiDialogDuelRankingVC.transform.Find("_rtfContent");
+            Func<string[]> rows = () => Enumerable.Range(0, ladder.childCount).Select(i => ladder.GetChild(i).name).ToArray();
+            Assert.Equal(new[] { first }, rows());
+            Assert.True(Headless.Click("GameManager/uiDialogDuelRankingVC/_btnSilver"));
+            Headless.Run(2);
+            Assert.Equal(new[] { second, third }, rows());
+        }
+
+        [Fact]
+        public void AMatchedRivalCostsOneEnergyAndGetsThePassivePowersWithoutEnergyTheBuyDialogOpens()
+        {
+            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "duel-energy-test-" + Environment.ProcessId + ".json"));
+            StartAs("duel-rival");
+            StartAs("duel-me");
+            UserProfile.current.gameInfo.lorvelinInfos["Lorvelin_1"] = new LorvelinInfo("Lorvelin_1", 1);
+            UserProfile.current.gameInfo.powerInfos["Power_1"] = new PowerInfo("Power_1");    // passive, equipped as the first power
+            MonoSingleton<LorvelinDataManager>.instance.UpdateConfig();
+            Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnDuel"));
+            Headless.Run(3);
+            Assert.True(Headless.Click("UIManager/UISceneDuel/_btnWorldMatch"));
+            Headless.Run(2);
+            UserProfile.current.gameInfo.energy = 0;
+            Assert.True(Headless.Click("UIManager/UISceneDuel/uiControlMatchBattlePage/_btnFight"));
+            Assert.True(Headless.FindByPath("UIManager/DialogContainer/UIDialogBuyEnergy").activeSelf);
+            Assert.False(MonoSingleton<GameManager>.instance.battleSession.activeSelf);
+
+            UserProfile.current.gameInfo.energy = 1;
+            Assert.True(Headless.Click("UIManager/UISceneDuel/uiControlMatchBattlePage/_btnFight"));
+            Assert.Equal(0, UserProfile.current.gameInfo.energy);
+            Assert.Equal(new[] { "Power_1" }, MonoSingleton<PVPManager>.instance._info.attackerPowers);
         }
 
         [Fact]
