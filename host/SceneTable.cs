@@ -265,6 +265,8 @@ public static class SceneTable
         ["UIDialogDuelResult_Lose"] = g => { Add("UIDialogDuelResultLose")(g); Fill(g, "UIDialogDuelResultLose", "_imgOwnSkills", "_txtOwnSkillLevels", "_goOwnSkillLevels", "_imgRivalSkills", "_txtRivalSkillLevels", "_gameObjRivalSkillLevels"); },
         ["UIDialogDuelResult_Unknown"] = g => { Add("UIDialogDuelResultUnknown")(g); Fill(g, "UIDialogDuelResultUnknown", "_imgOwnSkills", "_txtOwnSkillLevels", "_gameObjOwnSkillLevels"); },
         ["UIDialogDuelReward"] = g => Add("UIRewardCell")(g.transform.Find("_goRewardCell").gameObject),
+        // The daily solo reward dialog's rank sprites, one for each band of the reward table.
+        ["UIDialogDailySoloReward"] = g => Set(g, "UIDialogDailySoloReward", "_spRankList", Enumerable.Range(1, 4).Select(i => Resources.Load<Sprite>("_spRankList" + i)).ToList()),
         // The friends screen: its class, and a tab button for each of its three panels (only the first shown).
         ["UISceneFriend"] = g =>
         {

@@ -25,12 +25,11 @@ public class DailySoloEventController : MonoSingleton<DailySoloEventController>
 		dataState = EDataState.LOADING;
 		var param = new RefreshDailySoloInfoParameter();
 		DailySoloRewardTemplateInfo info;
-		// The tier bounds are asked for by leaderboard position (rank - 1).
 		if (EventDataManager.instance.TryGetDailySoloRewardInfo(dailySoloTimeSlot, out info))
 		{
 			foreach (int rank in info.ranks)
 			{
-				param.ranks.Add(rank - 1);
+				param.ranks.Add(rank);
 			}
 		}
 		var result = MonoSingleton<NetworkManager>.instance.SendMessage<IRefreshDailySoloInfoAPI, RefreshDailySoloInfoParameter, RefreshDailySoloInfoResult>(param);

@@ -114,7 +114,9 @@ public class UIManagerForBattle : MonoBehaviour
 		DailySoloEventController controller = MonoSingleton<DailySoloEventController>.instance;
 		var solo = new GameDailySoloResult(result) { isWin = result.isWin, scoreToBeat = controller.GetCurrScoreToBeat(), yourOwnBestScore = controller.dailySoloOwnRankInfo.score };
 		var param = new RefreshDailySoloInfoParameter { score = result.gameScoreResult.totalScore };
-		yield return StartCoroutine(MonoSingleton<NetworkManager>.instance.SendMessage<IRefreshDailySoloInfoAPI, RefreshDailySoloInfoParameter, RefreshDailySoloInfoResult>(param));
+		var sent = MonoSingleton<NetworkManager>.instance.SendMessage<IRefreshDailySoloInfoAPI, RefreshDailySoloInfoParameter, RefreshDailySoloInfoResult>(param);
+		yield return StartCoroutine(sent);
+		if (!sent.hasError) controller.dailySoloOwnRankInfo = sent.result.userRankInfo ?? controller.dailySoloOwnRankInfo;
 		GameManager gm = MonoSingleton<GameManager>.instance;
 		UIDialogDailySoloResult dialog = gm.uiDialogDailySoloResult;
 		dialog.onClickTryAgain = BackToEvent;

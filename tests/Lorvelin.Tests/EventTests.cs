@@ -31,14 +31,15 @@ namespace Lorvelin.Tests
             int score = TitleServer.Run(() => TitleServer.Player(me).Stats["DailyIntervalChallengePoint"]);
             Assert.Equal($"{score:n0}", result.transform.Find("_txtResultScore").GetComponent<UnityEngine.UI.Text>().text);
 
-            Assert.True(Headless.Click("GameManager/uiDialogDailySoloResult/_btnClose"));
-            Headless.Run(3);
-            Assert.True(Headless.Click("UIManager/UISceneEventDailySolo/_btnLeaderBoard"));
+            Assert.True(Headless.Click("GameManager/uiDialogDailySoloResult/_btnLeaderBoard"));
             Headless.Run(2);
             var first = Headless.FindByPath("GameManager/uiDialogEventRankingVC/mainContentRect").transform.GetChild(0);
-            Assert.Equal(score.ToString(), first.Find("_txtValue").GetComponent<UnityEngine.UI.Text>().text);
+            var own = Headless.FindByPath("GameManager/uiDialogEventRankingVC/_ownrankCell").transform;
+            Assert.Equal(new[] { score + "", "1", score + "" }, new[] { first.Find("_txtValue"), own.Find("_txtRank"), own.Find("_txtValue") }.Select(t => t.GetComponent<UnityEngine.UI.Text>().text));
 
             Assert.True(Headless.Click("GameManager/uiDialogEventRankingVC/_btnClose"));
+            Assert.True(Headless.Click("GameManager/uiDialogDailySoloResult/_btnClose"));
+            Headless.Run(3);
             Assert.True(Headless.Click("UIManager/UISceneEventDailySolo/_uiFooter/_btnOK"));
             Headless.Run(3);
             Assert.True(Headless.FindByPath("UIManager/DialogContainer/UIDialogBuyEnergy").activeSelf);
@@ -88,6 +89,7 @@ namespace Lorvelin.Tests
             Assert.True(EventDataManager.instance.TryGetBattleData(mission.battleId, out BattleData battle));
             Assert.Equal(500, c.GetCurrScoreToBeat());
             Assert.Equal(1, c.dailySoloOwnRankInfo.rank);
+            Assert.Equal(500, c.dailySoloUserRanksDic[1].score);    // the top tier's score to beat
             Assert.Equal((now / 86400000L + 1) * 86400000L, c.dailySoloNextTime);
 
             Run(c.InitRankInfo(1, 10));
@@ -104,6 +106,32 @@ namespace Lorvelin.Tests
             Run(c.StartGetReward(mail, true, UIControlBox.EBoxType.Normal));
             Assert.True(mail.picked);
             Assert.Equal(50, UserProfile.current.gameInfo.gem - hc);   // rank 1: HC 50 and the big event box
+        }
+
+        [Fact]
+        public void TheNextDayTheSecondRankClaimsItsRewardFromTheEventScreen()
+        {
+            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "event-claim-test-" + Environment.ProcessId + ".json"));
+            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            TitleServer.Clock = () => now;
+            try
+            {
+                string me = DuelTests.StartAs("event-me");
+                Player("Ada", 500);
+                TitleServer.Run(() => TitleServer.Player(me).Stats["DailyIntervalChallengePoint"] = 300);
+                now += 86400000L;
+                DuelTests.StartAs("event-me");
+                UserProfile.current.gameInfo.pveProgressInfos[1031] = new PVEProgressInfo { missionId = 1031 };
+                Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnEvents"));
+                Headless.Run(3);
+                Assert.True(Headless.Click("GameManager/uisceneEventMainVC/_uiFooter/_btnEnter"));    // Claim
+                Headless.Run(2);
+                Assert.True(Headless.Click("UIManager/DialogContainer/UIDialogDailySoloReward(Clone)/_btnCollect"));
+                Headless.Run(3);
+                Assert.Contains(UserProfile.current.gameInfo.mailInfos.Values, m => m.type == (int)MailType.DAILYSOLO && m.picked);
+                Assert.Contains(TitleServer.Player(me).Items, i => i.ItemId == "Bx_Event_M");
+            }
+            finally { TitleServer.Clock = () => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
         }
 
         [Theory]
