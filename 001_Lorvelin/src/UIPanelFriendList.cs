@@ -131,6 +131,11 @@ public class UIPanelFriendList : MonoBehaviour {
     void OnFinishGetGift(ErrorCode errorCode, int sendCount, int receiveCount, string id) {
         if (errorCode != ErrorCode.Success) return;
         _txtReceiveCount.text = receiveCount.ToString();
+        // The gift's energy is added on the server: the device takes the server's total and keeps it.
+        NetworkManager.instance.SendMessage<IGetEnergyAPI, GetEnergyParameter, GetEnergyResult>(new GetEnergyParameter(), r => {
+            UserProfileManager.instance.UpdateEnergy(r.energy);
+            UserProfileManager.instance.Save();
+        });
         _cells.Where(s => s.friendInfo.internalId == id).ToList().ForEach(s => s.GiftState = SendState(s));
     }
 

@@ -166,12 +166,22 @@ namespace PlayFab.Internal
             return r;
         }
 
+        // A box drops the seed's gold and, as the game's RewardBox template (GamePlayData) says, its dropItemNum cards (else the seed's
+        // count) and, at lorvelinDropRate / powerDropRate, a character / power of the card rows that the player does not own yet.
         static List<KeyValuePair<string, int>> RollBox(string boxId)
         {
             var box = Rules["Boxes"].Keys.Contains(boxId) ? Rules["Boxes"][boxId] : Rules["Boxes"]["default"];
             var cards = Rules["Cards"];
+            var data = System.Xml.Linq.XDocument.Parse(UnityEngine.Resources.Load<UnityEngine.TextAsset>("GamePlayData").text).Root.Elements().ToList();
+            var template = data.FirstOrDefault(e => e.Name == "RewardBox" && (string)e.Attribute("id") == boxId);
             var items = new List<KeyValuePair<string, int>> { new KeyValuePair<string, int>("gacha_gold", Rng.Next((int)box["Gold"][0], (int)box["Gold"][1] + 1)) };
-            for (int i = 0; i < (int)box["Cards"]; i++) items.Add(new KeyValuePair<string, int>((string)cards[Rng.Next(cards.Count)], 1));
+            for (int i = 0; i < (template == null ? (int)box["Cards"] : (int)template.Attribute("dropItemNum")); i++) items.Add(new KeyValuePair<string, int>((string)cards[Rng.Next(cards.Count)], 1));
+            foreach (var (kind, key) in new[] { ("Lorvelin", "LorvelinCharacters"), ("Power", "Powers") })
+            {
+                var owned = Get(Me.ReadOnly, key);
+                var lacking = data.Where(e => e.Name == kind + "Card").Select(e => (string)e.Attribute(kind.ToLower() + "Id")).Where(id => !owned.Keys.Contains(id)).ToList();
+                if (template != null && lacking.Count > 0 && Rng.NextDouble() < (double)template.Attribute(kind.ToLower() + "DropRate")) items.Add(new KeyValuePair<string, int>(lacking[Rng.Next(lacking.Count)], 1));
+            }
             return items.GroupBy(i => i.Key).Select(g => new KeyValuePair<string, int>(g.Key, g.Sum(i => i.Value))).ToList();
         }
 

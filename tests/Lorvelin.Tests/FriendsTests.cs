@@ -138,19 +138,41 @@ namespace Lorvelin.Tests
             Assert.Equal(new[] { a }, requests);
         }
 
-        [Fact]
-        public void AGiftGoesOnceADayAndIsTakenOnce()
+        // Ada asks Bryn, who agrees and stays logged in; answers their ids.
+        (string, string) Befriend()
         {
             string b = Login("dev-b", "Bryn"), a = Login("dev-a", "Ada");
             Do(fm.RunAddFriend(b));
             Login("dev-b", "Bryn");
             Do(fm.RunAgreeRequest(a));
+            return (a, b);
+        }
+
+        [Fact]
+        public void AGiftGoesOnceADayAndIsTakenOnce()
+        {
+            var (a, b) = Befriend();
             Assert.Equal(ErrorCode.None, Do(fm.RunSendGift(a)));
             Assert.Equal(ErrorCode.SentRequestFriendAmountExceed, Do(fm.RunSendGift(a)));
             Login("dev-a", "Ada");
             Assert.Equal(ErrorCode.None, Do(fm.RunGetGift(b)));
             Assert.Equal(1, received);
             Assert.Equal(ErrorCode.InvalidParams, Do(fm.RunGetGift(b)));
+        }
+
+        [Fact]
+        public void ACollectedGiftsEnergyShowsAndIsKeptAfterARestart()
+        {
+            Do(fm.RunSendGift(Befriend().Item1));
+            // Ada starts the game on her device, takes the gift on the friends screen, and starts it again.
+            Environment.SetEnvironmentVariable("LORVELIN_DEVICE_ID", "dev-a");
+            Headless.LoadScene("LoginScene"); Headless.Run(10);
+            Headless.Click("UIManager/UISceneMainMenu/_btnFriend"); Headless.Run(3);
+            Headless.Click("UIContextManager/UISceneFriend(Clone)/uiPanelFriends/_rtfContent/UIControlFriendCell(Clone)/_btnGetGift"); Headless.Run(3);
+            Assert.Contains("_txtEnergy [Text \"6\"]", Headless.Show("UIManager/UIControlPlayerInfo"));
+            Headless.Reset(); SceneTable.Register();
+            Headless.LoadScene("LoginScene"); Headless.Run(10);
+            Assert.Equal((6, 6), (UserProfile.current.gameInfo.energy, TitleServer.Run(() => TitleServer.Me.VC["AP"])));
         }
 
         [Fact]

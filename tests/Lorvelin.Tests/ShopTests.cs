@@ -73,7 +73,7 @@ namespace Lorvelin.Tests
             Headless.Click(Shop + "/_boxContainer/UIControlBoxItem(Clone)/_buyBtn"); Headless.Run(1);
             Headless.Click(Dialogs + "/DialogBuyBox(Clone)/_btnBuy"); Headless.Run(8);
             Assert.Contains("uiControlCardItemPrefab(Clone)", Headless.Show(Dialogs + "/UISceneOpenBox(Clone)/_tfItemContainer"));
-            // The seed's silver box holds three cards.
+            // The silver box's template drops three cards.
             Assert.Equal(3, TitleServer.Run(() => TitleServer.Me.Items.Sum(i => i.Uses ?? 0)));
             Assert.Equal(3, UserProfile.current.gameInfo.inventoryItems.Values.Where(i => i.id.Contains("Card")).Sum(i => i.count));
         }
@@ -129,6 +129,19 @@ namespace Lorvelin.Tests
             // Level 1 to 2 costs 100 gold and 2 cards.
             Assert.Equal(("400", 400), (Text(Bar + "/_txtGold"), Server("SC")));
             Assert.Equal((2, 0), TitleServer.Run(() => ((int)LitJson.JsonMapper.ToObject(TitleServer.Me.ReadOnly["LorvelinCharacters"])["Lorvelin_1"]["level"], TitleServer.Me.Items.Count)));
+        }
+
+        [Fact]
+        public void ACharacterFromAnOpenedBoxIsUnlockedAndItsLevelUpHoldsOnTheServer()
+        {
+            // Boxes held are opened at login: sixty gold boxes (a lacking character each at the template's 0.4, six cards) hand out Lorvelin_1 and its cards.
+            TitleServer.Run(() => TitleServer.GrantItem(TitleServer.Me, "Bx_Store_Gold", 60));
+            TestEngine.Boot("LoginScene");
+            Headless.Run(60);
+            Assert.Equal(1, UserProfile.current.gameInfo.lorvelinInfos["Lorvelin_1"].level);
+            Headless.Click("UIManager/UISceneMainMenu/_btnCollections"); Headless.Run(3);
+            Headless.Click(Lorvelin + "/_btnLevelUp"); Headless.Run(5);
+            Assert.Equal(2, TitleServer.Run(() => (int)LitJson.JsonMapper.ToObject(TitleServer.Me.ReadOnly["LorvelinCharacters"])["Lorvelin_1"]["level"]));
         }
 
         [Fact]
