@@ -39,6 +39,7 @@ public static class SceneTable
             O("GameManager/uiDialogDuelRankingVC", "UIDialogDuelRanking"),
             O("GameManager/uiDialogDuelRankingVC/_uiPWWRanking", "UIDialogPWWRanking"),
             O("GameManager/uisceneEventMainVC", "UISceneEvent"),
+            O("GameManager/uiSceneSelectPowerVC", "UISceneSelectPower"),
             O("GameManager/uiDialogEventRankingVC", "UIDialogEventsRanking"),
             O("GameManager/uiDialogDailySoloResult", "UIDialogDailySoloResult"),
             O("LorvelinDataManager", "LorvelinDataManager"),
@@ -130,6 +131,8 @@ public static class SceneTable
         ["UIPanelPower._listLevelUpTxt"] = Many("_listLevelUpTxt", 3),
         ["UIPanelLorvelin._levelBar"] = Own("_levelBar", "UIControlLevelUpBar"),
         ["UIPanelPower._levelBar"] = Own("_levelBar", "UIControlLevelUpBar"),
+        // The chosen powers' two slots.
+        ["UISceneSelectPower._selectedPowerList"] = Many("_selectedPowerList", 2),
         // Footers that are the screen's own part, not another screen's.
         ["UISceneEventDailySolo._uiFooter"] = Footer("_uiFooter"),
         ["UISceneEvent._uiFooter"] = Footer("_uiFooter"),
@@ -205,6 +208,11 @@ public static class SceneTable
         var hint = Kid(f.transform, "_lorvelinLevelUpPrompt").AddComponent<UnityEngine.UI.Image>();
         hint.gameObject.SetActive(false);
         Set(f, "_lorvelinLevelUpPrompt", hint);
+        // Its own character slot and its power slots 0 and 1.
+        Set(f, "_chooseCharacterItem", Own("_chooseCharacterItem", "UIControlPrepareBattleCharacterItem")(f));
+        var powers = (Array)Many("_choosePowerItem", 2)(f);
+        Field(powers.GetValue(1), "_slotIndex", 1);
+        Set(f, "_choosePowerItem", powers);
         return f;
     };
     static object Hide(Component c) { c.gameObject.SetActive(false); return null; }
@@ -256,6 +264,8 @@ public static class SceneTable
         // A goal's row in the battle: its icon and its count.
         ["Prefabs/LootItem"] = g => { Kid(g.transform, "icon").AddComponent<UnityEngine.UI.Image>(); Kid(g.transform, "count").AddComponent<UnityEngine.UI.Text>(); },
         ["UIControlLevelItem"] = g => Fill(g, "UIControlLevelItem", "_imgStars"),
+        // A power's cast effect is a particle system.
+        ["VFX_Power_1001"] = Vfx, ["VFX_Power_1005"] = Vfx, ["VFX_Power_2001"] = Vfx, ["VFX_Power_2002"] = Vfx,
         ["Prefabs/UIStoryDisplay"] = g => g.AddComponent<StoryButtons>(),
         ["UIControlDuelRecordItem"] = Add("UIControlDuelBattleCell"),
         ["UIControlRankingCell"] = Add("UIControlDuelRankCell"),
@@ -296,6 +306,7 @@ public static class SceneTable
             var ends = Enumerable.Range(0, 9).Select(i => (RectTransform)Kid(g.transform, "_rtfEnd" + i).transform).ToList();
             Set(g, "UISceneOpenBox", "_rtfFlyEndList", ends.Take(4).ToList()); Set(g, "UISceneOpenBox", "_rtfSpecialEndList", ends.Skip(4).ToList()); Set(g, "UISceneOpenBox", "_rtfAllEndList", ends); },
     };
+    static void Vfx(GameObject g) => g.AddComponent<ParticleSystem>();
     static Action<GameObject> Add(string component) => g => { var t = Class(component); if (t != null) g.AddComponent(t); };
 
     // Game classes are named, not referenced, here: the start builds while some of them are still out of the game build.

@@ -186,6 +186,14 @@ public class CardController : MonoBehaviour
 		result.gameplayEliminationStep++;
 		result.gameplayComboStorage[eliminateSymbolNum] = result.gameplayComboStorage.TryGetValue(eliminateSymbolNum, out int times) ? times + 1 : 1;
 		result.gameplayComboMax = Mathf.Max(result.gameplayComboMax, eliminateSymbolNum);
+		// A COMBO goal counts matches of at least combType symbols, an ITEM goal the items a match finds (at generatePercent).
+		foreach (KeyValuePair<EExtraGoal, Object> goal in TheBattleData.extraGoalDic)
+		{
+			GoalData goalData = (GoalData)goal.Value;
+			if (goal.Key == EExtraGoal.COMBO ? eliminateSymbolNum < goalData.combType : Random.value >= goalData.generatePercent) continue;
+			goalData.currentCount++;
+			EventDispatcher.Instance.DispatchEvent(goal.Key == EExtraGoal.COMBO ? "FlyGoalComboCompleteEvent" : "FlyGoalItemCompleteEvent", goalData);
+		}
 
 		battle.scoreManager.CalculateScore(eliminateSymbolList, isFurying, isFurying ? battle.furyModeController.needEliminatedNum : 0, isGoldenFinger);
 		cardStateController.currentState = CardStateController.CardStates.CLEAR_MATCHED_SYMBOLS_BEGIN;

@@ -122,7 +122,7 @@ public class LorvelinGameModeStepByStep : LorvelinGameMode
 
     private void OneTurnComplete()
     {
-        if (isWaitingGameEnd)
+        if (isWaitingGameEnd && gameModeState == EGameModeState.PLAYING)
         {
             FinishGameMode();
         }

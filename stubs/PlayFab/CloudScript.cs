@@ -221,8 +221,13 @@ namespace PlayFab.Internal
             if (a.Keys.Contains("PVEProgressInfo") && a["PVEProgressInfo"] != null)
             {
                 var progress = Get(me.ReadOnly, "PVEProgressInfo");
+                // Missions cleared for the first time get their first-clear items here (the client syncs its gold itself).
+                var firsts = a["PVEProgressInfo"].Keys.Where(k => I(a["PVEProgressInfo"][k], "starRecord") > 0 && (!progress.Keys.Contains(k) || I(progress[k], "starRecord") == 0))
+                    .Select(k => S(a["PVEProgressInfo"][k], "missionId")).ToList();
                 foreach (var k in a["PVEProgressInfo"].Keys) progress[k] = a["PVEProgressInfo"][k];
                 Put(me.ReadOnly, "PVEProgressInfo", progress);
+                me.ReadOnly["PVEFirstClears"] = string.Join(",", firsts);
+                foreach (var id in firsts) Grant(me, MissionRows(id, true).Where(i => !TitleServer.Seed.Currencies.ContainsKey(i.Key)).ToList());
             }
             var act = d.Keys.Contains("Actives") ? d["Actives"] : Obj();
             foreach (var k in new[] { "LorvelinCharacters", "Powers", "Symbols" })
@@ -293,9 +298,26 @@ namespace PlayFab.Internal
             return Obj("playerId", me.Id, "nexttime", tomorrow, "mailInfo", mail);
         }
 
+        // A mission's reward as the game's PVEBasic table gives it (PVEDataManager.GenerateMissionReward): its chapter's
+        // Reward rows, then its own, by first-clear or later amount, those above zero.
+        static List<KeyValuePair<string, int>> MissionRows(string missionId, bool first)
+        {
+            var rows = new Dictionary<string, int>();
+            var mission = System.Xml.Linq.XDocument.Parse(UnityEngine.Resources.Load<UnityEngine.TextAsset>("PVEBasic").text).Descendants("Mission")
+                .FirstOrDefault(m => (string)m.Attribute("missionId") == missionId);
+            if (mission != null) foreach (var r in mission.Parent.Elements("Reward").Concat(mission.Elements("Reward"))) rows[(string)r.Attribute("Item")] = (int)r.Attribute(first ? "First" : "Repeat");
+            return rows.Where(r => r.Value > 0).ToList();
+        }
+
+        // The video's extra gold for a cleared mission: its gold, the first-clear amount when the last synced progress cleared it first.
         static JsonData MissionReward(JsonData p)
         {
-            var mail = Mail(Me, "emails", PickReward, "system", "PVE_" + S(p, "pveCompleteChapterId"), Items(Rules["MissionReward"]));
+            var me = Me;
+            string id = S(p, "pveMissionId") ?? "";
+            var progress = Get(me.ReadOnly, "PVEProgressInfo");
+            if (!progress.Keys.Any(k => S(progress[k], "missionId") == id && I(progress[k], "starRecord") > 0)) throw new GameError((int)PlayFabErrorCode.InvalidParams, "Mission not cleared: " + id);
+            bool first = me.ReadOnly.TryGetValue("PVEFirstClears", out string firsts) && firsts.Split(',').Contains(id);
+            var mail = Mail(me, "emails", PickReward, "system", "PVE_" + S(p, "pveCompleteChapterId"), MissionRows(id, first).Where(i => i.Key == "SC").ToList());
             return Obj((string)mail["uniqueKey"], mail);
         }
 

@@ -17,14 +17,7 @@ namespace Lorvelin.Tests
         // as the level page starts it, its intro story skipped and the 3-2-1 countdown run.
         internal static void StartMission(int missionId, Action<BattleData> tweak = null)
         {
-            TestEngine.Reset();
-            UnityEngine.Random.seed = 1;
-            UserProfileManager.instance.Initialize("BattleTests");
-            UserProfile.current = UserProfileManager.instance.CreateDefaultProfile();
-            new GameObject("AudioManager").AddComponent<AudioManager>();
-            MonoSingleton<Lorvelin.Net.NetworkManager>.instance.offline = true;
-            Headless.LoadScene("MainScenes");
-            Headless.Step();
+            NewPlayer();
             battle.battleData = PVEDataManager.instance.chapterList.SelectMany(c => c).First(b => b.missionId == missionId);
             if (tweak != null) tweak(battle.battleData = (BattleData)Clone.Invoke(battle.battleData, null));
             MonoSingleton<GameManager>.instance.battleSession.SetActive(true);
@@ -33,6 +26,20 @@ namespace Lorvelin.Tests
             Headless.Step();
             UnityEngine.Object.FindObjectOfType<UIStoryDisplay>()?.OnSkip();
             Headless.Run(4);
+        }
+
+        // MainScenes with a new player, who owns what owned gives.
+        static void NewPlayer(Action<GameInfo> owned = null)
+        {
+            TestEngine.Reset();
+            UnityEngine.Random.seed = 1;
+            UserProfileManager.instance.Initialize("BattleTests");
+            UserProfile.current = UserProfileManager.instance.CreateDefaultProfile();
+            owned?.Invoke(UserProfile.current.gameInfo);
+            new GameObject("AudioManager").AddComponent<AudioManager>();
+            MonoSingleton<Lorvelin.Net.NetworkManager>.instance.offline = true;
+            Headless.LoadScene("MainScenes");
+            Headless.Step();
         }
 
         // Taps the bottom card's copy of the top card's symbol, as a finger would, and lets the turn run.
@@ -100,15 +107,55 @@ namespace Lorvelin.Tests
             Assert.DoesNotContain(cards.symbolListA.Concat(cards.symbolListB), s => s.GetComponent<Symbol>().isColorTrick && s.GetComponent<Symbol>().SymbolDefaultColor != Color.white);
         }
 
+        // Mission 1002's goal counts the matches of three symbols or more (its HUD row too); three of them win it.
         [Fact]
-        public void The_step_mode_ends_on_its_step_count()
+        public void A_combo_goal_counts_big_matches_and_wins_the_mission()
+        {
+            StartMission(1002);
+            while (battle.gameState == BattleManager.EGameState.INGAME) TapMatch();
+            var goal = (GoalData)battle.battleData.extraGoalDic[EExtraGoal.COMBO];
+            Assert.Equal(battle.gameResult.gameplayComboStorage.Where(c => c.Key >= 3).Sum(c => c.Value), goal.currentCount);
+            Assert.Equal(goal.currentCount + "/3", UnityEngine.Object.FindObjectOfType<UILootElementCombo>().GetComponentInChildren<UnityEngine.UI.Text>().text);
+            Headless.Run(15);
+            Assert.True(battle.gameResult.isWin);
+        }
+
+        // The last step ends the mission once, whatever the last hurrah and later taps do.
+        [Fact]
+        public void The_step_mode_ends_once_on_its_step_count()
         {
             StartMission(1001, d => { d.limitationTime = 0; d.limitationStep = 3; d.survivalIncreaseStepPerSymbol = 0; });
+            int finished = 0;
+            battle.onGameFinished += r => finished++;
             TapMatch();
             TapMatch();
             Assert.Equal(BattleManager.EGameState.INGAME, battle.gameState);
             TapMatch();
             Assert.Equal(BattleManager.EGameState.COMPLETE, battle.gameState);
+            TapMatch();
+            Headless.Run(20);
+            Assert.Equal(1, finished);
+        }
+
+        // Owning a character and two powers, a player puts the first power in the story footer's second slot; the battle has it, not the other.
+        [Fact]
+        public void A_power_chosen_in_the_story_footer_is_the_battles()
+        {
+            NewPlayer(g =>
+            {
+                g.pveProgressInfos[1001] = new PVEProgressInfo { missionId = 1001, chapter = 1, level = 1 };
+                g.lorvelinInfos["Lorvelin_1"] = new LorvelinInfo("Lorvelin_1", 1);
+                foreach (var p in new[] { "Power_1", "Power_2" }) g.powerInfos[p] = new PowerInfo(p, 1);
+            });
+            const string Footer = "UIManager/UISceneStory/_levelPage/_footer/", Powers = "UIManager/UISceneBag/_panelPower/";
+            foreach (var b in new[] { "UIManager/UISceneMainMenu/_btnStory", Footer + "_choosePowerItem1/_button", Powers + "_uiControlCardGallery/_cardListContainer/UIControlCard(Clone)", Powers + "_btnEquip", Footer + "_btnOK" })
+            {
+                Assert.True(Headless.Click(b), b);
+                Headless.Run(2);
+            }
+            Headless.Run(5);
+            Assert.Equal(BattleManager.EGameState.INGAME, battle.gameState);
+            Assert.Equal(new[] { 1001, 2001 }, MonoSingleton<LorvelinInBattle>.instance.lorvelinInBattleList.Single().equipedSkill.Select(k => k.SkillProperty.id).OrderBy(i => i));
         }
 
         // Untouched, mission 1002 ends lost: the last hurrah scores, but makes none of the three combos its goal asks.

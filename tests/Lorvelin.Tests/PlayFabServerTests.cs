@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Lorvelin.Net;
 using Lorvelin.Net.PlayFabImpl.Game;
 using PlayFab;
@@ -86,6 +87,7 @@ namespace Lorvelin.Tests
         public void MailRewardIsTakenOnce()
         {
             Login("dev-a");
+            Go(new SyncDataAPIImpl().Execute(Cleared(1001)));
             int sc = Balance("SC");
             var mail = Go(new GetPVEMissionRewardsAPIImpl().Execute(new GetPVEMissionRewardsParameter { chapterId = "1", levelId = "1", missionId = "1001" })).mail;
             var take = new GetMailAttachmentsParameter { mailIds = new List<string> { mail.uniqueKey } };
@@ -93,6 +95,31 @@ namespace Lorvelin.Tests
             Assert.Equal(sc + mail.attachements[0].count, first.items.Find(i => i.id == "SC").count);
             Assert.Empty(Go(new GetMailAttachmentsAPIImpl().Execute(take)).items);
             Assert.Equal(sc + mail.attachements[0].count, Balance("SC"));
+        }
+
+        // What the battle's end syncs: a chapter 1 mission cleared with a star.
+        static SyncDataParameter Cleared(int mission) => new SyncDataParameter { progresses = new Dictionary<int, PVEProgressInfo> { [mission] = new PVEProgressInfo { missionId = mission, chapter = 1, level = mission - 1000, star = 1, starRecord = 1 } } };
+
+        [Fact]
+        public void AFirstClearsCardIsHeldByTheServerOnce()
+        {
+            string id = Login("dev-a");
+            Go(new SyncDataAPIImpl().Execute(Cleared(1001)));
+            Go(new SyncDataAPIImpl().Execute(Cleared(1001)));
+            Assert.Equal(1, TitleServer.Player(id).Items.Single(i => i.ItemId == "LorvelinCard_2").Uses);
+        }
+
+        // The video's extra gold: refused before a clear, the first-clear gold after the first, the later gold after a repeat.
+        [Fact]
+        public void TheVideosRewardIsTheClearedMissionsOwnGold()
+        {
+            Login("dev-a");
+            var ask = new GetPVEMissionRewardsParameter { chapterId = "1", levelId = "1", missionId = "1001" };
+            Assert.Null(Go(new GetPVEMissionRewardsAPIImpl().Execute(ask)));
+            Go(new SyncDataAPIImpl().Execute(Cleared(1001)));
+            Assert.Equal(100, Go(new GetPVEMissionRewardsAPIImpl().Execute(ask)).mail.attachements.Single(i => i.id == "SC").count);
+            Go(new SyncDataAPIImpl().Execute(Cleared(1001)));
+            Assert.Equal(50, Go(new GetPVEMissionRewardsAPIImpl().Execute(ask)).mail.attachements.Single(i => i.id == "SC").count);
         }
 
         [Fact]
