@@ -81,6 +81,8 @@ public class UserProfileManager
     {
         foreach (InventoryItem item in items)
         {
+            // The server's stack replaces one granted on the device (keyed by the item's id, as ModifyItems keys it).
+            if (item.uid != item.id) UserProfile.current.gameInfo.inventoryItems.Remove(item.id);
             if (item.count > 0)
                 UserProfile.current.gameInfo.inventoryItems[item.uid] = item;
             else
