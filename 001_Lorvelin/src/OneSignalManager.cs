@@ -2,30 +2,24 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Push notifications. Stand-in for the outside push service: the device's push id is made and
-/// kept here, and a notification to another player is written to the log, never sent.
+/// Push notifications through the OneSignal service: the device's push id, and the duel notifications
+/// posted to another player.
 /// </summary>
 public class OneSignalManager : MonoSingleton<OneSignalManager>
 {
-    private const string PushIdKey = "PushNotificationUserId";
-    private string userId;
+    private string userId, pushToken;
 
     public void Initialize()
     {
-        userId = PlayerPrefs.GetString(PushIdKey);
-        if (string.IsNullOrEmpty(userId))
-        {
-            userId = Guid.NewGuid().ToString("N");
-            PlayerPrefs.SetString(PushIdKey, userId);
-        }
+        OneSignal.IdsAvailable((id, token) => { userId = id; pushToken = token; });
     }
 
     /// <summary>
-    /// Answers the push user id and push token (none here).
+    /// Answers the push user id and push token.
     /// </summary>
     public void GetUserID(Action<string, string> onIds)
     {
-        onIds(userId, null);
+        onIds(userId, pushToken);
     }
 
     public void PostStartChallengeNotification(string playerId, string senderName)
@@ -40,6 +34,6 @@ public class OneSignalManager : MonoSingleton<OneSignalManager>
 
     private void Post(string playerId, string message)
     {
-        Debug.Log(string.Format("[Push] to {0}: {1}", playerId, message));
+        OneSignal.PostNotification(playerId, message);
     }
 }

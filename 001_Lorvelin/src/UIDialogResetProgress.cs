@@ -41,7 +41,7 @@ public class UIDialogResetProgress : MonoBehaviour
     private void OnClickReset()
     {
         AudioManager.Instance.PlaySFX("SFX_Button");
-        MessageBox.Show("Reset progress", "All your progress will be lost. Continue?", MBButtonStyle.Ok_Cancel, "OK", "Cancel").onResult = (box, button) =>
+        MessageBox.Show(LocalizationManager.Get("LOC_RESET_TITLE"), LocalizationManager.Get("LOC_RESET_CONTENT"), MBButtonStyle.Ok_Cancel, LocalizationManager.Get("LOC_OK"), LocalizationManager.Get("LOC_CANCEL")).onResult = (box, button) =>
         {
             if (button == MBButton.Option1)
                 ResetProgress();

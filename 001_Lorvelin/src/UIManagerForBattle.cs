@@ -4,6 +4,9 @@ using System.Linq;
 using UnityEngine;
 using Lorvelin;
 using Lorvelin.Net;
+using Lorvelin.Net.PlayFabImpl;
+using PlayFab;
+using PlayFab.ClientModels;
 
 /// <summary>
 /// The in-battle UI root. When a story mission ends it records the mission's progress and stars,
@@ -88,6 +91,8 @@ public class UIManagerForBattle : MonoBehaviour
 				if (button != MBButton.Option1) return;
 				UserProfile.current.gameInfo.hasRatedGame = true;
 				UserProfileManager.instance.Save();
+				// Also on the server, where the login reads it back.
+				PlayFabClientAPI.UpdateUserData(new UpdateUserDataRequest { Data = new Dictionary<string, string> { { UserDataKeys.HAS_RATED, "true" } } }, null, null);
 				Application.OpenURL(sAppRateUrl);
 			};
 		}

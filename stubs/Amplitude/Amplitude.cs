@@ -1,5 +1,7 @@
-// Stand-in for the Amplitude analytics SDK: record only; logged events and revenue stay in Amplitude.Instance.events while not opted out.
+// Stand-in for the Amplitude analytics SDK: record only; logged events and revenue stay in Amplitude.Instance.events (one log line each)
+// while not opted out. The opt-out is kept on the device between starts (in PlayerPrefs), as the SDK keeps it.
 using System.Collections.Generic;
+using UnityEngine;
 
 public class Amplitude
 {
@@ -8,14 +10,15 @@ public class Amplitude
 
     public bool logging;
     public string apiKey, userId;
-    public bool sessionEvents, optOut;
+    public bool sessionEvents;
+    public bool optOut => PlayerPrefs.GetInt("Amplitude.optOut", 0) == 1;
     public Dictionary<string, object> userProperties = new Dictionary<string, object>();
     public readonly List<KeyValuePair<string, object>> events = new List<KeyValuePair<string, object>>();
 
     public void init(string apiKey) => this.apiKey = apiKey;
     public void trackSessionEvents(bool track) => sessionEvents = track;
     public void setUserId(string userId) => this.userId = userId;
-    public void setOptOut(bool optOut) => this.optOut = optOut;
+    public void setOptOut(bool optOut) => PlayerPrefs.SetInt("Amplitude.optOut", optOut ? 1 : 0);
     public void setUserProperties(IDictionary<string, object> properties)
     {
         foreach (var p in properties) userProperties[p.Key] = p.Value;
@@ -28,6 +31,8 @@ public class Amplitude
 
     void Record(string eventType, object data)
     {
-        if (!optOut) events.Add(new KeyValuePair<string, object>(eventType, data));
+        if (optOut) return;
+        events.Add(new KeyValuePair<string, object>(eventType, data));
+        Debug.Log("[Amplitude] " + eventType);
     }
 }

@@ -392,9 +392,15 @@ namespace PlayFab.Internal
             if (code == null || !price.ContainsKey(code)) throw Fail(PlayFabErrorCode.WrongVirtualCurrency);
             if (price[code] != r.Price) throw Fail(PlayFabErrorCode.WrongPrice);
             AddCurrency(me, code, -(int)price[code]);
+            return new PurchaseItemResult { Items = new List<ItemInstance> { Instance(GrantBundle(me, c)) } };
+        }
+
+        // Grants a catalogue item with the currencies it bundles.
+        static ItemRecord GrantBundle(PlayerRecord me, CatalogItem c)
+        {
             if (c.Bundle != null && c.Bundle.BundledVirtualCurrencies != null)
                 foreach (var kv in c.Bundle.BundledVirtualCurrencies) AddCurrency(me, kv.Key, (int)kv.Value);
-            return new PurchaseItemResult { Items = new List<ItemInstance> { Instance(GrantItem(me, r.ItemId)) } };
+            return GrantItem(me, c.ItemId);
         }
 
         public static ConsumeItemResult ConsumeItem(ConsumeItemRequest r)
@@ -409,13 +415,18 @@ namespace PlayFab.Internal
             return new ConsumeItemResult { ItemInstanceId = i.InstanceId, RemainingUses = i.Uses.Value };
         }
 
-        // A receipt is taken when it is well formed (Google: JSON with a signature; Apple: any data).
+        // A receipt is taken when it is well formed (Google: JSON with a signature; Apple: any data); a Google one grants the
+        // catalogue item its productId names, with the currencies that item bundles.
         public static void ValidateReceipt(string receipt, string signature, bool google)
         {
             bool ok = !string.IsNullOrEmpty(receipt);
             try { ok = ok && (!google || !string.IsNullOrEmpty(signature) && JsonDocument.Parse(receipt).RootElement.ValueKind == JsonValueKind.Object); }
             catch (JsonException) { ok = false; }
             if (!ok) throw Fail(PlayFabErrorCode.InvalidParams, "Invalid receipt");
+            if (!google) return;
+            var c = CatalogItem(JsonDocument.Parse(receipt).RootElement.TryGetProperty("productId", out var id) ? id.ToString() : null);
+            if (c == null) throw Fail(PlayFabErrorCode.ItemNotFound, "Item not found");
+            GrantBundle(Me, c);
         }
 
         // ---- PlayFab friends

@@ -1,4 +1,5 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): a billing stand-in with no store; products come from what the game configures and every purchase answers unpaid (OnPurchaseFailed) unless a test approved it.
+// Stand-in for Unity IAP (UnityEngine.Purchasing): a billing stand-in with no store; the products the game configures are priced from its store
+// console list (US dollars), and every purchase answers unpaid (OnPurchaseFailed) unless a test approved it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -180,9 +181,10 @@ namespace UnityEngine.Purchasing
                         return;
                     }
                     product.transactionID = Guid.NewGuid().ToString("N");
-                    // Unity's receipt shape: the store's purchase data as "json" inside "Payload"; no store signs it.
+                    // Unity's receipt shape: the store's purchase data as "json" inside "Payload", with its signature (here a digest of the data: no store key signs it).
                     string data = JSON.JsonEncode(new Hashtable { ["orderId"] = product.transactionID, ["productId"] = product.definition.storeSpecificId, ["purchaseToken"] = product.transactionID });
-                    product.receipt = JSON.JsonEncode(new Hashtable { ["Store"] = GooglePlay.Name, ["TransactionID"] = product.transactionID, ["Payload"] = JSON.JsonEncode(new Hashtable { ["json"] = data, ["signature"] = "" }) });
+                    string signature = Convert.ToBase64String(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(data)));
+                    product.receipt = JSON.JsonEncode(new Hashtable { ["Store"] = GooglePlay.Name, ["TransactionID"] = product.transactionID, ["Payload"] = JSON.JsonEncode(new Hashtable { ["json"] = data, ["signature"] = signature }) });
                     listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
                 });
             }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Lorvelin.Logs;
+using PlayFab.Internal;
 using UnityEngine;
 using Xunit;
 
@@ -104,14 +105,26 @@ namespace Lorvelin.Tests
         }
 
         [Fact]
-        public void AFirstClearGivesItsCardAndAsksForARatingThatRateNowRecords()
+        public void AFirstClearGivesItsCardAndAsksForARatingThatRateNowKeepsAfterARestart()
         {
-            BattleTests.StartMission(1001);
+            System.Environment.SetEnvironmentVariable("LORVELIN_DEVICE_ID", "rate-" + System.Guid.NewGuid().ToString("N"));
+            TestEngine.Boot("LoginScene");
+            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "rate-test-" + System.Environment.ProcessId + ".json"));
+            Headless.Run(10);
+            // The first tutorial leads a new player into mission 1001.
+            Headless.Click("UIManager/UISceneMainMenu/_btnStory"); Headless.Run(2);
+            Headless.Click("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialMask"); Headless.Run(3);
+            Headless.Click("UIContextManager/UIStoryDisplay(Clone)/Skip"); Headless.Run(5);
             while (BattleManager.Instance.gameState == BattleManager.EGameState.INGAME) BattleTests.TapMatch();
             Headless.Run(15);
             // Mission 1001's first-clear reward is one LorvelinCard_2.
             Assert.Equal(1, UserProfile.current.gameInfo.inventoryItems.Values.Single(i => i.id == "LorvelinCard_2").count);
             Assert.True(Headless.Click("UIManager/DialogContainer/UIDialogRateMe(Clone)/btnOption1"));
+            Headless.Run(1);
+
+            Headless.Reset();
+            Headless.LoadScene("LoginScene");
+            Headless.Run(10);
             Assert.True(UserProfile.current.gameInfo.hasRatedGame);
         }
     }

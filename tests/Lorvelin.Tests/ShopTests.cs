@@ -43,6 +43,17 @@ namespace Lorvelin.Tests
         }
 
         [Fact]
+        public void APaidGemPackIsValidatedByTheServerWhichGrantsItsGems()
+        {
+            Headless.Click(Bar + "/_btnAddGem"); Headless.Run(5);
+            UnityEngine.Purchasing.UnityPurchasing.ApproveNextPurchaseForTest();
+            Headless.Click(Shop + "/_gemContainer/UIControlGemItem(Clone)/_buyBtn"); Headless.Run(5);
+            Assert.Equal((200, 0), (Server("HC"), TitleServer.Run(() => TitleServer.Me.Items.Count)));
+            Assert.Equal("200", Text(Bar + "/_txtGem"));
+            Assert.False(MonoSingleton<LoadingManager>.instance.isLoading);
+        }
+
+        [Fact]
         public void EnergyIsBoughtWithGemsAndByAVideo()
         {
             Headless.Click(Bar + "/_btnAddEnergy"); Headless.Run(1);
