@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using PlayFab.Internal;
 using UnityEngine;
 using Xunit;
@@ -13,10 +11,7 @@ namespace Lorvelin.Tests
 
         public AppLifecycleTests()
         {
-            Environment.SetEnvironmentVariable("LORVELIN_DEVICE_ID", "life-" + Guid.NewGuid().ToString("N"));
-            TestEngine.Boot("LoginScene");
-            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "life-test-" + Environment.ProcessId + ".json"));
-            Headless.Run(10);
+            TestEngine.NewPlayer("life");
         }
 
         static string Text(string path) => Headless.Show(path).Split('"')[1];
@@ -42,9 +37,7 @@ namespace Lorvelin.Tests
             Assert.Equal("6", Text(Bar + "/_txtEnergy"));
             Headless.Quit();
             Assert.Equal(6, UserProfileManager.instance.Load(UserProfile.current.account.id).gameInfo.energy);
-            Headless.Reset();
-            Headless.LoadScene("LoginScene");
-            Headless.Run(10);
+            TestEngine.Restart();
             Assert.Equal("6", Text(Bar + "/_txtEnergy"));
             Assert.Equal(6, TitleServer.Run(() => TitleServer.Me.VC["AP"]));
         }

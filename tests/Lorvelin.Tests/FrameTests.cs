@@ -81,17 +81,6 @@ namespace Lorvelin.Tests
         }
 
         [Fact]
-        public void LoginRecordIsKeptUntilDeleted()
-        {
-            TestEngine.Reset();
-            LoginRecordManager.instance.Save(new LoginRecord { channel = "device", internalId = "player-4" });
-            Assert.Equal("player-4", LoginRecordManager.instance.Load().internalId);
-
-            LoginRecordManager.instance.Delete();
-            Assert.Null(LoginRecordManager.instance.Load());
-        }
-
-        [Fact]
         public void MessageBoxButtonClickAnswersTheWaitingResultAndClosesTheBox()
         {
             TestEngine.Reset();

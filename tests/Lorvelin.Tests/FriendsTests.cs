@@ -170,8 +170,7 @@ namespace Lorvelin.Tests
             Headless.Click("UIManager/UISceneMainMenu/_btnFriend"); Headless.Run(3);
             Headless.Click("UIContextManager/UISceneFriend(Clone)/uiPanelFriends/_rtfContent/UIControlFriendCell(Clone)/_btnGetGift"); Headless.Run(3);
             Assert.Contains("_txtEnergy [Text \"6\"]", Headless.Show("UIManager/UIControlPlayerInfo"));
-            Headless.Reset(); SceneTable.Register();
-            Headless.LoadScene("LoginScene"); Headless.Run(10);
+            TestEngine.Restart();
             Assert.Equal((6, 6), (UserProfile.current.gameInfo.energy, TitleServer.Run(() => TitleServer.Me.VC["AP"])));
         }
 

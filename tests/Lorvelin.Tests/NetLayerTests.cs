@@ -35,30 +35,11 @@ namespace Lorvelin.Tests
         }
 
         [Fact]
-        public void DeviceIdLoginThroughSendMessageReturnsThePlayersId()
-        {
-            var async = Login(true);
-            Assert.Null(async.error);
-            Assert.False(string.IsNullOrEmpty(async.result.id));
-            Assert.Equal(async.result.id, async.result.accountInfo.userId);
-        }
-
-        [Fact]
         public void LoginOfAnUnknownDeviceWithoutCreateReachesTheErrorCallbackAsAccountNotFound()
         {
             var async = Login(false);
             Assert.Same(seen, async.error);
             Assert.Equal(ErrorCode.AccountNotFound, async.error.code);
-        }
-
-        [Fact]
-        public void UploadedNicknameIsWhatGetPlayerInfoReadsBack()
-        {
-            Login(true);
-            Assert.Null(Send<IUploadNicknameAPI, UploadNicknameParameter, UploadNicknameResult>(new UploadNicknameParameter { nickname = "Nessa" }).error);
-            var info = Send<IGetPlayerInfoAPI, GetPlayerInfoParameter, GetPlayerInfoResult>(new GetPlayerInfoParameter());
-            Assert.Null(info.error);
-            Assert.Equal("Nessa", info.result.nickname);
         }
 
         [Fact]

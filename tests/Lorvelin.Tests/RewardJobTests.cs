@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using Lorvelin.Net;
 using PlayFab.Internal;
 using UnityEngine;
@@ -14,10 +12,7 @@ namespace Lorvelin.Tests
 
         public RewardJobTests()
         {
-            Environment.SetEnvironmentVariable("LORVELIN_DEVICE_ID", "reward-" + Guid.NewGuid().ToString("N"));
-            TestEngine.Boot("LoginScene");
-            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "reward-test-" + Environment.ProcessId + ".json"));
-            Headless.Run(10);
+            TestEngine.NewPlayer("reward");
         }
 
         static string Text(string path) => Headless.Show(path).Split('"')[1];
@@ -44,10 +39,7 @@ namespace Lorvelin.Tests
             MonoSingleton<NetworkManager>.instance.SendMessage<IGetLoginRewardAPI, GetLoginRewardParameter, GetLoginRewardResult>(new GetLoginRewardParameter(), null, null, false);
             Headless.Run(2);
             Assert.Equal(500, ServerGold);
-            Headless.Quit();
-            Headless.Reset();
-            Headless.LoadScene("LoginScene");
-            Headless.Run(10);
+            TestEngine.Restart();
             Assert.Equal(("600", 600), (Text(Bar + "/_txtGold"), ServerGold));
             Assert.DoesNotContain(UserProfile.current.gameInfo.mailInfos.Values, m => m.type == 6);
         }

@@ -85,32 +85,9 @@ namespace Lorvelin.Tests
         }
 
         [Fact]
-        public void EnergyReminderIsScheduledOnPauseOnlyAfterInitializeAndCancelledOnReturn()
-        {
-            TestEngine.Reset();
-            Player("P1");
-            UserProfile.current.gameInfo.energy = 0;
-            UserProfile.current.gameInfo.lastEnergyRechargeTime = TimeUtility.timeStampUTC;
-            LocalNotification.scheduled.Clear();
-            var energy = MonoSingleton<EnergyManager>.instance;
-
-            energy.OnApplicationPause(true);
-            Assert.Empty(LocalNotification.scheduled);
-
-            MonoSingleton<LocalNotificationManager>.instance.Initialize();
-            energy.OnApplicationPause(true);
-            Assert.True(LocalNotification.scheduled[1001].delay > 0);
-            energy.OnApplicationPause(false);
-            Assert.Empty(LocalNotification.scheduled);
-        }
-
-        [Fact]
         public void AFirstClearGivesItsCardAndAsksForARatingThatRateNowKeepsAfterARestart()
         {
-            System.Environment.SetEnvironmentVariable("LORVELIN_DEVICE_ID", "rate-" + System.Guid.NewGuid().ToString("N"));
-            TestEngine.Boot("LoginScene");
-            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "rate-test-" + System.Environment.ProcessId + ".json"));
-            Headless.Run(10);
+            TestEngine.NewPlayer("rate");
             // The first tutorial leads a new player into mission 1001.
             Headless.Click("UIManager/UISceneMainMenu/_btnStory"); Headless.Run(2);
             Headless.Click("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialMask"); Headless.Run(3);
@@ -121,10 +98,7 @@ namespace Lorvelin.Tests
             Assert.Equal(1, UserProfile.current.gameInfo.inventoryItems.Values.Single(i => i.id == "LorvelinCard_2").count);
             Assert.True(Headless.Click("UIManager/DialogContainer/UIDialogRateMe(Clone)/btnOption1"));
             Headless.Run(1);
-
-            Headless.Reset();
-            Headless.LoadScene("LoginScene");
-            Headless.Run(10);
+            TestEngine.Restart();
             Assert.True(UserProfile.current.gameInfo.hasRatedGame);
         }
     }

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using Lorvelin.Net;
 using PlayFab.Internal;
@@ -16,10 +14,7 @@ namespace Lorvelin.Tests
 
         public ShopTests()
         {
-            Environment.SetEnvironmentVariable("LORVELIN_DEVICE_ID", "shop-" + Guid.NewGuid().ToString("N"));
-            TestEngine.Boot("LoginScene");
-            TitleServer.Reset(Path.Combine(Path.GetTempPath(), "shop-test-" + Environment.ProcessId + ".json"));
-            Headless.Run(10);
+            TestEngine.NewPlayer("shop");
         }
 
         static int Server(string currency) => TitleServer.Run(() => TitleServer.Me.VC[currency]);

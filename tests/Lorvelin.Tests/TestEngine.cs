@@ -22,6 +22,25 @@ namespace Lorvelin.Tests
             SceneTable.Register();
         }
 
+        // A new player's start, on a device of its own and a fresh title server, run to the main menu.
+        public static void NewPlayer(string name)
+        {
+            Environment.SetEnvironmentVariable("LORVELIN_DEVICE_ID", name + "-" + Guid.NewGuid().ToString("N"));
+            Boot("LoginScene");
+            PlayFab.Internal.TitleServer.Reset(Path.Combine(Path.GetTempPath(), name + "-test-" + Environment.ProcessId + ".json"));
+            Headless.Run(10);
+        }
+
+        // The player quits and starts the game again on the same device.
+        public static void Restart()
+        {
+            Headless.Quit();
+            Headless.Reset();
+            SceneTable.Register();
+            Headless.LoadScene("LoginScene");
+            Headless.Run(10);
+        }
+
         // Reset, load a scene of the table and run its first frame.
         public static void Boot(string scene)
         {
