@@ -897,6 +897,7 @@ public class UISceneLogin : MonoBehaviour
 				}
 				else
 				{
+					ChannelSDK.SetChannel("facebook");
 					userId = lwfAsync.result.id;
 					accountInfo = lwfAsync.result.accountInfo;
 					if(accountInfo != null)

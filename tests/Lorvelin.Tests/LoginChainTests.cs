@@ -215,10 +215,15 @@ namespace Lorvelin.Tests
             Assert.True(RunUntil(InMainMenu));
             string id = UserProfile.current.account.id;
             Headless.Reset();
+            Lorvelin.Net.Channel.ChannelSDK.current = null;   // a new process has no channel chosen
             SceneTable.Register();
             Start();
             Assert.True(RunUntil(InMainMenu));
             Assert.Equal(id, UserProfile.current.account.id);
+            // The debug tools' Logout ends the Facebook session: the next login is by device id.
+            Headless.Run(1); Headless.Click("DBG"); Headless.Click("Logout"); Headless.Click("DBG");
+            Assert.True(RunUntil(() => !InMainMenu()) && RunUntil(InMainMenu));
+            Assert.NotEqual(id, UserProfile.current.account.id);
         }
     }
 }
