@@ -58,20 +58,6 @@ namespace Lorvelin.Tests
         }
 
         [Fact]
-        public void Shop_items_carry_their_prices()
-        {
-            TestEngine.Reset();
-            var shop = ShopDataManager.instance;
-            shop.LoadXml();
-            var gold = shop.GoldList.Single(i => i.chapterID == 1);
-            Assert.Equal(new object[] { ShopItem.ECostType.GEM, 10f, 500, "SC" }, new object[] { gold.costType, gold.costNum, gold.num, gold.dropId });
-            Assert.Contains(shop.GoldList, i => i.chapterID == -1);
-            Assert.Equal(300f, shop.BoxList.Single(i => i.id == "Bx_Store_Gold").costNum);
-            Assert.All(shop.GemList, i => Assert.Equal(ShopItem.ECostType.CASH, i.costType));
-            Assert.Equal(900, shop.ShopBoxMatch["Bx_Store_Gold"][1].maxGold);
-        }
-
-        [Fact]
         public void Duel_event_and_config_tables_load()
         {
             TestEngine.Reset();

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Lorvelin.Logs;
-using PlayFab.Internal;
 using UnityEngine;
 using Xunit;
 
