@@ -55,6 +55,9 @@ namespace PlayFab.Internal
 
         // ---- JSON helpers
 
+        // One of the game's data tables (001_Lorvelin/Resources), as the game's loaders read it.
+        static System.Xml.Linq.XDocument Table(string name) => System.Xml.Linq.XDocument.Parse(UnityEngine.Resources.Load<UnityEngine.TextAsset>(name).text);
+
         static JsonData Normalise(object parameter)
         {
             JsonData p = Parse(parameter == null ? null : parameter as string ?? JsonMapper.ToJson(parameter), "{}");
@@ -93,7 +96,7 @@ namespace PlayFab.Internal
         static void SetDuelPoint(PlayerRecord p, int v)
         {
             p.Stats["DuelPoint"] = Math.Max(0, v);
-            var bands = System.Xml.Linq.XDocument.Parse(UnityEngine.Resources.Load<UnityEngine.TextAsset>("PVPReward").text).Root.Elements().Select(e => (int)e.Element("PlayerRank")).ToList();
+            var bands = Table("PVPReward").Root.Elements().Select(e => (int)e.Element("PlayerRank")).ToList();
             string[] leagues = { "PVPRankGold", "PVPRankSilver", "PVPRankBronze" };
             var ranked = TitleServer.State.Players.Values.Where(x => x.Stats.ContainsKey("DuelPoint")).OrderByDescending(x => x.Stats["DuelPoint"]).ToList();
             for (int r = 0; r < ranked.Count; r++)
@@ -182,7 +185,7 @@ namespace PlayFab.Internal
         {
             var box = Rules["Boxes"].Keys.Contains(boxId) ? Rules["Boxes"][boxId] : Rules["Boxes"]["default"];
             var cards = Rules["Cards"];
-            var data = System.Xml.Linq.XDocument.Parse(UnityEngine.Resources.Load<UnityEngine.TextAsset>("GamePlayData").text).Root.Elements().ToList();
+            var data = Table("GamePlayData").Root.Elements().ToList();
             var template = data.FirstOrDefault(e => e.Name == "RewardBox" && (string)e.Attribute("id") == boxId);
             var items = new List<KeyValuePair<string, int>> { new KeyValuePair<string, int>("gacha_gold", Rng.Next((int)box["Gold"][0], (int)box["Gold"][1] + 1)) };
             for (int i = 0; i < (template == null ? (int)box["Cards"] : (int)template.Attribute("dropItemNum")); i++) items.Add(new KeyValuePair<string, int>((string)cards[Rng.Next(cards.Count)], 1));
@@ -323,7 +326,7 @@ namespace PlayFab.Internal
         static List<KeyValuePair<string, int>> MissionRows(string missionId, bool first)
         {
             var rows = new Dictionary<string, int>();
-            var mission = System.Xml.Linq.XDocument.Parse(UnityEngine.Resources.Load<UnityEngine.TextAsset>("PVEBasic").text).Descendants("Mission")
+            var mission = Table("PVEBasic").Descendants("Mission")
                 .FirstOrDefault(m => (string)m.Attribute("missionId") == missionId);
             if (mission != null) foreach (var r in mission.Parent.Elements("Reward").Concat(mission.Elements("Reward"))) rows[(string)r.Attribute("Item")] = (int)r.Attribute(first ? "First" : "Repeat");
             return rows.Where(r => r.Value > 0).ToList();
@@ -466,7 +469,7 @@ namespace PlayFab.Internal
         {
             var owned = Get(p.ReadOnly, "LorvelinCharacters");
             int level = Math.Max(1, owned.Keys.Select(k => I(owned[k], "level")).DefaultIfEmpty(1).Max());
-            var row = System.Xml.Linq.XDocument.Parse(UnityEngine.Resources.Load<UnityEngine.TextAsset>("DuelGoldMatrix").text).Root.Elements()
+            var row = Table("DuelGoldMatrix").Root.Elements()
                 .FirstOrDefault(e => (int)e.Attribute("LorvelinLevel") == level);
             return row == null ? 0 : (int)((int)row.Attribute(win ? "WinGold" : "LoseGold") * Factor(type));
         }

@@ -420,11 +420,12 @@ namespace PlayFab.Internal
         public static void ValidateReceipt(string receipt, string signature, bool google)
         {
             bool ok = !string.IsNullOrEmpty(receipt);
-            try { ok = ok && (!google || !string.IsNullOrEmpty(signature) && JsonDocument.Parse(receipt).RootElement.ValueKind == JsonValueKind.Object); }
+            JsonElement root = default;
+            try { ok = ok && (!google || !string.IsNullOrEmpty(signature) && (root = JsonDocument.Parse(receipt).RootElement).ValueKind == JsonValueKind.Object); }
             catch (JsonException) { ok = false; }
             if (!ok) throw Fail(PlayFabErrorCode.InvalidParams, "Invalid receipt");
             if (!google) return;
-            var c = CatalogItem(JsonDocument.Parse(receipt).RootElement.TryGetProperty("productId", out var id) ? id.ToString() : null);
+            var c = CatalogItem(root.TryGetProperty("productId", out var id) ? id.ToString() : null);
             if (c == null) throw Fail(PlayFabErrorCode.ItemNotFound, "Item not found");
             GrantBundle(Me, c);
         }
