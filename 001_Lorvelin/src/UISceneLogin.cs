@@ -109,6 +109,9 @@ public class UISceneLogin : MonoBehaviour
 		
         _ucProgress.gameObject.SetActive(true);
 
+        // The channel buttons come once the version check has passed, so a chosen channel stops only the automatic login.
+        _rtfButtons.gameObject.SetActive(false);
+
         _ucProgress.progress = 0;
 
         _ucProgress.UpdateMessage(string.Empty);
@@ -934,6 +937,7 @@ public class UISceneLogin : MonoBehaviour
 				}
 				Debugger.Log(string.Format("<color=green>end login with deviceId success</color>"));
 				
+				ChannelSDK.SetChannel("deviceid");
 				userId = ldResult.result.id;
 				accountInfo = ldResult.result.accountInfo;
 				if(accountInfo != null)
@@ -1063,6 +1067,7 @@ public class UISceneLogin : MonoBehaviour
 		if (string.IsNullOrEmpty(appversion) || string.IsNullOrEmpty(appurl))
 		{
 			Debugger.Log(string.Format("<color=red>App version or url is null, {0}, {1}</color>", appversion, appurl));
+			_rtfButtons.gameObject.SetActive(true);
 			StartCoroutine(StartLoginProcess());
 			yield break;
 		}
@@ -1091,6 +1096,7 @@ public class UISceneLogin : MonoBehaviour
 			yield break;
 		}
 
+		_rtfButtons.gameObject.SetActive(true);
 		StartCoroutine(StartLoginProcess());
 	}
 }

@@ -33,9 +33,20 @@ public class UserProfileManager
         deviceProfile = Load(DeviceKey) ?? CreateDefaultProfile();
     }
 
+    /// <summary>
+    /// A new player's profile: every mission of the game's chapters, the first open and the rest locked, and full energy from now.
+    /// </summary>
     public UserProfile CreateDefaultProfile()
     {
-        return new UserProfile();
+        UserProfile profile = new UserProfile();
+        if (PVEDataManager.instance.chapterList.Count == 0)
+            PVEDataManager.instance.LoadXml();
+        foreach (BattleData data in PVEDataManager.instance.chapterList.SelectMany(chapter => chapter))
+            profile.gameInfo.pveProgressInfos[data.missionId] = new PVEProgressInfo { missionId = data.missionId, chapter = data.chapter, level = data.level, locked = profile.gameInfo.pveProgressInfos.Count > 0 };
+        GameConfig.LoadXml();
+        profile.gameInfo.energy = GameConfig.GetValue<int>("EnergyMax");
+        profile.gameInfo.lastEnergyRechargeTime = TimeUtility.timeStampUTC;
+        return profile;
     }
 
     /// <summary>

@@ -65,6 +65,9 @@ namespace Lorvelin.Tests
 
         static void Start() { Headless.LoadScene("LoginScene"); Headless.Step(); }
 
+        // The channel buttons show once the version check has passed.
+        static void StartToButtons() { Start(); Assert.True(RunUntil(() => Headless.FindByPath("Canvas/UISceneLogin/Buttons", true) != null)); }
+
         static bool InMainMenu() => Application.loadedLevelName == "MainScenes";
 
         static string TextAt(string path) => Headless.FindByPath(path).GetComponent<UnityEngine.UI.Text>().text;
@@ -86,10 +89,11 @@ namespace Lorvelin.Tests
         }
 
         [Fact]
-        public void AHigherServerVersionShowsTheUpdateDialogInsteadOfLoggingIn()
+        public void AHigherServerVersionShowsTheUpdateDialogInsteadOfLoggingIn_EvenWithAChannelTappedEarly()
         {
             TitleServer.SetTitleData("AndroidAppVersion", "9.0.0");
             Start();
+            Headless.Click("Canvas/UISceneLogin/Buttons/DeviceId");   // a channel tapped before the version check answers
             Assert.True(RunUntil(() => GameObject.Find("MessageBox") != null));
             Headless.Run(5);
             Assert.Equal("LoginScene", Application.loadedLevelName);
@@ -100,7 +104,7 @@ namespace Lorvelin.Tests
         [Fact]
         public void TheDeviceIdButtonLogsInThroughItsChannelAndGoesOnToTheMainMenu()
         {
-            Start();
+            StartToButtons();
             Headless.Click("Canvas/UISceneLogin/Buttons/DeviceId");
             Assert.True(RunUntil(InMainMenu));
             Assert.Equal("deviceid", Lorvelin.Net.Channel.ChannelSDK.current.user.channel);
@@ -198,7 +202,7 @@ namespace Lorvelin.Tests
         [Fact]
         public void AChosenChannelStopsTheAutomaticLogin_ACancelledOneShowsTheButtonsAgain()
         {
-            Start();
+            StartToButtons();
             Headless.Click("Canvas/UISceneLogin/Buttons/Playground");
             Headless.Step();
             Headless.Click("Canvas/UIDialogLogin/_btnClose");
@@ -210,7 +214,7 @@ namespace Lorvelin.Tests
         [Fact]
         public void AFacebookLoginHoldsAcrossARestart()
         {
-            Start();
+            StartToButtons();
             Headless.Click("Canvas/UISceneLogin/Buttons/Facebook");
             Assert.True(RunUntil(InMainMenu));
             string id = UserProfile.current.account.id;

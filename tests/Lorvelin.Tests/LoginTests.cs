@@ -16,7 +16,7 @@ namespace Lorvelin.Tests
         }
 
         [Fact]
-        public void GuestModePlaysTheDeviceProfileUnauthenticated()
+        public void GuestModePlaysTheDeviceProfileUnauthenticated_ANewPlayersProfile()
         {
             UserProfileManager.instance.Initialize("test");
             new GameObject("Guest").AddComponent<GuestMode>().GuestLogin();
@@ -24,6 +24,10 @@ namespace Lorvelin.Tests
             Assert.Same(UserProfileManager.instance.deviceProfile, UserProfile.current);
             Assert.False(UserProfile.current.account.authenticated);
             Assert.Equal("MainScenes", Application.loadedLevelName);
+            // A new player's profile: the first mission open, the next locked, full energy.
+            Assert.False(UserProfile.current.gameInfo.pveProgressInfos[1001].locked);
+            Assert.True(UserProfile.current.gameInfo.pveProgressInfos[1002].locked);
+            Assert.Equal(GameConfig.GetValue<int>("EnergyMax"), UserProfile.current.gameInfo.energy);
         }
 
         [Fact]
