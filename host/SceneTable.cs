@@ -64,7 +64,10 @@ public static class SceneTable
             O("BattleSession/battleStartCountdown", "BattleStartCountdown", "CountdownClip"),
             O("BattleSession/LorvelinCharacterBattleContainer", "UILorvelinCharacterInBattle"),
             O("BattleSession/uiSymbolComboScoreGroup", "UISymbolComboScoreGroup"),
+            // The battle's mode HUD: names, portraits and the rival's powers in a duel, the score to beat in the Daily Solo.
+            O("BattleSession/uiModesInGame", "UIComponentModesInGame"),
             O("UIManager", "Canvas", "UIManagerForBattle"),
+            O("UIManager/uiLorvelinInbattle", "UILorvelinInBattle"),
             O("UIManager/UISceneMainMenu", "UISceneMainMenu"),
             O("UIManager/UISceneStory", "UISceneStory"),
             O("UIManager/UISceneStory/_levelPage/_levelItemScrollRect", "ScrollRect", "VTracer"),
@@ -142,6 +145,9 @@ public static class SceneTable
         ["UIPanelPower._listLevelUpTxt"] = Many("_listLevelUpTxt", 3),
         ["UIPanelLorvelin._levelBar"] = Own("_levelBar", "UIControlLevelUpBar"),
         ["UIPanelPower._levelBar"] = Own("_levelBar", "UIControlLevelUpBar"),
+        // The battle's passive power icons: a position for each of the footer's two power slots; the rival's two power icons.
+        ["UILorvelinInBattle.passiveSkillPosList"] = (Func<Component, object>)(c => new List<Vector3> { new Vector3(-120, -140, 0), new Vector3(120, -140, 0) }),
+        ["UIComponentModesInGame._imgRivalSkills"] = Many("_imgRivalSkills", 2),
         // The chosen powers' two slots.
         ["UISceneSelectPower._selectedPowerList"] = Many("_selectedPowerList", 2),
         // Footers that are the screen's own part, not another screen's.

@@ -65,9 +65,20 @@ public class DailySoloEventController : MonoSingleton<DailySoloEventController>
 		dataState = EDataState.READY_TO_SHOW;
 	}
 
+	/// <summary>
+	/// The score of the nearest filled tier above the player's own rank (an unranked player: the
+	/// lowest filled tier); at rank 1, the player's own best.
+	/// </summary>
 	public int GetCurrScoreToBeat()
 	{
-		return Mathf.Max(0, dailySoloOwnRankInfo.score);
+		int ownRank = dailySoloOwnRankInfo.rank > 0 ? dailySoloOwnRankInfo.rank : int.MaxValue;
+		UserEventRankInfo tier = null;
+		foreach (UserEventRankInfo info in dailySoloUserRanksDic.Values)
+		{
+			if (info.rank < ownRank && (tier == null || info.rank > tier.rank))
+				tier = info;
+		}
+		return Mathf.Max(0, (tier ?? dailySoloOwnRankInfo).score);
 	}
 
 	public IEnumerator StartGetReward(MailInfo mail, bool isBox, UIControlBox.EBoxType boxType)

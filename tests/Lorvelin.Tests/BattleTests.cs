@@ -137,9 +137,10 @@ namespace Lorvelin.Tests
             Assert.Equal(1, finished);
         }
 
-        // Owning a character and two powers, a player puts the first power in the story footer's second slot; the battle has it, not the other.
+        // Owning a character and two powers, a player puts the first power in the story footer's second slot and the second in the first;
+        // the battle has both, each passive power with its icon beside the character's active one.
         [Fact]
-        public void A_power_chosen_in_the_story_footer_is_the_battles()
+        public void The_powers_chosen_in_the_story_footer_are_the_battles_with_their_icons()
         {
             NewPlayer(g =>
             {
@@ -148,14 +149,17 @@ namespace Lorvelin.Tests
                 foreach (var p in new[] { "Power_1", "Power_2" }) g.powerInfos[p] = new PowerInfo(p, 1);
             });
             const string Footer = "UIManager/UISceneStory/_levelPage/_footer/", Powers = "UIManager/UISceneBag/_panelPower/";
-            foreach (var b in new[] { "UIManager/UISceneMainMenu/_btnStory", Footer + "_choosePowerItem1/_button", Powers + "_uiControlCardGallery/_cardListContainer/UIControlCard(Clone)", Powers + "_btnEquip", Footer + "_btnOK" })
+            const string Card = Powers + "_uiControlCardGallery/_cardListContainer/UIControlCard(Clone)";
+            foreach (var b in new[] { "UIManager/UISceneMainMenu/_btnStory", Footer + "_choosePowerItem1/_button", Card, Powers + "_btnEquip",
+                Footer + "_choosePowerItem0/_button", Card + "#2", Powers + "_btnEquip", Footer + "_btnOK" })
             {
                 Assert.True(Headless.Click(b), b);
                 Headless.Run(2);
             }
             Headless.Run(5);
             Assert.Equal(BattleManager.EGameState.INGAME, battle.gameState);
-            Assert.Equal(new[] { 1001, 2001 }, MonoSingleton<LorvelinInBattle>.instance.lorvelinInBattleList.Single().equipedSkill.Select(k => k.SkillProperty.id).OrderBy(i => i));
+            Assert.Equal(new[] { 1001, 2001, 2002 }, MonoSingleton<LorvelinInBattle>.instance.lorvelinInBattleList.Single().equipedSkill.Select(k => k.SkillProperty.id).OrderBy(i => i));
+            Assert.Equal(3, UIManagerForBattle.Instance.uiLorvelinInbattle.lorvelinSkillCtrlList.Count);
         }
 
         // Untouched, mission 1002 ends lost: the last hurrah scores, but makes none of the three combos its goal asks.

@@ -108,6 +108,20 @@ namespace Lorvelin.Tests
             Assert.Equal(50, UserProfile.current.gameInfo.gem - hc);   // rank 1: HC 50 and the big event box
         }
 
+        // The score to beat is the nearest filled tier above the own rank (unranked: the lowest filled tier); at rank 1, the own best.
+        [Fact]
+        public void TheScoreToBeatIsTheTierAboveTheOwnRank()
+        {
+            TestEngine.Reset();
+            var c = DailySoloEventController.instance;
+            c.dailySoloUserRanksDic = new Dictionary<int, UserEventRankInfo> { [1] = new UserEventRankInfo { rank = 1, score = 1245 }, [10] = new UserEventRankInfo { rank = 10, score = 800 } };
+            foreach (var (rank, best, toBeat) in new[] { (2, 500, 1245), (0, 0, 800), (1, 1300, 1300) })
+            {
+                c.dailySoloOwnRankInfo = new UserEventRankInfo { rank = rank, score = best };
+                Assert.Equal(toBeat, c.GetCurrScoreToBeat());
+            }
+        }
+
         [Fact]
         public void TheNextDayTheSecondRankClaimsItsRewardFromTheEventScreen()
         {
