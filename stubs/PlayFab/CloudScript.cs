@@ -92,7 +92,8 @@ namespace PlayFab.Internal
         static string Name(PlayerRecord p) { string n; return p.Data.TryGetValue("NickName", out n) ? n : p.DisplayName ?? ""; }
         static int Stat(PlayerRecord p, string s, int def = 0) { int v; return p.Stats.TryGetValue(s, out v) ? v : def; }
         static int DuelPoint(PlayerRecord p) { return Stat(p, "DuelPoint", (int)Rules["DuelPointStart"]); }
-        // Duel points, then each ranked player's league ladder (gold, silver, bronze) by the PlayerRank bands of the game's PVPReward.
+        // Duel points, then the ladders: every ranked player on gold (the whole ranking, which the own rank and the reward table read),
+        // silver and bronze by the PlayerRank bands of the game's PVPReward.
         static void SetDuelPoint(PlayerRecord p, int v)
         {
             p.Stats["DuelPoint"] = Math.Max(0, v);
@@ -101,7 +102,7 @@ namespace PlayFab.Internal
             var ranked = TitleServer.State.Players.Values.Where(x => x.Stats.ContainsKey("DuelPoint")).OrderByDescending(x => x.Stats["DuelPoint"]).ToList();
             for (int r = 0; r < ranked.Count; r++)
                 for (int i = 0; i < leagues.Length; i++)
-                    if (i == bands.FindIndex(b => r < b)) ranked[r].Stats[leagues[i]] = ranked[r].Stats["DuelPoint"]; else ranked[r].Stats.Remove(leagues[i]);
+                    if (i == 0 || i == bands.FindIndex(b => r < b)) ranked[r].Stats[leagues[i]] = ranked[r].Stats["DuelPoint"]; else ranked[r].Stats.Remove(leagues[i]);
         }
         static int Num(Dictionary<string, string> d, string key, int def = 0) { string v; int n; return d.TryGetValue(key, out v) && int.TryParse(v, out n) ? n : def; }
         static int Level(PlayerRecord p) { return Num(p.ReadOnly, "Level", 1); }
@@ -530,7 +531,7 @@ namespace PlayFab.Internal
             if (S(b, "AttackerId") != me.Id) throw new GameError((int)PlayFabErrorCode.InvalidParams, "Battle of another player");
             int sa = I(b, "AttackerScore"), sd = I(b, "DefenderScore");
             var mail = Settle(me, I(b, "DefenderDuelPoint"), sa > sd ? 1 : sa == sd ? 0.5 : 0, 0, "PVP_BOT");
-            string key = S(b, "Key") ?? TitleServer.NewId();
+            string key = TitleServer.NewId();   // each bot battle its own record: the client sends every one as PVPManager.BOT_BATTLE_ID
             b["Key"] = key; b["StartTimestamp"] = S(b, "StartTimestamp") ?? Now.ToString(); b["EndTimestamp"] = Now.ToString();
             Put(TitleServer.Group("PVPBattles"), key, b);
             var wl = WinLose(me.Id, S(b, "DefenderId") ?? "", sa, sd);
@@ -695,7 +696,11 @@ namespace PlayFab.Internal
                 if (!TitleServer.State.Players.TryGetValue(id, out PlayerRecord pl)) continue;
                 pl.Data.Clear(); pl.ReadOnly.Clear(); pl.Stats.Clear(); pl.Items.Clear(); pl.RechargeFrom.Clear(); pl.DisplayName = null;
                 foreach (var c in TitleServer.Seed.Currencies) pl.VC[c.Key] = c.Value.Initial;
-                foreach (var g in new[] { "emails_", "FriendsConfirm_", "FriendGift_" }) TitleServer.State.Groups.Remove(g + id);
+                // Friends on both sides go: the others' lists no longer hold the player.
+                foreach (var f in Friends(id).Keys.ToList()) Friends(f).Remove(id);
+                foreach (var other in TitleServer.State.Players.Values) other.Friends.Remove(id);
+                pl.Friends.Clear();
+                foreach (var g in new[] { "emails_", "FriendsConfirm_", "FriendGift_", "FriendList_" }) TitleServer.State.Groups.Remove(g + id);
             }
             return Obj();
         }

@@ -141,17 +141,21 @@ namespace UnityEngine
         // Sends OnApplicationPause(true) when the app goes to the background, (false) when it comes back.
         public static void Pause(bool pause) { foreach (var mb in Engine.Running().Where(m => m.go.Live)) Engine.Send(mb, "OnApplicationPause", pause); }
 
-        // "Root/Child/..." from a scene root; activeOnly as GameObject.Find. The last name may end in #N: the Nth
-        // object of that name there (1-based; with activeOnly, counted among the active ones, as `show` lists them).
+        // "Root/Child/..." from a scene root; activeOnly as GameObject.Find. A name may end in #N: the Nth object of that
+        // name there (1-based; with activeOnly, counted among the active ones, as `show` lists them).
         public static GameObject FindByPath(string path, bool activeOnly = false)
         {
             if (string.IsNullOrEmpty(path)) return null;
+            IEnumerable<GameObject> Pick(IEnumerable<GameObject> found, string part)
+            {
+                int hash = part.LastIndexOf('#');
+                if (hash <= 0 || !int.TryParse(part.Substring(hash + 1), out int nth)) return found.Where(g => g.name == part);
+                return found.Where(g => g.name == part.Substring(0, hash) && (!activeOnly || g.activeInHierarchy)).Skip(nth - 1).Take(1);
+            }
             var parts = path.TrimStart('/').Split('/');
-            int hash = parts[^1].LastIndexOf('#'), nth = 1;
-            if (hash > 0 && int.TryParse(parts[^1].Substring(hash + 1), out nth)) parts[^1] = parts[^1].Substring(0, hash); else nth = 1;
-            var gs = (path.Contains('/') ? Engine.Scene() : Engine.Scene().SelectMany(Engine.Tree)).Where(g => g.name == parts[0]);
-            foreach (var part in parts.Skip(1)) gs = gs.SelectMany(g => g.transform.kids).Select(k => k.gameObject).Where(g => g.name == part);
-            return gs.Where(g => !activeOnly || g.activeInHierarchy).Skip(nth - 1).FirstOrDefault();
+            var gs = Pick(path.Contains('/') ? Engine.Scene() : Engine.Scene().SelectMany(Engine.Tree), parts[0]);
+            foreach (var part in parts.Skip(1)) gs = Pick(gs.SelectMany(g => g.transform.kids).Select(k => k.gameObject), part);
+            return gs.FirstOrDefault(g => !activeOnly || g.activeInHierarchy);
         }
 
         // Pointer down, up and click on the active object at path, each to the first handler up the hierarchy;

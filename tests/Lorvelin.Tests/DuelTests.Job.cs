@@ -43,6 +43,16 @@ namespace Lorvelin.Tests
             Assert.Equal(PVPManager.BOT_BATTLE_ID, info.id);
             Assert.Equal(info.attackerScore > info.defenderScore ? UserProfile.current.account.id : info.attackerScore < info.defenderScore ? info.defenderId : "", info.winnerId ?? "");
             Assert.Equal(Math.Sign(info.attackerScore - info.defenderScore), Math.Sign(UserProfile.current.gameInfo.duelpoint - before));
+
+            // A second player's bot battle (the same client id) is kept beside the first one's.
+            string first = UserProfile.current.account.id, second = StartAs("duel-second");
+            Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnDuel"));
+            Headless.Run(3);
+            Assert.True(Headless.Click("UIManager/UISceneDuel/_btnBotMatch"));
+            Headless.Run(2);
+            FightToResult("UIManager/UISceneDuel/uiControlMatchBattlePage/_btnFight");
+            var attackers = TitleServer.Run(() => TitleServer.Group("PVPBattles").Values.Select(b => (string)LitJson.JsonMapper.ToObject(b)["AttackerId"]).ToList());
+            Assert.Equal(new[] { first, second }.OrderBy(i => i), attackers.OrderBy(i => i));
         }
 
         // Fights the lobby's selected or matched battle until the result dialog shows.
@@ -156,7 +166,7 @@ namespace Lorvelin.Tests
             Headless.Run(2);
             var ladder = MonoSingleton<GameManager>.instance.uiDialogDuelRankingVC.transform.Find("_rtfContent");
             var rows = Enumerable.Range(0, ladder.childCount).Select(i => ladder.GetChild(i).name).ToArray();
-            Assert.Equal(new[] { TitleServer.Player(me).Stats["DuelPoint"] > TitleServer.Player(rival).Stats["DuelPoint"] ? me : rival }, rows);    // gold: rank 1
+            Assert.Equal(TitleServer.Player(me).Stats["DuelPoint"] > TitleServer.Player(rival).Stats["DuelPoint"] ? me : rival, rows[0]);    // gold: the leader first
 
             // The record in the lobby's history rematches the same rival.
             Assert.True(Headless.Click("GameManager/uiDialogDuelRankingVC/_btnClose"));
@@ -167,7 +177,7 @@ namespace Lorvelin.Tests
         }
 
         [Fact]
-        public void EachPlayerIsOnTheLeagueLadderOfTheirRankBand()
+        public void EachPlayerIsOnTheGoldLadderAndTheLeagueLadderOfTheirRankBand_AndSeesItsOwnRank()
         {
             TitleServer.Reset(Path.Combine(Path.GetTempPath(), "duel-league-test-" + Environment.ProcessId + ".json"));
             string first = StartAs("duel-first"), second = StartAs("duel-second");
@@ -179,7 +189,8 @@ namespace Lorvelin.Tests
             Headless.Run(2);
             var ladder = MonoSingleton<GameManager>.instance.uiDialogDuelRankingVC.transform.Find("_rtfContent");
             Func<string[]> rows = () => Enumerable.Range(0, ladder.childCount).Select(i => ladder.GetChild(i).name).ToArray();
-            Assert.Equal(new[] { first }, rows());
+            Assert.Equal(new[] { first, second, third }, rows());    // gold: the whole ranking
+            Assert.Equal("3", Headless.FindByPath("GameManager/uiDialogDuelRankingVC/_ownRankCell/_txtRank").GetComponent<Text>().text);
             Assert.True(Headless.Click("GameManager/uiDialogDuelRankingVC/_btnSilver"));
             Headless.Run(2);
             Assert.Equal(new[] { second, third }, rows());
