@@ -313,12 +313,21 @@ namespace PlayFab.Internal
             var state = Get(me.ReadOnly, "LoginReward");
             long next = L(state, "nextdate");
             if (Now < next) throw new GameError((int)PlayFabErrorCode.InvalidParams, "Login reward already taken today");
-            var days = Rules["LoginRewards"];
-            // continuedays counts the days taken in a row (a missed day starts again); the client shows the next as day continuedays + 1.
-            int streak = Now < next + Day ? I(state, "continuedays") : 0;
+            // The day the client shows (continuedays + 1, past day 35 back by whole weeks), from the game's LoginReward table;
+            // a box among its rows comes opened, its contents rolled as a bought box's are.
+            int taken = I(state, "continuedays"), day = taken + 1;
+            while (day > 35) day -= 7;
             long tomorrow = (Now / Day + 1) * Day;
-            Put(me.ReadOnly, "LoginReward", Obj("continuedays", streak + 1, "datetime", Now, "nextdate", tomorrow));
-            var mail = Mail(me, "emails", LoginRewardMail, "system", "LoginReward", Items(days[streak % days.Count]));
+            Put(me.ReadOnly, "LoginReward", Obj("continuedays", taken + 1, "datetime", Now, "nextdate", tomorrow));
+            var items = new List<KeyValuePair<string, int>>();
+            foreach (var row in Table("LoginReward").Root.Elements().Where(e => (int)e.Element("LoginDayNum") == day))
+            {
+                string id = (string)row.Element("ItemID");
+                int num = (int)row.Element("ItemNum");
+                if (id.StartsWith("Bx")) for (int i = 0; i < num; i++) items.AddRange(RollBox(id));
+                else items.Add(new KeyValuePair<string, int>(id, num));
+            }
+            var mail = Mail(me, "emails", LoginRewardMail, "system", "LoginReward", items);
             return Obj("playerId", me.Id, "nexttime", tomorrow, "mailInfo", mail);
         }
 

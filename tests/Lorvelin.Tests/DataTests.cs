@@ -91,7 +91,7 @@ namespace Lorvelin.Tests
             Assert.Equal(300, GameConfig.GetValue<int>("EnergyRechargeRate"));
             Assert.Contains(30, BattleConfigs.symbolIDList);
             Assert.Equal(ESymbolColor.BLUE, SymbolColorConfigs.symbolColorMatchDic["SymbolTheme1"][2]);
-            for (int day = 1; day <= 7; day++)
+            for (int day = 1; day <= 35; day++)    // the five weeks the dialog shows
                 Assert.NotEmpty(LoginRewardDataManager.GetLoginReward(day));
             Assert.Contains(LoginRewardDataManager.GetLoginReward(7), r => r.ItemId.StartsWith("Bx"));
         }

@@ -111,6 +111,29 @@ namespace Lorvelin.Tests
             Assert.Equal(600, Server("SC"));
         }
 
+        // Past the first week: day 7's box comes opened in its mail (its cards held on the server at once), day 8 shows the second week and claims.
+        [Fact]
+        public void TheSeventhDaysBoxComesOpenedAndTheEighthDayClaimsTheSecondWeeksFirst()
+        {
+            UserProfile.current.gameInfo.pveProgressInfos[1016].locked = false;
+            TutorialProgressRecorder.UpdateProgress(16, true);
+            int Cards() => TitleServer.Run(() => TitleServer.Me.Items.Where(i => i.ItemId.Contains("Card")).Sum(i => i.Uses ?? 1));
+            foreach (int taken in new[] { 6, 7 })
+            {
+                TitleServer.Run(() => TitleServer.Me.ReadOnly["LoginReward"] = "{\"continuedays\":" + taken + ",\"datetime\":0,\"nextdate\":0}");
+                TestEngine.Restart();
+                int gold = Server("SC"), gems = Server("HC"), cards = Cards();
+                Assert.True(Headless.Click(Dialogs + "/UIDialogLoginReward/btnGetReward")); Headless.Run(3);
+                if (taken == 6)
+                {
+                    Assert.Equal((20, 6), (Server("HC") - gems, Cards() - cards));
+                    Assert.DoesNotContain(TitleServer.Run(() => TitleServer.Me.Items.ToList()), i => i.ItemId.StartsWith("Bx"));
+                    Assert.NotNull(Object.FindObjectOfType<UISceneOpenBox>());
+                }
+                else Assert.Equal((100, $"{gold + 100:n0}"), (Server("SC") - gold, Text(Bar + "/_txtGold")));
+            }
+        }
+
         // The player owns Lorvelin_1 and two of its cards, with the gold given, as a new install reads them from the server.
         static void OwnTheFirstCharacter(int gold)
         {
