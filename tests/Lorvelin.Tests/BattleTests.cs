@@ -137,10 +137,45 @@ namespace Lorvelin.Tests
             Assert.Equal(1, finished);
         }
 
-        // Owning a character and two powers, a player puts the first power in the story footer's second slot and the second in the first;
-        // the battle has both, each passive power with its icon beside the character's active one.
+        // The battle has both powers chosen in the footer, each passive power with its icon beside the character's active one.
         [Fact]
         public void The_powers_chosen_in_the_story_footer_are_the_battles_with_their_icons()
+        {
+            StartWithBothPowers();
+            Assert.Equal(new[] { 1001, 2001, 2002 }, MonoSingleton<LorvelinInBattle>.instance.lorvelinInBattleList.Single().equipedSkill.Select(k => k.SkillProperty.id).OrderBy(i => i));
+            Assert.Equal(3, UIManagerForBattle.Instance.uiLorvelinInbattle.lorvelinSkillCtrlList.Count);
+        }
+
+        // Neither passive power acts at the start: the time power gives its seconds once, when under one second is left,
+        // and the final power multiplies the score when the time is up (1.1 at level 1).
+        [Fact]
+        public void The_time_power_adds_its_seconds_once_near_the_end_and_the_final_power_multiplies_the_end_score()
+        {
+            StartWithBothPowers();
+            UnityEngine.Object.FindObjectOfType<UIStoryDisplay>()?.OnSkip();
+            Headless.Run(4);
+            TapMatch();
+            TapMatch();
+            var timer = UnityEngine.Object.FindObjectOfType<LorvelinGameModeTimeChallenge>().timeCountDowner;
+            int score = battle.scoreManager.GetTotalScore(), gains = 0;
+            float left = timer.LeftTime;
+            for (int i = 0; i < 900 && battle.scoreManager.GetTotalScore() == score; i++)
+            {
+                Headless.Run(0.1f);
+                if (timer.LeftTime > left + 1)
+                {
+                    Assert.True(left < 1, "the seconds came at " + left);
+                    gains++;
+                }
+                left = timer.LeftTime;
+            }
+            Assert.Equal(1, gains);
+            Assert.Equal((int)Mathf.Round(score * 1.1f), battle.scoreManager.GetTotalScore());
+        }
+
+        // A player owning a character and two powers puts the first power in the story footer's second slot and the second
+        // in the first, and starts mission 1001.
+        static void StartWithBothPowers()
         {
             NewPlayer(g =>
             {
@@ -158,8 +193,6 @@ namespace Lorvelin.Tests
             }
             Headless.Run(5);
             Assert.Equal(BattleManager.EGameState.INGAME, battle.gameState);
-            Assert.Equal(new[] { 1001, 2001, 2002 }, MonoSingleton<LorvelinInBattle>.instance.lorvelinInBattleList.Single().equipedSkill.Select(k => k.SkillProperty.id).OrderBy(i => i));
-            Assert.Equal(3, UIManagerForBattle.Instance.uiLorvelinInbattle.lorvelinSkillCtrlList.Count);
         }
 
         // Untouched, mission 1002 ends lost: the last hurrah scores, but makes none of the three combos its goal asks.
