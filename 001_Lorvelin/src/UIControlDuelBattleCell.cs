@@ -21,9 +21,10 @@ public class UIControlDuelBattleCell : MonoBehaviour
     public BattleData battleData { get { return PVPDataManager.instance.GetInfoByGameId(info.gameId); } }
 
     /// <summary>
-    /// Only a challenge the player sent and the rival has not answered cannot be fought.
+    /// A challenge the player sent and the rival has not answered cannot be fought, nor a bot battle's record rematched
+    /// (as UIDuelGameResultMenu disables it).
     /// </summary>
-    public bool GetEnableFight() { return duelType != EDuelType.TheirTurn; }
+    public bool GetEnableFight() { return duelType != EDuelType.TheirTurn && (duelType != EDuelType.Record || info.id != PVPManager.BOT_BATTLE_ID); }
 
     void Awake()
     {

@@ -540,8 +540,8 @@ namespace PlayFab.Internal
             if (S(b, "AttackerId") != me.Id) throw new GameError((int)PlayFabErrorCode.InvalidParams, "Battle of another player");
             int sa = I(b, "AttackerScore"), sd = I(b, "DefenderScore");
             var mail = Settle(me, I(b, "DefenderDuelPoint"), sa > sd ? 1 : sa == sd ? 0.5 : 0, 0, "PVP_BOT");
-            string key = TitleServer.NewId();   // each bot battle its own record: the client sends every one as PVPManager.BOT_BATTLE_ID
-            b["Key"] = key; b["StartTimestamp"] = S(b, "StartTimestamp") ?? Now.ToString(); b["EndTimestamp"] = Now.ToString();
+            string key = TitleServer.NewId();   // each bot battle its own record, keeping the id the client sent (PVPManager.BOT_BATTLE_ID: no rematch)
+            b["StartTimestamp"] = S(b, "StartTimestamp") ?? Now.ToString(); b["EndTimestamp"] = Now.ToString();
             Put(TitleServer.Group("PVPBattles"), key, b);
             var wl = WinLose(me.Id, S(b, "DefenderId") ?? "", sa, sd);
             return Obj("winLose", wl, "statisticsResult", Obj("duelPoint", DuelPoint(me) - 1000), "rewards", mail);
@@ -580,6 +580,7 @@ namespace PlayFab.Internal
         static JsonData LastTeam(JsonData p)
         {
             string id = S(p, "playfabId");
+            if (TitleServer.Group("Bots").ContainsKey(id)) return Obj("dobbles", Rules["BotLorvelins"], "powers", Rules["BotPowers"]);   // the team StartRobot gave it
             var last = TitleServer.Group("PVPBattles").Values.Select(v => Parse(v, "{}"))
                 .Where(b => S(b, "AttackerId") == id || (S(b, "DefenderId") == id && I(b, "DefenderScore", -1) >= 0))
                 .OrderBy(b => L(b, "EndTimestamp")).LastOrDefault();

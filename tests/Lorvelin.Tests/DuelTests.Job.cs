@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Lorvelin.Net;
 using PlayFab.Internal;
 using UnityEngine;
 using UnityEngine.UI;
@@ -39,6 +40,12 @@ namespace Lorvelin.Tests
 
             Assert.True(Headless.Click("UIManager/UISceneDuel/_btnBotMatch"));
             Headless.Run(2);
+            // The matched bot's team, as the title server made it, is what its battle asks for as the rival's (PVPManager.StartBattle).
+            var team = MonoSingleton<NetworkManager>.instance.SendMessage<IGetLastBattleLorvelinInfo, GetLastBattleLorvelinInfoParameter, GetLastBattleLorvelinInfoResult>(
+                new GetLastBattleLorvelinInfoParameter { playfabId = TitleServer.Run(() => TitleServer.Group("Bots").Keys.Single()) });
+            Headless.Run(1);
+            Assert.Equal(new[] { "Lorvelin_1" }, team.result.dobbles);
+            Assert.Equal(new[] { "Power_1" }, team.result.powers);
             var info = FightToResult("UIManager/UISceneDuel/uiControlMatchBattlePage/_btnFight");
             Assert.Equal(PVPManager.BOT_BATTLE_ID, info.id);
             Assert.Equal(info.attackerScore > info.defenderScore ? UserProfile.current.account.id : info.attackerScore < info.defenderScore ? info.defenderId : "", info.winnerId ?? "");
@@ -53,6 +60,15 @@ namespace Lorvelin.Tests
             FightToResult("UIManager/UISceneDuel/uiControlMatchBattlePage/_btnFight");
             var attackers = TitleServer.Run(() => TitleServer.Group("PVPBattles").Values.Select(b => (string)LitJson.JsonMapper.ToObject(b)["AttackerId"]).ToList());
             Assert.Equal(new[] { first, second }.OrderBy(i => i), attackers.OrderBy(i => i));
+
+            // Back as the first player: its own bot record, under the bot battle id, offers no rematch.
+            StartAs("duel-me");
+            Assert.Equal(new[] { PVPManager.BOT_BATTLE_ID }, UserProfile.current.gameInfo.pvpBattleRecords.Values.Select(r => r.id));
+            Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnDuel"));
+            Headless.Run(3);
+            Assert.True(Headless.Click("UIManager/UISceneDuel/uiControlduelMainPage/_uiInfoContainer/_rtfRecord/BOT001/_btnSelect"));
+            Headless.Run(1);
+            Assert.False(Headless.FindByPath("UIManager/UISceneDuel/uiControlduelMainPage/_uiControlFooter/_btnOK", true).GetComponent<Button>().interactable);
         }
 
         // Fights the lobby's selected or matched battle until the result dialog shows.
