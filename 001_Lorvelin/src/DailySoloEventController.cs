@@ -81,6 +81,10 @@ public class DailySoloEventController : MonoSingleton<DailySoloEventController>
 		return Mathf.Max(0, (tier ?? dailySoloOwnRankInfo).score);
 	}
 
+	/// <summary>
+	/// Collects a rank reward mail. A box reward opens on UISceneOpenBox with the mail's items as its contents (the gold
+	/// gained shown as SC, as the weekly duel reward does) and the collection ends when that screen closes.
+	/// </summary>
 	public IEnumerator StartGetReward(MailInfo mail, bool isBox, UIControlBox.EBoxType boxType)
 	{
 		var param = new GetMailAttachmentsParameter { mailIds = new List<string> { mail.uniqueKey } };
@@ -90,9 +94,29 @@ public class DailySoloEventController : MonoSingleton<DailySoloEventController>
 		{
 			yield break;
 		}
+		int gold = UserProfile.current.gameInfo.gold;
 		mail.picked = true;
 		UserProfileManager.instance.UpdateItems(result.result.items);
 		UserProfileManager.instance.UpdateInventory(result.result.inventoryItems);
 		UserProfileManager.instance.Save();
+		if (!isBox)
+			yield break;
+		var rewards = new Dictionary<string, int>();
+		foreach (ItemInfo item in mail.attachements)
+		{
+			if (!item.id.ToLower().StartsWith("gacha_gold"))
+				rewards[item.id] = (rewards.ContainsKey(item.id) ? rewards[item.id] : 0) + item.count;
+		}
+		if (UserProfile.current.gameInfo.gold > gold)
+			rewards["SC"] = UserProfile.current.gameInfo.gold - gold;
+		MonoSingleton<LoadingManager>.instance.HideLoading();
+		var openBox = Instantiate(Resources.Load<GameObject>("UISceneOpenBox")).GetComponent<UISceneOpenBox>();
+		openBox.GetComponent<RectTransform>().SetParent(MonoSingleton<GameManager>.instance.dialogContainer.transform, false);
+		openBox.GetComponent<RectTransform>().SetAsLastSibling();
+		openBox.gameObject.SetActive(true);
+		openBox.BoxType = UISceneOpenBox.EBoxType.EventBox;
+		openBox.Init(rewards, boxType);
+		while (openBox != null)
+			yield return null;
 	}
 }

@@ -1094,7 +1094,7 @@ public class PVPManager : MonoSingleton<PVPManager>
     {
         foreach (var mailItem in UserProfile.current.gameInfo.mailInfos)
         {
-            if (mailItem.Value.type == MailInfo.MailType.PVPReward)
+            if (mailItem.Value.type == MailInfo.MailType.PVPReward && !mailItem.Value.picked)
             {
                 LoadingManager.instance.ShowLoading();
                 LoadingManager.instance.UpdateProgress(LocalizationManager.Get(LOC_GETREWARD));

@@ -249,11 +249,11 @@ public class UISceneEvent : UIViewControlBase
     }
     IEnumerator StartShowReward()
     {
-        // Each DAILYSOLO mail gets its own dialog. The next one opens only after the previous
+        // Each unpicked DAILYSOLO mail gets its own dialog. The next one opens only after the previous
         // dialog is destroyed.
         foreach (var mailInfoPair in UserProfile.current.gameInfo.mailInfos)
         {
-            if (mailInfoPair.Value.type == (int)MailType.DAILYSOLO)
+            if (mailInfoPair.Value.type == (int)MailType.DAILYSOLO && !mailInfoPair.Value.picked)
             {
                 LitJson.JsonData jsonObject = LitJson.JsonMapper.ToObject(mailInfoPair.Value.content);
                 // When the mail content has no rank key, the lookup below uses -1.

@@ -182,7 +182,7 @@ namespace PlayFab.Internal
 
         // A box drops the seed's gold and, as the game's RewardBox template (GamePlayData) says, its dropItemNum cards (else the seed's
         // count) and, at lorvelinDropRate / powerDropRate, a character / power of the card rows that the player does not own yet.
-        static List<KeyValuePair<string, int>> RollBox(string boxId)
+        static List<KeyValuePair<string, int>> RollBox(string boxId, PlayerRecord to = null)
         {
             var box = Rules["Boxes"].Keys.Contains(boxId) ? Rules["Boxes"][boxId] : Rules["Boxes"]["default"];
             var cards = Rules["Cards"];
@@ -192,7 +192,7 @@ namespace PlayFab.Internal
             for (int i = 0; i < (template == null ? (int)box["Cards"] : (int)template.Attribute("dropItemNum")); i++) items.Add(new KeyValuePair<string, int>((string)cards[Rng.Next(cards.Count)], 1));
             foreach (var (kind, key) in new[] { ("Lorvelin", "LorvelinCharacters"), ("Power", "Powers") })
             {
-                var owned = Get(Me.ReadOnly, key);
+                var owned = Get((to ?? Me).ReadOnly, key);
                 var lacking = data.Where(e => e.Name == kind + "Card").Select(e => (string)e.Attribute(kind.ToLower() + "Id")).Where(id => !owned.Keys.Contains(id)).ToList();
                 if (template != null && lacking.Count > 0 && Rng.NextDouble() < (double)template.Attribute(kind.ToLower() + "DropRate")) items.Add(new KeyValuePair<string, int>(lacking[Rng.Next(lacking.Count)], 1));
             }
@@ -395,7 +395,9 @@ namespace PlayFab.Internal
                     if (rank <= (int)table[i]["Rank"])
                     {
                         var content = (reset ? Obj("rank", rank, "rewardIndex", i) : Obj("RankIndex", rank.ToString(), "DuelPoint", e.StatValue.ToString())).ToJson();
-                        Mail(TitleServer.Player(e.PlayFabId), "emails", type, "system", title, Items(table[i]["Items"]), content);
+                        var to = TitleServer.Player(e.PlayFabId);   // a box comes opened: the client shows the mail's items as its contents
+                        var items = Items(table[i]["Items"]).SelectMany(it => it.Key.StartsWith("Bx") ? Enumerable.Range(0, it.Value).SelectMany(n => RollBox(it.Key, to)) : new[] { it }).ToList();
+                        Mail(to, "emails", type, "system", title, items, content);
                         break;
                     }
             }

@@ -103,15 +103,30 @@ namespace Lorvelin.Tests
             TitleServer.Clock = () => now;
             try
             {
-                StartAs("duel-me");
-                now += 8L * 24 * 3600 * 1000;
-                Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnDuel"));
-                Headless.Run(3);
-                Assert.True(Headless.Click("UIManager/DialogContainer/UIDialogDuelReward(Clone)/_btnCollect"));
-                Headless.Run(3);
-                Assert.Contains(UserProfile.current.gameInfo.mailInfos.Values, m => m.type == MailInfo.MailType.PVPReward && m.picked);
+                // Each week's reward box opens with its contents (gold among them); a collected week does not come back.
+                for (int week = 1; week <= 2; week++)
+                {
+                    StartAs("duel-me");
+                    now += 8L * 24 * 3600 * 1000;
+                    int gold = UserProfile.current.gameInfo.gold;
+                    Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnDuel"));
+                    Headless.Run(3);
+                    Assert.True(Headless.Click("UIManager/DialogContainer/UIDialogDuelReward(Clone)/_btnCollect"));
+                    Headless.Run(3);
+                    CloseOpenedBox();
+                    Assert.Null(UnityEngine.Object.FindObjectOfType<UISceneOpenBox>());
+                    Assert.True(UserProfile.current.gameInfo.gold > gold);
+                    Assert.Equal(week, UserProfile.current.gameInfo.mailInfos.Values.Count(m => m.type == MailInfo.MailType.PVPReward && m.picked));
+                }
             }
             finally { TitleServer.Clock = () => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
+        }
+
+        // Waits for the opened box's OK and taps it, then the new-unlock dialogs it leaves.
+        internal static void CloseOpenedBox()
+        {
+            for (int i = 0; i < 30 && !Headless.Click("UIManager/DialogContainer/UISceneOpenBox(Clone)/_goBtnOK"); i++) Headless.Run(1);
+            do Headless.Run(2); while (Headless.Click("UIManager/DialogContainer/UISceneOpenBox(Clone)/uiDialogNewUnlockedPrefab(Clone)/btnOk"));
         }
 
         [Theory]

@@ -103,7 +103,7 @@ namespace Lorvelin.Tests
             string key = LitJson.JsonMapper.ToObject(mails[0])["uniqueKey"].ToString();
             var mail = new MailInfo { uniqueKey = key, type = (int)MailType.DAILYSOLO };
             int hc = TitleServer.Run(() => TitleServer.Balance(TitleServer.Player(me), "HC"));
-            Run(c.StartGetReward(mail, true, UIControlBox.EBoxType.Normal));
+            Run(c.StartGetReward(mail, false, UIControlBox.EBoxType.Normal));   // the box's opening: the event screen's test below
             Assert.True(mail.picked);
             Assert.Equal(50, UserProfile.current.gameInfo.gem - hc);   // rank 1: HC 50 and the big event box
         }
@@ -132,18 +132,29 @@ namespace Lorvelin.Tests
             {
                 string me = DuelTests.StartAs("event-me");
                 Player("Ada", 500);
-                TitleServer.Run(() => TitleServer.Player(me).Stats["DailyIntervalChallengePoint"] = 300);
-                now += 86400000L;
-                DuelTests.StartAs("event-me");
-                UserProfile.current.gameInfo.pveProgressInfos[1031] = new PVEProgressInfo { missionId = 1031 };
-                Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnEvents"));
-                Headless.Run(3);
-                Assert.True(Headless.Click("GameManager/uisceneEventMainVC/_uiFooter/_btnEnter"));    // Claim
-                Headless.Run(2);
-                Assert.True(Headless.Click("UIManager/DialogContainer/UIDialogDailySoloReward(Clone)/_btnCollect"));
-                Headless.Run(3);
-                Assert.Contains(UserProfile.current.gameInfo.mailInfos.Values, m => m.type == (int)MailType.DAILYSOLO && m.picked);
-                Assert.Contains(TitleServer.Player(me).Items, i => i.ItemId == "Bx_Event_M");
+                // Two days at rank 2: each day's box opens with its cards; a collected day's dialog does not come back.
+                for (int day = 1; day <= 2; day++)
+                {
+                    TitleServer.Run(() => TitleServer.Player(me).Stats["DailyIntervalChallengePoint"] = 300);
+                    TitleServer.Run(() => TitleServer.Player(TitleServer.State.Players.Keys.First(k => k != me)).Stats["DailyIntervalChallengePoint"] = 500);
+                    now += 86400000L;
+                    DuelTests.StartAs("event-me");
+                    UserProfile.current.gameInfo.pveProgressInfos[1031] = new PVEProgressInfo { missionId = 1031 };
+                    int cards = TitleServer.Run(() => TitleServer.Player(me).Items.Sum(i => i.Uses ?? 1));
+                    Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnEvents"));
+                    Headless.Run(3);
+                    Assert.True(Headless.Click("GameManager/uisceneEventMainVC/_uiFooter/_btnEnter"));    // Claim
+                    Headless.Run(2);
+                    Assert.True(Headless.Click("UIManager/DialogContainer/UIDialogDailySoloReward(Clone)/_btnCollect"));
+                    Headless.Run(3);
+                    Assert.NotNull(UnityEngine.Object.FindObjectOfType<UISceneOpenBox>());
+                    DuelTests.CloseOpenedBox();
+                    Assert.Null(UnityEngine.Object.FindObjectOfType<UISceneOpenBox>());
+                    Assert.Null(UnityEngine.Object.FindObjectOfType<UIDialogDailySoloReward>());
+                    Assert.Equal(day, UserProfile.current.gameInfo.mailInfos.Values.Count(m => m.type == (int)MailType.DAILYSOLO && m.picked));
+                    Assert.DoesNotContain(TitleServer.Player(me).Items, i => i.ItemId.StartsWith("Bx"));
+                    Assert.True(TitleServer.Run(() => TitleServer.Player(me).Items.Sum(i => i.Uses ?? 1)) > cards);
+                }
             }
             finally { TitleServer.Clock = () => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
         }
