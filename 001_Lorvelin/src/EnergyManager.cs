@@ -150,8 +150,9 @@ public class EnergyManager : MonoSingleton<EnergyManager>
         }
 
         UserProfileManager.instance.ModifyEnergy(-used);
-        // The server only gets the new total; a failed sync is logged and not retried.
-        StartCoroutine(StartSyncEnergy());
+        // The server only gets the new total (none offline, as a guest plays); a failed sync is logged and not retried.
+        if (!MonoSingleton<NetworkManager>.instance.offline)
+            StartCoroutine(StartSyncEnergy());
         Debug.Log(string.Format("<color=green>energy: {0}</color>", used));
     }
 

@@ -16,6 +16,8 @@ public class GuestMode : MonoBehaviour {
 
 		// Marks the session as not signed in to an account.
 		UserProfile.current.account.authenticated = false;
+		// A guest plays offline: nothing it does is written into the account that logged out.
+		Lorvelin.Net.NetworkManager.instance.offline = true;
 
 		//跳到mainsene
 		Application.LoadLevel ("MainScenes");

@@ -42,6 +42,8 @@ public class LoginPanel : MonoBehaviour
     // Use this for initialization
     void Start()
     {
+        // A login from here plays online again after a guest session.
+        MonoSingleton<NetworkManager>.instance.offline = false;
         DeviceInfo deviceInfo = DeviceInfo.Get();
         message = deviceInfo.ToString();
 

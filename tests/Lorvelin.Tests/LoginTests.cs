@@ -30,6 +30,41 @@ namespace Lorvelin.Tests
             Assert.Equal(GameConfig.GetValue<int>("EnergyMax"), UserProfile.current.gameInfo.energy);
         }
 
+        // After the automatic login, the main menu's logout and guest mode: the guest wins mission 1001 offline, and the
+        // account that logged out keeps its gold, energy and progress on the server; a login from the "login" scene is online.
+        [Fact]
+        public void AGuestsBattleLeavesTheServersAccountUnchanged()
+        {
+            string id = DuelTests.StartAs("guest-device");
+            Func<string> account = () => TitleServer.Run(() =>
+            {
+                var p = TitleServer.Player(id);
+                return p.ReadOnly["PVEProgressInfo"] + TitleServer.Balance(p, "SC") + "/" + TitleServer.Balance(p, "AP");
+            });
+            string before = account();
+            Assert.True(Headless.Click("UIManager/UISceneMainMenu/BtnLogout"));
+            Headless.Run(1);
+            Assert.True(Headless.Click("Canvas/GuestMode/GuestButton"));
+            Headless.Run(3);
+            Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnStory"));
+            for (int i = 0; i < 120 && UnityEngine.Object.FindObjectOfType<UIDialogPVEWin>() == null; i++)
+            {
+                Headless.Click("UIManager/TutorialPanel/TutorialCanvasGroup/TutorialMask");
+                Headless.Click("UIContextManager/UIStoryDisplay(Clone)/Skip");
+                var battle = BattleManager.Instance;
+                if (battle != null && battle.gameState == BattleManager.EGameState.INGAME && battle.cardController != null)
+                    Headless.Click("BattleSession/CardContainer/Card1/Symbol" + battle.cardController.matchIndex);
+                Headless.Run(1);
+            }
+            Headless.Run(5);
+            Assert.False(UserProfile.current.gameInfo.pveProgressInfos[1002].locked);   // the guest's own win
+            Assert.Equal(before, account());
+
+            new GameObject("quit").AddComponent<SimpleQuit>().LogOut();     // the main menu's logout
+            Headless.Run(1);
+            Assert.False(MonoSingleton<Lorvelin.Net.NetworkManager>.instance.offline);
+        }
+
         [Fact]
         public void TheMainMenuLogoutButtonGoesBackToTheLoginScene()
         {
