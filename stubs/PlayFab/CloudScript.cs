@@ -199,6 +199,12 @@ namespace PlayFab.Internal
             return items.GroupBy(i => i.Key).Select(g => new KeyValuePair<string, int>(g.Key, g.Sum(i => i.Value))).ToList();
         }
 
+        // A reward's rows as mailed: a box among them comes opened, its contents rolled as a bought box's are for the player it goes to.
+        static List<KeyValuePair<string, int>> Opened(IEnumerable<KeyValuePair<string, int>> items, PlayerRecord to)
+        {
+            return items.SelectMany(it => it.Key.StartsWith("Bx") ? Enumerable.Range(0, it.Value).SelectMany(n => RollBox(it.Key, to)) : new[] { it }).ToList();
+        }
+
         static JsonData OpenBox(JsonData p)
         {
             var me = Me;
@@ -319,14 +325,8 @@ namespace PlayFab.Internal
             while (day > 35) day -= 7;
             long tomorrow = (Now / Day + 1) * Day;
             Put(me.ReadOnly, "LoginReward", Obj("continuedays", taken + 1, "datetime", Now, "nextdate", tomorrow));
-            var items = new List<KeyValuePair<string, int>>();
-            foreach (var row in Table("LoginReward").Root.Elements().Where(e => (int)e.Element("LoginDayNum") == day))
-            {
-                string id = (string)row.Element("ItemID");
-                int num = (int)row.Element("ItemNum");
-                if (id.StartsWith("Bx")) for (int i = 0; i < num; i++) items.AddRange(RollBox(id));
-                else items.Add(new KeyValuePair<string, int>(id, num));
-            }
+            var items = Opened(Table("LoginReward").Root.Elements().Where(e => (int)e.Element("LoginDayNum") == day)
+                .Select(row => new KeyValuePair<string, int>((string)row.Element("ItemID"), (int)row.Element("ItemNum"))), me);
             var mail = Mail(me, "emails", LoginRewardMail, "system", "LoginReward", items);
             return Obj("playerId", me.Id, "nexttime", tomorrow, "mailInfo", mail);
         }
@@ -396,8 +396,7 @@ namespace PlayFab.Internal
                     {
                         var content = (reset ? Obj("rank", rank, "rewardIndex", i) : Obj("RankIndex", rank.ToString(), "DuelPoint", e.StatValue.ToString())).ToJson();
                         var to = TitleServer.Player(e.PlayFabId);   // a box comes opened: the client shows the mail's items as its contents
-                        var items = Items(table[i]["Items"]).SelectMany(it => it.Key.StartsWith("Bx") ? Enumerable.Range(0, it.Value).SelectMany(n => RollBox(it.Key, to)) : new[] { it }).ToList();
-                        Mail(to, "emails", type, "system", title, items, content);
+                        Mail(to, "emails", type, "system", title, Opened(Items(table[i]["Items"]), to), content);
                         break;
                     }
             }
