@@ -147,6 +147,8 @@ public static class SceneTable
         ["UIPanelPower._levelBar"] = Own("_levelBar", "UIControlLevelUpBar"),
         // The battle's passive power icons: a position for each of the footer's two power slots; the rival's two power icons.
         ["UILorvelinInBattle.passiveSkillPosList"] = (Func<Component, object>)(c => new List<Vector3> { new Vector3(-120, -140, 0), new Vector3(120, -140, 0) }),
+        // The power buttons' template, whose button casts its power.
+        ["UILorvelinInBattle.lorvelinSkillPrefab"] = (Func<Component, object>)(c => Resources.Load<GameObject>("lorvelinSkillPrefab")),
         ["UIComponentModesInGame._imgRivalSkills"] = Many("_imgRivalSkills", 2),
         // The chosen powers' two slots.
         ["UISceneSelectPower._selectedPowerList"] = Many("_selectedPowerList", 2),
@@ -296,6 +298,7 @@ public static class SceneTable
         // A power's cast effect is a particle system.
         ["VFX_Power_1001"] = Vfx, ["VFX_Power_1005"] = Vfx, ["VFX_Power_2001"] = Vfx, ["VFX_Power_2002"] = Vfx,
         ["Prefabs/UIStoryDisplay"] = g => g.AddComponent<StoryButtons>(),
+        ["lorvelinSkillPrefab"] = g => { g.AddComponent(Class("UILorvelinSkillInBattle")); g.AddComponent<SkillButton>(); },
         ["UIControlDuelRecordItem"] = Add("UIControlDuelBattleCell"),
         ["UIControlRankingCell"] = Add("UIControlDuelRankCell"),
         // The duel result dialogs: two skill slots a side (lists here).
@@ -402,6 +405,12 @@ public static class SceneTable
             foreach (var (name, call) in new[] { ("Next", "OnClickNext"), ("Skip", "OnSkip") })
                 Kid(transform, name).AddComponent<UnityEngine.UI.Button>().onClick.AddListener(() => gameObject.SendMessage(call, SendMessageOptions.RequireReceiver));
         }
+    }
+
+    // The power button's click calls its UILorvelinSkillInBattle.onClickSkill (the prefab's persistent listener).
+    public class SkillButton : MonoBehaviour
+    {
+        void Awake() => ((UnityEngine.UI.Button)Field(gameObject.GetComponent("UILorvelinSkillInBattle"), "skillButton")).onClick.AddListener(() => gameObject.SendMessage("onClickSkill", SendMessageOptions.RequireReceiver));
     }
 
     // The symbol prefab's animator: its match/disappear clip ends with FinishEliminate, its wrong-click clip with FinishWrongState.

@@ -173,6 +173,35 @@ namespace Lorvelin.Tests
             Assert.Equal((int)Mathf.Round(score * 1.1f), battle.scoreManager.GetTotalScore());
         }
 
+        // The character's power button casts its power once ready (Power 1001 puts two copies of a bottom card's symbol on the top card);
+        // a tap while the power casts or cools does nothing.
+        [Fact]
+        public void A_tap_on_the_ready_power_button_casts_the_power_and_a_tap_while_it_cools_does_not()
+        {
+            StartWithBothPowers();
+            UnityEngine.Object.FindObjectOfType<UIStoryDisplay>()?.OnSkip();
+            const string Button = "UIManager/uiLorvelinInbattle/lorvelinSkillContainer/lorvelinSkillPrefab(Clone)/skillButton";
+            var power = MonoSingleton<LorvelinInBattle>.instance.lorvelinInBattleList.Single().equipedSkill.Single(k => k.CurrSkillType == LorvelinSkill.ESkillType.ACTIVE);
+            int onTop() => cards.symbolListB.Max(b => cards.symbolListA.Count(a => a.GetComponent<Symbol>().symbolID == b.GetComponent<Symbol>().symbolID));
+            void ready() { for (int i = 0; i < 200 && power.CurrSkillState != LorvelinSkill.ESkillState.WAITING; i++) Headless.Run(0.1f); }
+            void tapCasts()
+            {
+                Assert.True(Headless.Click(Button));
+                Headless.Run(1.5f);
+                Assert.Equal(LorvelinSkill.ESkillState.CASTING, power.CurrSkillState);
+            }
+            ready();
+            Assert.Equal(1, onTop());
+            tapCasts();
+            Assert.Equal(2, onTop());
+            for (int i = 0; i < 50 && power.CurrSkillState != LorvelinSkill.ESkillState.COOLING; i++) Headless.Run(0.1f);
+            Assert.True(Headless.Click(Button));
+            Headless.Run(1);
+            Assert.Equal(LorvelinSkill.ESkillState.COOLING, power.CurrSkillState);
+            ready();
+            tapCasts();
+        }
+
         // A player owning a character and two powers puts the first power in the story footer's second slot and the second
         // in the first, and starts mission 1001.
         static void StartWithBothPowers()
