@@ -96,9 +96,15 @@ public class DailySoloEventController : MonoSingleton<DailySoloEventController>
 		}
 		int gold = UserProfile.current.gameInfo.gold;
 		mail.picked = true;
+		// The unlocks the mail raises are collected for the new-unlock dialog that closing the box shows.
+		EventDispatcher.Instance.RegistEventListener("LorvelinUnlocked", OnUnlocked);
+		EventDispatcher.Instance.RegistEventListener("PowerUnlocked", OnUnlocked);
 		UserProfileManager.instance.UpdateItems(result.result.items);
 		UserProfileManager.instance.UpdateInventory(result.result.inventoryItems);
 		UserProfileManager.instance.Save();
+		yield return null;
+		EventDispatcher.Instance.RemoveEventListener("LorvelinUnlocked", OnUnlocked);
+		EventDispatcher.Instance.RemoveEventListener("PowerUnlocked", OnUnlocked);
 		if (!isBox)
 			yield break;
 		var rewards = new Dictionary<string, int>();
@@ -118,5 +124,12 @@ public class DailySoloEventController : MonoSingleton<DailySoloEventController>
 		openBox.Init(rewards, boxType);
 		while (openBox != null)
 			yield return null;
+	}
+
+	private void OnUnlocked(EventBase eb)
+	{
+		var ids = eb.eventName == "LorvelinUnlocked" ? UIDialogNewUnlocked.newDobbles : UIDialogNewUnlocked.newPowers;
+		if (!ids.Contains((string)eb.eventValue))
+			ids.Add((string)eb.eventValue);
 	}
 }

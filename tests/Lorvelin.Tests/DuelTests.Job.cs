@@ -122,11 +122,12 @@ namespace Lorvelin.Tests
             finally { TitleServer.Clock = () => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
         }
 
-        // Waits for the opened box's OK and taps it, then the new-unlock dialogs it leaves (the first, then each next one's copy).
-        internal static void CloseOpenedBox()
+        // Waits for the opened box's OK and taps it (afterOk checks what that shows), then the new-unlock dialogs it leaves (the first, then each next one's copy).
+        internal static void CloseOpenedBox(Action afterOk = null)
         {
             const string Box = "UIManager/DialogContainer/UISceneOpenBox(Clone)/";
             for (int i = 0; i < 30 && !Headless.Click(Box + "_goBtnOK"); i++) Headless.Run(1);
+            afterOk?.Invoke();
             do Headless.Run(2); while (Headless.Click(Box + "uiDialogNewUnlockedPrefab(Clone)/btnOk") || Headless.Click(Box + "prefab(Clone)/btnOk"));
         }
 

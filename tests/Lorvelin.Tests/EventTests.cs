@@ -139,6 +139,13 @@ namespace Lorvelin.Tests
                     TitleServer.Run(() => TitleServer.Player(TitleServer.State.Players.Keys.First(k => k != me)).Stats["DailyIntervalChallengePoint"] = 500);
                     now += 86400000L;
                     DuelTests.StartAs("event-me");
+                    // Day 1's box holds a power the player lacks (as its roll may give): closing the box shows the new-unlock dialog.
+                    if (day == 1) TitleServer.Run(() =>
+                    {
+                        var mails = TitleServer.Group("emails_" + me);
+                        var key = mails.Keys.Single(k => (int)LitJson.JsonMapper.ToObject(mails[k])["emailType"] == (int)MailType.DAILYSOLO);
+                        return mails[key] = mails[key].Replace("\"attachements\":[", "\"attachements\":[{\"id\":\"Power_2\",\"count\":1},");
+                    });
                     UserProfile.current.gameInfo.pveProgressInfos[1031] = new PVEProgressInfo { missionId = 1031 };
                     int cards = TitleServer.Run(() => TitleServer.Player(me).Items.Sum(i => i.Uses ?? 1));
                     Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnEvents"));
@@ -148,7 +155,7 @@ namespace Lorvelin.Tests
                     Assert.True(Headless.Click("UIManager/DialogContainer/UIDialogDailySoloReward(Clone)/_btnCollect"));
                     Headless.Run(3);
                     Assert.NotNull(UnityEngine.Object.FindObjectOfType<UISceneOpenBox>());
-                    DuelTests.CloseOpenedBox();
+                    DuelTests.CloseOpenedBox(() => Assert.True(day > 1 || UnityEngine.Object.FindObjectOfType<UIDialogNewUnlocked>() != null));
                     Assert.Null(UnityEngine.Object.FindObjectOfType<UISceneOpenBox>());
                     Assert.Null(UnityEngine.Object.FindObjectOfType<UIDialogDailySoloReward>());
                     Assert.Equal(day, UserProfile.current.gameInfo.mailInfos.Values.Count(m => m.type == (int)MailType.DAILYSOLO && m.picked));
