@@ -939,14 +939,36 @@ public class AnalyticsLogger : MonoSingleton<AnalyticsLogger>
 
     public void DownloadUSDRate()
     {
-        // This runs synchronously from Awake, so the first frame waits on the network call, and a
-        // thrown web error propagates out of Awake.
-        using (var webClient = new WebClient())
+        // The download runs in the background, and a failed download leaves any earlier file
+        // untouched.
+        var ratePath = Path.Combine(Application.persistentDataPath, "rate.json");
+        var webClient = new WebClient();
+        webClient.DownloadDataCompleted += (sender, e) =>
         {
-            var bytes = webClient.DownloadData("http://api.fixer.io/latest?base=USD");
-            // Overwrites the previous rate file each launch; GetUSDPrice always reads whatever the
-            // last successful download stored.
-            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "rate.json"), bytes);
+            try
+            {
+                if (e.Error == null && !e.Cancelled)
+                {
+                    // Overwrites the previous rate file each launch; GetUSDPrice always reads whatever the
+                    // last successful download stored.
+                    File.WriteAllBytes(ratePath, e.Result);
+                }
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                webClient.Dispose();
+            }
+        };
+        try
+        {
+            webClient.DownloadDataAsync(new Uri("http://api.fixer.io/latest?base=USD"));
+        }
+        catch (Exception)
+        {
+            webClient.Dispose();
         }
     }
 

@@ -19,7 +19,25 @@ public class WebClient : System.IDisposable
         }
     }
 
+    // The answer (or the failure) arrives on a later frame, as over a network.
+    public event System.Action<object, DownloadDataCompletedEventArgs> DownloadDataCompleted;
+
+    public void DownloadDataAsync(System.Uri address)
+    {
+        var done = new DownloadDataCompletedEventArgs();
+        try { done.Result = DownloadData(address.OriginalString); }
+        catch (WebException e) { done.Error = e; }
+        StubLoop.Later(() => DownloadDataCompleted?.Invoke(this, done));
+    }
+
     public void Dispose()
     {
     }
+}
+
+public class DownloadDataCompletedEventArgs : System.EventArgs
+{
+    public byte[] Result { get; internal set; }
+    public System.Exception Error { get; internal set; }
+    public bool Cancelled => false;
 }
