@@ -484,7 +484,7 @@ public class AudioManager : MonoBehaviour
     /// </summary>
     private void Awake()
     {
-        if (sInstance == null)
+        if (sInstance == null || sInstance == this)
         {
             sInstance = this;
             DontDestroyOnLoad(this);
