@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -29,7 +30,7 @@ public static class BattleDataHelper
 	public static float ToSingle(string value)
 	{
 		float result = -1f;
-		float.TryParse(value, out result);
+		float.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result);
 		return result;
 	}
 
@@ -78,7 +79,7 @@ public static class BattleDataHelper
         for (int i = 0; i < strArray.Length; i++)
         {
             float num2 = -1f;
-            float.TryParse(strArray[i], out num2);
+            float.TryParse(strArray[i], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out num2);
             numArray[i] = num2;
         }
         return numArray;
