@@ -785,8 +785,8 @@ public class BattleManager : MonoBehaviour
 			Time.timeScale = 1.0f;
         }
 
-        // The string overload stops only coroutines that were started by name, and FinishGame is
-        // started with an IEnumerator.
+        // The string overload stops only coroutines that were started by name, so FinishGame is
+        // started by name.
         StopCoroutine("FinishGame");
         // Clearing this also ends the wait loop in the last-hurrah step.
         IsInHurrah = false;
@@ -831,7 +831,7 @@ public class BattleManager : MonoBehaviour
 			return;
 		}
 
-		StartCoroutine(FinishGame());
+		StartCoroutine("FinishGame");
 	}
 
 	#endregion
