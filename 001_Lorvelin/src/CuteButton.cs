@@ -124,8 +124,8 @@ public class CuteButton : MonoBehaviour, IPointerDownHandler, IPointerClickHandl
 	{
 		if(button != null && button.interactable && isEnableClick)
 		{
-			// Clicks stay locked until the overlay fade-out completes, about 0.45 s after the
-			// click.
+			// With an overlay assigned, clicks stay locked until its fade-out completes, about
+			// 0.45 s after the click.
 			isEnableClick = false;
 
 			if (onClickOverlayCanvasGroup != null)
@@ -137,6 +137,10 @@ public class CuteButton : MonoBehaviour, IPointerDownHandler, IPointerClickHandl
 							isEnableClick = true;
 						});
 				});
+			}
+			else
+			{
+				isEnableClick = true;
 			}
 
 		}
