@@ -232,7 +232,7 @@ public class DowAPI
                 _refreshToken = ht["refresh_token"].ToString();
                 string expiresIn = ht["expires_in"].ToString();
                 _expireTimeSeconds = int.Parse(expiresIn);
-                string expires_scope = ht["scope"].ToString();
+                string expires_scope = ht.ContainsKey("scope") && ht["scope"] != null ? ht["scope"].ToString() : null;
                 Debug.Log(expiresIn);
 
                 if (successHandle != null)
