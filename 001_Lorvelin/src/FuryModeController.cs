@@ -168,13 +168,22 @@ public class FuryModeController : MonoBehaviour
     private void QuitFuryMode()
     {
         furyState = EFuryState.FURY_CHARGING;
-        furyModeInstance.ShowQuitAnimation();
-        timeCountDowner.SetCustomSpeed(normalSpeed);
+        if (furyModeInstance != null)
+        {
+            furyModeInstance.ShowQuitAnimation();
+        }
+        if (timeCountDowner != null)
+        {
+            timeCountDowner.SetCustomSpeed(normalSpeed);
+        }
 
         uiFuryBar.OnExitFuryMode();
         furyUICountdown.SetBarColor(new Color(1.0f, 0.5f, 0.0f));
         // Empties the bar so charging starts again from zero after fury.
-        timeCountDowner.SetZero();
+        if (timeCountDowner != null)
+        {
+            timeCountDowner.SetZero();
+        }
         lorvelinCharacter.StopFuryModeAnim();
         needEliminatedNum = 0;
 
@@ -226,6 +235,14 @@ public class FuryModeController : MonoBehaviour
         }
 
         SetFuryType();
+        if (furyModeInstance == null)
+        {
+            furyState = EFuryState.FURY_DESTROYED;
+            this.furyUICountdownObject.SetActive(false);
+            this.timeCountDowner.DestroyTimer();
+            timeCountDowner = null;
+            return;
+        }
         furyModeInstance.StartFuryModeType();
         // The bar is set up after the type instance exists, because the instance is used from this
         // point on.
