@@ -781,6 +781,7 @@ public class LoginManager : MonoSingleton<LoginManager>
                 LoginRecordManager.instance.Delete();
             }
 
+            LoadingManager.instance.HideLoading();
             yield break;
         }
 
