@@ -52,8 +52,8 @@ public class LoginRecord : ILocalSerializable
         context.writer.Write(username ?? string.Empty);
         context.writer.Write(password ?? string.Empty);
         context.writer.Write(token ?? string.Empty);
-        // The date is stored as text and read back with DateTime.Parse; text it cannot parse makes
-        // Deserialize throw.
+        // The date is stored as text and read back with DateTime.TryParse; text it cannot parse
+        // leaves the date at its default.
         context.writer.Write(date.ToString());
         context.writer.Write(channeldata ?? string.Empty);
     }
@@ -67,7 +67,7 @@ public class LoginRecord : ILocalSerializable
         this.password = context.reader.ReadString();
         this.token = context.reader.ReadString();
         string datestr = context.reader.ReadString();
-        this.date = System.DateTime.Parse(datestr);
+        System.DateTime.TryParse(datestr, out this.date);
         this.channeldata = context.reader.ReadString();
     }
     #endregion
