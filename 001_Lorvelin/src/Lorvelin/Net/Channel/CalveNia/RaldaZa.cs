@@ -337,7 +337,7 @@ namespace Lorvelin.Net.Channel.CalveNia
 			}
 			if (result1 != null) {
 				Debugger.Log ("[Message] Link dow to playfab success!</color>");				
-				Debugger.Log (result1.FunctionResult.ToString ());
+				Debugger.Log (result1.FunctionResult != null ? result1.FunctionResult.ToString () : "NULL");
 			}
 			Debugger.Log ("[Message] Link dow to playfab end.");
 
