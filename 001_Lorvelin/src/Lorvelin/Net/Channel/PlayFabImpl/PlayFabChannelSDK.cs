@@ -91,6 +91,7 @@ namespace Lorvelin.Net.Channel.PlayFabImpl
 		{
 			Debugger.Log(string.Format("[Message] Logout."));
 			LoginRecordManager.instance.Delete();
+			_user = null;
 			if (successHandle != null)
 			{
 				successHandle();
@@ -269,12 +270,13 @@ namespace Lorvelin.Net.Channel.PlayFabImpl
 					temp.internalId = info.FriendPlayFabId;
 					temp.name = info.Username;
 					temp.userid = info.FriendPlayFabId;
+					friends.Add(temp);
 				}
 			}
 			
-			if (errorHandle != null)
+			if (successHandle != null)
 			{
-				errorHandle(new Error());
+				successHandle(friends);
 			}
 		}
 		
