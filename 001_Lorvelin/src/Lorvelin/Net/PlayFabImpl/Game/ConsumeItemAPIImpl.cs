@@ -34,8 +34,8 @@ namespace Lorvelin.Net.PlayFabImpl.Game
         }
 
         /// <summary>
-        /// onResult runs before the AsyncResult is filled, so a callback that checks the returned
-        /// AsyncResult still sees it unfinished.
+        /// onResult runs after the AsyncResult is filled, so a callback that checks the returned
+        /// AsyncResult sees it finished.
         /// </summary>
         void OnConsumeItemResult (PlayFab.ClientModels.ConsumeItemResult result)
         {
@@ -50,13 +50,14 @@ namespace Lorvelin.Net.PlayFabImpl.Game
             // gives 3.
             consumeResult.item.count = result.RemainingUses;
 
+            var asyncResult = _asyncResult;
+            _asyncResult = null;
+            asyncResult.result = consumeResult;
+            asyncResult.finished = true;
+
             if (onResult != null) {
                 onResult(consumeResult);
             }
-
-            _asyncResult.result = consumeResult;
-            _asyncResult.finished = true;
-            _asyncResult = null;
         }
 
         void OnConsumeItemError (PlayFab.PlayFabError error)
