@@ -34,6 +34,7 @@ namespace Lorvelin.Net.PlayFabImpl.Game
 
         private void OnResult(PlayFab.ClientModels.ExecuteCloudScriptResult result)
         {
+            var current = _result;
             NetError customError = null;
             JsonData responseStrict = ErrorHelper.ParseCustomResponse(result, out customError);
             if (customError != null || responseStrict == null)
@@ -43,8 +44,8 @@ namespace Lorvelin.Net.PlayFabImpl.Game
                 {
                     onError(customError);
                 }
-                _result.finished = true;
-                _result = null;
+                current.finished = true;
+                if (_result == current) _result = null;
                 return;
             }
 
@@ -56,22 +57,23 @@ namespace Lorvelin.Net.PlayFabImpl.Game
                 onResult(finalResult);
             }
 
-            _result.finished = true;
-            _result = null;
+            current.finished = true;
+            if (_result == current) _result = null;
         }
 
         private void OnError(PlayFab.PlayFabError error)
         {
             var netError = ErrorHelper.ConvertError(error);
-            _result.error = netError;
+            var current = _result;
+            current.error = netError;
 
             if (onError != null)
             {
                 onError(netError);
             }
 
-            _result.finished = true;
-            _result = null;
+            current.finished = true;
+            if (_result == current) _result = null;
         }
 
         private GetRandomActivePlayersResult ParseData(JsonData data)
