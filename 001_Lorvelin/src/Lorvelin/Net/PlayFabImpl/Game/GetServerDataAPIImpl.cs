@@ -78,27 +78,31 @@ namespace Lorvelin.Net.PlayFabImpl.Game
 
 			// The listener runs before the result is stored and finished is set, so code polling
 			// the AsyncResult from inside the callback still sees it unfinished.
+			AsyncResult<GetServerDataParameter, GetServerDataResult, NetError> current = _asyncResult;
 			if (onResult != null)
 			{
 				onResult(ret);
 			}
-			_asyncResult.result = ret;
-			_asyncResult.finished = true;
+			current.result = ret;
+			current.finished = true;
 			// Clearing the field ends tracking. Callers keep their own reference from Execute.
-			_asyncResult = null;
+			if (_asyncResult == current)
+				_asyncResult = null;
 		}
 
 		void OnGetTitleDataError(PlayFabError error)
 		{
 			NetError err = ErrorHelper.ConvertError(error);
-			_asyncResult.error = err;
+			AsyncResult<GetServerDataParameter, GetServerDataResult, NetError> current = _asyncResult;
+			current.error = err;
 
 			if (onError != null)
 			{
 				onError(err);
 			}
-			_asyncResult.finished = true;
-			_asyncResult = null;
+			current.finished = true;
+			if (_asyncResult == current)
+				_asyncResult = null;
 		}
 	}
 }
