@@ -59,26 +59,34 @@ namespace Lorvelin.Net.PlayFabImpl.Game
 				ret.infos.Add(info);
 			}
 
+			AsyncResult<GetSilverLadderParameter, GetSilverLadderResult, NetError> current = _asyncResult;
 			if (onResult != null)
 			{
 				onResult(ret);
 			}
-			_asyncResult.result = ret;
-			_asyncResult.finished = true;
-			_asyncResult = null;
+			current.result = ret;
+			current.finished = true;
+			if (_asyncResult == current)
+			{
+				_asyncResult = null;
+			}
 		}
 
 		void OnGetLeaderboardError(PlayFabError error)
 		{
 			NetError err = ErrorHelper.ConvertError(error);
-			_asyncResult.error = err;
+			AsyncResult<GetSilverLadderParameter, GetSilverLadderResult, NetError> current = _asyncResult;
+			current.error = err;
 
 			if (onError != null)
 			{
 				onError(err);
 			}
-			_asyncResult.finished = true;
-			_asyncResult = null;
+			current.finished = true;
+			if (_asyncResult == current)
+			{
+				_asyncResult = null;
+			}
 		}
 	}
 }
