@@ -43,7 +43,7 @@ namespace Lorvelin.Net.PlayFabImpl.Game
 			{
 				if (result.Data.ContainsKey("NickName"))
 				{
-					ret.nickName = result.Data["NickName"].ToString();
+					ret.nickName = result.Data["NickName"].Value;
 				}
 
 				// Only the HC and SC currency codes are read. Any others are ignored.
