@@ -79,8 +79,8 @@ namespace Lorvelin.Net.PlayFabImpl.Game
 
             ret.rivalInfos = new List<PVPRivalInfo>();
 
-            // A missing list key gives an empty rival list rather than an error.
-            if (!data.Keys.Contains("MatchMakingResult"))
+            // A missing payload or list key gives an empty rival list rather than an error.
+            if (data == null || !data.Keys.Contains("MatchMakingResult"))
                 return ret;
 
             IList rivalInfoArray = (IList)data["MatchMakingResult"];
