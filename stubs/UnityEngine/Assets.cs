@@ -188,10 +188,11 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             ready = Time.frameCount + 1;
-            if (Transport == null) Debug.LogWarning("WWW: no network here for " + url);
-            else try { text = Transport(url, postData, headers) ?? ""; } catch (Exception e) { Debug.LogWarning("WWW: " + e.Message); }
+            if (Transport == null) Debug.LogWarning(error = "WWW: no network here for " + url);
+            else try { text = Transport(url, postData, headers) ?? ""; } catch (Exception e) { Debug.LogWarning(error = "WWW: " + e.Message); }
         }
         public string text { get; } = "";
+        public string error { get; }
         public override bool keepWaiting => Time.frameCount < ready;
     }
 

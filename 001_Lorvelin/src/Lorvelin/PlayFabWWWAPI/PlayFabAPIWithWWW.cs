@@ -11,7 +11,7 @@ namespace Lorvelin.PlayFabWWWAPI
 	/// <summary>
 	/// Sends client calls to the hosted backend as raw JSON POSTs over Unity WWW, each run as a
 	/// coroutine on this singleton. Every callback is optional and exactly one of result or error
-	/// is invoked per call, unless the response is empty or unparsable, in which case neither is.
+	/// is invoked per call.
 	/// </summary>
 	public class PlayFabAPIWithWWW : MonoSingleton<PlayFabAPIWithWWW>
 	{
@@ -53,10 +53,10 @@ namespace Lorvelin.PlayFabWWWAPI
 			yield return www;
 			Debugger.Log(string.Format("<color=green>End try login with custom id.</color>"));
 			PlayFabError playfabError = null;
-			// ParseResponse returns null both on error and on an empty or malformed body, so data
-			// can be null here with no playfabError set, and the lookups below would then throw
-			// inside the coroutine.
+			// ParseResponse returns null both on error and on an empty or malformed body, so when
+			// data is null with no playfabError set, an error is filled in and reported instead.
 			System.Collections.Hashtable data = ParseResponse(www.text, out playfabError);
+			if (data == null && playfabError == null) { playfabError = new PlayFabError(); playfabError.ErrorMessage = www.error ?? "Empty or unparsable response."; }
 			if (playfabError != null)
 			{
 				NetError error = Lorvelin.Net.PlayFabImpl.ErrorHelper.ConvertError(playfabError);	
@@ -170,6 +170,7 @@ namespace Lorvelin.PlayFabWWWAPI
 			
 			PlayFabError playfabError = null;
 			System.Collections.Hashtable data = ParseResponse(www.text, out playfabError);
+			if (data == null && playfabError == null) { playfabError = new PlayFabError(); playfabError.ErrorMessage = www.error ?? "Empty or unparsable response."; }
 			if (playfabError != null)
 			{
 				NetError error = Lorvelin.Net.PlayFabImpl.ErrorHelper.ConvertError(playfabError);	
