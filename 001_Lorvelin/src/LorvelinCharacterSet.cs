@@ -69,6 +69,8 @@ public class LorvelinCharacterSet
 	{
 		icon = source.icon;
 		id = source.id;
+		level = source.level;
+		powerUpID = source.powerUpID;
 		name = source.name;
 		description = source.description;
 		artAsset = source.artAsset;
