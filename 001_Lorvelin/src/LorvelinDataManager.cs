@@ -267,10 +267,10 @@ public class LorvelinDataManager : MonoSingleton<LorvelinDataManager> {
                             characterInfo.uniSklt = ConvertToString(characterProperty.InnerText);
                             break;
                         case "PowerUpID":
-                            // ownSkillID takes every comma-separated ID, while powerUpID parses
-                            // the whole text as a single integer.
+                            // ownSkillID takes every comma-separated ID, while powerUpID takes
+                            // the first of them, or -1 when there is none.
                             characterInfo.ownSkillID = ConvertToListInt(characterProperty.InnerText);
-                            characterInfo.powerUpID = ConvertToInt(characterProperty.InnerText);
+                            characterInfo.powerUpID = characterInfo.ownSkillID.Count > 0 ? characterInfo.ownSkillID[0] : -1;
                             break;
                     }//switch
                 }//foreach
@@ -362,11 +362,12 @@ public class LorvelinDataManager : MonoSingleton<LorvelinDataManager> {
         //reset all lorvelin power status
         foreach (LorvelinSkillProperty dp in lorvelinPowerUpDictionary.Values)
         {
-            // Only activation is reset; the loops below re-activate what the profile owns.
+            // Activation and equip state are reset; the loops below re-apply what the profile owns.
             if(dp.isActivated)
             {
                 dp.isActivated = false;
             }
+            dp.isEquiped = false;
           
         }
 
@@ -556,7 +557,7 @@ public class LorvelinDataManager : MonoSingleton<LorvelinDataManager> {
         float result = -1f;
         if (value != string.Empty)
         {
-            result = float.Parse(value);
+            result = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
         }
         return result;
     }
