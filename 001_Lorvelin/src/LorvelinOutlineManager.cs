@@ -38,7 +38,7 @@ public class LorvelinOutlineManager : MonoSingleton<LorvelinOutlineManager>
     }
 
     void Start() {
-        this.IsOutlineVisible = false;
+        this.RefreshState();
     }
 
     #endregion
