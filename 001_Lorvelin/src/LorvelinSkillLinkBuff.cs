@@ -22,6 +22,8 @@ public class LorvelinSkillLinkBuff : LorvelinSkillBuff
     /// </summary>
     private bool isEventAdd;
 
+    private bool isDrawingLink;
+
     public override void InitLorvelinSkillBuff(LorvelinInBattle lorvelinInBattle, LorvelinSkill lorvelinSkill)
     {
         base.InitLorvelinSkillBuff(lorvelinInBattle, lorvelinSkill);
@@ -84,6 +86,7 @@ public class LorvelinSkillLinkBuff : LorvelinSkillBuff
     private IEnumerator UpdateLinkLine()
     {
         lorvelinSkill.PRIMITIVE_ENTER_EFFECT();
+        isDrawingLink = true;
 
         // Expects at least one entry; an empty link list throws when index 0 is read.
         List<GameObject> linkGOList = BattleManager.Instance.cardController.LinkSkillGOList;
@@ -127,6 +130,7 @@ public class LorvelinSkillLinkBuff : LorvelinSkillBuff
             }
         }
 
+        isDrawingLink = false;
         lorvelinSkill.PRIMITIVE_QUIT_EFFECT();
     }
 
@@ -156,6 +160,11 @@ public class LorvelinSkillLinkBuff : LorvelinSkillBuff
     /// </summary>
     private void InactivityLinkBuff()
     {
+        foreach (GameObject linked in BattleManager.Instance.cardController.LinkSkillGOList)
+        {
+            if (linked != null)
+                linked.GetComponent<Symbol>().isLinked = false;
+        }
         BattleManager.Instance.cardController.LinkSkillGOList.Clear();
         foreach (GameObject go in this.linkVFX)
         {
@@ -173,6 +182,11 @@ public class LorvelinSkillLinkBuff : LorvelinSkillBuff
         {
             // Stops any line drawing still running before its VFX objects are destroyed.
             StopAllCoroutines();
+            if (isDrawingLink)
+            {
+                isDrawingLink = false;
+                lorvelinSkill.PRIMITIVE_QUIT_EFFECT();
+            }
             controller.onEliminateSymbolsComplete -= DoEliminate;
             InactivityLinkBuff();
         }
