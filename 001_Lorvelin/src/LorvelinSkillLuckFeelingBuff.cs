@@ -11,10 +11,11 @@ public class LorvelinSkillLuckFeelingBuff : LorvelinSkillBuff
     private float twoPairChanceAddOn;
     private float newComboChangeAddOn;
     /// <summary>
-    /// Saved in CastBuff and written back in DestroyBuffEffect, so a second cast before destroy
-    /// overwrites these with already raised values.
+    /// Saved in CastBuff on the first cast and written back in DestroyBuffEffect, so a second cast
+    /// before destroy keeps the values saved at the first cast.
     /// </summary>
     private float comboRefillChanceOrign;
+    private bool originsSaved;
     private float twoPairChanceOrign;
     private float newComboChangeOrign;
 
@@ -31,9 +32,13 @@ public class LorvelinSkillLuckFeelingBuff : LorvelinSkillBuff
     public override void CastBuff()
     {
         base.CastBuff();
-        this.comboRefillChanceOrign = BattleManager.Instance.battleData.percentRefillForDuplication;
-        this.twoPairChanceOrign = BattleManager.Instance.battleData.percentHave2Matchable;
-        this.newComboChangeOrign = BattleManager.Instance.battleData.percentDuplicateWhenSwitch;
+        if (!this.originsSaved)
+        {
+            this.comboRefillChanceOrign = BattleManager.Instance.battleData.percentRefillForDuplication;
+            this.twoPairChanceOrign = BattleManager.Instance.battleData.percentHave2Matchable;
+            this.newComboChangeOrign = BattleManager.Instance.battleData.percentDuplicateWhenSwitch;
+            this.originsSaved = true;
+        }
 
         //限制有效区间为[0,1]
         BattleManager.Instance.battleData.percentRefillForDuplication = this.comboRefillChanceOrign + this.comboRefillChanceAddOn > 1 ? 1 : this.comboRefillChanceOrign + this.comboRefillChanceAddOn;
@@ -50,6 +55,7 @@ public class LorvelinSkillLuckFeelingBuff : LorvelinSkillBuff
         BattleManager.Instance.battleData.percentRefillForDuplication = this.comboRefillChanceOrign;
         BattleManager.Instance.battleData.percentHave2Matchable = this.twoPairChanceOrign;
         BattleManager.Instance.battleData.percentDuplicateWhenSwitch = this.newComboChangeOrign;
+        this.originsSaved = false;
 
     }
 }
