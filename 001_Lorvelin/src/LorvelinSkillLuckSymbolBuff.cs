@@ -63,7 +63,9 @@ public class LorvelinSkillLuckSymbolBuff : LorvelinSkillBuff
                 normalIndexList.Add(i);
         }
 
-        // If every symbol is already lucky, the index list is empty and the lookup below throws.
+        // If every symbol is already lucky, there is nothing left to mark.
+        if (normalIndexList.Count == 0)
+            return;
         int index = UnityEngine.Random.Range(0, normalIndexList.Count);
         Symbol luckySymbol = symbolGOList[normalIndexList[index]].GetComponent<Symbol>();
         luckySymbols.Add(luckySymbol);
@@ -79,6 +81,10 @@ public class LorvelinSkillLuckSymbolBuff : LorvelinSkillBuff
         {
             if (luckySymbols[i] == null)
             {
+                if (i < index)
+                    index--;
+                else if (i == index)
+                    index = -1;
                 luckySymbols.RemoveAt(i);
                 if (i < buffDurationList.Count)
                 {
@@ -88,9 +94,8 @@ public class LorvelinSkillLuckSymbolBuff : LorvelinSkillBuff
                 i--;
             }
         }
-        // Checks only for an empty list and a null entry; an index at or beyond Count still
-        // throws.
-        if (luckySymbols.Count == 0 || luckySymbols[index] == null)
+        // Returns when the indexed symbol was destroyed or the index is out of range.
+        if (index < 0 || index >= luckySymbols.Count || luckySymbols[index] == null)
             return;
         luckySymbols[index].isLucky = false;
         luckySymbols.RemoveAt(index);
