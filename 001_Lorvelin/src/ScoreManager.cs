@@ -94,6 +94,7 @@ public class ScoreManager : MonoBehaviour
     private void OnDestroy()
     {
         Symbol.onSymbolEliminate -= SettleSingleSymbolScore;
+        UIScoreBoard.onScoreChangedInBoard -= UpdateDisplayScoreValue;
         EventDispatcher.Instance.RemoveEventListener("AddClassicScoreEvent", AddClassicScoreListener);
     }
     #endregion
