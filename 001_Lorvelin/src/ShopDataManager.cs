@@ -293,7 +293,7 @@ public class ShopDataManager : MonoSingleton<ShopDataManager>
 
         if (value != string.Empty)
         {
-            returnValue = float.Parse(value);
+            returnValue = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         return returnValue;
@@ -358,8 +358,13 @@ public class ShopDataManager : MonoSingleton<ShopDataManager>
         AsyncResult<GetCatalogItemsParameter, GetCatalogItemsResults, NetError> catalogResult = NetworkManager.instance.SendMessage<IGetCatalogItemsAPI, GetCatalogItemsParameter, GetCatalogItemsResults>(new GetCatalogItemsParameter());
         yield return StartCoroutine(catalogResult);
 
-        // No error check is made here, so a failed request throws and sucessHandle is not called.
+        // A failed request hides the loading screen and sucessHandle is not called.
         // A repeated ItemId makes Add throw.
+        if (catalogResult.hasError || catalogResult.result == null || catalogResult.result.Catalog == null)
+        {
+            LoadingManager.instance.HideLoading();
+            yield break;
+        }
         for (int i = 0; i < catalogResult.result.Catalog.Count; i++)
         {
             CatalogItem catalogItem = catalogResult.result.Catalog[i];
