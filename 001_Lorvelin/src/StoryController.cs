@@ -77,7 +77,7 @@ public class StoryController{
 			if (outroID != null) {
 				outroDataList = storyDataManager.GetStoryDataListByID (outroID);
 				if (outroDataList == null) {
-					EndOutroStory ();
+					OutroStoryState = EStoryState.over;
 				} else {
 					OutroStoryState = EStoryState.enable_play;
 				}
