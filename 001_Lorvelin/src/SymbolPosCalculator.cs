@@ -237,9 +237,9 @@ public class SymbolPosCalculator : MonoBehaviour
 		List<Vector2> resultList = new List<Vector2> ();
 
 		foreach (Vector2 pos in targetList) {
-			// Random.Range with ints excludes the upper bound, so the first two items always go in
-			// at index 0, and the last slot is never picked.
-			int maxNum = resultList.Count > 0 ? resultList.Count - 1 : 0;
+			// Random.Range with ints excludes the upper bound, so the bound is one past the last
+			// slot, and every slot including the end can be picked.
+			int maxNum = resultList.Count + 1;
 			int randomIndex = Random.Range (0, maxNum);
 			Debug.Log ("index=" + randomIndex);
 			resultList.Insert (randomIndex, pos);
