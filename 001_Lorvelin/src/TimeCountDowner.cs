@@ -26,8 +26,8 @@ public class TimeCountDowner : MonoBehaviour {
     //  是否被加了时间
     private bool hasTimeAdded;
     public bool HasTimeAdded {
-        // Read-once flag that is cleared on read, so only the first reader sees true. Nothing
-        // shown ever sets it.
+        // Read-once flag that is cleared on read, so only the first reader sees true.
+        // AddIncrementTime sets it.
         get {
             if (hasTimeAdded) {
                 bool popHasTimeAdded = hasTimeAdded;
@@ -68,6 +68,7 @@ public class TimeCountDowner : MonoBehaviour {
         leftTime += time;
         // Holds only the latest bonus, and is not capped, so leftTime can exceed totalTime.
         bonusTime = time;
+        hasTimeAdded = true;
     }
 
     //  增加计时时间为满时间
