@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Linq;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Static entry points for scripted tutorial steps. Steps that take arguments receive them as a
@@ -137,7 +138,7 @@ public class TutorialActions
         GameObject go = GameObjectFinder.Find(parameters[0], true);
         if (go != null)
         {
-            go.transform.localPosition = new Vector3(float.Parse(parameters[1]), float.Parse(parameters[2]), float.Parse(parameters[3]));
+            go.transform.localPosition = new Vector3(float.Parse(parameters[1], CultureInfo.InvariantCulture), float.Parse(parameters[2], CultureInfo.InvariantCulture), float.Parse(parameters[3], CultureInfo.InvariantCulture));
         }
     }
 
@@ -155,7 +156,7 @@ public class TutorialActions
         GameObject go = GameObjectFinder.Find(parameters[0], true);
         if (go != null)
         {
-            go.transform.position = new Vector3(float.Parse(parameters[1]), float.Parse(parameters[2]), float.Parse(parameters[3]));
+            go.transform.position = new Vector3(float.Parse(parameters[1], CultureInfo.InvariantCulture), float.Parse(parameters[2], CultureInfo.InvariantCulture), float.Parse(parameters[3], CultureInfo.InvariantCulture));
         }
     }
 
@@ -187,15 +188,31 @@ public class TutorialActions
             {
                 string level = hierarchy[i];
 
-                // Skip the last one since it's a setter
+                // The last one is the setter
                 if (i == hierarchy.Length - 1)
                 {
+                    FieldInfo lastField = value.GetType().GetField(level, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
+                    if (lastField != null)
+                    {
+                        lastField.SetValue(value, Convert.ChangeType(parameters[3], lastField.FieldType, CultureInfo.InvariantCulture));
+                    }
+                    else
+                    {
+                        PropertyInfo lastProperty = value.GetType().GetProperty(level, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
+                        if (lastProperty != null)
+                        {
+                            lastProperty.SetValue(value, Convert.ChangeType(parameters[3], lastProperty.PropertyType, CultureInfo.InvariantCulture), null);
+                        }
+                        else
+                        {
+                            Debug.LogError("Failed to find " + level + ".");
+                        }
+                    }
                     continue;
                 }
 
                 // Every segment except the last is looked up as a field first and then as a
-                // property. The last segment, the one to be set, is skipped by the continue above,
-                // so the loop only walks the path and never assigns parameters[3].
+                // property. The last segment, the one to be set, is assigned parameters[3] above.
                 FieldInfo fieldInfo = value.GetType().GetField(level, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
                 if (fieldInfo != null)
                 {
@@ -203,12 +220,12 @@ public class TutorialActions
                 }
                 else 
                 {
-                    // The property is looked up by the whole dotted path and not by the current
-                    // segment, and its getter is invoked with parameters[3] as an argument.
-                    PropertyInfo propertyInfo = value.GetType().GetProperty(parameters[2], BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
+                    // The property is looked up by the current segment, and its getter is invoked
+                    // with no arguments.
+                    PropertyInfo propertyInfo = value.GetType().GetProperty(level, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
                     if (propertyInfo != null)
                     {
-                        value = propertyInfo.GetGetMethod().Invoke(value, new[] { Convert.ChangeType(parameters[3], propertyInfo.DeclaringType) });
+                        value = propertyInfo.GetValue(value, null);
                     }
                     else 
                     {
@@ -306,7 +323,7 @@ public class TutorialActions
     /// <param name="parameters">Parameters.</param>
     public static void ShowMaskWithDelay(string[] parameters)
     {        
-        MonoSingleton<TutorialManager>.instance.StartCoroutine(DelayedShowMask(float.Parse(parameters[0])));
+        MonoSingleton<TutorialManager>.instance.StartCoroutine(DelayedShowMask(float.Parse(parameters[0], CultureInfo.InvariantCulture)));
     }
 
     private static IEnumerator DelayedShowMask(float delay)
@@ -317,9 +334,9 @@ public class TutorialActions
 
     public static void SetupMaskOnHint(string[] parameters)
     {
-        float size = float.Parse(parameters[0]);
-        float padding = float.Parse(parameters[1]);
-        float strength = float.Parse(parameters[2]);
+        float size = float.Parse(parameters[0], CultureInfo.InvariantCulture);
+        float padding = float.Parse(parameters[1], CultureInfo.InvariantCulture);
+        float strength = float.Parse(parameters[2], CultureInfo.InvariantCulture);
 
         // matchIndex is the fallback target. When matches exist, LEAST picks the first of the
         // ascending sorted IDs and MOST picks the last.
@@ -368,7 +385,7 @@ public class TutorialActions
     /// <param name="parameters">Parameters.</param>
     public static void HideMaskWithDelay(string[] parameters)
     {        
-        MonoSingleton<TutorialManager>.instance.StartCoroutine(DelayedHideMask(float.Parse(parameters[0])));
+        MonoSingleton<TutorialManager>.instance.StartCoroutine(DelayedHideMask(float.Parse(parameters[0], CultureInfo.InvariantCulture)));
     }
 
     private static IEnumerator DelayedHideMask(float delay)
@@ -392,13 +409,13 @@ public class TutorialActions
         if (parameters.Length == 4)
         {            
             // With four parameters the strength defaults to 1. Any other count is ignored.
-            MonoSingleton<TutorialManager>.instance.SetupMask(Convert.ToSingle(parameters[0]), Convert.ToSingle(parameters[1]), 
-                                                              Convert.ToSingle(parameters[2]), Convert.ToSingle(parameters[3]), 1f);
+            MonoSingleton<TutorialManager>.instance.SetupMask(Convert.ToSingle(parameters[0], CultureInfo.InvariantCulture), Convert.ToSingle(parameters[1], CultureInfo.InvariantCulture), 
+                                                              Convert.ToSingle(parameters[2], CultureInfo.InvariantCulture), Convert.ToSingle(parameters[3], CultureInfo.InvariantCulture), 1f);
         }
         else if (parameters.Length == 5)
         {            
-            MonoSingleton<TutorialManager>.instance.SetupMask(Convert.ToSingle(parameters[0]), Convert.ToSingle(parameters[1]), 
-                                                              Convert.ToSingle(parameters[2]), Convert.ToSingle(parameters[3]), Convert.ToSingle(parameters[4]));
+            MonoSingleton<TutorialManager>.instance.SetupMask(Convert.ToSingle(parameters[0], CultureInfo.InvariantCulture), Convert.ToSingle(parameters[1], CultureInfo.InvariantCulture), 
+                                                              Convert.ToSingle(parameters[2], CultureInfo.InvariantCulture), Convert.ToSingle(parameters[3], CultureInfo.InvariantCulture), Convert.ToSingle(parameters[4], CultureInfo.InvariantCulture));
         }
     }
 
@@ -414,8 +431,8 @@ public class TutorialActions
         }
 
         string sprite = parameters[0];        
-        Vector4 rect = new Vector4(Convert.ToSingle(parameters[1]), Convert.ToSingle(parameters[2]), 
-                                   Convert.ToSingle(parameters[3]), Convert.ToSingle(parameters[4]));
+        Vector4 rect = new Vector4(Convert.ToSingle(parameters[1], CultureInfo.InvariantCulture), Convert.ToSingle(parameters[2], CultureInfo.InvariantCulture), 
+                                   Convert.ToSingle(parameters[3], CultureInfo.InvariantCulture), Convert.ToSingle(parameters[4], CultureInfo.InvariantCulture));
         
         MonoSingleton<TutorialManager>.instance.SetForeground(sprite);
         MonoSingleton<TutorialManager>.instance.SetForegroundRect(rect);
@@ -429,9 +446,9 @@ public class TutorialActions
         }
         
         string sprite = parameters[0];        
-        Vector4 rect = new Vector4(Convert.ToSingle(parameters[1]), Convert.ToSingle(parameters[2]), 
-                                   Convert.ToSingle(parameters[3]), Convert.ToSingle(parameters[4]));
-        float delay = Convert.ToSingle(parameters[5]);
+        Vector4 rect = new Vector4(Convert.ToSingle(parameters[1], CultureInfo.InvariantCulture), Convert.ToSingle(parameters[2], CultureInfo.InvariantCulture), 
+                                   Convert.ToSingle(parameters[3], CultureInfo.InvariantCulture), Convert.ToSingle(parameters[4], CultureInfo.InvariantCulture));
+        float delay = Convert.ToSingle(parameters[5], CultureInfo.InvariantCulture);
         MonoSingleton<TutorialManager>.instance.StartCoroutine(DelayedSetForeground(sprite, rect, delay));
     }
 
@@ -454,8 +471,8 @@ public class TutorialActions
         }
 
         string content = LocalizationManager.Get(parameters[0]);        
-        Vector4 rect = new Vector4(Convert.ToSingle(parameters[1]), Convert.ToSingle(parameters[2]), 
-                                   Convert.ToSingle(parameters[3]), Convert.ToSingle(parameters[4]));
+        Vector4 rect = new Vector4(Convert.ToSingle(parameters[1], CultureInfo.InvariantCulture), Convert.ToSingle(parameters[2], CultureInfo.InvariantCulture), 
+                                   Convert.ToSingle(parameters[3], CultureInfo.InvariantCulture), Convert.ToSingle(parameters[4], CultureInfo.InvariantCulture));
         
         MonoSingleton<TutorialManager>.instance.SetContent(content);
         MonoSingleton<TutorialManager>.instance.SetContentRect(rect);
@@ -469,9 +486,9 @@ public class TutorialActions
         }
         
         string content = LocalizationManager.Get(parameters[0]);        
-        Vector4 rect = new Vector4(Convert.ToSingle(parameters[1]), Convert.ToSingle(parameters[2]), 
-                                   Convert.ToSingle(parameters[3]), Convert.ToSingle(parameters[4]));
-        float delay = Convert.ToSingle(parameters[5]);
+        Vector4 rect = new Vector4(Convert.ToSingle(parameters[1], CultureInfo.InvariantCulture), Convert.ToSingle(parameters[2], CultureInfo.InvariantCulture), 
+                                   Convert.ToSingle(parameters[3], CultureInfo.InvariantCulture), Convert.ToSingle(parameters[4], CultureInfo.InvariantCulture));
+        float delay = Convert.ToSingle(parameters[5], CultureInfo.InvariantCulture);
         MonoSingleton<TutorialManager>.instance.StartCoroutine(DelayedSetContent(content, rect, delay));
     }
 
@@ -617,11 +634,11 @@ public class TutorialActions
         // The delay goes to whichever card controller matches the level type, classic or not.
         if (!BattleManager.Instance.battleData.isClassic)
         {
-            BattleManager.Instance.cardController.thinkingTime = float.Parse(parameters[0]);
+            BattleManager.Instance.cardController.thinkingTime = float.Parse(parameters[0], CultureInfo.InvariantCulture);
         }
         else
         {
-            BattleManager.Instance.cardControllerClassic.thinkingTime = float.Parse(parameters[0]);
+            BattleManager.Instance.cardControllerClassic.thinkingTime = float.Parse(parameters[0], CultureInfo.InvariantCulture);
         }
     }
 
@@ -663,7 +680,7 @@ public class TutorialActions
     /// <param name="parameters">Parameters.</param>
     public static void ShowArrow(string[] parameters)
     {
-        MonoSingleton<TutorialManager>.instance.ShowArrow(new Vector3(float.Parse(parameters[0]), float.Parse(parameters[1]), 0f), float.Parse(parameters[2]));
+        MonoSingleton<TutorialManager>.instance.ShowArrow(new Vector3(float.Parse(parameters[0], CultureInfo.InvariantCulture), float.Parse(parameters[1], CultureInfo.InvariantCulture), 0f), float.Parse(parameters[2], CultureInfo.InvariantCulture));
     }
 
     /// <summary>
@@ -680,7 +697,7 @@ public class TutorialActions
     /// <param name="parameters">Parameters.</param>
     public static void ShowArrowWithDelay(string[] parameters)
     {
-        MonoSingleton<TutorialManager>.instance.StartCoroutine(DelayedShowArrow(new Vector3(float.Parse(parameters[0]), float.Parse(parameters[1]), 0f), float.Parse(parameters[2]), float.Parse(parameters[3])));
+        MonoSingleton<TutorialManager>.instance.StartCoroutine(DelayedShowArrow(new Vector3(float.Parse(parameters[0], CultureInfo.InvariantCulture), float.Parse(parameters[1], CultureInfo.InvariantCulture), 0f), float.Parse(parameters[2], CultureInfo.InvariantCulture), float.Parse(parameters[3], CultureInfo.InvariantCulture)));
     }
 
     private static IEnumerator DelayedShowArrow(Vector3 position, float direction, float delay)
@@ -695,7 +712,7 @@ public class TutorialActions
     /// <param name="parameters">Parameters.</param>
     public static void HideArrowWithDelay(string[] parameters)
     {
-        MonoSingleton<TutorialManager>.instance.StartCoroutine(DelayedHideArrow(float.Parse(parameters[0])));
+        MonoSingleton<TutorialManager>.instance.StartCoroutine(DelayedHideArrow(float.Parse(parameters[0], CultureInfo.InvariantCulture)));
     }
 
     private static IEnumerator DelayedHideArrow(float delay)
@@ -736,9 +753,11 @@ public class TutorialActions
     {
     }
 
+    private static Coroutine lorvelinSkillMonitorCoroutine;
+
     public static void StartLorvelinSkillMonitor(string[] parameters)
     {
-        MonoSingleton<TutorialManager>.instance.StartCoroutine(LorvelinSkillMonitor(float.Parse(parameters[0]), float.Parse(parameters[1])));
+        lorvelinSkillMonitorCoroutine = MonoSingleton<TutorialManager>.instance.StartCoroutine(LorvelinSkillMonitor(float.Parse(parameters[0], CultureInfo.InvariantCulture), float.Parse(parameters[1], CultureInfo.InvariantCulture)));
     }
 
     private static IEnumerator LorvelinSkillMonitor(float duration, float interval)
@@ -836,10 +855,13 @@ public class TutorialActions
 
     public static void StopLorvelinSkillMonitor()
     {
-        // StopCoroutine by name only stops coroutines that were started by name.
-        // LorvelinSkillMonitor is started from an IEnumerator, so this call is not shown to stop it,
-        // and the UI cleanup after it runs whatever the coroutine's state.
-        MonoSingleton<TutorialManager>.instance.StopCoroutine("LorvelinSkillMonitor");
+        // The monitor is stopped through the Coroutine kept when it was started, and the UI
+        // cleanup after it runs whatever the coroutine's state.
+        if (lorvelinSkillMonitorCoroutine != null)
+        {
+            MonoSingleton<TutorialManager>.instance.StopCoroutine(lorvelinSkillMonitorCoroutine);
+            lorvelinSkillMonitorCoroutine = null;
+        }
         HideMask();
         SetForeground(new string[]{string.Empty, "0", "0", "0", "0"});
         SetContent(new string[]{string.Empty, "0", "0", "0", "0"});
@@ -852,9 +874,11 @@ public class TutorialActions
         MonoSingleton<LorvelinInBattle>.instance.SetSkillStartWithFullyCharged();
     }
 
+    private static Coroutine singgleMonitorCoroutine;
+
     public static void StartSinggleMonitor()
     {
-        MonoSingleton<TutorialManager>.instance.StartCoroutine(SinggleMonitor());
+        singgleMonitorCoroutine = MonoSingleton<TutorialManager>.instance.StartCoroutine(SinggleMonitor());
     }
 
     private static IEnumerator SinggleMonitor()
@@ -890,9 +914,13 @@ public class TutorialActions
 
     public static void StopSinggleMonitor()
     {
-        // As in StopLorvelinSkillMonitor, the coroutine was started from an IEnumerator and not by
-        // name, so the cleanup below runs regardless.
-        MonoSingleton<TutorialManager>.instance.StopCoroutine("SinggleMonitor");
+        // As in StopLorvelinSkillMonitor, the coroutine is stopped through the Coroutine kept when
+        // it was started, and the cleanup below runs regardless.
+        if (singgleMonitorCoroutine != null)
+        {
+            MonoSingleton<TutorialManager>.instance.StopCoroutine(singgleMonitorCoroutine);
+            singgleMonitorCoroutine = null;
+        }
         HideMask();
         HideArrow();
         SetForeground(new string[]{string.Empty, "0", "0", "0", "0"});
@@ -903,7 +931,7 @@ public class TutorialActions
 
     public static void SetTimeScale(string[] parameters)
     {
-        Time.timeScale = float.Parse(parameters[0]);
+        Time.timeScale = float.Parse(parameters[0], CultureInfo.InvariantCulture);
     }
     
     public static void SetupBotForDuelTutorial()
