@@ -68,28 +68,28 @@ public class UIControlCardGallery : MonoBehaviour, IEndDragHandler,IDragHandler
         foreach(LorvelinCharacterProperty prop in lorvelinCharacterDictionary.Values)
         {
             UIControlCard card; 
-            // New cards are made only while the pool is smaller than the dictionary. After that,
-            // pooled cards are reused in order.
-            if(_listUIControlCard.Count <lorvelinCharacterDictionary.Values.Count)
+            // Pooled cards are reused in order. New cards are made only once the pool runs out.
+            if(cardIndex >= _listUIControlCard.Count)
             {
                 GameObject cardPrefab = Resources.Load<GameObject>(_cardPrefabPath);
                 card = Instantiate(cardPrefab).GetComponent<UIControlCard>();
                 _listUIControlCard.Add(card);
+                isGenerated = false;
             }
             else
             {
                 isGenerated = true;
                 card = _listUIControlCard[cardIndex];
-                cardIndex ++;
             }
+            cardIndex ++;
             card.InitLorvelinCard(prop,this);
             card.GetComponent<RectTransform>().SetParent(_cardListContainer.transform,false);
             _lorvelinPropertyList.Add(prop);
         }
 
         _uiCardIndicator.Init(lorvelinCharacterDictionary.Values.Count);
-        // The first selection event is sent only on the first build. Reused cards keep the current
-        // selection.
+        // The first selection event is sent only on a build that made new cards. Reused cards keep
+        // the current selection.
         if(!isGenerated)
             StartCoroutine(DelayUpdateLorvelin());
     }
@@ -107,7 +107,7 @@ public class UIControlCardGallery : MonoBehaviour, IEndDragHandler,IDragHandler
         foreach(LorvelinPowerProperty prop in powerDictionary.Values)
         {
             UIControlCard card;
-            if(_listUIControlCard.Count<powerDictionary.Values.Count)
+            if(cardIndex >= _listUIControlCard.Count)
             {
                 GameObject cardPrefab = Resources.Load<GameObject>(_cardPrefabPath);
                 card = Instantiate(cardPrefab).GetComponent<UIControlCard>();
@@ -117,8 +117,8 @@ public class UIControlCardGallery : MonoBehaviour, IEndDragHandler,IDragHandler
             else
             {
                 card = _listUIControlCard[cardIndex];
-                cardIndex++;
             }
+            cardIndex++;
             card.InitPowerCard(prop,this);
             card.GetComponent<RectTransform>().SetParent(_cardListContainer.transform,false);
 
