@@ -131,7 +131,7 @@ public class UIControlChapterPage : MonoBehaviour
 
     public void UpdateTreasureBox()
     {
-        _currentChapterItem.UpdateTreasureBoxWithProgress(_currentChapterIndex);
+        _currentChapterItem.UpdateTreasureBoxWithProgress(_currentChapterIndex - 1);
     }
 
     private void LevelListIn()
