@@ -219,6 +219,7 @@ public class UIControlFooter : MonoBehaviour
 		// All slots are cleared first, so a slot with no equipped skill shows as empty rather than
 		// keeping its old data.
 		_chooseCharacterItem.data = null;
+		_lorvelinCharacterSet = null;
 		for (int i = 0; i < _choosePowerItem.Length; i++)
 		{
 			_choosePowerItem[i].data = null;
@@ -281,6 +282,11 @@ public class UIControlFooter : MonoBehaviour
 
 	private void UpdateLevelBar()
 	{
+		if (_lorvelinCharacterSet == null)
+		{
+			_lorvelinLevelUpPrompt.gameObject.SetActive(false);
+			return;
+		}
 		InventoryItem lorvelinCardInventory = GetLorvelinCardInventory(_lorvelinCharacterSet.id);
 		LorvelinSkillProperty skillProperty = MonoSingleton<LorvelinDataManager>.instance.GetSkillProperty(_lorvelinCharacterSet.powerUpID, _lorvelinCharacterSet.level);
 		int num = (lorvelinCardInventory == null) ? 0 : lorvelinCardInventory.count;
