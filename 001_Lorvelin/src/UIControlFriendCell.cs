@@ -163,6 +163,7 @@ public class UIControlFriendCell : MonoBehaviour {
             case EGiftState.GETTING: {
                     this._btnSendGift.gameObject.SetActive(false);
                     this._btnGetGift.gameObject.SetActive(true);
+                    this._btnGetGift.interactable = true;
                 }
                 break;
             case EGiftState.SENDING: {
@@ -246,6 +247,7 @@ public class UIControlFriendCell : MonoBehaviour {
                 break;
             case ECellLayoutType.AddFriend: {
                     this._btnAdd.gameObject.SetActive(true);
+                    this._btnAdd.interactable = true;
                 }
                 break;
             case ECellLayoutType.Notify: {
