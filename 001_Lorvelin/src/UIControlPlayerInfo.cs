@@ -79,6 +79,16 @@ public class UIControlPlayerInfo : MonoBehaviour {
         EventDispatcher.Instance.RemoveEventListener("DuelPointChanged", RefreshPlayerInfo);
     }
 		
+	void OnDestroy()
+	{
+		// A singleton already gone with the scene is not made again here.
+		if (MonoSingleton<GameManager>.HasCreatedInstance)
+			MonoSingleton<GameManager>.instance.uiDialogBuyEnergyVC.onRefreshUserInfo -= OnRefreshPlayerInfo;
+		UISceneShop.onRefreshUserInfo -= OnRefreshPlayerInfo;
+		if (MonoSingleton<OnlineEnergyManager>.HasCreatedInstance)
+			MonoSingleton<OnlineEnergyManager>.instance.onEnergyRefresh -= OnRefreshPlayerInfo;
+	}
+
 	// Use this for initialization
 	void Start () 
 	{
