@@ -156,6 +156,7 @@ public class UIDialogDuelResult : UIViewControlBase
                 _txtPlayerScore.text = string.Format("{0:n0}", otherScore);
 
                 _txtRivalAchievment.text = duelPoint.ToString();
+                _txtRivalLevel.text = (_info.attackerId == _info.rivalId ? _info.attackerLevel : _info.defenderLevel).ToString();
                 _txtRivalScore.text = string.Format("{0:n0}", score);
 
                 // Always passes attacker then defender points with true for the win case,
