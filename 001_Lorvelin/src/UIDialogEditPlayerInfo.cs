@@ -25,6 +25,7 @@ public class UIDialogEditPlayerInfo : UIViewControlBase
     private Button _btnClose;
 
     private string strSelectPortraitID;
+    private bool _uploadSucceeded;
 
     /// <summary>
     /// Reloads the stored icon and name each time the dialog is shown again, dropping unsaved
@@ -61,6 +62,7 @@ public class UIDialogEditPlayerInfo : UIViewControlBase
     {
         // Falls back to the default portrait when the stored icon id resolves to no sprite.
         _imgOwnportrait.sprite = MonoSingleton<ResourceManager>.instance.GetAsset<Sprite>(UserProfile.current.userInfo.iconId) ?? MonoSingleton<UserPortraitManager>.instance.defaultPortrait;
+        strSelectPortraitID = _imgOwnportrait.sprite.name;
         _inputFieldOwnName.text = UserProfile.current.userInfo.nickname;
     }
 
@@ -96,7 +98,12 @@ public class UIDialogEditPlayerInfo : UIViewControlBase
 
         // Waits for the whole upload chain before sending PlayerIconOrNameChanged and popping the
         // dialog.
+        _uploadSucceeded = false;
         yield return StartCoroutine(StartUploadDisplayName(strSelectPortraitID,_inputFieldOwnName.text));
+        if (!_uploadSucceeded)
+        {
+            yield break;
+        }
         EventDispatcher.Instance.DispatchEvent("PlayerIconOrNameChanged", 0);
         MonoSingleton<UIContextManager>.instance.Pop();
         MonoSingleton<AnalyticsLogger>.instance.LogScreen(AnalyticsLogger.ENavActionType.CLICK_BUTTON);
@@ -161,6 +168,7 @@ public class UIDialogEditPlayerInfo : UIViewControlBase
         UserProfile.current.userInfo.iconId = iconid;
         UserProfile.current.userInfo.nickname = name;
         UserProfileManager.instance.Save();
+        _uploadSucceeded = true;
     }
 
     /// <summary>
