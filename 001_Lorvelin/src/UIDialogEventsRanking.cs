@@ -93,6 +93,11 @@ public class UIDialogEventsRanking : UIViewControlBase
 		yield return StartCoroutine(MonoSingleton<DailySoloEventController>.instance.InitRankInfo(_currUserEventRankInfoList.Count + 1, 5));
 		while (MonoSingleton<DailySoloEventController>.instance.dataState != EDataState.READY_TO_SHOW)
 		{
+			if (MonoSingleton<DailySoloEventController>.instance.dataState == EDataState.FAILED)
+			{
+				MonoSingleton<LoadingManager>.instance.HideLoading();
+				yield break;
+			}
 			yield return null;
 		}
 		AddRankDataByNum(5);
