@@ -603,10 +603,15 @@ public class UIDialogPVEWin : MonoBehaviour, IPointerClickHandler
     // update coins if user use energy coins
     public void UpdateExtraRewards( float multiplier )
     {
-        // Every drop zone must hold a child named "Reward", or the lookup fails.
+        // Drop zones without a child named "Reward" are skipped.
         foreach (Transform tf in dropZones)
         {
-            var sprite = tf.FindChild("Reward/Loft/UpperLayer/ItemIcon").GetComponent<Image>().sprite;
+            var iconTf = tf.FindChild("Reward/Loft/UpperLayer/ItemIcon");
+            if (iconTf == null)
+            {
+                continue;
+            }
+            var sprite = iconTf.GetComponent<Image>().sprite;
             // Coins are recognised by the sprite asset name only.
             if (sprite.name == "common_icon_monery") //coin
             {
