@@ -24,11 +24,12 @@ public class UIDialogPWWRanking : MonoBehaviour
     #region MonoBehaviour
 
     /// <summary>
-    /// Reloads on every enable, but _currMMRInfoList is not cleared here, so each re-enable appends
-    /// up to 10 more entries.
+    /// Reloads on every enable, clearing _currMMRInfoList first so each enable shows up to 10
+    /// entries.
     /// </summary>
     void OnEnable()
     {
+        ClearAll();
         StartCoroutine(InitProcess());
     }
 
