@@ -495,9 +495,8 @@ public class UIGameResultMenu : MonoBehaviour
     {
         if(isWin)
         {
-            // Level count is always read from chapterList[0], so every chapter is treated as
-            // having the first chapter's length.
-            if (UIControlLevelPage._currentLevelIndex >= PVEDataManager.instance.chapterList[0].Count)
+            // Level count is read from the current chapter's list; the chapter index is 1-based.
+            if (UIControlLevelPage._currentLevelIndex >= PVEDataManager.instance.chapterList[UIControlLevelPage._currentChapterIndex - 1].Count)
             {
                 // At the last chapter the index stays at chapterList.Count while the level resets
                 // to 1; otherwise the chapter goes up by one.
