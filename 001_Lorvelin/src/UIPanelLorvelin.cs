@@ -375,8 +375,8 @@ public class UIPanelLorvelin : MonoBehaviour
         MonoSingleton<LoadingManager>.instance.ShowLoading();
         MonoSingleton<LoadingManager>.instance.message = LocalizationManager.Get("LOC_LOADING");
 
-        // Gold is deducted and saved locally before the server call. The error branch below does
-        // not restore it, so a failed request leaves the gold already spent.
+        // Gold is deducted and saved locally before the server call. The error branch below
+        // restores it, so a failed request does not leave the gold spent.
         UserProfileManager.instance.gold -= _currentSkillProperty.levelUpGold;
         UserProfileManager.instance.Save();
         // Blocks gallery movement while the request is in flight. Every exit path must set it back
@@ -394,6 +394,8 @@ public class UIPanelLorvelin : MonoBehaviour
         if (result.hasError)
         {
             Debug.Log(string.Format("<color=red>power level up failed!</color>"));
+            UserProfileManager.instance.gold += _currentSkillProperty.levelUpGold;
+            UserProfileManager.instance.Save();
             MonoSingleton<LoadingManager>.instance.HideLoading();
             _uiControlCardGallery._isAvailableForMove = true;
             yield break;
