@@ -309,8 +309,8 @@ public class UIPanelPower : MonoBehaviour {
     }
 
     /// <summary>
-    /// Gold is taken and saved locally before the request. On failure the method returns without
-    /// putting that gold back.
+    /// Gold is taken and saved locally before the request. On failure that gold is put back and
+    /// saved before the method returns.
     /// </summary>
     private IEnumerator PowerLevelUp(string powerId)
     {
@@ -331,6 +331,8 @@ public class UIPanelPower : MonoBehaviour {
         if (result.hasError)
         {
             Debug.Log(string.Format("<color=red>power level up failed!</color>"));
+            UserProfileManager.instance.gold += _currentSkillProperty.levelUpGold;
+            UserProfileManager.instance.Save();
             MonoSingleton<LoadingManager>.instance.HideLoading();
             _uiControlCardGallery._isAvailableForMove = true;
             yield break;
