@@ -87,16 +87,17 @@ public class UISceneDuel : MonoBehaviour
         });
         yield return StartCoroutine(result);
 
-        // The code carries on after an error, and the next check reads result.result.friends.
+        // The code carries on after an error; the next check reads result.result.friends only
+        // when there was no error.
         if (result.hasError)
         {
             Debug.Log(result.error.code);
             Debug.Log($"<color=red>Get Playfab FriendList failed with error: {result.error.message}</color>");
         }
         MonoSingleton<LoadingManager>.instance.HideLoading();
-        // The login prompt shows only when the list is empty and the player is logged in to
-        // neither service; otherwise the friend page opens, even with no friends.
-        if (result.result.friends.Count == 0 && !WelviNorSDK.instance.isLogedIn && !FB.IsLoggedIn)
+        // The login prompt shows only when the list is empty or could not be fetched and the
+        // player is logged in to neither service; otherwise the friend page opens, even with no friends.
+        if ((result.hasError || result.result.friends.Count == 0) && !WelviNorSDK.instance.isLogedIn && !FB.IsLoggedIn)
         {
             GameObject dialogPrefab = Resources.Load<GameObject>(PREFAB_LOGIN_PROMPT);
             var uiDialog = Instantiate(dialogPrefab).GetComponent<UIDialogLoginPrompt>();
