@@ -144,6 +144,10 @@ public class UISceneEventDailySolo : UIViewControlBase
         // Negative scores are shown as 0.
         int ownScore = MonoSingleton<DailySoloEventController>.instance.dailySoloOwnRankInfo.score > 0 ? MonoSingleton<DailySoloEventController>.instance.dailySoloOwnRankInfo.score : 0;
         _txtOwnScore.text = string.Format("{0}", ownScore);
+        if (ranks == null)
+        {
+            return;
+        }
 
         for (int index = 0; index < ranks.Count; index++)
         {
