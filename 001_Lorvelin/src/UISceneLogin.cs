@@ -774,7 +774,7 @@ public class UISceneLogin : MonoBehaviour
 					if (obResult.hasError)
 					{
 						Debug.Log(string.Format("<color=red>Reopen box failed!</color>"));
-						--i;
+						break;
 					}
 					else
 					{
