@@ -159,6 +159,11 @@ public class UISceneOpenBox : MonoBehaviour
 		}
 		else
 		{
+			if (_cardList.Count == 0)
+			{
+				_goBtnOK.SetActive(true);
+				yield break;
+			}
 			List<ItemInfo> tempCardList = new List<ItemInfo>();
 			tempCardList.AddRange(_cardList);
 			List<RectTransform> rtfFlyEndList = PrepareEndPointList(_cardList.Count);
