@@ -155,11 +155,12 @@ public class UISceneSelectPower : UIViewControlBase
 	}
 
 	/// <summary>
-	/// Nulling the lists without destroying their items means rows left over from a disable without
-	/// Back are no longer tracked by this screen.
+	/// The spawned rows are destroyed before the lists are nulled, so a disable without Back leaves
+	/// no untracked rows.
 	/// </summary>
 	private void OnDisable()
 	{
+		this.DestroyPage();
 		this.defaultChoiceList = null;
 		this.characterList = null;
 		this.powerList = null;
