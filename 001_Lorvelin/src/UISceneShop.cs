@@ -52,6 +52,8 @@ public class UISceneShop : UIViewControlBase
 	//gem item list
 	private Dictionary<string,UIControlGemItem> _dicGemItems = new Dictionary<string, UIControlGemItem>();
 
+	private bool _itemsGenerated = false;
+
 	public static event Callback onRefreshUserInfo;
 
 	new void Awake()
@@ -313,7 +315,11 @@ public class UISceneShop : UIViewControlBase
 
 		// Items are built here because the gem list needs the store's product set. Prices are then
 		// copied onto gem items by product id. Store products with no matching item are ignored.
-		GenerateShopItems();
+		if(!_itemsGenerated)
+		{
+			_itemsGenerated=true;
+			GenerateShopItems();
+		}
 		//update diff price
 		foreach (UnityEngine.Purchasing.Product p in IAPManager.m_StoreController.products.all) 
 		{
