@@ -174,9 +174,9 @@ public class UISceneStory : UIViewControlBase
                 var mb = MessageBox.Show(LocalizationManager.Get("LOC_ERRMES_TITLE"), LocalizationManager.Get("LOC_SYSTEM_MSG_NOCONNECTION_RETRYONLY"), MBButtonStyle.OneButton, LocalizationManager.Get("LOC_RETRY"));
                 mb.onResult = (box, btnId) =>
                 {
-                    // The retry invokes the three-argument overload, the request routine itself,
-                    // which returns an iterator and is not started here.
-                    GetTreasureBox(chapter, boxID);
+                    // The retry restarts the claim through the public overload, refreshing the
+                    // page that is currently showing.
+                    GetTreasureBox(chapter, boxID, _levelPage.gameObject.activeSelf);
                 };
             }
 
