@@ -39,12 +39,15 @@ public class UISymbolComboScoreGroup : MonoBehaviour {
     }
 
     /// <summary>
-    /// Hiding directly skips ShowComboScoreFinish, so no event fires and the scales are not reset.
+    /// Hiding directly skips ShowComboScoreFinish, so no event fires; the scales are reset here.
     /// </summary>
     public void ResetAllUISymbolComboScores()
     {
         foreach (UISymbolComboScore score in symbolComboScoreTexts)
+        {
+            score.transform.localScale = Vector3.one;
             score.gameObject.SetActive(false);
+        }
     }
 
     public void ShowTotalComboScore(int totalScore)
