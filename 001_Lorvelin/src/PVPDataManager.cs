@@ -736,9 +736,9 @@ public class PVPDataManager
     private float ToSingle(string value)
     {
         // On failure TryParse sets ret to 0, so an invalid number yields 0. The culture is the
-        // current one, so "0,5" versus "0.5" depends on the device locale.
+        // invariant one, so "0.5" reads the same whatever the device locale.
         float ret = -1;
-        Single.TryParse(value, out ret);
+        Single.TryParse(value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out ret);
         return ret;
     }
     
@@ -771,8 +771,8 @@ public class PVPDataManager
     {
         if (string.IsNullOrEmpty(value))
         {
-            // Same rules as ToIntArray: bad or empty items become 0, and the parse depends on the
-            // current culture.
+            // Same rules as ToIntArray: bad or empty items become 0, and the parse uses the
+            // invariant culture.
             return new float[]{};
         }
     
@@ -781,7 +781,7 @@ public class PVPDataManager
         for (int i = 0; i < seperator.Length; i++)
         {
             float ret = -1;
-            Single.TryParse(seperator[i], out ret);
+            Single.TryParse(seperator[i], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out ret);
             array[i] = ret;
         }
         return array;
