@@ -31,7 +31,7 @@ public class LorvelinSkillScoreMasterBuff : LorvelinSkillBuff
     {
         base.InitLorvelinSkillBuff(lorvelinInBattle, lorvelinSkill);
 
-        this.factor = Convert.ToSingle(lorvelinSkill.SkillProperty.powerParameters[0]);
+        this.factor = Convert.ToSingle(lorvelinSkill.SkillProperty.powerParameters[0], System.Globalization.CultureInfo.InvariantCulture);
     }
 
     /// <summary>
