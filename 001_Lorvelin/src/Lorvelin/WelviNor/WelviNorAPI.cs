@@ -339,7 +339,7 @@ namespace Lorvelin.WelviNor
                             _refreshToken = rtnJSON["refresh_token"].ToString();
                             string string_expires_in = rtnJSON["expires_in"].ToString();
                             _expireTimeSeconds = int.Parse(string_expires_in);
-                            string scope = rtnJSON["scope"].ToString();
+                            string scope = rtnJSON["scope"] != null ? rtnJSON["scope"].ToString() : null;
 
                             Debug.Log(string_expires_in);
 
