@@ -481,7 +481,7 @@ public class LoginManager : MonoSingleton<LoginManager>
         if (linkResult != null)
         {
             Debug.Log("<color=green>link playfab success!</color>");
-            Debug.Log(string.Format("{0}", linkResult.FunctionResult.ToString()));
+            Debug.Log(string.Format("{0}", linkResult.FunctionResult != null ? linkResult.FunctionResult.ToString() : "NULL"));
         }
         else
         {
