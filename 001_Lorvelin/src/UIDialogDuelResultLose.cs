@@ -144,6 +144,7 @@ public class UIDialogDuelResultLose : UIViewControlBase
                 _txtPlayerScore.text = string.Format("{0:n0}", otherScore);
 
                 _txtRivalAchievment.text = duelPoint.ToString();
+                _txtRivalLevel.text = (_info.attackerId == _info.rivalId ? _info.attackerLevel : _info.defenderLevel).ToString();
                 _txtRivalScore.text = string.Format("{0:n0}", score);
 
                 // false selects the loss amount. The arguments stay in attacker, defender order

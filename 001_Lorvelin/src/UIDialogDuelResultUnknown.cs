@@ -130,6 +130,7 @@ public class UIDialogDuelResultUnknown : UIViewControlBase
             _txtPlayerScore.text = string.Format("{0:n0}", userScore);
 
             _txtRivalAchievment.text = rivalDuelPoint.ToString();
+            _txtRivalLevel.text = (_info.attackerId == _info.rivalId ? _info.attackerLevel : _info.defenderLevel).ToString();
 
             // Only the first listed character is shown. If its id is not in the dictionary, the
             // image keeps whatever state it had before.
