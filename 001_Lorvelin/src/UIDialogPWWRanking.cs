@@ -62,10 +62,15 @@ public class UIDialogPWWRanking : MonoBehaviour
         //wait for get rank data
         StartCoroutine(MonoSingleton<RankManager>.instance.InitPWWRankingData());
 
-        // Polls each frame; if RankManager never reaches READY_TO_SHOW, the loading screen stays
-        // up.
+        // Polls each frame; a failed load hides the loading screen and ends without filling the
+        // list.
         while (MonoSingleton<RankManager>.instance.dataState != EDataState.READY_TO_SHOW)
         {
+            if (MonoSingleton<RankManager>.instance.dataState == EDataState.FAILED)
+            {
+                MonoSingleton<LoadingManager>.instance.HideLoading();
+                yield break;
+            }
             yield return null;
         }
 
