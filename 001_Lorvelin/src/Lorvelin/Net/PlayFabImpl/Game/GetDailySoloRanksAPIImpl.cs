@@ -31,13 +31,14 @@ namespace Lorvelin.Net.PlayFabImpl.Game
         private void OnGetLeaderboardError(PlayFabError error)
         {
             NetError error2 = ErrorHelper.ConvertError(error);
-            this._asyncResult.error = error2;
+            var current = this._asyncResult;
+            current.error = error2;
             if (this.onError != null)
             {
                 this.onError(error2);
             }
-            this._asyncResult.finished = true;
-            this._asyncResult = null;
+            current.finished = true;
+            if (this._asyncResult == current) this._asyncResult = null;
         }
 
         private void OnGetLeaderboardResult(GetLeaderboardResult result)
@@ -60,13 +61,14 @@ namespace Lorvelin.Net.PlayFabImpl.Game
                     result2.infos.Add(item);
                 }
             }
+            var current = this._asyncResult;
             if (this.onResult != null)
             {
                 this.onResult(result2);
             }
-            this._asyncResult.result = result2;
-            this._asyncResult.finished = true;
-            this._asyncResult = null;
+            current.result = result2;
+            current.finished = true;
+            if (this._asyncResult == current) this._asyncResult = null;
         }
 
         public NetResultCallback<GetDailySoloRanksResult> onResult { get; set; }

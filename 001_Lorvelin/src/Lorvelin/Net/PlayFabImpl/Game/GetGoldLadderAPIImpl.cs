@@ -68,29 +68,31 @@ namespace Lorvelin.Net.PlayFabImpl.Game
                 getGoldLadderResult.infos.Add(newLadderInfo);
             }
 
+            var current = _asyncResult;
             if (onResult != null)
             {
                 onResult(getGoldLadderResult);
             }
 
-            _asyncResult.result = getGoldLadderResult;
-            _asyncResult.finished = true;
-            _asyncResult = null;
+            current.result = getGoldLadderResult;
+            current.finished = true;
+            if (_asyncResult == current) _asyncResult = null;
         }
 
         void OnGetLeaderboardError(PlayFabError error)
         {
             NetError netError = ErrorHelper.ConvertError(error);
 
-            _asyncResult.error = netError;
+            var current = _asyncResult;
+            current.error = netError;
 
             if (onError != null)
             {
                 onError(netError);
             }
 
-            _asyncResult.finished = true;
-            _asyncResult = null;
+            current.finished = true;
+            if (_asyncResult == current) _asyncResult = null;
         }
     }
 }

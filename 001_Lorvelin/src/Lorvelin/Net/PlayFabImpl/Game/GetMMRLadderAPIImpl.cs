@@ -65,29 +65,31 @@ namespace Lorvelin.Net.PlayFabImpl.Game
                 getMMRLadderResult.infos.Add(mmrLadderInfo);
             }
 
+            var current = _asyncResult;
             if (onResult != null)
             {
                 onResult(getMMRLadderResult);
             }
 
-            _asyncResult.result = getMMRLadderResult;
-            _asyncResult.finished = true;
-            _asyncResult = null;
+            current.result = getMMRLadderResult;
+            current.finished = true;
+            if (_asyncResult == current) _asyncResult = null;
         }
 
         void OnGetLeaderboardError(PlayFabError error)
         {
             NetError netError = ErrorHelper.ConvertError(error);
 
-            _asyncResult.error = netError;
+            var current = _asyncResult;
+            current.error = netError;
 
             if (onError != null)
             {
                 onError(netError);
             }
 
-            _asyncResult.finished = true;
-            _asyncResult = null;
+            current.finished = true;
+            if (_asyncResult == current) _asyncResult = null;
         }
     }
 }
