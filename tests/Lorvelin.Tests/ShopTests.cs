@@ -160,6 +160,28 @@ namespace Lorvelin.Tests
             Assert.Equal((2, 0), TitleServer.Run(() => ((int)LitJson.JsonMapper.ToObject(TitleServer.Me.ReadOnly["LorvelinCharacters"])["Lorvelin_1"]["level"], TitleServer.Me.Items.Count)));
         }
 
+        // An equipped power levelled up is equipped at its new level only, so the story footer builds its team.
+        [Fact]
+        public void AnEquippedPowerLevelledUpIsEquippedOnceAtItsNewLevel()
+        {
+            TitleServer.Run(() =>
+            {
+                TitleServer.Me.ReadOnly["Powers"] = "{\"Power_1\":{\"id\":\"Power_1\",\"level\":1}}";
+                TitleServer.Me.Items.Add(new ItemRecord { ItemId = "PowerCard_1", InstanceId = "card1", Uses = 2 });
+                return 0;
+            });
+            TestEngine.Boot("LoginScene");
+            Headless.Run(10);
+            Headless.Click("DBG"); Headless.Click("ActLorvelin"); Headless.Click("DBG");
+            Headless.Click("UIManager/UISceneMainMenu/_btnCollections"); Headless.Run(3);
+            Headless.Click("UIManager/UISceneBag/_panelPower/_btnLevelUp"); Headless.Run(5);
+            Headless.Click("UIManager/UISceneBag/_btnBack"); Headless.Run(2);
+            Headless.Click("UIManager/UISceneMainMenu/_btnStory"); Headless.Run(3);
+            var equiped = MonoSingleton<LorvelinDataManager>.instance.lorvelinPowerUpDictionary.Values.Where(p => p.id == 2001 && p.isEquiped);
+            Assert.Equal(2, equiped.Single().level);
+            Assert.Single(MonoSingleton<LorvelinDataManager>.instance.GetEquiped().Single().skillIdSlotDic.Keys, 2001);
+        }
+
         [Fact]
         public void ACharacterFromAnOpenedBoxIsUnlockedAndItsLevelUpHoldsOnTheServer()
         {
