@@ -143,8 +143,9 @@ namespace Lorvelin.Tests
             UserProfile.current.account.id = "me";
             var menu = new GameObject("menu").AddComponent<UIDuelGameResultMenu>();
             menu.ShowGameResultMenu(new PVPBattleInfo { id = "b1", attackerId = "me", defenderId = "rival", rivalId = "rival",
-                winnerId = winner, attackerScore = attackerScore, defenderScore = defenderScore });
-            Assert.Contains(menu.GetComponentsInChildren<Component>(), c => c.GetType() == dialog);
+                winnerId = winner, attackerScore = attackerScore, defenderScore = defenderScore, attackerLevel = 2, defenderLevel = 4 });
+            var shown = menu.GetComponentsInChildren<Component>().Single(c => c.GetType() == dialog);
+            Assert.Equal("4", ((Text)dialog.GetField("_txtRivalLevel").GetValue(shown)).text);    // the rival's level, beside its points
         }
 
         [Fact]
