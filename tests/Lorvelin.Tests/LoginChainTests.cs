@@ -115,6 +115,8 @@ namespace Lorvelin.Tests
         public void ANameOfTwoCharactersIsRefusedAndOneOfFiveIsSavedAndShown()
         {
             const string Dialog = "UIManager/DialogContainer/UIDialogEditPlayerInfo/";
+            string other = LoginNewDevice();
+            TitleServer.Run(() => TitleServer.Player(other).DisplayName = "Bobby");
             Start();
             RunUntil(InMainMenu);
             Headless.Run(1);
@@ -124,6 +126,14 @@ namespace Lorvelin.Tests
             Headless.Click(Dialog + "_btnValidate");
             Headless.Run(2);
             Assert.Equal(old, UserProfile.current.userInfo.nickname);
+            // A name another account holds: the server's refusal is shown and the dialog stays open.
+            Headless.Type(Dialog + "_inputFieldOwnName", "Bobby");
+            Headless.Click(Dialog + "_btnValidate");
+            Assert.True(RunUntil(() => GameObject.Find("MessageBox") != null));
+            Headless.Click("MessageBox/Option1");
+            Headless.Run(2);
+            Assert.Equal(old, UserProfile.current.userInfo.nickname);
+            Assert.NotNull(Headless.FindByPath(Dialog + "_btnValidate"));
             Headless.Type(Dialog + "_inputFieldOwnName", "Alice");
             Headless.Click(Dialog + "_btnValidate");
             Assert.True(RunUntil(() => UserProfile.current.userInfo.nickname == "Alice"));
