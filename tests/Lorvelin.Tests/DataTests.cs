@@ -96,6 +96,31 @@ namespace Lorvelin.Tests
             Assert.Contains(LoginRewardDataManager.GetLoginReward(7), r => r.ItemId.StartsWith("Bx"));
         }
 
+        // On a device whose locale writes a decimal comma, the duel and event battles read the tables' decimals as written.
+        [Fact]
+        public void Battle_decimals_read_the_same_under_a_comma_locale()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                TestEngine.Reset();
+                PVPDataManager.instance.LoadXml();
+                var duel = PVPDataManager.instance.GetInfoByGameId(1001);
+                Assert.Equal((0.3f, 0.8f), (duel.percentRefillForDuplication, duel.difficultSizeMin));
+                EventDataManager.instance.LoadXML();
+                DailySoloTemplateInfo solo;
+                BattleData battle;
+                Assert.True(EventDataManager.instance.TryGetDailySoloMission(1, out solo));
+                Assert.True(EventDataManager.instance.TryGetBattleData(solo.battleId, out battle));
+                Assert.Equal((0.3f, 0.8f), (battle.percentRefillForDuplication, battle.difficultSizeMin));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
         [Fact]
         public void Surplus_symbol_cards_turn_into_gold()
         {
