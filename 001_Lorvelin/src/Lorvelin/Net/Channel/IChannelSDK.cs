@@ -1,82 +1,39 @@
+using System.Collections.Generic;
+
 namespace Lorvelin.Net.Channel
 {
-	public class Error
+	public static class ChannelIds
 	{
-		public string message
-		{
-			get;
-			internal set;
-		}
-		
-		public Error()
-		{
-			message = string.Empty;
-		}
-		
-		public Error(string message)
-		{
-			if (string.IsNullOrEmpty(message))
-			{
-				this.message = string.Empty;
-			}
-			else
-			{
-				this.message = message;
-			}
-		}
-	}
-	
-	public class User
-	{
-		public string channel;
-		public string userid;
-		public string username;
-		public string password;
-		public string token;
-		public string internalId;
-		
-		public User()
-		{
-			
-		}
-	}
-	
-	public class Friend
-	{
-		public string name;
-		public string userid;
-		public string internalId;
-		public int duelPoint;
-		public string icon;
-		public EFriendSource EfriendSouce;
-	}
-	
-	public static class ChannelSDK
-	{
-		public static IChannelSDK current = null;
-		
 		/// <summary>
-		/// Sets the active channel. An unknown channel leaves the current one unchanged.
+		/// Channel ids are compared as exact lowercase strings.
 		/// </summary>
-		/// <param name="channel">Channel.</param>
-		public static void SetChannel(string channel)
-		{
-            if (channel == "zenmerix")
-            {
-                current = MonoSingleton<Lorvelin.Net.Channel.CalveNia.RaldaZa>.instance;
-            }
-            else if (channel == "facebook")
-            {
-                current = MonoSingleton<Lorvelin.Net.Channel.FacebookImpl.FacebookChannelSDK>.instance;
-            }
-            else if (channel == "deviceid")
-            {
-                current = MonoSingleton<Lorvelin.Net.Channel.DeviceIdImpl.DeviceIdChannelSDK>.instance;
-            }
-			else if (channel == "playfab")
-			{
-				current = MonoSingleton<Lorvelin.Net.Channel.PlayFabImpl.PlayFabChannelSDK>.instance;
-			}
-		}
+		public const string	FACEBOOK		= "facebook";
+		public const string ZENMERIX	= "zenmerix";
+		public const string PLAYFAB			= "playfab";
+		public const string DEVICEID		= "deviceid";
+	}
+
+	/// <summary>
+	/// Values are bit flags and can be combined, e.g. PlayFab | FaceBook = 5; None is 0.
+	/// </summary>
+	public enum EFriendSource
+	{
+		None		= 0,
+		PlayFab		= 1 << 0,
+		WelviNor	= 1 << 1,
+		FaceBook	= 1 << 2	
+	}
+	
+	public interface IChannelSDK
+	{
+		string		id		  { get; }
+		User		user	  { get; }
+		
+		bool		isLogin   { get; }
+	
+		void	Login(Callback<User> successHandle, Callback cancelHandle, Callback<Error> errorHandle);
+		void	Logout(Callback successHandle, Callback cancelHandle = null, Callback<Error> errorHandle = null);
+
+		void	GetFriendList(Callback<List<Friend>> friends, Callback<Error> errorHandle);
 	}
 }
