@@ -110,8 +110,8 @@ public class LorvelinSkillAddComboBuff : LorvelinSkillBuff
             flyVFX.transform.position = this.lorvelinChracterPosition;
             // Even and odd indices bend to opposite sides, for example up then left versus right
             // then down, so consecutive fly effects do not overlap.
-            Vector3 controlPoint = (i % 2 != 0) ? new Vector3(this.lorvelinChracterPosition.x + 1.5f, this.lorvelinChracterPosition.y, 0f) : new Vector3(this.lorvelinChracterPosition.x, this.lorvelinChracterPosition.y + 1.5f, 0f);
-            Vector3 controlPoint2 = (i % 2 != 0) ? new Vector3(symbolPosition.x, symbolPosition.y - 1.5f, symbolPosition.z) : new Vector3(symbolPosition.x - 1.5f, symbolPosition.y, symbolPosition.z);
+            Vector3 controlPoint = (i % 2 != 0) ? new Vector3(this.lorvelinChracterPosition.x + move_ease_control_offset, this.lorvelinChracterPosition.y, 0f) : new Vector3(this.lorvelinChracterPosition.x, this.lorvelinChracterPosition.y + move_ease_control_offset, 0f);
+            Vector3 controlPoint2 = (i % 2 != 0) ? new Vector3(symbolPosition.x, symbolPosition.y - move_ease_control_offset, symbolPosition.z) : new Vector3(symbolPosition.x - move_ease_control_offset, symbolPosition.y, symbolPosition.z);
             LTBezierPath ltPath = new LTBezierPath(new Vector3[]
             {
             flyVFX.transform.position,
@@ -119,12 +119,12 @@ public class LorvelinSkillAddComboBuff : LorvelinSkillBuff
             controlPoint,
             symbolPosition
             });
-            LeanTween.move(flyVFX, ltPath, 0.3f).setOrientToPath(true).setEase(LeanTweenType.easeInOutQuad);
+            LeanTween.move(flyVFX, ltPath, fly_vfx_move_time).setOrientToPath(true).setEase(LeanTweenType.easeInOutQuad);
             this.buffVFXList.Add(flyVFX);
             // Each effect is destroyed after 1s. The same object also stays in buffVFXList, so the
             // later clean-up can touch an already destroyed entry.
-            UnityEngine.Object.Destroy(flyVFX, 1f);
-            yield return new WaitForSeconds(0.1f);
+            UnityEngine.Object.Destroy(flyVFX, destroy_time);
+            yield return new WaitForSeconds(wait_duration);
         }
         base.StartCoroutine(cardController.DelayEnableInput());
         yield break;
@@ -149,8 +149,8 @@ public class LorvelinSkillAddComboBuff : LorvelinSkillBuff
             blinkVFX.transform.localScale = Vector3.one;
             blinkVFX.transform.position = symbolPosition;
             this.buffVFXList.Add(blinkVFX);
-            UnityEngine.Object.Destroy(blinkVFX, 1f);
-            yield return new WaitForSeconds(0.1f);
+            UnityEngine.Object.Destroy(blinkVFX, destroy_time);
+            yield return new WaitForSeconds(wait_duration);
             // The old symbol is removed 0.1s after its replacement appears, which hides the swap
             // behind the blink effect.
             this.comboSymbol[i].DestroySymbol(false, 0, false);

@@ -85,7 +85,7 @@ public class LorvelinSkillColorMatchBuff : LorvelinSkillBuff
                 paintCtrl.SetColor(symbolColor.GetColor());
                 paintCtrl.SetSort(symbolCrtl.sortingLayer);
                 paintCtrl.Play();
-                paintCtrl.DestroyByTime(2.5f);
+                paintCtrl.DestroyByTime(destroy_time);
             }
             // Paints are staggered by the configured elimination delay so they follow the
             // elimination effects one by one.

@@ -93,12 +93,12 @@ public class UIBossInBattle : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Waits the same 0.5 s as boss_down_time so the release_down animation plays before the
-	/// figures swap back and the VFX is destroyed.
+	/// Waits boss_down_time so the release_down animation plays before the figures swap back and
+	/// the VFX is destroyed.
 	/// </summary>
 	private IEnumerator DelayShowSinggle()
 	{
-		yield return new WaitForSeconds(0.5f);
+		yield return new WaitForSeconds(boss_down_time);
 		if (this._darkSinggleAnimator != null)
 		{
 			UnityEngine.Object.Destroy(this.singgleVFXObj);

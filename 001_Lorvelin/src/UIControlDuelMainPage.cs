@@ -150,7 +150,7 @@ public class UIControlDuelMainPage : MonoBehaviour
         // Records are cut by newest endTimestamp first, then re-sorted below by startTimestamp, so
         // the display order can differ from the cut order.
         var recordList = recordDic.OrderByDescending(s => s.Value.endTimestamp);
-        var count = 15;
+        var count = PVPDataManager.RECORD_COUNT;
         GameConfig.TryGetValue<int>("DuelHistoryListMax", ref count);
         
         int i = 0;

@@ -34,7 +34,7 @@ public class UILorvelinCharacterInBattle : MonoBehaviour
 
 	private IEnumerator DelayJumpIn()
 	{
-		yield return new WaitForSeconds(2f);
+		yield return new WaitForSeconds(delay_jump_time);
 		this.root.gameObject.SetActive(true);
 		if (this.animatorCtrl != null)
 		{

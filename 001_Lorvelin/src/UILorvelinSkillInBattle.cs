@@ -10,8 +10,7 @@ using UnityEngine.UI;
 public class UILorvelinSkillInBattle : MonoBehaviour
 {
 	/// <summary>
-	/// Full width of the charge and cast bars; the code writes 127f literally, so changing this
-	/// constant alone resizes nothing.
+	/// Full width of the charge and cast bars.
 	/// </summary>
 	private const float maxWidth = 127f;
 
@@ -195,7 +194,7 @@ public class UILorvelinSkillInBattle : MonoBehaviour
 		{
 			// Fills as cooldown runs down: with cooldown 10 and 2.5 left, width is 0.75 * 127 =
 			// 95.25. A cooldown of 0 gives a non-finite width.
-			width = (1f - lorvelinSkill.CooldownCounter / cooldown) * 127f;
+			width = (1f - lorvelinSkill.CooldownCounter / cooldown) * maxWidth;
 			fillChargeImage.rectTransform.sizeDelta = new Vector2(width, height);
 			if (skillReady.gameObject.activeSelf)
 			{
@@ -281,11 +280,11 @@ public class UILorvelinSkillInBattle : MonoBehaviour
 		}
 		// Energy skills fill against castCooldown rather than cooldown, and this runs in every
 		// state.
-		width = (1f - lorvelinSkill.CastCooldownCounter / castCooldown) * 127f;
+		width = (1f - lorvelinSkill.CastCooldownCounter / castCooldown) * maxWidth;
 		fillChargeImage.rectTransform.sizeDelta = new Vector2(width, height);
 		// Within 2 units of full width (about 98%) counts as charged for the cue, since the float
 		// fill rarely lands exactly on 127.
-		if (Mathf.Abs(127f - width) <= 2f)
+		if (Mathf.Abs(maxWidth - width) <= 2f)
 		{
 			PlaySkillCueAudio();
 		}
@@ -494,7 +493,7 @@ public class UILorvelinSkillInBattle : MonoBehaviour
 			{
 				skillCountGO.SetActive(value: false);
 			}
-			width = (1f - lorvelinSkill.CooldownCounter / cooldown) * 127f;
+			width = (1f - lorvelinSkill.CooldownCounter / cooldown) * maxWidth;
 			fillChargeImage.rectTransform.sizeDelta = new Vector2(width, height);
 			if (lorvelinOutline != null)
 			{
@@ -596,7 +595,7 @@ public class UILorvelinSkillInBattle : MonoBehaviour
 			{
 				skillCountGO.SetActive(value: false);
 			}
-			width = (1f - lorvelinSkill.CooldownCounter / cooldown) * 127f;
+			width = (1f - lorvelinSkill.CooldownCounter / cooldown) * maxWidth;
 			fillChargeImage.rectTransform.sizeDelta = new Vector2(width, height);
 			if (lorvelinOutline != null)
 			{
@@ -705,7 +704,7 @@ public class UILorvelinSkillInBattle : MonoBehaviour
 			float timeCount = 0f;
 			while (timeCount <= 0.5f)
 			{
-				float castImageWidth = (1f - timeCount / 0.4f) * 127f;
+				float castImageWidth = (1f - timeCount / 0.4f) * maxWidth;
 				fillCastImage.rectTransform.sizeDelta = new Vector2(castImageWidth, height);
 				timeCount += Time.deltaTime;
 				yield return 0;
@@ -718,7 +717,7 @@ public class UILorvelinSkillInBattle : MonoBehaviour
 			// with castDuration 4 and 1 left, width is 31.75.
 			while (lorvelinSkill.CastDurationCounter > 0f)
 			{
-				durationCount = lorvelinSkill.CastDurationCounter / castDuration * 127f;
+				durationCount = lorvelinSkill.CastDurationCounter / castDuration * maxWidth;
 				fillCastImage.rectTransform.sizeDelta = new Vector2(durationCount, height);
 				fillChargeImage.rectTransform.sizeDelta = new Vector2(durationCount, height);
 				yield return 0;
@@ -729,7 +728,7 @@ public class UILorvelinSkillInBattle : MonoBehaviour
 		// The cast bar is inactive by the time it is reset to full width one frame later, so the
 		// reset does not show.
 		yield return 0;
-		fillCastImage.rectTransform.sizeDelta = new Vector2(127f, height);
+		fillCastImage.rectTransform.sizeDelta = new Vector2(maxWidth, height);
 	}
 
 	/// <summary>

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Shows one reward icon and count; the size constants mirror the literal sizes used below.
+/// Shows one reward icon and count, sized by the kind of reward.
 /// </summary>
 public class UIRewardCell : MonoBehaviour
 {
@@ -75,7 +75,7 @@ public class UIRewardCell : MonoBehaviour
 			case ItemType.Gold:
 				_imgBg.gameObject.SetActive(value: false);
 				_imgReward.sprite = spriteCoin;
-				_imgReward.rectTransform.sizeDelta = new Vector2(100f, 100f);
+				_imgReward.rectTransform.sizeDelta = new Vector2(GOLD_SIZE, GOLD_SIZE);
 				break;
 			case ItemType.Experience:
 				_imgBg.gameObject.SetActive(value: false);
@@ -101,7 +101,7 @@ public class UIRewardCell : MonoBehaviour
 				// KeyNotFoundException.
 				string lorvelinId2 = GamePlayDataManager.instance.lorvelinCardInfos[info.id].lorvelinId;
 				_imgReward.sprite = MonoSingleton<RewardItemUtil>.instance.CardIcon[MonoSingleton<LorvelinDataManager>.instance.lorvelinCharacterDictionary[lorvelinId2].icon];
-				_imgReward.rectTransform.sizeDelta = new Vector2(66f, 66f);
+				_imgReward.rectTransform.sizeDelta = new Vector2(CARD_SIZE, CARD_SIZE);
 				break;
 			}
 			case ItemType.PowerCard:
@@ -111,14 +111,14 @@ public class UIRewardCell : MonoBehaviour
 				int i = MonoSingleton<LorvelinDataManager>.instance.lorvelinPowerDictionary[powerId];
 				// Power icons always use level 1 of the power's skill.
 				_imgReward.sprite = MonoSingleton<RewardItemUtil>.instance.PowerIcon[MonoSingleton<LorvelinDataManager>.instance.lorvelinPowerUpDictionary[new Skill_ID_Level(i, 1)].icon];
-				_imgReward.rectTransform.sizeDelta = new Vector2(66f, 66f);
+				_imgReward.rectTransform.sizeDelta = new Vector2(CARD_SIZE, CARD_SIZE);
 				break;
 			}
 			case ItemType.Box:
 			{
 				string icon = GamePlayDataManager.instance.rewardBoxInfos[MonoSingleton<ShopDataManager>.instance.GetBoxID(info.id)].icon;
 				_imgReward.sprite = MonoSingleton<RewardItemUtil>.instance.CommonRewardIcon[icon];
-				_imgReward.rectTransform.sizeDelta = new Vector2(120f, 120f);
+				_imgReward.rectTransform.sizeDelta = new Vector2(BOX_SIZE, BOX_SIZE);
 				break;
 			}
 			case ItemType.Symbol:

@@ -50,7 +50,7 @@ public class UISceneDuel : MonoBehaviour
 
     void Start()
     {
-        int costMatch = 100;
+        int costMatch = PVPDataManager.REFRESH_GOLD_COST;
         if (GameConfig.TryGetValue("DuelMatchRefreshGoldCost", ref costMatch))
         {
             _txtEnterWorldMatchCost.text = costMatch.ToString();
@@ -148,7 +148,7 @@ public class UISceneDuel : MonoBehaviour
     {
         AudioManager.Instance.PlaySFX("SFX_Button");
         
-        int costMatch = 100;
+        int costMatch = PVPDataManager.REFRESH_GOLD_COST;
         if (GameConfig.TryGetValue("DuelMatchRefreshGoldCost", ref costMatch))
         {
             _txtEnterWorldMatchCost.text = costMatch.ToString();
