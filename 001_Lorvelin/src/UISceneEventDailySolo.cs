@@ -124,7 +124,7 @@ public class UISceneEventDailySolo : UIViewControlBase
         {
             // ranks holds tier upper bounds in ascending order. The loops below index it in step
             // with _rewardCellList, _rtfGoalContents and the title lists.
-            ranks = (List<int>)DailySoloRewardTemplateInfo.ranks;
+            ranks = DailySoloRewardTemplateInfo.ranks;
         }
 
         DailySoloTemplateInfo missionInfo = null;

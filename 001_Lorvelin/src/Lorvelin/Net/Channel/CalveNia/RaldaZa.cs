@@ -479,11 +479,11 @@ namespace Lorvelin.Net.Channel.CalveNia
 			List<Friend> fl = null;
 			try {
 				Hashtable records = JSON.JsonDecode (json) as Hashtable;
-				Hashtable jfs = (records [(object)"Result"] as Hashtable) [(object)"data"] as Hashtable;
+				Hashtable jfs = (records ["Result"] as Hashtable) ["data"] as Hashtable;
 				fl = new List<Friend> ();
 				foreach (string accountid in jfs.Keys) {
 					Friend f = new Friend ();
-					f.internalId = (string)jfs [(object)accountid];
+					f.internalId = (string)jfs [accountid];
 					f.name = accountid;
 					f.userid = accountid;
 					fl.Add (f);
