@@ -343,7 +343,7 @@ public static class SceneTable
     static void Vfx(GameObject g) => g.AddComponent<ParticleSystem>();
     static Action<GameObject> Add(string component) => g => { var t = Class(component); if (t != null) g.AddComponent(t); };
 
-    // Game classes are named, not referenced, here: the start builds while some of them are still out of the game build.
+    // Game classes are named, not referenced, here.
     static void Set(Component c, string field, object value) => c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(c, value);
     // Gives each named array field of the component three children of its element type.
     static void Fill(GameObject g, string component, params string[] fields)
@@ -432,7 +432,7 @@ public static class SceneTable
         foreach (var p in Prefabs) Headless.RegisterPrefab(p.Key, p.Value);
     }
 
-    // Builds objects (parents first) with the components whose classes are in the build; others are skipped.
+    // Builds objects (parents first) with the components whose classes are found; others are skipped.
     public static void Build(IEnumerable<Obj> objs)
     {
         var roots = new Dictionary<string, GameObject>();

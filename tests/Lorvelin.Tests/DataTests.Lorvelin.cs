@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Lorvelin.Tests
 {
-    // LorvelinDataManager waits for the battle classes (LorvelinSkill holds the skill state and type enums).
+    // Characters and powers as LorvelinDataManager reads them.
     public partial class DataTests
     {
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Lorvelin.Tests
 {
-    // Jobs 1-10 that wait for the login chain (AnalyticsLogger, the channels, the main menu): WelviNor account, linking, login panel, a chosen channel, Facebook.
+    // The login chain (AnalyticsLogger, the channels, the main menu): WelviNor account, linking, login panel, a chosen channel, Facebook.
     public class LoginChainTests
     {
         const string UI = "WelviNorUI(Clone)/";

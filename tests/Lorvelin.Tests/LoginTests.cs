@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Lorvelin.Tests
 {
-    // Jobs 6 and 9: guest mode and the main menu's logout.
+    // Guest mode and the main menu's logout.
     public class LoginTests
     {
         public LoginTests()

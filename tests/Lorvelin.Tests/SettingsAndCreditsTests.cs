@@ -8,8 +8,8 @@ using Xunit;
 
 namespace Lorvelin.Tests
 {
-    // Jobs whose screens name AnalyticsLogger (it waits for the battle classes).
-    public class ServicesPendingTests
+    // The settings dialog and the credits, over the main menu.
+    public class SettingsAndCreditsTests
     {
         static void Wait(Func<bool> done)
         {
