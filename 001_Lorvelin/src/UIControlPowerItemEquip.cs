@@ -25,7 +25,7 @@ public class UIControlPowerItemEquip : MonoBehaviour
 
     private readonly Color _unequipedColor = new Color(1f, 1f, 1f, 0.5f);
 
-    private bool _disable;
+    private bool _interactable;
 
     public event OnPowerClick onPowerClick;
 
@@ -81,15 +81,13 @@ public class UIControlPowerItemEquip : MonoBehaviour
         }
     }
 
-    public bool disable
+    public bool interactable
     {
-        get { return _disable; }
+        get { return _interactable; }
         set
         {
-            _disable = value;
-            // disable = true makes the button interactable; the value is passed through without
-            // inverting.
-            _button.interactable = _disable;
+            _interactable = value;
+            _button.interactable = _interactable;
         }
     }
 

@@ -314,8 +314,8 @@ public class UISceneSelectPower : UIViewControlBase
 	}
 
 	/// <summary>
-	/// With two powers chosen, only the chosen rows get disable = true; otherwise every row does.
-	/// The meaning of the flag lies in UIControlPowerItemEquip.
+	/// With two powers chosen, only the chosen rows stay interactable, to be taken off; otherwise
+	/// every row is.
 	/// </summary>
 	private void UpdatePowerList()
 	{
@@ -323,7 +323,7 @@ public class UISceneSelectPower : UIViewControlBase
 		{
 			foreach (GameObject gameObject in this.powerList)
 			{
-				gameObject.GetComponent<UIControlPowerItemEquip>().disable = false;
+				gameObject.GetComponent<UIControlPowerItemEquip>().interactable = false;
 			}
 			UIControlPowerItemEquip[] array = this.currPowerChoice;
 			for (int i = 0; i < array.Length; i++)
@@ -331,7 +331,7 @@ public class UISceneSelectPower : UIViewControlBase
 				UIControlPowerItemEquip uIControlPowerItemEquip = array[i];
 				if (uIControlPowerItemEquip != null)
 				{
-					uIControlPowerItemEquip.disable = true;
+					uIControlPowerItemEquip.interactable = true;
 				}
 			}
 		}
@@ -339,7 +339,7 @@ public class UISceneSelectPower : UIViewControlBase
 		{
 			foreach (GameObject gameObject2 in this.powerList)
 			{
-				gameObject2.GetComponent<UIControlPowerItemEquip>().disable = true;
+				gameObject2.GetComponent<UIControlPowerItemEquip>().interactable = true;
 			}
 		}
 		// With no power selected, filling always restarts at slot 0.
