@@ -63,7 +63,7 @@ namespace Lorvelin.Net.Channel
 		{
             if (channel == "zenmerix")
             {
-                current = MonoSingleton<Lorvelin.Net.Channel.CalveNia.RaldaZa>.instance;
+                current = MonoSingleton<Lorvelin.Net.Channel.ZenmerixImpl.ZenmerixChannelSDK>.instance;
             }
             else if (channel == "facebook")
             {

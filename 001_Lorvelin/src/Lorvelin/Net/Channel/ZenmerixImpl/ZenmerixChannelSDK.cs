@@ -5,13 +5,13 @@ using System.Text;
 using System.Collections.Generic;
 using RentaBex.Common.Plugin.Domain.Players;
 
-namespace Lorvelin.Net.Channel.CalveNia
+namespace Lorvelin.Net.Channel.ZenmerixImpl
 {
-	public class RaldaZa : MonoSingleton<RaldaZa>, IChannelSDK
+	public class ZenmerixChannelSDK : MonoSingleton<ZenmerixChannelSDK>, IChannelSDK
 	{
 		#region Singleton Methods
 
-		public RaldaZa ()
+		public ZenmerixChannelSDK ()
 		{
 		}
 
