@@ -43,6 +43,14 @@ namespace Lorvelin.Tests
         }
 
         [Fact]
+        public void CombinedInfoGivesTheGemsFromHCAndTheGoldFromSC()
+        {
+            Login(true);
+            var info = Send<IGetUserCombinedInfoAPI, GetUserCombinedInfoParameter, GetUserCombinedInfoResult>(new GetUserCombinedInfoParameter());
+            Assert.Equal(new[] { TitleServer.Balance(TitleServer.Me, "HC"), TitleServer.Balance(TitleServer.Me, "SC") }, new[] { info.result.gem, info.result.gold });
+        }
+
+        [Fact]
         public void GetApiGivesAnInstanceOfEveryApiInterface()
         {
             var apis = typeof(INetGameAPI).Assembly.GetTypes()

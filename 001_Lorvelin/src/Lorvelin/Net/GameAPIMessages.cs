@@ -362,6 +362,7 @@ namespace Lorvelin.Net
 	{
 		public string	nickName	{get; internal set;}
 		public int		gem			{get; internal set;}
+		public int		gold		{get; internal set;}
 	}
 
 	public class GetUserIdsWithFacebookIdsParameter : NetParameter

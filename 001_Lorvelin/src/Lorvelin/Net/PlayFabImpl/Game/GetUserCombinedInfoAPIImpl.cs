@@ -53,7 +53,7 @@ namespace Lorvelin.Net.PlayFabImpl.Game
 					ret.gem = result.VirtualCurrency["HC"];
 				
 				if (virtualCurrenies.ContainsKey("SC"))
-					ret.gem = result.VirtualCurrency["SC"];
+					ret.gold = result.VirtualCurrency["SC"];
 			}
 
 			
