@@ -42,9 +42,10 @@ public class LorvelinOutline : MonoBehaviour
             foreach (var renderer in this.spriteRenderers) {
                 renderer.SetActive(value);
             }
-            // Tells the manager to re-check visibility. This uses instance directly, unlike Start
-            // and OnDestroy, which check HasCreatedInstance first.
-            MonoSingleton<LorvelinOutlineManager>.instance.RefreshState();
+            // Registers with the manager (which re-checks visibility). This uses instance directly,
+            // unlike Start and OnDestroy, which check HasCreatedInstance first, so an outline that
+            // started before any manager existed is counted once it is switched.
+            MonoSingleton<LorvelinOutlineManager>.instance.Register(this);
         }
     }
 
@@ -70,8 +71,8 @@ public class LorvelinOutline : MonoBehaviour
         // Reapplies the stored progress so the mask starts at the right height.
         this.Progress = this.progress;
 
-		// Registration is skipped when no manager exists yet, so such an outline is never counted
-		// by RefreshState.
+		// Registration is skipped when no manager exists yet; such an outline registers when
+		// UseOutline is set.
 		if(MonoSingleton<LorvelinOutlineManager>.HasCreatedInstance){
 			MonoSingleton<LorvelinOutlineManager>.instance.Register(this);
 		}
