@@ -1306,9 +1306,7 @@ public class PVPManager : MonoSingleton<PVPManager>
         GameManager.instance.uiDialogDuelGameResultVC.DestryDialog();
         GameManager.instance.uiDialogDuelGameResultVC.gameObject.SetActive(false);
 
-        // Marks the old battle as a repeat before it is copied, so PrepareBattleInfo also produces
-        // a repeat unless it is a friend battle.
-        _info.BattleType = PVPBattleType.RepeatBattle;
+        // PrepareBattleInfo makes the copy a repeat unless the old battle is a friend battle.
         StartPVPBattle(PrepareBattleInfo(_info));
     }
     private void OnClickOkDuelResult()

@@ -270,6 +270,16 @@ namespace Lorvelin.Tests
             var sent = FightToResult("UIManager/UISceneDuel/uiControlChallengeFriendPage/_btnChallenge");
             Assert.Equal(friend, sent.defenderId);
             Assert.Equal(PVPBattleType.FriendBattle, sent.BattleType);
+
+            // The friend answers it, and its rematch is a friend battle too; the answered battle stays one.
+            StartAs("duel-friend");
+            Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnDuel"));
+            Headless.Run(3);
+            Assert.True(Headless.Click("UIManager/UISceneDuel/uiControlduelMainPage/_uiInfoContainer/_rtfYourTurn/" + sent.id + "/_btnSelect"));
+            var answered = FightToResult("UIManager/UISceneDuel/uiControlduelMainPage/_uiControlFooter/_btnOK");
+            var again = FightToResult("GameManager/uiDialogDuelGameResultVC/" + MonoSingleton<GameManager>.instance.uiDialogDuelGameResultVC.transform.GetChild(0).name + "/_btnRematch");
+            Assert.Equal(new[] { friend, me }, new[] { again.attackerId, again.defenderId });
+            Assert.Equal(new[] { PVPBattleType.FriendBattle, PVPBattleType.FriendBattle }, new[] { answered.BattleType, again.BattleType });
         }
     }
 }
