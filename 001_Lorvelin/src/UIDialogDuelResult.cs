@@ -159,9 +159,9 @@ public class UIDialogDuelResult : UIViewControlBase
                 _txtRivalLevel.text = (_info.attackerId == _info.rivalId ? _info.attackerLevel : _info.defenderLevel).ToString();
                 _txtRivalScore.text = string.Format("{0:n0}", score);
 
-                // Always passes attacker then defender points with true for the win case,
+                // Passes the local player's points, then the rival's, with true for the win case,
                 // whichever side the local player was.
-                int duepointreward = PVPFomula.GetPVPDuelPointReward(_info.attackerDuelPoint, _info.defenderDuelPoint, true, _info.BattleType);
+                int duepointreward = PVPFomula.GetPVPDuelPointReward(otherDuelPoint, duelPoint, true, _info.BattleType);
                 int goldReward = 0;
 
                 // owndobblelevels is dereferenced without a null test, unlike the lists checked

@@ -147,9 +147,9 @@ public class UIDialogDuelResultLose : UIViewControlBase
                 _txtRivalLevel.text = (_info.attackerId == _info.rivalId ? _info.attackerLevel : _info.defenderLevel).ToString();
                 _txtRivalScore.text = string.Format("{0:n0}", score);
 
-                // false selects the loss amount. The arguments stay in attacker, defender order
-                // regardless of the player's side.
-                int duepointLose = PVPFomula.GetPVPDuelPointReward(_info.attackerDuelPoint, _info.defenderDuelPoint, false, _info.BattleType);
+                // false selects the loss amount. The local player's points come first, then the
+                // rival's, whichever side the player was.
+                int duepointLose = PVPFomula.GetPVPDuelPointReward(otherDuelPoint, duelPoint, false, _info.BattleType);
                 int goldReward = 0;
                
                 // Not null-checked. An empty list falls back to the highest lead level held by

@@ -148,6 +148,22 @@ namespace Lorvelin.Tests
             Assert.Equal("4", ((Text)dialog.GetField("_txtRivalLevel").GetValue(shown)).text);    // the rival's level, beside its points
         }
 
+        // A defender's result shows its own points' change, as the title server rates it: the weaker side's win gains much, its loss costs little.
+        [Theory]
+        [InlineData("me", typeof(UIDialogDuelResult), "_txtDualPointReward", "23")]
+        [InlineData("rival", typeof(UIDialogDuelResultLose), "_txtDualPointLose", "-2")]
+        public void ADefendersResultShowsItsOwnDuelPointChange(string winner, Type dialog, string field, string points)
+        {
+            TestEngine.Reset();
+            UserProfile.current = new UserProfile();
+            UserProfile.current.account.id = "me";
+            var menu = new GameObject("menu").AddComponent<UIDuelGameResultMenu>();
+            menu.ShowGameResultMenu(new PVPBattleInfo { id = "b1", attackerId = "rival", defenderId = "me", rivalId = "rival", winnerId = winner,
+                attackerScore = 5, defenderScore = 5, attackerDuelPoint = 1400, defenderDuelPoint = 1000 });
+            var shown = menu.GetComponentsInChildren<Component>().Single(c => c.GetType() == dialog);
+            Assert.Equal(points, ((Text)dialog.GetField(field).GetValue(shown)).text);
+        }
+
         [Fact]
         public void TheMMRRankingListsTheAccountsInOrderAndTheOwnRow()
         {
