@@ -75,12 +75,12 @@ public class UIBossInBattle : MonoBehaviour
 		{
 			this._darkSinggleAnimator.gameObject.SetActive(true);
 			this._darkSinggleAnimator.CastTrick();
+			// Each cast spawns a new VFX object on the dark figure and overwrites the stored
+			// reference; DelayShowSinggle destroys it with the dark figure.
+			this.singgleVFXObj = UnityEngine.Object.Instantiate<GameObject>(this.singgleVFX);
+			this.singgleVFXObj.transform.SetParent(this._darkSinggleAnimator.gameObject.transform);
+			this.singgleVFXObj.transform.localPosition = new Vector3(0f, -0.22f, 0f);
 		}
-		// Runs even when the dark figure is null, so the parenting below would then throw. Each
-		// cast spawns a new VFX object and overwrites the stored reference.
-		this.singgleVFXObj = UnityEngine.Object.Instantiate<GameObject>(this.singgleVFX);
-		this.singgleVFXObj.transform.SetParent(this._darkSinggleAnimator.gameObject.transform);
-		this.singgleVFXObj.transform.localPosition = new Vector3(0f, -0.22f, 0f);
 	}
 
 	public void StopTrick()

@@ -102,6 +102,7 @@ namespace Lorvelin.Tests
             var tricks = battle.trickManager;
             for (int i = 0; i < 200 && tricks.trickState != TrickManager.ETrickSystemState.RUNING; i++) Headless.Step();
             Assert.Equal(TrickManager.ETrickSystemState.RUNING, tricks.trickState);
+            Assert.Null(GameObject.Find("singgleVFX(Clone)"));    // the boss's cast VFX goes on its dark figure, here none
             Headless.Run(4);
             Assert.Equal(TrickManager.ETrickSystemState.BLOCKING, tricks.trickState);
             Assert.DoesNotContain(cards.symbolListA.Concat(cards.symbolListB), s => s.GetComponent<Symbol>().isColorTrick && s.GetComponent<Symbol>().SymbolDefaultColor != Color.white);
