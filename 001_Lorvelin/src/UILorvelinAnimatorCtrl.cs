@@ -19,8 +19,8 @@ public class UILorvelinAnimatorCtrl : MonoBehaviour
 	public void JumpToIdle(UILorvelinAnimatorCtrl.EIdle idle)
 	{
 		this.idleType = idle;
-		// Both idle variants set the same parameter; only idleType differs, which matters for the
-		// later branch-specific transitions.
+		// One parameter picks the idle: true for idle1, false for idle2, which the later
+		// branch-specific transitions start from.
 		switch (idle)
 		{
 		case UILorvelinAnimatorCtrl.EIdle.idle1:
@@ -32,7 +32,7 @@ public class UILorvelinAnimatorCtrl : MonoBehaviour
 		case UILorvelinAnimatorCtrl.EIdle.idle2:
 			if (this.animator != null)
 			{
-				this.animator.SetBool("idle1_or_idle2", true);
+				this.animator.SetBool("idle1_or_idle2", false);
 			}
 			break;
 		}

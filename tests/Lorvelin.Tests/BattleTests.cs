@@ -53,6 +53,8 @@ namespace Lorvelin.Tests
         public void Mission_1001_played_to_the_end_gives_stars_reward_and_the_next_level()
         {
             StartMission(1001);
+            var figure = UnityEngine.Object.FindObjectOfType<UILorvelinAnimatorCtrl>();    // jumped in to the idle it picked
+            Assert.Equal(figure.idleType == UILorvelinAnimatorCtrl.EIdle.idle1, figure.animator.GetBool("idle1_or_idle2"));
             while (battle.gameState == BattleManager.EGameState.INGAME) TapMatch();
             Headless.Run(15);
 
