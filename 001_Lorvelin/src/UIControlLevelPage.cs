@@ -82,10 +82,12 @@ public class UIControlLevelPage : MonoBehaviour
         _footer.FightBtnRefresh (false);
 		InitChapterTitle();
         InitBackground();
-        // Items are built only for the chapter current on first enable; later enables reuse the
-        // same count, so InitLevelList indexes that chapter's data by this list's length.
-        if (_levelItemList == null)
+        // Items are built on first enable and reused while the shown chapter has as many levels;
+        // a chapter with another count gets its own items, as InitLevelList indexes its data by
+        // this list's length.
+        if (_levelItemList == null || _levelItemList.Count != PVEDataManager.instance.chapterList[_currentProgressInfo.chapter - 1].Count)
         {
+            if (_levelItemList != null) _levelItemList.ForEach(Destroy);
             CreateLevelItems();
         }
 		InitLevelList();
@@ -452,18 +454,19 @@ public class UIControlLevelPage : MonoBehaviour
     public void OnClickMissionItem(UIControlLevelItem item)
     {
         AudioManager.Instance.PlaySFX("SFX_Button");
-        // Only the previous selection collapses; clicking the already-selected item makes it both
-        // previous and current, so both tweens run on it.
+        // Only the previous selection collapses; the already-selected item is only expanded again.
         _previousLevelItem = _currentLevelItem;
         _currentLevelItem = item;
         _currentLevelItem._selected = true;
 
-        if (_previousLevelItem != null)
+        if (_previousLevelItem != null && _previousLevelItem != item)
         {
+            // The collapse keeps its own item, as a later click moves _previousLevelItem on.
+            UIControlLevelItem previousItem = _previousLevelItem;
             _previousLevelItem._selected = false;
             _previousLevelItem.DisplayExpandContent(false);
-            LeanTween.value(_previousLevelItem.gameObject, _itemHeightMax, _itemHeight, 0.3f).setOnUpdate(OnUpdatePreviousItem).setOnComplete(()=>{
-                _previousLevelItem._itemBgRecTransform.gameObject.SetActive(false);
+            LeanTween.value(_previousLevelItem.gameObject, _itemHeightMax, _itemHeight, 0.3f).setOnUpdate(height => OnUpdatePreviousItem(previousItem, height)).setOnComplete(()=>{
+                previousItem._itemBgRecTransform.gameObject.SetActive(false);
             });
         }
 
@@ -488,9 +491,9 @@ public class UIControlLevelPage : MonoBehaviour
         });
     }
 
-    private void OnUpdatePreviousItem(float currentHeight)
+    private void OnUpdatePreviousItem(UIControlLevelItem previousItem, float currentHeight)
     {
-        _previousLevelItem._itemBgRecTransform.sizeDelta = new Vector2(_previousLevelItem._itemBgRecTransform.sizeDelta.x, currentHeight);
+        previousItem._itemBgRecTransform.sizeDelta = new Vector2(previousItem._itemBgRecTransform.sizeDelta.x, currentHeight);
     }
 
     private void OnUpdateLayout(float currentHeight)

@@ -227,6 +227,37 @@ namespace Lorvelin.Tests
             Assert.Equal(BattleManager.EGameState.INGAME, battle.gameState);
         }
 
+        // The story's level page opens on the latest level: a tap expands its row and collapses the one before, also when
+        // the tap comes as the page opens or before the last collapse has ended; a chapter of another length shows its own rows.
+        [Fact]
+        public void The_level_page_expands_the_tapped_level_and_shows_each_chapters_levels()
+        {
+            UIControlLevelPage._isGoToLatestLevel = true;
+            NewPlayer(g =>
+            {
+                foreach (var p in g.pveProgressInfos.Values) p.locked = p.missionId > 1003;
+                TutorialProgressRecorder.UpdateProgress(1, true);    // the first mission's tutorial, done with it
+            });
+            const string List = "UIManager/UISceneStory/_levelPage/_levelItemScrollRect/Viewport/_levelItemContainer/";
+            UIControlLevelItem row(int i) => Headless.FindByPath(List + "Level " + i, true).GetComponent<UIControlLevelItem>();
+            Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnStory"));
+            Assert.True(Headless.Click(List + "Level 2"));
+            Headless.Run(2);
+            Assert.True(row(2)._selected && row(2)._itemBgRecTransform.gameObject.activeSelf);
+            Assert.True(Headless.Click(List + "Level 0"));
+            Assert.True(Headless.Click(List + "Level 1"));
+            Headless.Run(2);
+            Assert.Equal(new[] { false, false, true }, new[] { 2, 0, 1 }.Select(i => row(i)._itemBgRecTransform.gameObject.activeSelf));
+            Assert.Equal(178f, row(2)._itemBgRecTransform.sizeDelta.y);
+
+            Assert.True(Headless.Click("UIManager/UISceneStory/_levelPage/_footer/_btnBack"));
+            foreach (var p in UserProfile.current.gameInfo.pveProgressInfos.Values) p.locked = p.missionId > 1010;
+            PVEDataManager.instance.chapterList[1].RemoveAt(8);
+            Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnStory"));
+            Headless.Run(2);
+            Assert.Equal(8, Headless.FindByPath(List.TrimEnd('/')).transform.childCount);
+        }
+
         // Untouched, mission 1002 ends lost: the last hurrah scores, but makes none of the three combos its goal asks.
         [Fact]
         public void The_time_mode_ends_on_its_time_and_a_loss_records_no_star()
