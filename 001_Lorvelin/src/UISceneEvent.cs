@@ -136,8 +136,8 @@ public class UISceneEvent : UIViewControlBase
     public void InitUI()
     {
         bool temporaryBool = true;
-        // Only DAILYSOLO mails count. The last one enumerated decides the result: unpicked means
-        // Claim, picked means Enter. With no such mail the button shows Enter.
+        // Only DAILYSOLO mails count. Any unpicked one means Claim; with none, or only picked
+        // ones, the button shows Enter.
         foreach (var mailInfoPair in UserProfile.current.gameInfo.mailInfos)
         {
             if (mailInfoPair.Value.type == (int)MailType.DAILYSOLO)
@@ -149,6 +149,7 @@ public class UISceneEvent : UIViewControlBase
                 else
                 {
                     temporaryBool = false;
+                    break;
                 }
             }
         }

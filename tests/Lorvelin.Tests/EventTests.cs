@@ -147,6 +147,8 @@ namespace Lorvelin.Tests
                         return mails[key] = mails[key].Replace("\"attachements\":[", "\"attachements\":[{\"id\":\"Power_2\",\"count\":1},");
                     });
                     UserProfile.current.gameInfo.pveProgressInfos[1031] = new PVEProgressInfo { missionId = 1031 };
+                    // A collected day's mail listed after the new one leaves the footer on Claim.
+                    UserProfile.current.gameInfo.mailInfos = UserProfile.current.gameInfo.mailInfos.OrderBy(m => m.Value.picked).ToDictionary(m => m.Key, m => m.Value);
                     int cards = TitleServer.Run(() => TitleServer.Player(me).Items.Sum(i => i.Uses ?? 1));
                     Assert.True(Headless.Click("UIManager/UISceneMainMenu/_btnEvents"));
                     Headless.Run(3);
