@@ -42,6 +42,15 @@ namespace Lorvelin.Tests
             // Memory first, then what the second message flushed to the file.
             Assert.Equal("buy\n- item : gem\n\nwin\n- score : 10\n\nlose\n\n", File.ReadAllText(stored));
             Assert.Equal("", File.ReadAllText(Path.Combine(Application.persistentDataPath, "LOGSERVICE_P1.log")));
+
+            // An upload that fails keeps its logs (memory first, then the file, as sent) on the device for the next one.
+            LogManager.Instance.simpleS3Client.url = "https://offline.example";
+            LogManager.Instance.LogMessage("win", new Dictionary<string, string>());
+            LogManager.Instance.LogMessage("lose", new Dictionary<string, string>());
+            LogManager.Instance.OnUploadLogButton();
+            Headless.Step();
+            Headless.Step();
+            Assert.Equal("lose\n\nwin\n\n", File.ReadAllText(Path.Combine(Application.persistentDataPath, "LOGSERVICE_P1.log")));
         }
 
         [Fact]

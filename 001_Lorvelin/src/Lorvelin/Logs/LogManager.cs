@@ -104,13 +104,14 @@ namespace Lorvelin.Logs
             using (MemoryStream ms = new MemoryStream())
             {
                 // Extraction empties the memory buffer and truncates the file before the upload
-                // coroutine starts, so the uploaded text is not kept locally.
+                // coroutine starts; a failed upload appends the text to the file again.
                 string serializedStrings = _logService.ExtractCombinedLogs();
+                string localLog = Path.Combine(Application.persistentDataPath, _logService.PLAYER_LOCAL_LOG);
                 StartCoroutine(simpleS3Client.UploadObjectCoroutine(new UploadObjectRequest
                 {
                     FileName = "Log",
                     Content = Encoding.UTF8.GetBytes(serializedStrings)
-                }));
+                }, error => File.AppendAllText(localLog, serializedStrings)));
             }
         }
 
