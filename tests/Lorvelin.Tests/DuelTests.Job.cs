@@ -138,14 +138,20 @@ namespace Lorvelin.Tests
         [InlineData("", 7, -1, typeof(UIDialogDuelResultUnknown))]    // the defender has not played yet
         public void TheResultDialogFollowsTheWinnerAndTheScores(string winner, int attackerScore, int defenderScore, Type dialog)
         {
+            var shown = ShowResult(new PVPBattleInfo { id = "b1", attackerId = "me", defenderId = "rival", rivalId = "rival",
+                winnerId = winner, attackerScore = attackerScore, defenderScore = defenderScore, attackerLevel = 2, defenderLevel = 4 }, dialog);
+            Assert.Equal("4", ((Text)dialog.GetField("_txtRivalLevel").GetValue(shown)).text);    // the rival's level, beside its points
+        }
+
+        // The result menu shows the battle to player "me"; the dialog of the given type that it opened.
+        static Component ShowResult(PVPBattleInfo info, Type dialog)
+        {
             TestEngine.Reset();
             UserProfile.current = new UserProfile();
             UserProfile.current.account.id = "me";
             var menu = new GameObject("menu").AddComponent<UIDuelGameResultMenu>();
-            menu.ShowGameResultMenu(new PVPBattleInfo { id = "b1", attackerId = "me", defenderId = "rival", rivalId = "rival",
-                winnerId = winner, attackerScore = attackerScore, defenderScore = defenderScore, attackerLevel = 2, defenderLevel = 4 });
-            var shown = menu.GetComponentsInChildren<Component>().Single(c => c.GetType() == dialog);
-            Assert.Equal("4", ((Text)dialog.GetField("_txtRivalLevel").GetValue(shown)).text);    // the rival's level, beside its points
+            menu.ShowGameResultMenu(info);
+            return menu.GetComponentsInChildren<Component>().Single(c => c.GetType() == dialog);
         }
 
         // A defender's result shows its own points' change, as the title server rates it: the weaker side's win gains much, its loss costs little.
@@ -154,13 +160,8 @@ namespace Lorvelin.Tests
         [InlineData("rival", typeof(UIDialogDuelResultLose), "_txtDualPointLose", "-2")]
         public void ADefendersResultShowsItsOwnDuelPointChange(string winner, Type dialog, string field, string points)
         {
-            TestEngine.Reset();
-            UserProfile.current = new UserProfile();
-            UserProfile.current.account.id = "me";
-            var menu = new GameObject("menu").AddComponent<UIDuelGameResultMenu>();
-            menu.ShowGameResultMenu(new PVPBattleInfo { id = "b1", attackerId = "rival", defenderId = "me", rivalId = "rival", winnerId = winner,
-                attackerScore = 5, defenderScore = 5, attackerDuelPoint = 1400, defenderDuelPoint = 1000 });
-            var shown = menu.GetComponentsInChildren<Component>().Single(c => c.GetType() == dialog);
+            var shown = ShowResult(new PVPBattleInfo { id = "b1", attackerId = "rival", defenderId = "me", rivalId = "rival", winnerId = winner,
+                attackerScore = 5, defenderScore = 5, attackerDuelPoint = 1400, defenderDuelPoint = 1000 }, dialog);
             Assert.Equal(points, ((Text)dialog.GetField(field).GetValue(shown)).text);
         }
 
